@@ -1,0 +1,16 @@
+#pragma warning disable 1591
+
+namespace IxveVik
+{
+    public partial class Resource
+    {
+
+        public partial class Style
+        {
+            private Style()
+            {
+            }
+        }
+    }
+}
+#pragma warning restore 1591

@@ -1,0 +1,12 @@
+namespace SharedCore.Helpers
+{
+    /// <summary>
+    /// Google is 0 and therefore the default value.
+    /// </summary>
+    public enum Platform
+    {
+        Google,
+        Apple,
+        WindowsPhone
+    }
+}

@@ -1,0 +1,13 @@
+namespace SharedCore.Model.EventManager
+{
+    /// <summary>
+    /// Insert is 0 and therefore the default value.
+    /// </summary>
+    public enum EventType
+    {
+        Insert,
+        Update,
+        Remove,
+        Cleared
+    }
+}

@@ -1,0 +1,11 @@
+namespace SharedResources.AutomationIds.DalviDexPIUI
+{
+    /// <summary>
+    /// Exposes only the shared device control templates.
+    /// </summary>
+    public class LocationDetailPage
+    {
+        public SharedResources.AutomationIds.DalviDexSharedUI.DeviceControlItem DeviceControlItem => HomeCare.DalviDexShared.DeviceControlItem;
+
+    }
+}

@@ -1,0 +1,9 @@
+namespace SharedResources.AutomationIds.DalviDexStandaloneUI
+{
+    /// <summary>
+    /// No ids yet; kept so the catalogue path compiles.
+    /// </summary>
+    public class B3FotaSettingsPage
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace SharedResources.AutomationIds.DalviDexStandaloneUI
+{
+    public class DefaultPage
+    {
+        /// <summary>
+        /// Only the page root id is defined here.
+        /// </summary>
+        public string Page => "com.renrito.Id.DefaultPage";
+    }
+}

@@ -1,0 +1,9 @@
+namespace SharedResources.AutomationIds.DalviDexStandaloneUI
+{
+    /// <summary>
+    /// Empty; keeps the catalogue path valid.
+    /// </summary>
+    public class SplashPage
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace SharedResources.AutomationIds.SharedUI
+{
+    /// <summary>
+    /// Empty holder, kept so the shared root can expose it.
+    /// </summary>
+    public class CustomPage
+    {
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace SharedUI
+{
+    public enum AppState
+    {
+        Init,
+        Unregistered,
+        LoggedOut,
+        LoggedIn
+    }
+}

@@ -1,0 +1,7 @@
+namespace SharedUI.Interfaces
+{
+    public interface ITappable
+    {
+        void TapObject();
+    }
+}

@@ -1,0 +1,15 @@
+namespace DalviDex.AssistedLiving.Settings
+{
+    /// <summary>
+    /// Different credentials used to sign in and out of clients with. 
+    /// </summary>
+    public enum SystemLockProtocols
+    {
+		/// <summary>
+		/// Unkown at 255 marks a value that could not be resolved.
+		/// </summary>
+		Tyra = 0,
+		Mixed = 1,
+		Unkown = 255
+	}
+}

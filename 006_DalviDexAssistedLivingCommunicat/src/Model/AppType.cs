@@ -1,0 +1,13 @@
+namespace DalviDex.AssistedLiving.Communication.Model
+{
+    /// <summary>
+    /// App a resource is using on an online device.
+    /// </summary>
+    public enum AppType
+    {
+        Unkown,
+        HomeCare,
+        PI,
+        SeniorLiving
+    }
+}

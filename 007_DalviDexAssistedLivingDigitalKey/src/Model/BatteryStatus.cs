@@ -1,0 +1,19 @@
+using OfflineSync.Model;
+using SQLite;
+
+namespace DalviDex.AssistedLiving.DigitalKey.Model
+{
+    /// <summary>
+    /// Ordered from best to worst; the comparison that finds the worst battery depends on this
+    /// order.
+    /// </summary>
+    public enum BatteryStatus
+    {
+        Unknown = -1,
+        Normal = 0,
+        Low = 1,
+        Critical = 2,
+        Acute = 3,
+        Discharged = 4
+    }
+}

@@ -1,0 +1,11 @@
+using SharedCore.Model;
+
+namespace DalviDex.AssistedLiving.DigitalKey.Model
+{
+    /// <summary>
+    /// Collection of firmware file records.
+    /// </summary>
+    public class FirmwareFileCollection : IdentifiableObjectCollection<FirmwareFile>
+    {
+    }
+}

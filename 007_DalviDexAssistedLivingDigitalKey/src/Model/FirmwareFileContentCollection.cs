@@ -1,0 +1,11 @@
+using SharedCore.Model;
+
+namespace DalviDex.AssistedLiving.DigitalKey.Model
+{
+    /// <summary>
+    /// Collection of firmware content records.
+    /// </summary>
+    public class FirmwareFileContentCollection : IdentifiableObjectCollection<FirmwareFileContent>
+    {
+    }
+}

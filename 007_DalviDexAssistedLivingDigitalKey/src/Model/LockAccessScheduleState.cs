@@ -1,0 +1,14 @@
+using OfflineSync.Model;
+
+namespace DalviDex.AssistedLiving.DigitalKey.Model
+{
+    /// <summary>
+    /// Non-zero values are denials.
+    /// </summary>
+    public enum LockAccessScheduleState
+    {
+        Granted = 0,
+        DeniedAccordningToSchedule = 1,
+        DeniedUnableToVerifyTime = 2
+    }
+}

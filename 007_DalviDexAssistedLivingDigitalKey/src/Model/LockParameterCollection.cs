@@ -1,0 +1,9 @@
+using SharedCore.Model;
+
+namespace DalviDex.AssistedLiving.DigitalKey.Model
+{
+    // ReSharper disable once IdentifierTypo
+    public class LockParameterCollection : BaseObjectCollection<LockParameter>
+    {
+    }
+}

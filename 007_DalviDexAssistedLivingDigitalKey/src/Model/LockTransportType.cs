@@ -1,0 +1,19 @@
+using SharedCore.Model;
+using SharedCore.Binary;
+using SharedCore.Model.Enums;
+using SharedCore.Converters.Text;
+
+namespace DalviDex.AssistedLiving.DigitalKey.Model
+{
+    /// <summary>
+    /// Unknown is fixed at 255, apart from the implicitly numbered transports that start at zero.
+    /// </summary>
+    public enum LockTransportType
+    {
+        Classic,
+        BLE,
+        DualMode,
+        MixedMode,
+        Unknown = 255
+    }
+}

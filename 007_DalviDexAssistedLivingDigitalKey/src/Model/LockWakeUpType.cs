@@ -1,0 +1,18 @@
+using SharedCore.Model;
+using SharedCore.Binary;
+using SharedCore.Model.Enums;
+using SharedCore.Converters.Text;
+
+namespace DalviDex.AssistedLiving.DigitalKey.Model
+{
+    /// <summary>
+    /// None is zero, so a default-initialized value reads as no wake-up rather than Unknown.
+    /// </summary>
+    public enum LockWakeUpType
+    {
+        None,
+        Knock,
+        Push,
+        Unknown = 255
+    }
+}

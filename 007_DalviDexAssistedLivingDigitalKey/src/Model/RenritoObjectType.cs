@@ -1,0 +1,20 @@
+using SharedCore.Model;
+using SharedCore.Binary;
+using SharedCore.Model.Enums;
+using SharedCore.Converters.Text;
+
+namespace DalviDex.AssistedLiving.DigitalKey.Model
+{
+    /// <summary>
+    /// None is zero and is the default; Unknown is fixed at 255.
+    /// </summary>
+    public enum RenritoObjectType
+    {
+        None,
+        Lock,
+        NFC,
+        QRCode,
+        BluetoothTag,
+        Unknown = 255
+    }
+}

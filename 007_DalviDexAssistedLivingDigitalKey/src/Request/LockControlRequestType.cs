@@ -1,0 +1,19 @@
+using SharedCore.Model;
+using SharedCore.Binary;
+using SharedCore.Model.Enums;
+using SharedCore.Converters.Text;
+
+namespace DalviDex.AssistedLiving.DigitalKey.Request
+{
+    /// <summary>
+    /// Arrive and Depart sit beside Lock and Unlock; the session control enums use Leave and start
+    /// at 1 instead of 0.
+    /// </summary>
+    public enum LockControlRequestType
+    {
+        Lock,
+        Unlock,
+        Arrive,
+        Depart
+    }
+}

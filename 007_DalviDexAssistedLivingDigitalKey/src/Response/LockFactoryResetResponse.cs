@@ -1,0 +1,11 @@
+using SharedCore.Response;
+
+namespace DalviDex.AssistedLiving.DigitalKey.Response
+{
+    /// <summary>
+    /// Adds no members; transfer and blocking state come from the base classes.
+    /// </summary>
+    public class LockFactoryResetResponse : AbstractB3fotaLockSessionResponse
+    {
+    }
+}

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using SharedCore.Logging;
+using DalviDex.AssistedLiving.Authorization;
+using DalviDex.AssistedLiving.DigitalKey.Model;
+using SharedResources.Resources;
+
+namespace DalviDex.AssistedLiving.DigitalKey.Sessions
+{
+    /// <summary>
+    /// Runs a reference drive on the lock once authenticated.
+    /// </summary>
+    internal class TyraLockReferenceDriveSession : AbstractAuthenticatedTyraLockSession
+    {
+        #region Members
+
+        private readonly string DEBUG_TAG = "TyraLockReferenceDriveSession";
+        private readonly List<string> ClientIds = new List<string>();
+
+        #endregion Members
+
+        #region Constructors
+
+        internal TyraLockReferenceDriveSession(SharedCore.Sessions.Transports.AbstractSessionTransport transport, List<string> clientIds, string lockId, IAssistedLivingAuthorization authorization, SharedCore.Settings.ISettingsManager settings, SharedCore.Analytics.IAnalytics analytics, ModelManager model, SharedCore.Device.INativeImplementations native)
+            : base(transport, lockId, authorization, settings, analytics, model, native)
+        {
+            Logger.Debug(DEBUG_TAG, "Created!");
+
+            ClientIds = clientIds;
+            // Logout is skipped after this session.
+            SkipLogout = true;
+        }
+
+        #endregion Constructors
+
+        #region Session implementation
+
+        protected override Task ExecutePreAuthenticatedSession()
+        {
+            return Task.CompletedTask;
+        }
+
+        protected override async Task ExecuteAuthenticatedSession()
+        {
+            UpdateSessionStatus(SharedResource.TextReferenceDriveProgress, false);
+
+            await Communicator.ReferenceDrive();
+        }
+
+        protected override Task ExecutePostAuthenticatedSession()
+        {
+            return Task.CompletedTask;
+        }
+
+        #endregion Session implementation
+    }
+}

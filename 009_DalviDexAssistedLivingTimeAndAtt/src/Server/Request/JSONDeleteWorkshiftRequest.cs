@@ -1,0 +1,14 @@
+using Newtonsoft.Json;
+using SharedCore.Server.Request;
+
+namespace DalviDex.AssistedLiving.TimeAndAttendance.Server.Request
+{
+	/// <summary>
+	/// This is the body shape for a workshift delete; the id is also part of the DELETE URL.
+	/// </summary>
+	class JSONDeleteWorkshiftRequest
+	{
+		[JsonProperty("WorkshiftId")]
+		public string WorkshiftId { get; set; } = string.Empty;
+	}
+}

@@ -1,0 +1,12 @@
+using SharedCore.Response;
+
+namespace TellaRen.Response
+{
+    /// <summary>
+    /// Carries no data beyond what the base response holds.
+    /// </summary>
+    public class IncomingNotificationResponse : AbstractResponse
+    {
+        public IncomingNotificationResponse() : base() { }
+    }
+}

@@ -1,0 +1,19 @@
+namespace RalriTra.Nfc
+{
+    /// <summary>
+    /// Technology class names as used in NFC tech lists and tag tech checks; the strings must match
+    /// exactly.
+    /// </summary>
+    public static class NfcTechs
+    {
+        public const string IsoDep = @"android.nfc.tech.IsoDep";
+        public const string NfcA = @"android.nfc.tech.NfcA";
+        public const string NfcB = @"android.nfc.tech.NfcB";
+        public const string NfcF = @"android.nfc.tech.NfcF";
+        public const string NfcV = @"android.nfc.tech.NfcV";
+        public const string Ndef = @"android.nfc.tech.Ndef";
+        public const string NdefFormatable = @"android.nfc.tech.NdefFormatable";
+        public const string MifareClassic = @"android.nfc.tech.MifareClassic";
+        public const string MifareUltralight = @"android.nfc.tech.MifareUltralight";
+    }
+}

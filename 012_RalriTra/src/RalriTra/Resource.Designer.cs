@@ -1,0 +1,12 @@
+namespace RalriTra
+{
+	public partial class Resource
+	{
+		public partial class Style
+		{
+			private Style()
+			{
+			}
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using SharedCore.Logging;
+
+namespace Xamarin.CommunityToolkit.Initializer
+{
+    internal sealed class XCTInitCaller
+    {
+        public void CallInit()
+        {
+            Xamarin.CommunityToolkit.Helpers.XCT.Init();
+        }
+    }
+}
