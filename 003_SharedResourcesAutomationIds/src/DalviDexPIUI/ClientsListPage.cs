@@ -11,7 +11,7 @@ namespace SharedResources.AutomationIds.DalviDexPIUI
         /// <summary>
         /// Resolves through PI.DalviDexShared, not through HomeCare as the other pages do.
         /// </summary>
-        public SharedResources.AutomationIds.DalviDexSharedUI.ClientItem ClientItem => PI.DalviDexShared.ClientItem;
+        public SharedResources.AutomationIds.DalviDexSharedUI.ClientItem ClientItem => AutomationIds.PI.DalviDexShared.ClientItem;
         public string PageId => "com.renrito.Id.ClientsListPage";
         public string ChangeSegmentController => AutomationIds.HomeCare.DigitalKeyManagement.ClientsPage.ChangeSegmentController;
     }

@@ -5,7 +5,7 @@ namespace SharedResources.AutomationIds.DalviDexPIUI
     /// </summary>
     public class LocationDetailPage
     {
-        public SharedResources.AutomationIds.DalviDexSharedUI.DeviceControlItem DeviceControlItem => HomeCare.DalviDexShared.DeviceControlItem;
+        public SharedResources.AutomationIds.DalviDexSharedUI.DeviceControlItem DeviceControlItem => AutomationIds.HomeCare.DalviDexShared.DeviceControlItem;
 
     }
 }

@@ -10,7 +10,7 @@ namespace SharedResources.AutomationIds.DalviDexPIUI
         public string BluetoothTagArrivalButton => "com.renrito.Id.BluetoothTagArrivalButton";
         public string BluetoothTagDepartureButton => "com.renrito.Id.BluetoothTagDepartureButton";
         public string ClientNoDevices => "com.renrito.Id.ClientNoDevicesLayout";
-        public SharedResources.AutomationIds.DalviDexSharedUI.DeviceControlItem DeviceControlItem => HomeCare.DalviDexShared.DeviceControlItem;
+        public SharedResources.AutomationIds.DalviDexSharedUI.DeviceControlItem DeviceControlItem => AutomationIds.HomeCare.DalviDexShared.DeviceControlItem;
         /// <summary>
         /// Forwarded from the client detail definitions, so it changes if those do.
         /// </summary>

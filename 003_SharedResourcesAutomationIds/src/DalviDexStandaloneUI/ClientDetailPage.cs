@@ -1,5 +1,4 @@
 using SharedResources.AutomationIds.DalviDexSharedUI;
-using AutomationIds.HomeCare;
 namespace SharedResources.AutomationIds.DalviDexStandaloneUI
 {
     /// <summary>

@@ -92,7 +92,7 @@ namespace SharedResources.AutomationIds.DalviDexStandaloneUI
     {
         public string Page => "com.renrito.Id.PATimesheetsMainPage";
         public string TimesheetTabs => "com.renrito.Id.TimesheetTabSegment";
-        public SharedResources.AutomationIds.DalviDexSharedUI.TimesheetItem TimesheetItem => AutomationIds.HomeCare.CommonHomeCare.TimesheetItem;
+        public SharedResources.AutomationIds.DalviDexStandaloneUI.TimesheetItem TimesheetItem => AutomationIds.HomeCare.CommonHomeCare.TimesheetItem;
         public string AwaitingTimeSheetDropDown => "com.renrito.Id.AwaitingTimesheetsDropDownLayout";
     }
 

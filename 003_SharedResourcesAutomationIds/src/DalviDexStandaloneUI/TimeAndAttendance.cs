@@ -1,4 +1,3 @@
-using AutomationIds.HomeCare;
 using SharedResources.AutomationIds.DalviDexSharedUI;
 
 namespace SharedResources.AutomationIds.DalviDexStandaloneUI

@@ -12,9 +12,9 @@ namespace SharedResources.AutomationIds.PH6000UI
         /// <summary>
         /// Forwarded from the shared map controller, so it tracks changes made there.
         /// </summary>
-        public string AlarmMap => SharedResources.AutomationIds.SeniorLiving.Shared.MapController.Map;
+        public string AlarmMap => SharedResources.AutomationIds.AutomationIds.SeniorLiving.Shared.MapController.Map;
         public string OpenOldMapButton => "com.renrito.Id.OpenOldMapButton";
-        public string AlarmMapController => SharedResources.AutomationIds.SeniorLiving.Shared.MapController.MapControl;
+        public string AlarmMapController => SharedResources.AutomationIds.AutomationIds.SeniorLiving.Shared.MapController.MapControl;
         public string AdditionalAlarmsDropDownLayout => "com.renrito.Id.AdditionalAlarmsDropDownLayout";
         /// <summary>
         /// Takes two arguments, while the information segments and camera options below take one.
@@ -41,6 +41,6 @@ namespace SharedResources.AutomationIds.PH6000UI
         /// <summary>
         /// Forwarded from the shared full-screen map.
         /// </summary>
-        public string FullscreenMap => SharedResources.AutomationIds.SeniorLiving.Shared.FullScreenMap.Map;
+        public string FullscreenMap => SharedResources.AutomationIds.AutomationIds.SeniorLiving.Shared.FullScreenMap.Map;
     }
 }

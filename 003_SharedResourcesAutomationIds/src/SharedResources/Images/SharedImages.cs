@@ -1,4 +1,3 @@
-using Essential.Interfaces;
 using SharedResources.Styles;
 using Xamarin.Forms;
 
