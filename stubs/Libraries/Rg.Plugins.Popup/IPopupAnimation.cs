@@ -1,0 +1,19 @@
+// Stands in for Rg.Plugins.Popup's IPopupAnimation (Rg.Plugins.Popup.Interfaces.Animations): the
+// animation PopupNavigation runs when a popup is pushed and removed.
+using System.Threading.Tasks;
+using Rg.Plugins.Popup.Pages;
+using Xamarin.Forms;
+
+namespace Rg.Plugins.Popup.Interfaces.Animations
+{
+    public interface IPopupAnimation
+    {
+        void Preparing(View content, PopupPage page);
+
+        void Disposing(View content, PopupPage page);
+
+        Task Appearing(View content, PopupPage page);
+
+        Task Disappearing(View content, PopupPage page);
+    }
+}

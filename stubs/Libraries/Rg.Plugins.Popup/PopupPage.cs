@@ -1,0 +1,75 @@
+// Stands in for Rg.Plugins.Popup's PopupPage (Rg.Plugins.Popup.Pages): a page shown above the
+// app's pages through PopupNavigation, with its appearing animation and background tap.
+using System.Threading.Tasks;
+using Rg.Plugins.Popup.Interfaces.Animations;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+
+namespace Rg.Plugins.Popup.Pages
+{
+    public class PopupPage : ContentPage
+    {
+        public PopupPage()
+        {
+            BackgroundColor = Color.FromHex("#80000000");
+        }
+
+        public bool CloseWhenBackgroundIsClicked { get; set; } = true;
+
+        public IPopupAnimation Animation { get; set; }
+
+        internal Task AppearingTransactionTask { get; set; }
+
+        internal Task DisappearingTransactionTask { get; set; }
+
+        protected virtual Task OnAppearingAnimationEndAsync()
+        {
+            return Task.CompletedTask;
+        }
+
+        protected virtual bool OnBackgroundClicked()
+        {
+            return CloseWhenBackgroundIsClicked;
+        }
+
+        /// <summary>
+        /// What the platform calls for a tap outside the popup's content: the popup closes when
+        /// OnBackgroundClicked says so.
+        /// </summary>
+        public async void SendBackgroundClick()
+        {
+            if (OnBackgroundClicked())
+            {
+                await PopupNavigation.Instance.RemovePageAsync(this);
+            }
+        }
+
+        internal void PreparingAnimation()
+        {
+            Animation?.Preparing(Content, this);
+        }
+
+        internal void DisposingAnimation()
+        {
+            Animation?.Disposing(Content, this);
+        }
+
+        internal async Task AppearingAnimation()
+        {
+            if (Animation != null)
+            {
+                await Animation.Appearing(Content, this);
+            }
+
+            await OnAppearingAnimationEndAsync();
+        }
+
+        internal async Task DisappearingAnimation()
+        {
+            if (Animation != null)
+            {
+                await Animation.Disappearing(Content, this);
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+// Stands in for Xamarin.Forms.Maps' Pin: a marked place on a map.
+namespace Xamarin.Forms.Maps
+{
+    public class Pin : Element
+    {
+        public string Label { get; set; }
+
+        public Position Position { get; set; }
+    }
+}
