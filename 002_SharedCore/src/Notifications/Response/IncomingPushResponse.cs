@@ -1,0 +1,11 @@
+using SharedCore.Response;
+
+namespace SharedCore.Notifications.Response
+{
+    public class IncomingPushResponse : AbstractResponse
+    {
+        public IncomingPushResponse() : base()
+        {
+        }
+    }
+}
