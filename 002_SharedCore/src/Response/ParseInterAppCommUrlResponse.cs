@@ -1,0 +1,9 @@
+namespace SharedCore.Response
+{
+    public class ParseInterAppCommUrlResponse : AbstractResponse
+    {
+        public ParseInterAppCommUrlResponse() : base()
+        {
+        }
+    }
+}

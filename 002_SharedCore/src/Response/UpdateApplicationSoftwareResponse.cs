@@ -1,0 +1,9 @@
+namespace SharedCore.Response
+{
+    public class UpdateApplicationSoftwareResponse : AbstractResponse
+    {
+        public UpdateApplicationSoftwareResponse() : base()
+        {
+        }
+    }
+}
