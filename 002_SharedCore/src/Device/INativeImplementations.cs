@@ -69,6 +69,14 @@ namespace SharedCore.Device
         Debug,
         GooglePlay,
         AppleAppStore,
-        AppleTestFlight
+        AppleTestFlight,
+        Manual,
+        IsolatedStore,
+        CompanyHub,
+        AppCenter,
+
+        // Other names the parts use.
+        Google_Play = GooglePlay,
+        Store = GooglePlay
     }
 }

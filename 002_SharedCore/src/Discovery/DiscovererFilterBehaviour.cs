@@ -10,5 +10,13 @@ namespace SharedCore.Discovery
         IgnoreWhenMatchingAny,
         IgnoreWhenMatchingAll,
         KeepAll,
+
+        // Other names the parts use.
+        AcceptAtLeastOneFilter = KeepWhenMatchingAny,
+        KnownFilter = KeepWhenMatchingAny,
+        MatchAllFilters = KeepWhenMatchingAll,
+        MatchNoFilters = IgnoreWhenMatchingAny,
+        NoneMatching = IgnoreWhenMatchingAll,
+        AcceptAll = KeepAll
     }
 }

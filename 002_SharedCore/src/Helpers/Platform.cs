@@ -7,6 +7,10 @@ namespace SharedCore.Helpers
     {
         Google,
         Apple,
-        WindowsPhone
+        WindowsPhone,
+
+        // Other names the parts use.
+        Android = Google,
+        UWP = WindowsPhone
     }
 }

@@ -1,7 +1,3 @@
-using SharedCore.BackendAdapter;
-using SharedCore.DataBlocks;
-using SharedCore.DataBlocks.Block29;
-using SharedCore.DataBlocks.Exceptions;
 using SharedCore.Device;
 using SharedCore.Logging;
 using SharedResources;

@@ -19,6 +19,8 @@ namespace SharedCore.Notifications
         ResourceMessageCreated = 5,
         ResourceMessageUpdated = 6,
 
+        IN_APP_URI = 7,
+
         /// <summary>
         /// Set far above the others, leaving room for new types below it.
         /// </summary>

@@ -8,6 +8,12 @@ namespace SharedCore.Request
         Bluetooth,
         NFC,
         QR,
-        ThirdPartyApp
+        ThirdPartyApp,
+        UIThread,
+
+        // Other names the parts use for needing Bluetooth (a lock is controlled over Bluetooth).
+        BluetoothOn = Bluetooth,
+        BluetoothHardware = Bluetooth,
+        LockController = Bluetooth
     }
 }

@@ -57,6 +57,20 @@ namespace SharedCore.Server
         ServerNotReachable = 2,
         NoServerApiConnection = 3,
         NoInternetConnection = 4,
-        ConnectionReady = 5
+        ConnectionReady = 5,
+
+        // Other names the parts use for a ready connection.
+        Connected = ConnectionReady,
+        Online = ConnectionReady,
+        Ok = ConnectionReady,
+        ServerAndInternetOnline = ConnectionReady,
+        STATUS_AVAILABLE = ConnectionReady,
+        CONNECTED = ConnectionReady,
+        Authenticated = ConnectionReady,
+        SERVER_ONLINE = ConnectionReady,
+        Fully_connected = ConnectionReady,
+        Enabled = ConnectionReady,
+        CanConnect = ConnectionReady,
+        Available = ConnectionReady
     }
 }

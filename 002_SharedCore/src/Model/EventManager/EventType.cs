@@ -8,6 +8,16 @@ namespace SharedCore.Model.EventManager
         Insert,
         Update,
         Remove,
-        Cleared
+        Cleared,
+        ClientMessageRead,
+
+        // Other names the parts use.
+        Added = Insert,
+        Create = Insert,
+        Changed = Update,
+        Updated = Update,
+        Removed = Remove,
+        Delete = Remove,
+        Clear = Cleared
     }
 }

@@ -34,6 +34,13 @@ namespace SharedCore.Sessions.Transports
     {
         Rfcomm = 1,
         Ble = 2,
-        Unknown = 3
+        Unknown = 3,
+
+        // Other names the parts use: Bluetooth means Bluetooth LE, Any means none chosen yet.
+        RFcomm = Rfcomm,
+        Bluetooth = Ble,
+        BluetoothLE = Ble,
+        NativeBle = Ble,
+        Any = Unknown
     }
 }

@@ -6,6 +6,7 @@ namespace SharedCore.Settings.Model
     public enum LoginNameCharacters : int
     {
         Numeric,
-        Alphanumeric
+        Alphanumeric,
+        Numbers = Numeric
     }
 }

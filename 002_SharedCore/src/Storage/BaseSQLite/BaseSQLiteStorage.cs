@@ -1,4 +1,3 @@
-using Essential.Interfaces;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using Polly;
@@ -10,7 +9,6 @@ using SharedCore.Logging;
 using SharedCore.Model;
 using SharedCore.Model.Mapper;
 using SharedCore.Storage.BaseSQLite.Model;
-using SharedCore.Storage.BaseSQLite.Model.Exceptions;
 using SharedCore.Storage.BaseSQLite.Model.Mapper;
 using SQLite;
 using System;
@@ -432,7 +430,7 @@ namespace SharedCore.Storage.BaseSQLite
         {
             try
             {
-                var connectionStarted = await DatabaseConnection()
+                await DatabaseConnection()
                     .EnableWriteAheadLoggingAsync().ConfigureAwait(false); // It is recommended that "WriteAheadLogging" should be enabled when working with SQLCipher
 
                 Logger.Debug(DEBUG_TAG, $"Creating table {typeof(T).FullName}");
@@ -873,7 +871,7 @@ namespace SharedCore.Storage.BaseSQLite
                     throw new InvalidOperationException("Already in a Transaction");
                 }
                 Logger.Debug(DEBUG_TAG, "Beginning transaction");
-                _ = await DatabaseConnection().EnableWriteAheadLoggingAsync().ConfigureAwait(false);
+                await DatabaseConnection().EnableWriteAheadLoggingAsync().ConfigureAwait(false);
                 NonAsyncConnection = this.DatabaseConnection().GetConnection();
                 // Holding the connection lock keeps queued async operations off the connection
                 // while BEGIN runs.

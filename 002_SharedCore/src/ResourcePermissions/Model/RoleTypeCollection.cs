@@ -1,0 +1,8 @@
+using SharedCore.Model;
+
+namespace SharedCore.ResourcePermissions.Model
+{
+    public class RoleTypeCollection : IdentifiableObjectCollection<RoleType>
+    {
+    }
+}
