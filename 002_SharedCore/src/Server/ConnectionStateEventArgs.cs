@@ -9,6 +9,6 @@ namespace SharedCore.Server
             HasInternetConnection = hasInternetConnection;
         }
 
-        public bool HasInternetConnection { get; private set; }
+        public bool HasInternetConnection { get; }
     }
 }
