@@ -90,15 +90,15 @@ namespace SharedCore.Server
                 }
                 catch (OperationCanceledException ex) when (timeout.IsCancellationRequested)
                 {
-                    throw new SharedCoreException(SharedCoreErrorCode.ServerTimeout, $"No answer within {timeoutSeconds} s from {request.RequestUri}", ex);
+                    throw new SharedCoreException(SharedCoreErrorCode.ServerTimeout, 0, $"No answer within {timeoutSeconds} s from {request.RequestUri}", ex);
                 }
                 catch (HttpRequestException ex) when (ex.InnerException is AuthenticationException)
                 {
-                    throw new SharedCoreException(SharedCoreErrorCode.SSLCertificateCouldNotBeValidated, ex.Message, ex);
+                    throw new SharedCoreException(SharedCoreErrorCode.SSLCertificateCouldNotBeValidated, 0, ex.Message, ex);
                 }
                 catch (HttpRequestException ex)
                 {
-                    throw new SharedCoreException(SharedCoreErrorCode.ServerContactFailed, ex.Message, ex);
+                    throw new SharedCoreException(SharedCoreErrorCode.ServerContactFailed, 0, ex.Message, ex);
                 }
             }
         }
