@@ -44,13 +44,11 @@ namespace SharedCore.Exceptions
             return $"{Message} ({ErrorCode}.{MinorErrorCode})";
         }
 
-#pragma warning disable SYSLIB0051
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
         {
             base.GetObjectData(info, context);
             info.AddValue(ERROR_CODE, ErrorCode);
             info.AddValue(MINOR_ERROR_CODE, MinorErrorCode);
         }
-#pragma warning restore SYSLIB0051
     }
 }
