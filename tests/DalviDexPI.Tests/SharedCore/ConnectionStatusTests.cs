@@ -14,7 +14,7 @@ using Xamarin.Essentials.Interfaces;
 using Xamarin.Forms;
 using Xunit;
 
-namespace DalviDexPI.Tests.SharedCoreTests
+namespace DalviDexPI.Tests.SharedCore
 {
     [Collection("SharedCore services")]
     public class ConnectionStatusTests

@@ -6,7 +6,7 @@ using SharedCore.Storage.BaseSQLite;
 using Xamarin.Forms;
 using Xunit;
 
-namespace DalviDexPI.Tests.SharedCoreTests
+namespace DalviDexPI.Tests.SharedCore
 {
     /// <summary>
     /// The tests of this collection change the services of DependencyService, so they run one
@@ -20,7 +20,7 @@ namespace DalviDexPI.Tests.SharedCoreTests
     /// <summary>
     /// The smallest core: no timer work, and registered when the test says so.
     /// </summary>
-    internal class PipelineTestCore : SharedCore.Core
+    internal class PipelineTestCore : global::SharedCore.Core
     {
         static PipelineTestCore()
         {

@@ -8,7 +8,7 @@ using SharedCore.Request;
 using SharedCore.Response;
 using Xunit;
 
-namespace DalviDexPI.Tests.SharedCoreTests
+namespace DalviDexPI.Tests.SharedCore
 {
     [Collection("SharedCore services")]
     public class RequestPipelineTests
