@@ -25,7 +25,7 @@ namespace SharedCore.Helpers
         /// <summary>
         /// Reads an ISO 8601 text as UTC; a text without offset is taken as UTC.
         /// </summary>
-        public static DateTime GetUTCDateTimeFromISO8601UTCString(string iso8601String)
+        public static DateTime GetUTCDateTimeFromISO8601UTCString(this string iso8601String)
         {
             return DateTime.Parse(iso8601String, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
         }

@@ -53,6 +53,11 @@ namespace SharedCore.Model
         }
 
         /// <summary>
+        /// The name a list is shown under when lists are grouped.
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
         /// Setting a comparer sorts the items already held and reports a reset.
         /// </summary>
         public IComparer<T> Comparer
