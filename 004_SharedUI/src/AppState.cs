@@ -5,6 +5,13 @@ namespace SharedUI
         Init,
         Unregistered,
         LoggedOut,
-        LoggedIn
+        LoggedIn,
+        Active,
+        Background,
+        Terminating,
+        HomeScreenShowing,
+        RegistrationStarted,
+        Absent,
+        Ready
     }
 }

@@ -30,7 +30,7 @@ public abstract class AbstractDropDownTemplate : Grid
         ColumnSpacing = 16;
         RowSpacing = 0;
         IsToggled = false;
-        Padding = SharedStyles.GetThickness16(MarginTop: true, MarginLeft: false, MarginRight: true, MarginBottom: false);
+        Padding = SharedStyles.GetThickness16(top: true, left: false, right: true, bottom: false);
         BackgroundColor = NormalColor;
 
         RowDefinitions = new RowDefinitionCollection

@@ -48,7 +48,7 @@ public class DropDownTopWithIconAndListCountTemplate : AbstractDropDownTemplate
 
         // Text label
         TextLabel = SharedControls.GetLabel(title, NamedSize.Medium);
-        TextLabel.Margin = SharedStyles.GetThickness16(MarginTop: false, MarginLeft: true, MarginRight: false, MarginBottom: true);
+        TextLabel.Margin = SharedStyles.GetThickness16(top: false, left: true, right: false, bottom: true);
         TextLabel.TextColor = SharedStyles.PrimaryTextColor;
         TextLabel.HorizontalOptions = LayoutOptions.Start;
         horizontalStackLayout.Children.Add(TextLabel);

@@ -54,7 +54,7 @@ public class DropDownWithIconTemplate : AbstractDropDownTemplate
 
         // Text label
         TextLabel = SharedControls.GetLabel(title, NamedSize.Medium);
-        TextLabel.Margin = SharedStyles.GetThickness16(MarginTop: false, MarginLeft: true, MarginRight: false, MarginBottom: true);
+        TextLabel.Margin = SharedStyles.GetThickness16(top: false, left: true, right: false, bottom: true);
         TextLabel.HorizontalTextAlignment = TextAlignment.Start;
         TextLabel.HorizontalOptions = LayoutOptions.Start;
         Children.Add(TextLabel, 1, 0);

@@ -33,7 +33,7 @@ public static class Common
 
         try
         {
-            await SharedAppUI.Current.NavigationService.ShowProgress(SharedResource.TextCheckingForAppUpdates, allowCancel: false, isInitialized: true, loggingBehavior: "CheckSoftwareUpdate");
+            await SharedAppUI.Current.NavigationService.ShowProgress(SharedResource.TextCheckingForAppUpdates, showCancel: false, updateWithCoreStatus: true, caller: "CheckSoftwareUpdate");
             var response = await SharedAppUI.Core.ProcessRequest<CheckApplicationSoftwareUpdateRequest, CheckApplicationSoftwareUpdateResponse>(updateRequest);
 
             // A null UpgradeInformation counts as no update available.
@@ -83,7 +83,7 @@ public static class Common
             SharedAppUI.Core.Analytics.TrackEvent("Manual check for Update", checkApplicationSoftwareDict);
 
             // Hidden before any error alert so the alert is not covered by the progress overlay.
-            await SharedAppUI.Current.NavigationService.HideProgress(cancelUserJourney: false, loggingBehavior: "CheckSoftwareUpdate");
+            await SharedAppUI.Current.NavigationService.HideProgress(showSuccess: false, caller: "CheckSoftwareUpdate");
 
             if (exception != null)
             {

@@ -5,7 +5,7 @@ namespace SharedUI.Pages
     using Xamarin.Forms;
     using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 
-    public class CustomTabbedPage : TabbedPage
+    public class CustomTabbedPage : Xamarin.Forms.TabbedPage
     {
         public Color TabFocusedTextColor { get; set; } = SharedStyles.RenritoBlue;
 

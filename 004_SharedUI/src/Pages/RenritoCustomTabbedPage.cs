@@ -35,7 +35,7 @@ namespace SharedUI.Pages
 
         private void RenritoCustomTabbedPage_CurrentPageChanged(object sender, EventArgs e)
         {
-            TabbedPage page = (TabbedPage)sender;
+            Xamarin.Forms.TabbedPage page = (Xamarin.Forms.TabbedPage)sender;
 
             // after switching a tab, we switch the title of the tabbed page to match the one of the actual tab, i.e Login -> Login/Customer/Cash-In
             if (page.CurrentPage is AbstractRenritoPage currentPage)

@@ -47,7 +47,7 @@ namespace SharedUI.Pages
 		private readonly Func<Dictionary<string, string>> GatherOptionalData;
 		private readonly string DEBUG_TAG = "ReportProblemPage";
 
-		public ReportProblemPage(Func<Dictionary<string, string>> gatherOptionalData = null) : base(disableLocationTracking: true, hasNavigationBar: true)
+		public ReportProblemPage(Func<Dictionary<string, string>> gatherOptionalData = null) : base(enableNavigationBar: true)
 		{
 			PageTitle = "Rapportera ett problem";
 			BackgroundImageSource = SharedImages.BackgroundImage;

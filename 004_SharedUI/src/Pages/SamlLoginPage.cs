@@ -28,7 +28,7 @@ namespace SharedUI.Pages
 
 		private bool serviceProviderUrlHasBeenSet = false;
 
-		public SamlLoginPage(string serviceProviderUrl, string callback) : base (disableLocationTracking: false, hasNavigationBar: true)
+		public SamlLoginPage(string serviceProviderUrl, string callback) : base(enableNavigationBar: true)
 		{
 			PageTitle = $"{SharedResource.TextLoginPageTitle}";
 			AutomationId = AutomationIds.Shared.SamlLoginPage.Page;

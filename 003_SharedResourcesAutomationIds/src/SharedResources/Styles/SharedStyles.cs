@@ -132,6 +132,8 @@ namespace SharedResources.Styles
             return Device.GetNamedSize(size, forControl);
         }
 
+        public static double GetFontSize(NamedSize size) => GetFontSize(size, typeof(Label));
+
         /// <summary>
         /// If the app color theme is dark theme.
         /// </summary>

@@ -96,7 +96,7 @@ namespace SharedUI.Controls.Buttons
         /// between the vertical and horizontal arrangements.
         /// </summary>
         public static readonly BindableProperty HasVerticalLayoutProperty =
-            BindableProperty.Create(nameof(HasVerticalLayout), typeof(bool), typeof(ImageButtonWithInformation), null,
+            BindableProperty.Create(nameof(HasVerticalLayout), typeof(bool), typeof(ImageButtonWithInformation), false,
                 BindingMode.OneWay, propertyChanged: OnHasVerticalLayoutPropertyChanged);
 
         private static void OnHasVerticalLayoutPropertyChanged(BindableObject bindable, object oldValue, object newValue)

@@ -7,14 +7,19 @@ namespace SharedUI.Controls.InformationSegments
     {
         #region
 
-        public Image Icon { get; set; }
+        public Image Icon { get; set; } = new Image();
 
-        public Image OptionalIcon { get; set; }
+        public Image OptionalIcon { get; set; } = new Image();
 
         #endregion
 
 
         #region
+
+        public InformationSegmentWithIcons(string information, ImageSource icon, ImageSource optionalIcon = null) : base(information)
+        {
+            CreateSegment(icon, optionalIcon);
+        }
 
         /// <summary>
         /// Builds a single-row grid with three columns: two star columns take equal shares of the

@@ -131,7 +131,7 @@ public class PreviewMap : Frame
         var focusImage = new Image
         {
             HorizontalOptions = LayoutOptions.Center,
-            Margin = SharedStyles.GetThickness16(MarginTop: true, MarginLeft: false, MarginRight: false, MarginBottom: false),
+            Margin = SharedStyles.GetThickness16(top: true, left: false, right: false, bottom: false),
 
             Source = SharedControls.LoadImageSource(SharedImages.DefaultMapIconPin),
             GestureRecognizers = { focusImageRecognizer }
