@@ -9,9 +9,7 @@ using SharedResources.AutomationIds;
 using SharedResources.Images;
 using SharedResources.Resources;
 using SharedResources.Styles;
-using SharedUI.Data;
 using SharedUI.Helpers;
-using SharedUI.Modals;
 
 namespace SharedUI.Pages
 {

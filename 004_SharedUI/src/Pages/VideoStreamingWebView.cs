@@ -1,12 +1,10 @@
 using Xamarin.Forms;
 using SharedCore;
-using SharedCore.Configuration;
 using SharedCore.Logging;
 using SharedCore.Model;
 using SharedResources.AutomationIds;
 using SharedResources.Resources;
 using SharedUI.Controls;
-using SharedUI.Data;
 using SharedUI.Helpers;
 
 namespace SharedUI.Pages 
