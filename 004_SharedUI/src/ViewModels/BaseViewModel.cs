@@ -24,7 +24,7 @@ namespace SharedUI.ViewModels {
             this.coreToken = coreToken;
         }
 
-        public ApplicationConfiguration.SpecialFeatures SpecialFeaturesContext => core.SpecialFeatures;
+        public SharedCore.ApplicationConfiguration.SpecialFeatures SpecialFeaturesContext => core.SpecialFeatures;
 
         public bool IsBusy
         {
