@@ -1,6 +1,8 @@
 using System.Linq;
 using System.Threading.Tasks;
+using SharedUI.Controls.InformationSegments;
 using SharedUI.Popup;
+using SharedUI.PopUp;
 using Xamarin.Forms;
 using Xunit;
 
@@ -81,6 +83,32 @@ namespace DalviDexPI.Tests.UI
             await navigation.HideProgress(caller: "first");
             Assert.Empty(navigation.PopupStack);
             Assert.Empty(navigation.ProgressCallers);
+        }
+    
+        [Fact]
+        public async Task ActionsheetsCloseOnATapAndAnswerWithTheTappedSegment()
+        {
+            var navigation = TestApp.Start().NavigationService;
+            object chosen = null;
+            var sheet = new ActionsheetPopupPage("Videos");
+            var video = new ActionsheetSegment("How to use", parameter => Task.FromResult(chosen = parameter)) { CommandParameter = "ruD8KNUcYso" };
+            sheet.AddSegment(video);
+            await navigation.PushActionsheetAsync(sheet);
+
+            video.TapObject();
+            await Wait.Until(() => navigation.PopupStack.Count == 0 && chosen != null);
+            Assert.Equal("ruD8KNUcYso", chosen);
+
+            var question = new ActionsheetQuestionPopupPage("Retry?");
+            var retry = new ActionsheetWithResultSegment<bool>("Retry", () => Task.FromResult(true));
+            question.AddSegment(retry);
+            question.AddSegment(new ActionsheetWithResultSegment<bool>("No", () => Task.FromResult(false)));
+            var answer = navigation.PushActionsheetAsync(question);
+            await Wait.Until(() => navigation.PopupStack.Contains(question));
+
+            retry.TapObject();
+            Assert.True(await answer.WaitAsync(System.TimeSpan.FromSeconds(5)));
+            await Wait.Until(() => navigation.PopupStack.Count == 0);
         }
     }
 }
