@@ -13,11 +13,14 @@ namespace DalviDex.AssistedLiving.Exceptions
     public enum AssistedLivingErrorCode
     {
         NoValidLicensekey = 4,
+        OperationNotAllowedWhenInLoggedInState = 5,
         PhoneNotInOrganisation = 25,
         ResourceHasNoOrganization = 27,
         LoginOnlineIsRequiredForSiths = 29,
         LoginOnlineIsRequiredForYubiKey = 30,
         LoginOnlineIsRequiredForSaml = 42,
+        AuthenticationCancelledAndroidOpen = 43,
+        AuthenticationCancelledMobileOpen = 44,
         MissingExternalAppVardId = 32,
         MissingExternalAppNetId = 40,
         FailedToReadYubiKey = 31,
@@ -27,10 +30,18 @@ namespace DalviDex.AssistedLiving.Exceptions
         GenerateReportFailed = 39,
         MissingExternalAppDocumentation = 41,
         MissingLocalBluetoothAddress = 70,
+        MissingPeerBluetoothAddress = 71,
         MissingClient = 125,
+        CannotStartActivityWithMissingClient = 126,
+        NoClientFound = 127,
         ValidationFailureException = 152,
+        InvalidServerResponse = 153,
+        InvalidCommand = 154,
+        RESOURCE_SIGN_METHOD_NOT_MATCHING = 160,
+        SIGN_SESSION_INVALID = 161,
         MissingClientMessage = 170,
         ScreenLockImminent = 245,
+        UnlockTheUserInterfaceFirst = 246,
         Unknown = 255
     };
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using DalviDex.AssistedLiving.Common;
 using SharedCore.Model;
 
 namespace DalviDex.AssistedLiving.Model

@@ -14,6 +14,8 @@ namespace DalviDex.AssistedLiving.Model
 		/// The holder is a location.
 		///</summary>
 		Location = 2,
+		LOCATION = Location,
+		Room = Location,
 
 		///<summary>
 		/// The holder is a keysafe.
@@ -24,6 +26,7 @@ namespace DalviDex.AssistedLiving.Model
 		/// The holder is a medicine cabinet.
 		///</summary>
 		MedicineCabinet = 4,
+		Cabinet = MedicineCabinet,
 
 		/// <summary>
 		/// Unknown at 255 marks a holder type that is not recognised.

@@ -1,6 +1,5 @@
 using System.Collections.Concurrent;
 using Newtonsoft.Json;
-using DalviDex.AssistedLiving.Common;
 using SharedCore.Model;
 
 namespace DalviDex.AssistedLiving.Model

@@ -6,6 +6,7 @@ namespace DalviDex.AssistedLiving.Model
         /// Unkown at 255 is what SigningMethod returns when no one is logged in.
         /// </summary>
         BankId = 0,
+        MobileBankId = BankId,
 		Basic = 1,
 		Unkown = 255
 	}

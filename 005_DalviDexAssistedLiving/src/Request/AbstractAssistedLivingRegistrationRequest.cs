@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using SharedCore.ApplicationConfiguration;
-using SharedCore.Device.SharedEssentials;
 using SharedCore.Exceptions;
 using SharedCore.Identification;
 using SharedCore.Logging;

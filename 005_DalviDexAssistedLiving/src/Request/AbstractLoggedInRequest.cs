@@ -1,4 +1,3 @@
-using SharedCore.Database;
 using SharedCore.Exceptions;
 using SharedCore.Request;
 using DalviDex.AssistedLiving.Model;

@@ -1,12 +1,9 @@
 using System.Diagnostics;
 using System.Threading.Tasks;
-using Essential.Interfaces.Crypto;
 using SharedCore;
 using SharedCore.Exceptions;
-using SharedCore.Extensions;
 using SharedCore.Helpers;
 using SharedCore.Logging;
-using SharedResources.Localization.SharedCoreException;
 using DalviDex.AssistedLiving.Exceptions;
 using DalviDex.AssistedLiving.Model;
 using DalviDex.AssistedLiving.Response;

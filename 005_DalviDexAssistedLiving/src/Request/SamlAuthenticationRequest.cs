@@ -84,7 +84,7 @@ namespace DalviDex.AssistedLiving.Request
             UpdateStatus(SharedResource.Authenticating);
 
             var authenticationRequest = new AuthenticateAssistedLivingSamlSessionRequest(
-                executingApp: "dalvidex")
+                appScheme: "dalvidex")
             {
                 Token = Core.Settings.GetCoreSetting<string>(SharedSettingTypes.CoreToken),
                 CurrentResourceId = string.Empty,
@@ -194,7 +194,7 @@ namespace DalviDex.AssistedLiving.Request
                     await PerformCommonPostLoginActions(
                         loggedInResource,
                         authenticationResponse.SessionToken,
-                        samlSessionId: authenticationResponse.SessionId);
+                        twoFactorToken: authenticationResponse.SessionId);
                 }
 
                 // Set only after a resource was matched; every failure path above throws before
@@ -211,7 +211,7 @@ namespace DalviDex.AssistedLiving.Request
         private void AuthenticationRequest_SessionStartedEvent(string serviceProviderUrl)
         {
             // The callback value passed to listeners is the same "dalvidex" app name used as
-            // executingApp.
+            // appScheme.
             this.AuthenticationStartedEvent?.Invoke(serviceProviderUrl, "dalvidex");
         }
 

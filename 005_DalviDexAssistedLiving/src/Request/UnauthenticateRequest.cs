@@ -7,7 +7,6 @@ using DalviDex.AssistedLiving.Response;
 using SharedCore.Logging;
 using System;
 using System.Threading.Tasks;
-using DalviDex.AssistedLiving.Resources.Localization;
 using SharedCore;
 using DalviDex.AssistedLiving.Model.Reports;
 using DalviDex.AssistedLiving.Model;

@@ -28,7 +28,13 @@ namespace DalviDex.AssistedLiving.Settings
         /// <summary>
         /// Login method enabling SAML (https://en.wikipedia.org/wiki/SAML_2.0) login
         /// </summary>
-        Saml = 4
+        Saml = 4,
+
+        Anonymous = 5,
+
+        Mandatory = 6,
+
+        MobilePhoneNumber = 7
           
     }
 }

@@ -19,7 +19,7 @@ namespace DalviDex.AssistedLiving.Settings
         /// time tomorrow is used. Example: hour 2 and a 30-minute delay give 02:30; at 03:00 the
         /// result is tomorrow at 02:30.
         /// </summary>
-        public static DateTime GetNextCacheUpdateTime(ISettingsManager settingsManager)
+        public static DateTime GetNextCacheUpdateTime(this ISettingsManager settingsManager)
         {
             int updateHour = settingsManager.GetCoreSetting<int>(AssistedLivingSettingTypes.UpdateHourStart);
             // The setting is multiplied by 60, so it is taken as hours. A delay that goes past

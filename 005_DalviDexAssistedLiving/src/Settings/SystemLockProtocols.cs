@@ -10,6 +10,7 @@ namespace DalviDex.AssistedLiving.Settings
 		/// </summary>
 		Tyra = 0,
 		Mixed = 1,
+		AccessV2 = 2,
 		Unkown = 255
 	}
 }

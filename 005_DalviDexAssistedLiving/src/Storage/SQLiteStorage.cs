@@ -2,7 +2,6 @@ using SharedCore.Storage.BaseSQLite;
 using System.Threading.Tasks;
 using SharedCore.Device;
 using SharedCore.Logging;
-using DalviDex.AssistedLiving.Storage.SQLite.Manager;
 using DalviDex.AssistedLiving.Model;
 using DalviDex.AssistedLiving.Model.Reports;
 using DalviDex.AssistedLiving.Storage.SQLite.Model;

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using DalviDex.AssistedLiving.Authorization;
 using DalviDex.AssistedLiving.Model;
 using DalviDex.AssistedLiving.Model.Cache;
-using SharedCore.Design;
 using SharedCore.Model.EventManager;
 using SharedCore.Notifications;
 using SharedCore.Server;

@@ -1,17 +1,16 @@
 using DalviDex.AssistedLiving.Notifications.MessageContent;
-using SharedCore.BackgroundTasks;
 using SharedCore.Exceptions;
 using SharedCore.Helpers;
 using SharedCore.Logging;
 using SharedCore.Notifications.Request;
 using SharedCore.Server;
-using SharedCore.Services;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
 using DalviDex.AssistedLiving.Exceptions;
 using DalviDex.AssistedLiving.Model;
-using DalviDex.AssistedLiving.SQLite.Entities;
+using DalviDex.AssistedLiving.Server;
+using DalviDex.AssistedLiving.Server.Objects;
 using SharedCore.Notifications.Response;
 
 namespace DalviDex.AssistedLiving.Request.Push
