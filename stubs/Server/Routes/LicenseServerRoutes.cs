@@ -1,0 +1,30 @@
+// Stands in for the licence server (SharedCore.Server.License.LicenseApi posts to
+// {licence server}/License/V1/SystemConfiguration). It refuses every licence key.
+using System;
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Routing;
+using Stubs.Server.Data;
+
+namespace Stubs.Server.Routes
+{
+    public static class LicenseServerRoutes
+    {
+        public const string SystemConfigurationPath = "/License/V1/SystemConfiguration";
+
+        public static void Map(IEndpointRouteBuilder app, CareData data)
+        {
+            // The request is kept, then refused: no licence key gives a system configuration here.
+            app.MapPost(SystemConfigurationPath, async (HttpContext http) =>
+            {
+                JsonNode body = await Http.ReadJson(http.Request);
+                lock (data.Lock)
+                {
+                    data.LicenseRequests.Add(body);
+                }
+                return Results.StatusCode(StatusCodes.Status403Forbidden);
+            });
+        }
+    }
+}
