@@ -199,7 +199,7 @@ namespace DalviDex.AssistedLiving.Storage
 
         internal Task<ClientCollection> GetAllClients()
         {
-            return storage.FindAndExtractObjects<SQLiteClient, DalviDex.AssistedLiving.Model.Client, ClientCollection>();
+            return storage.FindAndExtractObjects<SQLiteClient, DalviDex.AssistedLiving.Model.Client, ClientCollection>(null);
         }
 
         internal Task<ClientCollection> GetClientsForFilter(string filter)
@@ -332,7 +332,7 @@ namespace DalviDex.AssistedLiving.Storage
 
         internal Task<DalviDex.AssistedLiving.Model.ResourceCollection> GetAllResources()
         {
-            return storage.FindAndExtractObjects<SQLiteResource, DalviDex.AssistedLiving.Model.Resource, DalviDex.AssistedLiving.Model.ResourceCollection>();
+            return storage.FindAndExtractObjects<SQLiteResource, DalviDex.AssistedLiving.Model.Resource, DalviDex.AssistedLiving.Model.ResourceCollection>(null);
         }
 
         /// <summary>
@@ -341,7 +341,7 @@ namespace DalviDex.AssistedLiving.Storage
         /// </summary>
         internal async Task<int> RemoveAllResources()
         {
-            var result = await storage.FindAndRemoveObjects<SQLiteResource, DalviDex.AssistedLiving.Model.Resource>();
+            var result = await storage.FindAndRemoveObjects<SQLiteResource, DalviDex.AssistedLiving.Model.Resource>(null);
             return result.Count;
         }
 
