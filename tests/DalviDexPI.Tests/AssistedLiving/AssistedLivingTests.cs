@@ -1,0 +1,102 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using DalviDex.AssistedLiving.Exceptions;
+using DalviDex.AssistedLiving.Model.Reports;
+using DalviDex.AssistedLiving.Request;
+using DalviDex.AssistedLiving.Response;
+using SharedCore.Exceptions;
+using Xunit;
+
+namespace DalviDexPI.Tests.AssistedLiving
+{
+    [Collection(AssistedLivingCollection.Name)]
+    public class AssistedLivingTests
+    {
+        private static Task<AuthenticateResponse> Login(AssistedLivingTestCore core, string username, string password)
+        {
+            return core.Run<BasicAuthenticateRequest, AuthenticateResponse>(new BasicAuthenticateRequest { Username = username, Password = password });
+        }
+
+        [Fact]
+        public async Task BasicLoginChecksThePasswordAndAuthorizesWithoutExpiry()
+        {
+            using AssistedLivingTestCore core = await AssistedLivingTestCore.StartRegistered();
+            var authorization = core.AssistedLivingManager.Authorization;
+
+            SharedCoreException refused = await Assert.ThrowsAsync<SharedCoreException>(() => Login(core, "anna", "wrong"));
+            Assert.Equal(SharedCoreErrorCode.LOGIN_NO_SERVER, refused.GetEnumErrorCode());
+            Assert.False(authorization.IsAuthorized);
+
+            AuthenticateResponse response = await Login(core, "ANNA", "1234");
+
+            Assert.True(response.IsLoggedInOnline);
+            Assert.True(authorization.IsAuthorized);
+            Assert.Equal("101", authorization.CurrentUserId);
+            Assert.Equal("1", authorization.CurrentOrganizationId);
+            Assert.Equal(DateTime.MaxValue, authorization.AuthorizationExpiresAt);
+            Assert.Contains(core.Backend.Data.Sessions, s => s.ResourceId == "101");
+        }
+
+        [Fact]
+        public async Task ClientsAreLimitedToTheResourcesGroupsAndFoundByExternalId()
+        {
+            using AssistedLivingTestCore core = await AssistedLivingTestCore.StartRegistered();
+            Assert.True(await core.AssistedLivingManager.Cache.SynchronizeCache());
+            await Login(core, "anna", "1234");
+
+            GetClientsResponse all = await core.Run<GetClientsRequest, GetClientsResponse>(new GetClientsRequest());
+            GetClientsResponse filtered = await core.Run<GetClientsRequest, GetClientsResponse>(new GetClientsRequest { ClientSearchFilter = "KAR" });
+            GetClientsResponse byExternalId = await core.Run<GetClientsByExternalIdsRequest, GetClientsResponse>(
+                new GetClientsByExternalIdsRequest { ExternalIds = { "EXT-203", "EXT-999" } });
+
+            Assert.Equal(new[] { "Karin Andersson", "Olof Nilsson" }, all.Clients.Select(c => c.Fullname));
+            Assert.Equal(new[] { "201" }, filtered.Clients.Select(c => c.ObjectId));
+            Assert.Equal(new[] { "203" }, byExternalId.Clients.Select(c => c.ObjectId));
+        }
+
+        [Fact]
+        public async Task AQueuedReportIsSentByTheReportSyncAndStoredByTheBackend()
+        {
+            using AssistedLivingTestCore core = await AssistedLivingTestCore.StartRegistered();
+
+            await core.Run<CreateReportRequest, CreateReportResponse>(
+                new CreateReportRequest(new AppVersionReport { DeviceId = "1001", Version = "2.0.0" }) { ImmediateSync = false });
+            Assert.Empty(core.Backend.Data.ReportsOfType("AppVersion"));
+
+            await core.AssistedLivingManager.TimerTicked();
+
+            var stored = Assert.Single(core.Backend.Data.ReportsOfType("AppVersion"));
+            Assert.Equal("2.0.0", stored.Body["Version"].ToString());
+            Assert.Equal("1001", stored.Body["DeviceId"].ToString());
+        }
+
+        [Fact]
+        public async Task TheCacheSyncFillsTheStoreAndRollsBackAsAWhole()
+        {
+            using AssistedLivingTestCore core = await AssistedLivingTestCore.StartRegistered();
+            var model = core.AssistedLivingManager.Model;
+
+            Assert.False(core.AssistedLivingManager.Cache.IsCacheValid());
+            Assert.True(await core.AssistedLivingManager.Cache.SynchronizeCache());
+
+            Assert.True(core.AssistedLivingManager.Cache.IsCacheValid());
+            Assert.Equal(4, (await model.GetAllClients()).Count);
+            Assert.Equal("Storgatan 1", Assert.Single(await model.GetClientAddressesForClient("201")).MainAddress);
+            Assert.Equal("+46701234567", Assert.Single(await model.GetClientPhoneNumbersForClient("201")).Number);
+            Assert.Equal(3, (await model.GetAllResources()).Count);
+            Assert.Equal(2, (await model.GetAllOrganizations()).Count);
+            Assert.Equal(3, (await model.GetGroupsForResource("102")).Count);
+
+            lock (core.Backend.Data.Lock)
+            {
+                core.Backend.Data.Organizations.Clear();
+            }
+            AssistedLivingException failed = await Assert.ThrowsAsync<AssistedLivingException>(() => core.AssistedLivingManager.Cache.SynchronizeCache());
+
+            Assert.Equal(AssistedLivingErrorCode.PhoneNotInOrganisation, failed.GetEnumErrorCode());
+            Assert.Equal(4, (await model.GetAllClients()).Count);
+            Assert.Equal(2, (await model.GetAllOrganizations()).Count);
+        }
+    }
+}
