@@ -18,6 +18,7 @@ using SharedCore.Settings;
 using SharedCore.Settings.Storage;
 using SharedCore.Time;
 using Stubs.Server;
+using Stubs.Server.Data;
 using Xamarin.Essentials;
 using Xamarin.Essentials.Interfaces;
 using Xamarin.Forms;
@@ -52,10 +53,12 @@ namespace DalviDexPI.Tests.AssistedLiving
 
         public CareBackend Backend { get; private set; }
 
-        public static async Task<AssistedLivingTestCore> StartRegistered()
+        /// <param name="prepareBackend">Changes the stand-in's data before the phone registers.</param>
+        public static async Task<AssistedLivingTestCore> StartRegistered(Action<CareData> prepareBackend = null)
         {
             Forms.Init();
             CareBackend backend = CareBackend.Start("http://127.0.0.1:0", Path.Combine(AppContext.BaseDirectory, "AssistedLiving", "care-seed.json"));
+            prepareBackend?.Invoke(backend.Data);
             AssistedLivingTestCore core = new AssistedLivingTestCore { InitCompleted = true, Backend = backend };
 
             DependencyService.RegisterSingleton<IConnectivity>(new OnlineConnectivity());

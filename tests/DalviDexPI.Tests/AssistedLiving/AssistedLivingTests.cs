@@ -98,5 +98,20 @@ namespace DalviDexPI.Tests.AssistedLiving
             Assert.Equal(4, (await model.GetAllClients()).Count);
             Assert.Equal(2, (await model.GetAllOrganizations()).Count);
         }
+
+        [Fact]
+        public async Task WithDataEncryptionTheCallsAfterLoginAreSignedWithTheLoginKey()
+        {
+            using AssistedLivingTestCore core = await AssistedLivingTestCore.StartRegistered(data => data.Customer.EnableDataEncryption = true);
+
+            await Login(core, "erik", "5678");
+            Assert.True(await core.AssistedLivingManager.Cache.SynchronizeCache());
+
+            lock (core.Backend.Data.Lock)
+            {
+                core.Backend.Data.Devices.Single().DataEncryptionKey = "a key the phone does not have";
+            }
+            await Assert.ThrowsAsync<AssistedLivingException>(() => core.AssistedLivingManager.Cache.SynchronizeCache());
+        }
     }
 }
