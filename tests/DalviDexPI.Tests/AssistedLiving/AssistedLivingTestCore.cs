@@ -14,6 +14,7 @@ using SharedCore.Device;
 using SharedCore.Identification;
 using SharedCore.Model;
 using SharedCore.ResourcePermissions.Manager;
+using SharedCore.Server.License;
 using SharedCore.Settings;
 using SharedCore.Settings.Storage;
 using SharedCore.Time;
@@ -56,15 +57,24 @@ namespace DalviDexPI.Tests.AssistedLiving
         /// <param name="prepareBackend">Changes the stand-in's data before the phone registers.</param>
         public static async Task<AssistedLivingTestCore> StartRegistered(Action<CareData> prepareBackend = null)
         {
+            AssistedLivingTestCore core = await Start();
+            prepareBackend?.Invoke(core.Backend.Data);
+            await core.ProcessRequest<RegistrationRequest, ApplicationRegistrationResponse>(new RegistrationRequest(core.Backend.Url));
+            return core;
+        }
+
+        /// <summary>An initialized core that has not registered yet.</summary>
+        public static async Task<AssistedLivingTestCore> Start()
+        {
             Forms.Init();
             CareBackend backend = CareBackend.Start("http://127.0.0.1:0", Path.Combine(AppContext.BaseDirectory, "AssistedLiving", "care-seed.json"));
-            prepareBackend?.Invoke(backend.Data);
             AssistedLivingTestCore core = new AssistedLivingTestCore { InitCompleted = true, Backend = backend };
 
             DependencyService.RegisterSingleton<IConnectivity>(new OnlineConnectivity());
             DependencyService.RegisterSingleton<INativeTime>(new AutomaticTime());
             DependencyService.RegisterSingleton<IUniqueDeviceIdentifier>(new TestPhone());
             DependencyService.RegisterSingleton<IAssistedLivingApi>(new AssistedLivingApi());
+            DependencyService.RegisterSingleton<ILicenseApi>(new LicenseApi(backend.Url));
 
             core.BaseStorage = await TestStorage.Create();
             core.Settings = new SettingsManager(new SettingsStorage(core.BaseStorage));
@@ -74,8 +84,6 @@ namespace DalviDexPI.Tests.AssistedLiving
             core.AssistedLivingManager = new AssistedLivingManager(core.BaseStorage, core.Settings, core.ConnectionStatus, core.Analytics,
                 DispatchProxy.Create<INativeImplementations, NativeImplementations>(), new PermissionManager(core.BaseStorage));
             await core.AssistedLivingManager.Initialize();
-
-            await core.ProcessRequest<QrRegistrationRequest, ApplicationRegistrationResponse>(new QrRegistrationRequest(backend.Url));
             return core;
         }
 
@@ -106,12 +114,15 @@ namespace DalviDexPI.Tests.AssistedLiving
             Backend.Dispose();
         }
 
-        /// <summary>The registration the app runs after scanning a registration QR code.</summary>
-        internal class QrRegistrationRequest : AbstractAssistedLivingRegistrationRequest<AssistedLivingTestCore>
+        /// <summary>
+        /// The registration the app runs: with a backend URL as after scanning a registration QR
+        /// code, without one through the licence server.
+        /// </summary>
+        internal class RegistrationRequest : AbstractAssistedLivingRegistrationRequest<AssistedLivingTestCore>
         {
-            public QrRegistrationRequest(string backendUrl) : base(null)
+            public RegistrationRequest(string backendUrl) : base(null)
             {
-                RegistrationConfiguration = new ScanRegistrationQRCodeResponse
+                RegistrationConfiguration = backendUrl == null ? null : new ScanRegistrationQRCodeResponse
                 {
                     CustomerName = "Test Care",
                     LicenseKey = "TEST-LICENSE-KEY",

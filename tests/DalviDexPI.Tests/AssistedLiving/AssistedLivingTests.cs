@@ -19,6 +19,20 @@ namespace DalviDexPI.Tests.AssistedLiving
         }
 
         [Fact]
+        public async Task ALicenceKeyIsRefusedByTheLicenceServerAndLeavesThePhoneUnregistered()
+        {
+            using AssistedLivingTestCore core = await AssistedLivingTestCore.Start();
+
+            SharedCoreException refused = await Assert.ThrowsAsync<SharedCoreException>(() =>
+                core.ProcessRequest<AssistedLivingTestCore.RegistrationRequest, ApplicationRegistrationResponse>(
+                    new AssistedLivingTestCore.RegistrationRequest(null) { LicenseKey = "ABCD-1234" }));
+
+            Assert.Equal(SharedCoreErrorCode.LicenseRegistrationFailed, refused.GetEnumErrorCode());
+            Assert.False(core.IsCoreRegistered());
+            Assert.Equal("ABCD-1234", Assert.Single(core.Backend.Data.LicenseRequests)["LicenseKey"].ToString());
+        }
+
+        [Fact]
         public async Task BasicLoginChecksThePasswordAndAuthorizesWithoutExpiry()
         {
             using AssistedLivingTestCore core = await AssistedLivingTestCore.StartRegistered();
