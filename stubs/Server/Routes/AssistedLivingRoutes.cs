@@ -40,20 +40,7 @@ namespace Stubs.Server.Routes
                 ["ServerTimeUtc"] = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffffff"),
             }));
 
-            RouteGroupBuilder v1 = app.MapGroup(BasePath);
-            v1.AddEndpointFilter(async (context, next) =>
-            {
-                HttpContext http = context.HttpContext;
-                if (http.Request.Headers[HEADER_API_KEY].ToString() != data.Customer.ApiKey)
-                {
-                    return Results.StatusCode(StatusCodes.Status403Forbidden);
-                }
-                if (!await VerifySignature(http, data))
-                {
-                    return Results.Unauthorized();
-                }
-                return await next(context);
-            });
+            RouteGroupBuilder v1 = VersionedGroup(app, data);
 
             // Registration
             v1.MapPost("/MobilePhones/Register", Handler(http => Register(http, data)));
@@ -105,10 +92,34 @@ namespace Stubs.Server.Routes
         }
 
         /// <summary>
+        /// The routes under {WebServiceURL}/AssistedLiving/V1, which need the customer's Api-Key
+        /// and, when signed, a valid HMAC signature. Other modules map their paths on a group made
+        /// here.
+        /// </summary>
+        internal static RouteGroupBuilder VersionedGroup(IEndpointRouteBuilder app, CareData data)
+        {
+            RouteGroupBuilder group = app.MapGroup(BasePath);
+            group.AddEndpointFilter(async (context, next) =>
+            {
+                HttpContext http = context.HttpContext;
+                if (http.Request.Headers[HEADER_API_KEY].ToString() != data.Customer.ApiKey)
+                {
+                    return Results.StatusCode(StatusCodes.Status403Forbidden);
+                }
+                if (!await VerifySignature(http, data))
+                {
+                    return Results.Unauthorized();
+                }
+                return await next(context);
+            });
+            return group;
+        }
+
+        /// <summary>
         /// Typed as a route handler, so the IResult is written to the response (a bare
         /// HttpContext lambda would bind as a RequestDelegate and drop it).
         /// </summary>
-        private static Delegate Handler(Func<HttpContext, Task<IResult>> handler)
+        internal static Delegate Handler(Func<HttpContext, Task<IResult>> handler)
         {
             return handler;
         }
@@ -123,7 +134,7 @@ namespace Stubs.Server.Routes
         /// Runs the handler for the phone the App-Token belongs to, under the data lock. A path
         /// device id must be that phone's. The JSON body is read first and kept in Items["body"].
         /// </summary>
-        private static async Task<IResult> WithDevice(HttpContext http, CareData data, string pathDeviceId, Func<Device, IResult> handler)
+        internal static async Task<IResult> WithDevice(HttpContext http, CareData data, string pathDeviceId, Func<Device, IResult> handler)
         {
             http.Items["body"] = await Http.ReadJson(http.Request);
             lock (data.Lock)
@@ -138,7 +149,7 @@ namespace Stubs.Server.Routes
         }
 
         /// <summary>Like WithDevice, for a logged-in user's Session-Token.</summary>
-        private static Task<IResult> WithSession(HttpContext http, CareData data, Func<Session, IResult> handler)
+        internal static Task<IResult> WithSession(HttpContext http, CareData data, Func<Session, IResult> handler)
         {
             return WithDevice(http, data, null, device =>
             {
@@ -151,7 +162,7 @@ namespace Stubs.Server.Routes
             });
         }
 
-        private static JsonNode Body(HttpContext http)
+        internal static JsonNode Body(HttpContext http)
         {
             return http.Items["body"] as JsonNode;
         }
