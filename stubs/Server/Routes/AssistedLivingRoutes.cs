@@ -403,9 +403,11 @@ namespace Stubs.Server.Routes
         }
 
         /// <summary>
-        /// A request carrying "Authorization: HMAC-SHA256 deviceId:time:nonce:signature" must be
-        /// signed with the key of its phone's latest login over method, path and query, time, nonce
-        /// and the Base64 SHA-256 of the body. Unsigned requests pass.
+        /// A request carrying "Authorization: HMAC-SHA256 deviceId:time:signature" (the form of
+        /// SharedCore's HmacSha256Authenticator) must be signed with the key of its phone's latest
+        /// login over the method, the path and query, the time and the body, one per line. The time
+        /// holds colons itself, so the device id ends at the first colon and the signature starts
+        /// after the last. Unsigned requests pass.
         /// </summary>
         private static async Task<bool> VerifySignature(HttpContext http, CareData data)
         {
@@ -415,17 +417,22 @@ namespace Stubs.Server.Routes
                 return true;
             }
 
-            string[] parts = authorization.Substring(HMAC_SCHEME.Length + 1).Split(':');
-            if (parts.Length != 4)
+            string credentials = authorization.Substring(HMAC_SCHEME.Length + 1);
+            int first = credentials.IndexOf(':');
+            int last = credentials.LastIndexOf(':');
+            if (first < 0 || last <= first)
             {
                 return false;
             }
+            string deviceId = credentials.Substring(0, first);
+            string time = credentials.Substring(first + 1, last - first - 1);
+            string signature = credentials.Substring(last + 1);
 
             string key;
             lock (data.Lock)
             {
                 Device device = data.FindDeviceByAppToken(http.Request.Headers[HEADER_APP_TOKEN].ToString());
-                if (device == null || device.DeviceId.ToString() != parts[0] || string.IsNullOrEmpty(device.DataEncryptionKey))
+                if (device == null || device.DeviceId.ToString() != deviceId || string.IsNullOrEmpty(device.DataEncryptionKey))
                 {
                     return false;
                 }
@@ -433,19 +440,14 @@ namespace Stubs.Server.Routes
             }
 
             http.Request.EnableBuffering();
-            byte[] body;
-            using (var buffer = new System.IO.MemoryStream())
-            {
-                await http.Request.Body.CopyToAsync(buffer);
-                body = buffer.ToArray();
-            }
+            string body = await new System.IO.StreamReader(http.Request.Body).ReadToEndAsync();
             http.Request.Body.Position = 0;
 
             string pathAndQuery = http.Features.Get<IHttpRequestFeature>().RawTarget;
-            string textToSign = string.Join("\n", http.Request.Method, pathAndQuery, parts[1], parts[2], Convert.ToBase64String(SHA256.HashData(body)));
+            string signedText = string.Join("\n", http.Request.Method, pathAndQuery, time, body);
             using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(key)))
             {
-                return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(textToSign))) == parts[3];
+                return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(signedText))) == signature;
             }
         }
     }

@@ -1,5 +1,6 @@
-// Stands in for the licence server (SharedCore.Server.License.LicenseApi posts to
-// {licence server}/License/V1/SystemConfiguration). It refuses every licence key.
+// Stands in for the licence server: SharedCore's LicenseServerConnector posts, through the
+// LicenseApi registered with the address {this host}/License, to {that}/SystemConfiguration.
+// It refuses every licence key.
 using System;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
@@ -11,7 +12,10 @@ namespace Stubs.Server.Routes
 {
     public static class LicenseServerRoutes
     {
-        public const string SystemConfigurationPath = "/License/V1/SystemConfiguration";
+        /// <summary>The licence server's address on this host, for LicenseApi.</summary>
+        public const string BasePath = "/License";
+
+        public const string SystemConfigurationPath = BasePath + "/SystemConfiguration";
 
         public static void Map(IEndpointRouteBuilder app, CareData data)
         {

@@ -74,7 +74,7 @@ namespace DalviDexPI.Tests.AssistedLiving
             DependencyService.RegisterSingleton<INativeTime>(new AutomaticTime());
             DependencyService.RegisterSingleton<IUniqueDeviceIdentifier>(new TestPhone());
             DependencyService.RegisterSingleton<IAssistedLivingApi>(new AssistedLivingApi());
-            DependencyService.RegisterSingleton<ILicenseApi>(new LicenseApi(backend.Url));
+            DependencyService.RegisterSingleton<ILicenseApi>(new LicenseApi(backend.Url + Stubs.Server.Routes.LicenseServerRoutes.BasePath));
 
             core.BaseStorage = await TestStorage.Create();
             core.Settings = new SettingsManager(new SettingsStorage(core.BaseStorage));

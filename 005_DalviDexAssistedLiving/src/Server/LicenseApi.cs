@@ -1,12 +1,15 @@
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
+using SharedCore.Server;
+using SharedCore.Server.License;
 
-namespace SharedCore.Server.License
+namespace DalviDex.AssistedLiving.Server
 {
     /// <summary>
-    /// HTTP client of the licence server. The server address is given when the API is registered
-    /// with the DependencyService; each call adds its path to it.
+    /// HTTP client of the licence server, for SharedCore's LicenseServerConnector. The server
+    /// address is given when the API is registered with the DependencyService; each call adds its
+    /// path to it.
     /// </summary>
     public class LicenseApi : ILicenseApi
     {
