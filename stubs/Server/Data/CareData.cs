@@ -95,6 +95,14 @@ namespace Stubs.Server.Data
             return Resources.FirstOrDefault(r => r.Id == resourceId);
         }
 
+        public List<JsonNode> ReceivedLogLines()
+        {
+            lock (Lock)
+            {
+                return LogLines.ToList();
+            }
+        }
+
         public List<ReceivedReport> ReportsOfType(string type)
         {
             lock (Lock)

@@ -12,6 +12,7 @@ using DalviDexPI.Tests.SharedCore;
 using SharedCore.Analytics;
 using SharedCore.Device;
 using SharedCore.Identification;
+using SharedCore.Logging.Lighthouse;
 using SharedCore.Model;
 using SharedCore.ResourcePermissions.Manager;
 using SharedCore.Server.License;
@@ -74,6 +75,7 @@ namespace DalviDexPI.Tests.AssistedLiving
             DependencyService.RegisterSingleton<INativeTime>(new AutomaticTime());
             DependencyService.RegisterSingleton<IUniqueDeviceIdentifier>(new TestPhone());
             DependencyService.RegisterSingleton<IAssistedLivingApi>(new AssistedLivingApi());
+            DependencyService.Register<ILightHouseConnector, LightHouseConnector>();
             DependencyService.RegisterSingleton<ILicenseApi>(new LicenseApi(backend.Url + Stubs.Server.Routes.LicenseServerRoutes.BasePath));
 
             core.BaseStorage = await TestStorage.Create();

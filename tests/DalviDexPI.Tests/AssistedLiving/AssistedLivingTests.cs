@@ -6,6 +6,8 @@ using DalviDex.AssistedLiving.Model.Reports;
 using DalviDex.AssistedLiving.Request;
 using DalviDex.AssistedLiving.Response;
 using SharedCore.Exceptions;
+using SharedCore.Logging;
+using SharedCore.Logging.Lighthouse;
 using Xunit;
 
 namespace DalviDexPI.Tests.AssistedLiving
@@ -126,6 +128,31 @@ namespace DalviDexPI.Tests.AssistedLiving
                 core.Backend.Data.Devices.Single().DataEncryptionKey = "a key the phone does not have";
             }
             await Assert.ThrowsAsync<AssistedLivingException>(() => core.AssistedLivingManager.Cache.SynchronizeCache());
+        }
+
+        [Fact]
+        public async Task TheLogServerOfTheAppSettingsReceivesTheLogLines()
+        {
+            using AssistedLivingTestCore core = await AssistedLivingTestCore.StartRegistered(data =>
+            {
+                data.Settings["LogLevel"] = 3;
+                data.Settings["UrlToLogServer"] = "/Lighthouse/Logs";
+            });
+            try
+            {
+                Logger.Warn("LighthouseTest", "A line for the log server");
+
+                for (int i = 0; i < 50 && !core.Backend.Data.ReceivedLogLines().Any(l => (l["Message"]?.ToString() ?? string.Empty).EndsWith("A line for the log server")); i++)
+                {
+                    await Task.Delay(100);
+                }
+
+                Assert.Contains(core.Backend.Data.ReceivedLogLines(), l => l["Tag"]?.ToString() == "LighthouseTest" && l["Message"].ToString().EndsWith("A line for the log server"));
+            }
+            finally
+            {
+                Logger.ConfigureLighthouse(new LighthouseTargetConfig { IsEnabled = false });
+            }
         }
     }
 }
