@@ -707,7 +707,7 @@ namespace SharedCore.Storage.BaseSQLite
         /// <param name="predicate">The predicate used when finding the objects, all objects are returned if not provided</param>
         /// <exception cref="BaseSQLiteException"></exception>
         /// <returns></returns>
-        public async Task<C> FindAndExtractObjects<T, D, C>(Expression<Func<T, bool>> predicate)
+        public async Task<C> FindAndExtractObjects<T, D, C>(Expression<Func<T, bool>> predicate = null)
                                                         where T : SQLiteBaseObject, new()
                                                         where D : BaseObject, new()
                                                         where C : List<D>, new()
@@ -809,7 +809,7 @@ namespace SharedCore.Storage.BaseSQLite
         /// <param name="predicate">The predicate used when finding the objects, all objects are removed if not provided</param>
         /// <exception cref="BaseSQLiteException"></exception>
         /// <returns>The SQLiteObject-types of the objects that was found and removed</returns>
-        public async Task<List<T>> FindAndRemoveObjects<T, D>(Expression<Func<T, bool>> predicate) where T : SQLiteBaseObject, new()
+        public async Task<List<T>> FindAndRemoveObjects<T, D>(Expression<Func<T, bool>> predicate = null) where T : SQLiteBaseObject, new()
         {
             Logger.Developer(DEBUG_TAG, $"Finding and removing objects from {typeof(T).FullName} using predicate: {predicate}");
             var removedObjects = new List<T>();

@@ -68,7 +68,7 @@ namespace SharedCore.Storage.BaseSQLite
         /// <summary>
         /// C is a List of D, so callers can get a derived list type back.
         /// </summary>
-        Task<C> FindAndExtractObjects<T, D, C>(Expression<Func<T, bool>> predicate)
+        Task<C> FindAndExtractObjects<T, D, C>(Expression<Func<T, bool>> predicate = null)
                             where T : SQLiteBaseObject, new()
                             where D : BaseObject, new()
                             where C : List<D>, new();
@@ -82,7 +82,7 @@ namespace SharedCore.Storage.BaseSQLite
         Task<T> FindAndRemoveObject<T, D>(Expression<Func<T, bool>> predicate)
                             where T : SQLiteBaseObject, new();
 
-        Task<List<T>> FindAndRemoveObjects<T, D>(Expression<Func<T, bool>> predicate)
+        Task<List<T>> FindAndRemoveObjects<T, D>(Expression<Func<T, bool>> predicate = null)
                             where T : SQLiteBaseObject, new();
 
         long GetDatabaseSize();

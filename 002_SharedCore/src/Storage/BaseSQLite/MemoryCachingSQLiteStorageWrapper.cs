@@ -172,7 +172,7 @@ namespace SharedCore.Storage.BaseSQLite
             return default;
         }
 
-        public async Task<C> FindAndExtractObjects<T, D, C>(Expression<Func<T, bool>> predicate) where T : SQLiteBaseObject, new() where D : BaseObject, new() where C : List<D>, new()
+        public async Task<C> FindAndExtractObjects<T, D, C>(Expression<Func<T, bool>> predicate = null) where T : SQLiteBaseObject, new() where D : BaseObject, new() where C : List<D>, new()
         {
             var modelObjects = await baseSQLiteStorage.FindAndExtractObjects<T, D, C>(predicate);
             var inMemoryObjects = new C();
@@ -208,7 +208,7 @@ namespace SharedCore.Storage.BaseSQLite
             return sqliteObject;
         }
 
-        public async Task<List<T>> FindAndRemoveObjects<T, D>(Expression<Func<T, bool>> predicate) where T : SQLiteBaseObject, new()
+        public async Task<List<T>> FindAndRemoveObjects<T, D>(Expression<Func<T, bool>> predicate = null) where T : SQLiteBaseObject, new()
         {
             var removedObjects = await baseSQLiteStorage.FindAndRemoveObjects<T, D>(predicate);
             foreach (var removedObject in removedObjects)
