@@ -94,7 +94,7 @@ namespace DalviDex.AssistedLiving.Request
                     // !!! THIS IS CALLED WITHOUT A SESSION-TOKEN !!!
 
                     JSONSamlLoginResponse samlResponse = await Core.AssistedLivingManager.Server.SamlLogin(
-                        token: samlToken);
+                        samlToken: samlToken);
 
                     return new AbstractAuthenticateSamlSessionRequest.FinalizeSamlServerAuthenticationResponse
                     {
