@@ -14,7 +14,8 @@ namespace Xamarin.Forms
         /// Android calls Forms.Init(activity, bundle) from the MainActivity; the Activity and Bundle
         /// stand-ins do not exist yet, so this overload takes no Android types. Sets
         /// Device.PlatformServices (runtime platform "Android", one main thread, timers, named
-        /// sizes), Device.Info and the system resources that Application needs.
+        /// sizes), Device.Info and the system resources that Application needs, and shows the
+        /// pages' dialogs in HeadlessDialogs.
         /// </summary>
         public static void Init()
         {
@@ -33,6 +34,7 @@ namespace Xamarin.Forms
             if (!isInitialized)
             {
                 DependencyService.Register<ISystemResourcesProvider, ResourcesProvider>();
+                HeadlessDialogs.Subscribe();
             }
 
             isInitialized = true;

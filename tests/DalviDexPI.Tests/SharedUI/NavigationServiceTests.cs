@@ -30,9 +30,8 @@ namespace DalviDexPI.Tests.UI
             var popup = new TestPopup();
             await navigation.PushPopupAsync(popup);
             var newRoot = new TestPage("new root");
-            // No renderer makes pages appear here, so the page has "appeared" before it is set.
-            newRoot.OnPageAppearing.Set();
-            await navigation.SetRootPage(newRoot);
+            // Returns once the new root has appeared, well before its 5 s wait runs out.
+            await navigation.SetRootPage(newRoot).WaitAsync(System.TimeSpan.FromSeconds(4));
 
             Assert.Equal(new Page[] { newRoot }, navigation.NavigationStack);
             Assert.True(root.CleanedUp);

@@ -1,5 +1,7 @@
 using System.Threading.Tasks;
 using SharedCore.Response;
+using SharedResources.Resources;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace DalviDexPI.Tests.UI
@@ -11,7 +13,6 @@ namespace DalviDexPI.Tests.UI
         public async Task ShowsOneDialogPerSystemMessageTypeAndWaitsForTheAnswer()
         {
             var app = TestApp.Start();
-            using var alerts = new AlertRecorder();
             bool? batteryAnswer = null;
             bool? versionAnswer = null;
             var duplicateAnswered = false;
@@ -29,20 +30,22 @@ namespace DalviDexPI.Tests.UI
                 OnAgreement = answer => versionAnswer = answer
             });
 
-            var first = alerts.Next();
+            var first = await Dialogs.Next();
             Assert.Equal("Battery", first.Title);
-            Assert.Null(alerts.Next(300));
-            first.SetResult(true);
+            await Task.Delay(300);
+            Assert.Single(HeadlessDialogs.Pending);
+            HeadlessDialogs.Answer(first, SharedResource.ButtonOk);
 
-            var second = alerts.Next();
+            var second = await Dialogs.Next();
             Assert.Equal("Version", second.Title);
             Assert.True(batteryAnswer);
             Assert.False(versionSent.IsCompleted);
-            second.SetResult(false);
+            HeadlessDialogs.Answer(second, SharedResource.ButtonCancel);
 
             await versionSent.WaitAsync(System.TimeSpan.FromSeconds(5));
             Assert.False(versionAnswer);
-            Assert.Null(alerts.Next(300));
+            await Task.Delay(300);
+            Assert.Empty(HeadlessDialogs.Pending);
             Assert.False(duplicateAnswered);
         }
 
@@ -50,11 +53,10 @@ namespace DalviDexPI.Tests.UI
         public async Task APlainMessageAnsweredNoReportsNothing()
         {
             var app = TestApp.Start();
-            using var alerts = new AlertRecorder();
             var answered = false;
 
             var sent = app.TestCore.SendSystemMessage(new SystemMessage { Type = SystemMessageType.PlannedWorkshiftChanged, Title = "Workshift", IsBlockingMessage = true, OnAgreement = answer => answered = true });
-            alerts.Next().SetResult(false);
+            HeadlessDialogs.Answer(await Dialogs.Next(), SharedResource.ButtonCancel);
             await sent.WaitAsync(System.TimeSpan.FromSeconds(5));
 
             Assert.False(answered);

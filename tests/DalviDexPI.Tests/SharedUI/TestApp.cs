@@ -1,12 +1,11 @@
 using System;
-using System.Collections.Concurrent;
 using System.Threading.Tasks;
 using DalviDexPI.Tests.SharedCore;
 using SharedUI;
 using SharedUI.Navigation;
 using SharedUI.Pages;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace DalviDexPI.Tests.UI
@@ -40,9 +39,14 @@ namespace DalviDexPI.Tests.UI
 
         internal PipelineTestCore TestCore { get; }
 
+        /// <summary>
+        /// A new app, loaded into the headless platform as the phone's MainActivity does.
+        /// </summary>
         internal static TestApp Start()
         {
-            return new TestApp(new PipelineTestCore());
+            var app = new TestApp(new PipelineTestCore());
+            HeadlessPlatform.LoadApplication(app);
+            return app;
         }
 
         public override Task NfcIconTapped()
@@ -63,8 +67,6 @@ namespace DalviDexPI.Tests.UI
         internal TestPage(string title)
         {
             Title = title;
-            // What a renderer does on the phone; a page sends its alerts only once it is set.
-            IsPlatformEnabled = true;
         }
 
         internal bool CleanedUp { get; private set; }
@@ -95,31 +97,15 @@ namespace DalviDexPI.Tests.UI
         }
     }
 
-    /// <summary>
-    /// Receives the alerts that pages send to the platform, so a test can read and answer them.
-    /// </summary>
-    internal sealed class AlertRecorder : IDisposable
+    internal static class Dialogs
     {
-        private const string AlertSignalName = "Xamarin.SendAlert";
-
-        private readonly BlockingCollection<AlertArguments> alerts = new BlockingCollection<AlertArguments>();
-
-        internal AlertRecorder()
-        {
-            MessagingCenter.Subscribe<Page, AlertArguments>(this, AlertSignalName, (page, alert) => alerts.Add(alert));
-        }
-
         /// <summary>
-        /// The next alert, or null when none comes within the time.
+        /// The oldest open dialog, once one is open.
         /// </summary>
-        internal AlertArguments Next(int milliseconds = 5000)
+        internal static async Task<HeadlessDialog> Next()
         {
-            return alerts.TryTake(out var alert, milliseconds) ? alert : null;
-        }
-
-        public void Dispose()
-        {
-            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, AlertSignalName);
+            await Wait.Until(() => HeadlessDialogs.Pending.Count > 0);
+            return HeadlessDialogs.Pending[0];
         }
     }
 
