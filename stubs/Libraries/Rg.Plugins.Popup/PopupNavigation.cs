@@ -156,12 +156,14 @@ namespace Rg.Plugins.Popup.Services
         static void Show(PopupPage page)
         {
             page.Parent = Application.Current?.MainPage;
+            page.IsPlatformEnabled = true;
             page.SendAppearing();
         }
 
         static void Hide(PopupPage page)
         {
             page.SendDisappearing();
+            page.IsPlatformEnabled = false;
             page.Parent = null;
         }
 
