@@ -150,6 +150,19 @@ namespace SharedCore.Model
             return true;
         }
 
+        public void RemoveAt(int index)
+        {
+            T item;
+
+            lock (listLock)
+            {
+                item = items[index];
+                items.RemoveAt(index);
+            }
+
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, index));
+        }
+
         public int RemoveAll(Predicate<T> match)
         {
             var removed = 0;
@@ -193,6 +206,22 @@ namespace SharedCore.Model
             lock (listLock)
             {
                 return items.Find(match);
+            }
+        }
+
+        public bool Exists(Predicate<T> match)
+        {
+            lock (listLock)
+            {
+                return items.Exists(match);
+            }
+        }
+
+        public int FindIndex(Predicate<T> match)
+        {
+            lock (listLock)
+            {
+                return items.FindIndex(match);
             }
         }
 
