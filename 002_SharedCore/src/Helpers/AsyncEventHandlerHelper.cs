@@ -14,6 +14,11 @@ namespace SharedCore.Helpers
 
         public delegate Task MultiAsyncEventHandler<T>(T args);
 
+        /// <summary>
+        /// An event meant for one handler, awaited through Invoke (006 ICommunicationManager).
+        /// </summary>
+        public delegate Task SingleAsyncEventHandler();
+
         public static Task InvokeAllAsync(MultiAsyncEventHandler handler)
         {
             if (handler == null)
