@@ -2,7 +2,7 @@
 using System;
 using System.Threading.Tasks;
 
-using SharedCore.Helpers.AsyncEventHandlerHelper;
+using static SharedCore.Helpers.AsyncEventHandlerHelper;
 
 using DalviDex.AssistedLiving.Communication.Model;
 using DalviDex.AssistedLiving.Communication.Server;

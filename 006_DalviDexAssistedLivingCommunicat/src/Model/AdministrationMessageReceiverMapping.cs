@@ -10,4 +10,8 @@ namespace DalviDex.AssistedLiving.Communication.Model
         public string MessageId { get; set; } = string.Empty;
         public string ResourceId { get; set; } = string.Empty;
     }
+
+    public class AdministrationMessageReceiverMappingCollection : MappingObjectCollection<AdministrationMessageReceiverMapping>
+    {
+    }
 }

@@ -1,5 +1,4 @@
 #region Using Directives
-using SharedCore.Extensions;
 
 using System;
 using System.Collections.Generic;

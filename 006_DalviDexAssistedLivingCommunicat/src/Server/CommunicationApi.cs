@@ -4,6 +4,10 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using SharedCore.Helpers;
 using DalviDex.AssistedLiving.Server;
+using Xamarin.Forms;
+
+// DependencyService.Get<ICommunicationApi>() finds this internal class through the attribute.
+[assembly: Dependency(typeof(DalviDex.AssistedLiving.Communication.Server.CommunicationApi))]
 
 namespace DalviDex.AssistedLiving.Communication.Server
 {

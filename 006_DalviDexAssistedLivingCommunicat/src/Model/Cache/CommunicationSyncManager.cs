@@ -1,7 +1,5 @@
 #region ---------- Using Directives ----------------------------------------------------------- //
 using Newtonsoft.Json;
-using SharedCore.Extensions;
-using SharedCore.Resource;
 using System;
 using System.Threading.Tasks;
 

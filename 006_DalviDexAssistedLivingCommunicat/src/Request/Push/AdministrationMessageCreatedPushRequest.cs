@@ -19,7 +19,7 @@ namespace DalviDex.AssistedLiving.Communication.Request.Push
 	/// </summary>
 	public class AdministrationMessageCreatedPushRequest : AbstractIncommingPushRequest<IAssistedLivingCommunicationSupportedCore>
 	{
-		private readonly string DEBUG_TAG = nameof(IncomingNotificationRequest);
+		private readonly string DEBUG_TAG = "IncomingNotificationRequest";
 
 		protected override async Task<IncomingPushResponse> ProcessRequest()
 		{

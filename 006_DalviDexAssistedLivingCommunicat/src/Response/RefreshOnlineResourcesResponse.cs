@@ -1,0 +1,11 @@
+using SharedCore.Response;
+
+namespace DalviDex.AssistedLiving.Communication.Response
+{
+    /// <summary>
+    /// The refreshed lists are CommunicationManager.OnlineResources and OfflineResources.
+    /// </summary>
+    public class RefreshOnlineResourcesResponse : AbstractResponse
+    {
+    }
+}

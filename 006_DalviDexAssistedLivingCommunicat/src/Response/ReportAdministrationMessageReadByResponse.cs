@@ -1,0 +1,8 @@
+using SharedCore.Response;
+
+namespace DalviDex.AssistedLiving.Communication.Response
+{
+    public class ReportAdministrationMessageReadByResponse : AbstractResponse
+    {
+    }
+}
