@@ -65,6 +65,7 @@ namespace Stubs.Server
         private static void MapRoutes(WebApplication app, CareData data)
         {
             AssistedLivingRoutes.Map(app, data);
+            CommunicationRoutes.Map(app, data);
             LicenseServerRoutes.Map(app, data);
             LogServerRoutes.Map(app, data);
         }
