@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 namespace SharedCore.Server.License.Request
 {
     /// <summary>
-    /// Sent to the licence server to get the system configuration for a licence key.
+    /// What the licence server is told about the phone that activates a licence key.
     /// </summary>
     public class JsonSystemConfigurationRequest
     {

@@ -3,10 +3,12 @@ using SharedCore.Model.Mapper;
 namespace SharedCore.Server.License
 {
     /// <summary>
-    /// Maps the registration answers into their models; the field copying is done by the mapped
-    /// types themselves.
+    /// Maps the registration objects of the licence activation to their models.
     /// </summary>
     public class LicenseObjectMapper : ObjectMapper
     {
+        public LicenseObjectMapper()
+        {
+        }
     }
 }

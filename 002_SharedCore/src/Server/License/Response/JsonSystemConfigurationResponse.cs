@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 namespace SharedCore.Server.License.Response
 {
     /// <summary>
-    /// The care backend a licence key belongs to: its URL, its API key and the customer's name.
+    /// The system a licence key belongs to: its backend address and API key, and the customer.
     /// </summary>
     public class JsonSystemConfigurationResponse
     {
