@@ -15,59 +15,32 @@ using Stubs.Server.Data;
 namespace Stubs.Server.Routes
 {
     /// <summary>
-    /// Every call needs the customer's Api-Key and the App-Token of a registered phone. A
-    /// resource is online with the PI app on the phone it is logged in on (a session), and with
-    /// the apps the seed section "OnlineResources" names on the phones of "OnlineDevices".
+    /// Every call goes through the versioned group (Api-Key, HMAC) and needs the App-Token of a
+    /// registered phone. A resource is online with the PI app on the phone it is logged in on (a
+    /// session), and with the apps the seed section "OnlineResources" names on the phones of
+    /// "OnlineDevices".
     /// Administration messages come from the seed section "ResourceMessages".
     /// </summary>
     public static class CommunicationRoutes
     {
-        private const string HEADER_API_KEY = "Api-Key";
-        private const string HEADER_APP_TOKEN = "App-Token";
-
         /// <summary>The app's number for itself (006 Model/AppType.PI).</summary>
         public const int APP_TYPE_PI = 2;
 
         public static void Map(IEndpointRouteBuilder app, CareData data)
         {
             CommunicationData communication = CommunicationData.Of(data);
+            RouteGroupBuilder v1 = AssistedLivingRoutes.VersionedGroup(app, data);
 
-            RouteGroupBuilder v1 = app.MapGroup(AssistedLivingRoutes.BasePath);
-            v1.AddEndpointFilter(async (context, next) =>
+            v1.MapGet("/Devices", AssistedLivingRoutes.Handler(http => AssistedLivingRoutes.WithDevice(http, data, null, device =>
             {
-                HttpContext http = context.HttpContext;
-                if (http.Request.Headers[HEADER_API_KEY].ToString() != data.Customer.ApiKey)
-                {
-                    return Results.StatusCode(StatusCodes.Status403Forbidden);
-                }
-                lock (data.Lock)
-                {
-                    if (data.FindDeviceByAppToken(http.Request.Headers[HEADER_APP_TOKEN].ToString()) == null)
-                    {
-                        return Results.StatusCode(StatusCodes.Status403Forbidden);
-                    }
-                }
-                return await next(context);
-            });
+                var deviceIds = OnlineStatuses(data, communication, Organizations(http)).Select(s => s.DeviceId).ToHashSet();
+                return Http.Json(new { Devices = Devices(data, communication).Where(d => deviceIds.Contains(d.Id)).ToList() });
+            })));
 
-            v1.MapGet("/Devices", (HttpContext http) =>
-            {
-                lock (data.Lock)
-                {
-                    var deviceIds = OnlineStatuses(data, communication, Organizations(http)).Select(s => s.DeviceId).ToHashSet();
-                    return Http.Json(new { Devices = Devices(data, communication).Where(d => deviceIds.Contains(d.Id)).ToList() });
-                }
-            });
+            v1.MapGet("/Resources/Online", AssistedLivingRoutes.Handler(http => AssistedLivingRoutes.WithDevice(http, data, null, device =>
+                Http.Json(new { OnlineResources = OnlineStatuses(data, communication, Organizations(http)) }))));
 
-            v1.MapGet("/Resources/Online", (HttpContext http) =>
-            {
-                lock (data.Lock)
-                {
-                    return Http.Json(new { OnlineResources = OnlineStatuses(data, communication, Organizations(http)) });
-                }
-            });
-
-            v1.MapGet("/ResourceMessages", (HttpContext http) =>
+            v1.MapGet("/ResourceMessages", AssistedLivingRoutes.Handler(http => AssistedLivingRoutes.WithDevice(http, data, null, device =>
             {
                 string sinceText = http.Request.Query["since"].ToString();
                 DateTime since = DateTime.MinValue;
@@ -77,40 +50,34 @@ namespace Stubs.Server.Routes
                 }
 
                 HashSet<string> organizationIds = Organizations(http);
-                lock (data.Lock)
+                return Http.Json(new
                 {
-                    return Http.Json(new
-                    {
-                        ResourceMessages = communication.ResourceMessages
-                            .Where(m => organizationIds.Contains(m.OrganizationId) && m.LastChangedAtUtc >= since)
-                            .Select(m => MessageJson(data, m))
-                            .ToList()
-                    });
-                }
-            });
+                    ResourceMessages = communication.ResourceMessages
+                        .Where(m => organizationIds.Contains(m.OrganizationId) && m.LastChangedAtUtc >= since)
+                        .Select(m => MessageJson(data, m))
+                        .ToList()
+                });
+            })));
 
-            v1.MapPut("/ResourceMessages/{messageId}/Read", async (HttpContext http, string messageId) =>
+            v1.MapPut("/ResourceMessages/{messageId}/Read", (HttpContext http, string messageId) => AssistedLivingRoutes.WithDevice(http, data, null, device =>
             {
-                string resourceId = Http.Text(await Http.ReadJson(http.Request), "ResourceId");
-                lock (data.Lock)
+                string resourceId = Http.Text(AssistedLivingRoutes.Body(http), "ResourceId");
+                ResourceMessageSeed message = communication.ResourceMessages.FirstOrDefault(m => m.Id == messageId);
+                if (message == null)
                 {
-                    ResourceMessageSeed message = communication.ResourceMessages.FirstOrDefault(m => m.Id == messageId);
-                    if (message == null)
-                    {
-                        return Results.NotFound();
-                    }
-                    if (!message.Receivers.Any(r => r.ResourceId == resourceId))
-                    {
-                        return Http.ValidationFailure("The resource is not a receiver of the message");
-                    }
-                    if (!message.ReadBy.Any(r => r.ResourceId == resourceId))
-                    {
-                        message.ReadBy.Add(new ReadBySeed { ResourceId = resourceId });
-                        message.LastChangedAt = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture);
-                    }
-                    return Results.Ok();
+                    return Results.NotFound();
                 }
-            });
+                if (!message.Receivers.Any(r => r.ResourceId == resourceId))
+                {
+                    return Http.ValidationFailure("The resource is not a receiver of the message");
+                }
+                if (!message.ReadBy.Any(r => r.ResourceId == resourceId))
+                {
+                    message.ReadBy.Add(new ReadBySeed { ResourceId = resourceId });
+                    message.LastChangedAt = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture);
+                }
+                return Results.Ok();
+            }));
         }
 
         /// <summary>The organizationId values of the query.</summary>
