@@ -26,7 +26,18 @@ namespace DalviDex.AssistedLiving.Server
         protected AbstractAssistedLivingServerConnector(ICommonAssistedLivingAuthorization authorization, ISettingsManager settings, TApi serverApi) : base(serverApi)
         {
             this.authorization = authorization;
+            this.authorization.AuthorizationChanged += Authorization_AuthorizationChanged;
             settingsManager = settings;
+        }
+
+        /// <summary>
+        /// A login or logout hands its session token to every module's connection, not only to the
+        /// one that logged in.
+        /// </summary>
+        private Task Authorization_AuthorizationChanged(SharedCore.Authorization.AuthorizationChangedEventArgs args)
+        {
+            SetSessionToken(authorization.SessionToken);
+            return Task.CompletedTask;
         }
 
         /// <summary>

@@ -2,6 +2,7 @@
 // runtime platform "Android", one main thread that posted work runs on, timers, the Android
 // default text sizes, and no native views to measure.
 using System;
+using System.Linq;
 using System.Diagnostics;
 using System.IO;
 using System.IO.IsolatedStorage;
@@ -50,8 +51,28 @@ namespace Xamarin.Forms.Platform.Android
             return new HeadlessTicker(mainThread);
         }
 
+        /// <summary>
+        /// On Android every assembly of the app is loaded at start, so DependencyService finds each
+        /// [assembly: Dependency]; here the app's assemblies beside the program are loaded the same way.
+        /// </summary>
         public Assembly[] GetAssemblies()
         {
+            foreach (string file in System.IO.Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+            {
+                try
+                {
+                    AssemblyName name = AssemblyName.GetAssemblyName(file);
+                    if (!AppDomain.CurrentDomain.GetAssemblies().Any(a => AssemblyName.ReferenceMatchesDefinition(a.GetName(), name)))
+                    {
+                        Assembly.Load(name);
+                    }
+                }
+                catch (BadImageFormatException)
+                {
+                    // not a managed assembly
+                }
+            }
+
             return AppDomain.CurrentDomain.GetAssemblies();
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using DalviDex.AssistedLiving;
 using DalviDex.AssistedLiving.Communication;
@@ -44,16 +43,6 @@ namespace DalviDexPI.Tests.Communication
         public CommunicationManager CommunicationManager { get; private set; }
 
         public CareBackend Backend { get; private set; }
-
-        /// <summary>
-        /// On Android every assembly of the app is loaded at start, so DependencyService finds the
-        /// [assembly: Dependency] of 006 whenever it first looks; here 006 is loaded before any test.
-        /// </summary>
-        [ModuleInitializer]
-        internal static void LoadCommunicationAssembly()
-        {
-            _ = typeof(CommunicationManager).Assembly;
-        }
 
         /// <summary>Registered, with the AssistedLiving cache synchronised and "anna" logged in.</summary>
         public static async Task<CommunicationTestCore> StartLoggedIn()
