@@ -18,6 +18,12 @@ namespace Stubs.Android.Devices
         public int Rssi { get; set; } = -60;
         public int DeviceClass { get; set; }
 
+        /// <summary>
+        /// The device's GATT table: the characteristics of each of its services, by service UUID.
+        /// A central finds these after service discovery, each writable, notifying and indicating.
+        /// </summary>
+        public Dictionary<Guid, List<Guid>> Characteristics { get; set; } = new Dictionary<Guid, List<Guid>>();
+
         [JsonIgnore]
         public bool IsConnected { get; private set; }
 
@@ -25,6 +31,11 @@ namespace Stubs.Android.Devices
         /// Raised for data the device sends to the phone on a characteristic.
         /// </summary>
         public event Action<Guid, byte[]> DataSent;
+
+        /// <summary>
+        /// Raised when the device ends the connection itself.
+        /// </summary>
+        public event Action ConnectionDropped;
 
         public virtual void Connect()
         {
@@ -44,6 +55,15 @@ namespace Stubs.Android.Devices
         protected void Send(Guid characteristic, byte[] data)
         {
             DataSent?.Invoke(characteristic, data);
+        }
+
+        /// <summary>
+        /// The device ends the connection (as a lock drops the link when a session is over).
+        /// </summary>
+        protected void DropConnection()
+        {
+            IsConnected = false;
+            ConnectionDropped?.Invoke();
         }
     }
 

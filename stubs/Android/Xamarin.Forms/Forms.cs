@@ -7,21 +7,24 @@ namespace Xamarin.Forms
 {
     public static class Forms
     {
-        static MainThreadDispatcher mainThread;
         static bool isInitialized;
 
         /// <summary>
-        /// Android calls Forms.Init(activity, bundle) from the MainActivity; the Activity and Bundle
-        /// stand-ins do not exist yet, so this overload takes no Android types. Sets
-        /// Device.PlatformServices (runtime platform "Android", one main thread, timers, named
-        /// sizes), Device.Info and the system resources that Application needs.
+        /// As Forms.Init(activity, bundle) on the phone, called from the MainActivity.
+        /// </summary>
+        public static void Init(global::Android.Content.Context activity, global::Android.OS.Bundle bundle)
+        {
+            Init();
+        }
+
+        /// <summary>
+        /// Sets Device.PlatformServices (runtime platform "Android", the main looper's thread as the
+        /// main thread, timers, named sizes), Device.Info and the system resources that Application
+        /// needs.
         /// </summary>
         public static void Init()
         {
-            if (mainThread == null)
-            {
-                mainThread = new MainThreadDispatcher();
-            }
+            var mainThread = global::Android.OS.Looper.MainLooper.Dispatcher;
 
             Device.PlatformServices = new HeadlessPlatformServices(mainThread);
             Device.Info = new HeadlessDeviceInfo();

@@ -1,6 +1,6 @@
-// Stands in for Android's main looper (Looper.MainLooper and its Handler) that Forms' Android
-// platform posts to: one thread runs the posted work in order, with a SynchronizationContext so
-// that awaits begun on it continue on it, as on the phone's UI thread.
+// Stands in for the thread of an Android looper (Looper.MainLooper, a HandlerThread's looper) that
+// Forms' Android platform and handlers post to: one thread runs the posted work in order, with a
+// SynchronizationContext so that awaits begun on it continue on it, as on the phone's UI thread.
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
@@ -12,9 +12,9 @@ namespace Xamarin.Forms.Platform.Android
         readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
         readonly Thread thread;
 
-        public MainThreadDispatcher()
+        public MainThreadDispatcher(string name)
         {
-            thread = new Thread(Loop) { IsBackground = true, Name = "main" };
+            thread = new Thread(Loop) { IsBackground = true, Name = name };
             thread.Start();
         }
 

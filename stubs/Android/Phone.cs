@@ -1,0 +1,87 @@
+// Stands in for the phone the Android stand-in plays: what a real phone takes from its hardware, its
+// system image and its owner (package name, Bluetooth address, installer, managed configuration,
+// overlay permission, the app's assets and resources), settable by the host, and the end of the
+// app's process (Java.Lang.JavaSystem.Exit).
+using System;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace Stubs.Android
+{
+    public static class Phone
+    {
+        /// <summary>
+        /// The app's package name; by default the package of the code's own receiver names.
+        /// </summary>
+        public static string PackageName { get; set; } = "se.renrito.phone";
+
+        /// <summary>
+        /// The folder AssetManager.Open reads the app's assets from.
+        /// </summary>
+        public static string AssetsFolder { get; set; } = Path.Combine(AppContext.BaseDirectory, "Assets");
+
+        /// <summary>
+        /// The app's Android resources (res/): xml/*.xml, values/strings.xml and values/public.xml
+        /// (fixed resource ids).
+        /// </summary>
+        public static string ResourcesFolder { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+
+        /// <summary>
+        /// The phone's Bluetooth address; by default one made from the machine's name.
+        /// </summary>
+        public static string BluetoothAddress { get; set; } = MakeBluetoothAddress();
+
+        public static bool BluetoothEnabled { get; set; } = true;
+
+        /// <summary>
+        /// Whether the user let the app draw over other apps (SYSTEM_ALERT_WINDOW).
+        /// </summary>
+        public static bool CanDrawOverlays { get; set; } = true;
+
+        /// <summary>
+        /// The package that installed the app; null when it was installed by hand.
+        /// </summary>
+        public static string InstallerPackageName { get; set; }
+
+        /// <summary>
+        /// The managed configuration a device management app pushed to the app.
+        /// </summary>
+        public static global::Android.OS.Bundle ApplicationRestrictions { get; set; } = new global::Android.OS.Bundle();
+
+        /// <summary>
+        /// Raised when the app ends its process (JavaSystem.Exit), with the exit status; the call then
+        /// throws ProcessExitException so that nothing after it runs.
+        /// </summary>
+        public static event Action<int> Exited;
+
+        internal static void Exit(int status)
+        {
+            Exited?.Invoke(status);
+            throw new ProcessExitException(status);
+        }
+
+        static string MakeBluetoothAddress()
+        {
+            using (var sha = SHA256.Create())
+            {
+                var hash = sha.ComputeHash(Encoding.UTF8.GetBytes(Environment.MachineName + "/bluetooth"));
+                return string.Join(":", hash.Take(6).Select(b => b.ToString("X2")));
+            }
+        }
+    }
+
+    /// <summary>
+    /// Thrown by JavaSystem.Exit: the app's process has ended.
+    /// </summary>
+    public class ProcessExitException : Exception
+    {
+        public ProcessExitException(int status) : base($"The app's process exited with status {status}")
+        {
+            Status = status;
+        }
+
+        public int Status { get; }
+    }
+}

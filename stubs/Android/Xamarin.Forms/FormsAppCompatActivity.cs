@@ -1,0 +1,22 @@
+// Stands in for Xamarin.Forms.Platform.Android.FormsAppCompatActivity of Forms' Android platform:
+// the activity that hosts a Forms Application. LoadApplication makes the application the current
+// one; when the activity starts, the application starts (its OnStart).
+namespace Xamarin.Forms.Platform.Android
+{
+    public class FormsAppCompatActivity : global::Android.App.Activity
+    {
+        Application application;
+
+        protected void LoadApplication(Application application)
+        {
+            this.application = application;
+            Application.SetCurrentApplication(application);
+        }
+
+        protected override void OnStart()
+        {
+            base.OnStart();
+            application?.SendStart();
+        }
+    }
+}
