@@ -1,6 +1,8 @@
 // Stands in for the Android API (Mono.Android): Android.App.Application (the app's process-wide
 // context) and ActivityManager (this machine's memory).
 using System;
+using System.IO;
+using System.Linq;
 
 namespace Android.App
 {
@@ -24,15 +26,33 @@ namespace Android.App
         }
 
         /// <summary>
-        /// Fills the memory figures of this machine (or of the process's memory limit).
+        /// Fills the memory figures of this machine (/proc/meminfo where there is one, else the
+        /// runtime's view after its last collection).
         /// </summary>
         public void GetMemoryInfo(MemoryInfo outInfo)
         {
             var info = GC.GetGCMemoryInfo();
-            outInfo.TotalMem = info.TotalAvailableMemoryBytes;
-            outInfo.AvailMem = Math.Max(0, info.TotalAvailableMemoryBytes - info.MemoryLoadBytes);
-            outInfo.Threshold = Math.Max(0, info.TotalAvailableMemoryBytes - info.HighMemoryLoadThresholdBytes);
-            outInfo.LowMemory = info.MemoryLoadBytes >= info.HighMemoryLoadThresholdBytes;
+            var total = info.TotalAvailableMemoryBytes;
+            var available = total - info.MemoryLoadBytes;
+            const string meminfo = "/proc/meminfo";
+            if (File.Exists(meminfo))
+            {
+                var values = File.ReadAllLines(meminfo)
+                    .Select(line => line.Split(':'))
+                    .Where(parts => parts.Length == 2)
+                    .ToDictionary(parts => parts[0].Trim(), parts => long.TryParse(parts[1].Replace("kB", string.Empty).Trim(), out var kilobytes) ? kilobytes * 1024 : 0);
+                if (values.TryGetValue("MemTotal", out var memTotal) && values.TryGetValue("MemAvailable", out var memAvailable))
+                {
+                    total = memTotal;
+                    available = memAvailable;
+                }
+            }
+
+            var lowThreshold = total * (100 - info.HighMemoryLoadThresholdBytes * 100 / Math.Max(1, info.TotalAvailableMemoryBytes)) / 100;
+            outInfo.TotalMem = total;
+            outInfo.AvailMem = available;
+            outInfo.Threshold = lowThreshold;
+            outInfo.LowMemory = available <= lowThreshold;
         }
 
         public class MemoryInfo : Java.Lang.Object

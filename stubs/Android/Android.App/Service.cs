@@ -203,11 +203,11 @@ namespace Android.App
             }
 
             var record = new Running { Instance = (Service)Activator.CreateInstance(type, true) };
+            record.Instance.OnCreate();
             lock (running)
             {
                 running[type] = record;
             }
-            record.Instance.OnCreate();
             return record;
         }
 

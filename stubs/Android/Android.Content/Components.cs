@@ -59,21 +59,18 @@ namespace Android.Content
         }
 
         /// <summary>
-        /// The service an intent starts: the one its component names, else one declaring a filter for
-        /// its action.
+        /// The service an explicit intent names; a service intent must be explicit, as on Android 5
+        /// and later.
         /// </summary>
         public static Type ServiceFor(Intent intent)
         {
-            if (intent.Component != null)
+            if (intent.Component == null)
             {
-                return intent.Component.PackageName == global::Stubs.Android.Phone.PackageName
-                    ? FindType(intent.Component.ClassName, typeof(global::Android.App.Service))
-                    : null;
+                throw new ArgumentException("Service Intent must be explicit: " + intent);
             }
-
-            return AllTypes().FirstOrDefault(type => typeof(global::Android.App.Service).IsAssignableFrom(type)
-                && type.GetCustomAttribute<global::Android.App.ServiceAttribute>() != null
-                && type.GetCustomAttributes<global::Android.App.IntentFilterAttribute>().Any(filter => filter.Actions.Contains(intent.Action)));
+            return intent.Component.PackageName == global::Stubs.Android.Phone.PackageName
+                ? FindType(intent.Component.ClassName, typeof(global::Android.App.Service))
+                : null;
         }
 
         static IEnumerable<Type> AllTypes()

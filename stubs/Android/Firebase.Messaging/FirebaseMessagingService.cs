@@ -2,8 +2,8 @@
 // RemoteMessage. As on the phone, a push message arrives as an intent for the app's messaging
 // service ("com.google.firebase.MESSAGING_EVENT", the message's fields as extras: "from",
 // "gcm.notification.title", "gcm.notification.body", the data pairs), and a new token as
-// "com.google.firebase.messaging.NEW_TOKEN" with extra "token"; the host sends them with
-// Context.StartService.
+// "com.google.firebase.messaging.NEW_TOKEN" with extra "token"; the host plays Firebase and sends
+// them to the service with Context.StartService (the intent's component naming the service).
 using System.Collections.Generic;
 using System.Linq;
 using Android.App;

@@ -65,12 +65,11 @@ namespace Java.Lang
         }
 
         /// <summary>
-        /// The managed heap's present size.
+        /// The managed heap's present size (the memory the runtime has committed for it).
         /// </summary>
         public long TotalMemory()
         {
-            var info = global::System.GC.GetGCMemoryInfo();
-            return global::System.Math.Max(info.HeapSizeBytes, global::System.GC.GetTotalMemory(false));
+            return global::System.Math.Max(global::System.GC.GetGCMemoryInfo().TotalCommittedBytes, global::System.GC.GetTotalMemory(false));
         }
 
         public long FreeMemory()
