@@ -189,6 +189,11 @@ namespace Stubs.Android.Devices
         bool b3fotaRequesting;
         byte[] b3fotaData = new byte[0];
 
+        public TyraLock()
+        {
+            Characteristics[ServiceUuid] = new List<Guid> { CharacteristicUuid };
+        }
+
         public string SerialNumber
         {
             get => Name;
@@ -434,6 +439,8 @@ namespace Stubs.Android.Devices
                     authenticated = false;
                     b3fotaRequesting = false;
                     Answer(command, OK);
+                    // The lock drops the link once the answer to a logout is out.
+                    sending = sending.ContinueWith(_ => DropConnection(), TaskScheduler.Default);
                     return;
             }
 
