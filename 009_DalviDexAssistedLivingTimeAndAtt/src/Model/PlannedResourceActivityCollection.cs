@@ -1,0 +1,11 @@
+using SharedCore.Model;
+
+namespace DalviDex.AssistedLiving.TimeAndAttendance.Model
+{
+    /// <summary>
+    /// Planned resource activities.
+    /// </summary>
+    public class PlannedResourceActivityCollection : IdentifiableObjectCollection<PlannedResourceActivity>
+    {
+    }
+}

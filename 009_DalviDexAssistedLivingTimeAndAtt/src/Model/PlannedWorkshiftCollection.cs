@@ -1,0 +1,11 @@
+using SharedCore.Model;
+
+namespace DalviDex.AssistedLiving.TimeAndAttendance.Model
+{
+    /// <summary>
+    /// Planned workshifts.
+    /// </summary>
+    public class PlannedWorkshiftCollection : IdentifiableObjectCollection<PlannedWorkshift>
+    {
+    }
+}

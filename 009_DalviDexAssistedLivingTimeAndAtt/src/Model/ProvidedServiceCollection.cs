@@ -1,0 +1,11 @@
+using SharedCore.Model;
+
+namespace DalviDex.AssistedLiving.TimeAndAttendance.Model
+{
+    /// <summary>
+    /// Services provided during a client activity.
+    /// </summary>
+    public class ProvidedServiceCollection : IdentifiableObjectCollection<ProvidedService>
+    {
+    }
+}

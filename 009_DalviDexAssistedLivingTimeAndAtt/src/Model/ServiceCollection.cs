@@ -1,0 +1,11 @@
+using SharedCore.Model;
+
+namespace DalviDex.AssistedLiving.TimeAndAttendance.Model
+{
+    /// <summary>
+    /// Services.
+    /// </summary>
+    public class ServiceCollection : IdentifiableObjectCollection<Service>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using SharedCore.Model;
+
+namespace DalviDex.AssistedLiving.TimeAndAttendance.Model
+{
+    /// <summary>
+    /// Specified time categories.
+    /// </summary>
+    public class SpecifiedTimeCategoryCollection : IdentifiableObjectCollection<SpecifiedTimeCategory>
+    {
+    }
+}

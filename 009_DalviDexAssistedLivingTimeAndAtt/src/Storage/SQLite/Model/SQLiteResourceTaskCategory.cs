@@ -1,0 +1,42 @@
+using SQLite;
+using DalviDex.AssistedLiving.TimeAndAttendance.Model;
+
+namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage.SQLite.Model
+{
+    /// <summary>
+    /// Row of a resource task category.
+    /// </summary>
+    internal class SQLiteResourceTaskCategory : SharedCore.Storage.BaseSQLite.Model.SQLiteIdentifiableObject
+    {
+        [Column("Name")]
+        public string Name { get; set; } = string.Empty;
+
+        public override bool MapFromModel(object modelObject)
+        {
+            if (!base.MapFromModel(modelObject))
+            {
+                return false;
+            }
+            if (modelObject is ResourceTaskCategory o)
+            {
+                Name = o.Name;
+                return true;
+            }
+            return false;
+        }
+
+        public override bool MapToModel(object modelObject)
+        {
+            if (!base.MapToModel(modelObject))
+            {
+                return false;
+            }
+            if (modelObject is ResourceTaskCategory o)
+            {
+                o.Name = Name;
+                return true;
+            }
+            return false;
+        }
+    }
+}
