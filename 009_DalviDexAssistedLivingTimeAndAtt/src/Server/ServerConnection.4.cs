@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using DalviDex.AssistedLiving.Exceptions;
-using DalviDex.AssistedLiving.Modules;
 using DalviDex.AssistedLiving.Server;
 using DalviDex.AssistedLiving.TimeAndAttendance.Model;
 using DalviDex.AssistedLiving.TimeAndAttendance.Server.Model;
@@ -8,17 +7,13 @@ using DalviDex.AssistedLiving.TimeAndAttendance.Server.Request;
 using DalviDex.AssistedLiving.TimeAndAttendance.Server.Response;
 using SharedCore.Helpers;
 using SharedCore.Logging;
-using SharedCore.Net;
 using SharedCore.Server;
-using SharedCore.Server.JSON;
 using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Threading.Tasks;
 using DalviDex.AssistedLiving.Server.Request;
 using DalviDex.AssistedLiving.Server.Response;
-using DalviDex.AssistedLiving.TimeAndAttendance.Rest;
-using DalviDex.AssistedLiving.TimeAndAttendance.Server.Map;
 
 namespace DalviDex.AssistedLiving.TimeAndAttendance.Server
 {

@@ -11,7 +11,6 @@ using DalviDex.AssistedLiving.TimeAndAttendance.Server.Request;
 using DalviDex.AssistedLiving.Server;
 using DalviDex.AssistedLiving.Server.Response;
 using DalviDex.AssistedLiving.TimeAndAttendance.Server.Response;
-using SharedCore.Helpers.Reference;
 using SharedCore.Logging;
 using DalviDex.AssistedLiving.TimeAndAttendance.Server.Model;
 
@@ -180,7 +179,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server
             return null;
         }
 
-        public async Task<JSONNoteTypesResponse> GetNoteTypes()
+        internal async Task<JSONNoteTypesResponse> GetNoteTypes()
         {
             JSONNoteTypesResponse serverResponse = null;
             var response = await ServerApi.GetNoteTypes();

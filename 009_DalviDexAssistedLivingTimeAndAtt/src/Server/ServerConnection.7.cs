@@ -7,12 +7,10 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using SharedCore.Helpers;
 using SharedCore.Logging;
-using SharedCore.Models;
 using SharedCore.Server;
 using DalviDex.AssistedLiving.Server;
 using DalviDex.AssistedLiving.Server.Response;
 using DalviDex.AssistedLiving.TimeAndAttendance.Model;
-using DalviDex.AssistedLiving.TimeAndAttendance.Server.Objects;
 using DalviDex.AssistedLiving.TimeAndAttendance.Server.Request;
 using DalviDex.AssistedLiving.TimeAndAttendance.Server.Response;
 
@@ -101,21 +99,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server
 			return workshift.State;
 		}
 
-		public async Task<JSONPlannedWorkshiftsResponse> GetPlannedWorkshifts()
-		{
-			JSONPlannedWorkshiftsResponse content = null;
-
-			var response = await ServerApi.GetPlannedWorkshifts();
-
-			if (VerifyHTTPStatusCode(response.StatusCode))
-			{
-				var strContent = await response.Content.ReadAsStringAsync();
-				content = JsonConvert.DeserializeObject<JSONPlannedWorkshiftsResponse>(strContent);
-			}
-			return content;
-		}
-
-		public async Task<JSONServiceCategoriesResponse> GetServiceCategories()
+		internal async Task<JSONServiceCategoriesResponse> GetServiceCategories()
 		{
 			JSONServiceCategoriesResponse content = null;
 
@@ -129,7 +113,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server
 			return content;
 		}
 
-		public async Task<JSONServicesResponse> GetServices()
+		internal async Task<JSONServicesResponse> GetServices()
 		{
 			JSONServicesResponse content = null;
 
@@ -143,7 +127,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server
 			return content;
 		}
 
-		public async Task<JsonResourceTaskCategoryResponse> GetResourceTaskCategories()
+		internal async Task<JsonResourceTaskCategoryResponse> GetResourceTaskCategories()
 		{
 			JsonResourceTaskCategoryResponse content = null;
 
@@ -157,7 +141,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server
 			return content;
 		}
 
-		public async Task<JsonResourceTaskResponse> GetResourceTasks()
+		internal async Task<JsonResourceTaskResponse> GetResourceTasks()
 		{
 			JsonResourceTaskResponse content = null;
 

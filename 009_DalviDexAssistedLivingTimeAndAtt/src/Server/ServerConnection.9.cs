@@ -2,32 +2,19 @@ using DalviDex.AssistedLiving.Server;
 using SharedCore.Model.Mapper;
 using SharedCore.Server;
 using SharedCore.Server.Interfaces;
-using DalviDex.CareApp.Cache;
-using DalviDex.AssistedLiving.Model;
-using DalviDex.AssistedLiving.Model.Caregivers;
 using DalviDex.AssistedLiving.Model.Reports;
-using DalviDex.AssistedLiving.Model.Association;
 using DalviDex.AssistedLiving.TimeAndAttendance.Model;
-using DalviDex.AssistedLiving.TimeAndAttendance.Model.Association;
-using DalviDex.AssistedLiving.TimeAndAttendance.Model.ClientActivities;
-using DalviDex.AssistedLiving.TimeAndAttendance.Model.Paragraphs;
 using DalviDex.AssistedLiving.TimeAndAttendance.Model.Reports;
-using DalviDex.AssistedLiving.TimeAndAttendance.Model.RequestedChanges;
-using DalviDex.AssistedLiving.TimeAndAttendance.Model.ResourceActivities;
-using DalviDex.AssistedLiving.TimeAndAttendance.Model.WorkShifts;
 using DalviDex.AssistedLiving.TimeAndAttendance.Server.Request;
 using DalviDex.AssistedLiving.TimeAndAttendance.Server.Response;
 using System;
 using System.Threading.Tasks;
 using SharedCore.Logging;
-using DalviDex.AssistedLiving.Model.Clients;
 using DalviDex.AssistedLiving.Server.Request;
 using DalviDex.AssistedLiving.Server.Response;
-using DalviDex.AssistedLiving.TimeAndAttendance.Models;
 using DalviDex.AssistedLiving.TimeAndAttendance.Server.Model;
 using System.Net;
 using Newtonsoft.Json;
-using DalviDex.AssistedLiving.TimeAndAttendance.Viewmodels.StartDrive;
 
 namespace DalviDex.AssistedLiving.TimeAndAttendance.Server
 {

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using SharedCore.Helpers;
 using SharedCore.Logging;
-using SharedCore.Legacy;
 using SharedCore.Server;
 using SharedCore.Settings;
 using System;
@@ -33,69 +32,6 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server {
 		}
 
 		#region Requests
-
-		/// <summary>
-		/// Returns null when the status check fails. The reads below follow the same pattern.
-		/// </summary>
-		internal async Task<JSONNFCTagsResponse> GetNFCTags(List<string> organizations) {
-			var response = await ServerApi.GetNFCTags(organizations);
-			if (VerifyHTTPStatusCode(response.StatusCode)) {
-				var responseJSON = await response.Content.ReadAsStringAsync();
-				var responseObject = JsonConvert.DeserializeObject<JSONNFCTagsResponse>(responseJSON);
-				return responseObject;
-			}
-			return null;
-		}
-
-		internal async Task<JSONServiceCategoriesResponse> GetServiceCategories() {
-			JSONServiceCategoriesResponse response = null;
-			var w = await ServerApi.GetServiceCategories();
-			if (VerifyHTTPStatusCode(w.StatusCode)) {
-				var responseJSON = await w.Content.ReadAsStringAsync();
-				response = JsonConvert.DeserializeObject<JSONServiceCategoriesResponse>(responseJSON);
-			}
-			return response;
-		}
-
-		internal async Task<JSONSpecifiedTimeCategoriesResponse> GetSpecifiedTimeCategories() {
-			JSONSpecifiedTimeCategoriesResponse response = null;
-			var w = await ServerApi.GetSpecifiedTimeCategories();
-			if (VerifyHTTPStatusCode(w.StatusCode)) {
-				var responseJSON = await w.Content.ReadAsStringAsync();
-				response = JsonConvert.DeserializeObject<JSONSpecifiedTimeCategoriesResponse>(responseJSON);
-			}
-			return response;
-		}
-
-		internal async Task<JSONServicesResponse> GetServices() {
-			JSONServicesResponse response = null;
-			var w = await ServerApi.GetServices();
-			if (VerifyHTTPStatusCode(w.StatusCode)) {
-				var responseJSON = await w.Content.ReadAsStringAsync();
-				response = JsonConvert.DeserializeObject<JSONServicesResponse>(responseJSON);
-			}
-			return response;
-		}
-
-		internal async Task<JsonResourceTaskResponse> GetResourceTasks() {
-			JsonResourceTaskResponse response = null;
-			var w = await ServerApi.GetResourceTasks();
-			if (VerifyHTTPStatusCode(w.StatusCode)) {
-				var responseJSON = await w.Content.ReadAsStringAsync();
-				response = JsonConvert.DeserializeObject<JsonResourceTaskResponse>(responseJSON);
-			}
-			return response;
-		}
-
-		internal async Task<JsonResourceTaskCategoryResponse> GetResourceTaskCategories() {
-			JsonResourceTaskCategoryResponse response = null;
-			var w = await ServerApi.GetResourceTaskCategories();
-			if (VerifyHTTPStatusCode(w.StatusCode)) {
-				var responseJSON = await w.Content.ReadAsStringAsync();
-				response = JsonConvert.DeserializeObject<JsonResourceTaskCategoryResponse>(responseJSON);
-			}
-			return response;
-		}
 
 		internal async Task<JSONNoteTypesResponse> GetActivityNoteTypes() {
 			JSONNoteTypesResponse response = null;
@@ -206,114 +142,6 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server {
 				Logger.Warn(DEBUG_TAG, "Workshift was started unsuccessfull");
 			}
 			return workshift.State;
-		}
-
-		/// <summary>
-		/// Sends the shift end and maps the answer to ValidationFailure, Conflict or EndedReported.
-		/// </summary>
-		internal async Task<WorkshiftState> EndWorkshift(PerformedWorkshift workshift, ModelManager modelManager) {
-			var requestObject = new JSONEndWorkshiftRequest();
-			if (workshift.EndTime != null) {
-				requestObject.EndTime = DateTimeHandler.GetISO8601UTCString(workshift.EndTime.Value);
-			} else {
-				// A shift without an end time is still sent, with DateTime.MinValue in UTC as the
-				// end time.
-				requestObject.EndTime = DateTimeHandler.GetISO8601UTCString(DateTime.MinValue.ToUniversalTime());
-			}
-			var requestObjectString = JsonConvert.SerializeObject(requestObject);
-			var w = await ServerApi.PutEndWorkshift(workshift.ObjectId, requestObjectString);
-			if (w.StatusCode == HttpStatusCode.BadRequest) {
-				var errorResponseString = await w.Content.ReadAsStringAsync();
-				var errorResponse = JsonHelper.DeserializeObject<JSONValidationFailuresResponse>(errorResponseString);
-				var failureMessage = string.Empty;
-				foreach (var f in errorResponse.ValidationFailures) {
-					if (!failureMessage.Contains(f.Message)) {
-						failureMessage += f.Message + Environment.NewLine;
-					}
-				}
-				Logger.Debug(DEBUG_TAG, string.Format("Server denied workshift end due to: {0}", failureMessage), "EndWorkshift");
-				await workshift.UpdateWithServerEnd(modelManager, WorkshiftState.ValidationFailure, failureMessage);
-			} else if (w.StatusCode == HttpStatusCode.Conflict || w.StatusCode == HttpStatusCode.NotFound) {
-				Logger.Warn(DEBUG_TAG, "Workshift end is conflicting with server, end unsuccessfull");
-				await workshift.UpdateWithServerEnd(modelManager, WorkshiftState.Conflict);
-			} else if (VerifyHTTPStatusCode(w.StatusCode)) {
-				Logger.Debug(DEBUG_TAG, "Workshift was ended successfull");
-				await workshift.UpdateWithServerEnd(modelManager, WorkshiftState.EndedReported);
-			} else {
-				Logger.Warn(DEBUG_TAG, "Workshift was ended unsuccessfull");
-			}
-			return workshift.State;
-		}
-
-		/// <summary>
-		/// The shift's own resource is sent as the signer.
-		/// </summary>
-		internal async Task<WorkshiftState> SignWorkshift(PerformedWorkshift workshift, ModelManager modelManager) {
-			var requestObject = new JSONSignWorkshiftRequest {
-				SignedById = workshift.ResourceId
-			};
-			// The signing time is taken from the shift end time, not from the current time.
-			if (workshift.EndTime != null) {
-				requestObject.SignedAt = DateTimeHandler.GetISO8601UTCString(workshift.EndTime.Value);
-			} else {
-				// With no end time, DateTime.MinValue in UTC is sent, as for ending.
-				requestObject.SignedAt = DateTimeHandler.GetISO8601UTCString(DateTime.MinValue.ToUniversalTime());
-			}
-			var requestObjectString = JsonConvert.SerializeObject(requestObject);
-			var w = await ServerApi.PutSignWorkshift(workshift.ObjectId, requestObjectString);
-			if (w.StatusCode == HttpStatusCode.BadRequest) {
-				var errorResponseString = await w.Content.ReadAsStringAsync();
-				var errorResponse = JsonHelper.DeserializeObject<JSONValidationFailuresResponse>(errorResponseString);
-				var failureMessage = string.Empty;
-				foreach (var f in errorResponse.ValidationFailures) {
-					if (!failureMessage.Contains(f.Message)) {
-						failureMessage += f.Message + Environment.NewLine;
-					}
-				}
-				Logger.Debug(DEBUG_TAG, string.Format("Server denied workshift signing due to: {0}", failureMessage), "SignWorkshift");
-				// Signing answers are recorded through UpdateWithServerEnd, the same path used for
-				// ending.
-				await workshift.UpdateWithServerEnd(modelManager, WorkshiftState.ValidationFailure, failureMessage);
-			} else if (w.StatusCode == HttpStatusCode.Conflict || w.StatusCode == HttpStatusCode.NotFound) {
-				Logger.Warn(DEBUG_TAG, "Workshift signing is conflicting with server, signing unsuccessfull");
-				await workshift.UpdateWithServerEnd(modelManager, WorkshiftState.Conflict);
-			} else if (VerifyHTTPStatusCode(w.StatusCode)) {
-				Logger.Debug(DEBUG_TAG, "Workshift was signed successfull");
-				// A successful signing moves the shift to ApprovedReported.
-				await workshift.UpdateWithServerEnd(modelManager, WorkshiftState.ApprovedReported);
-			} else {
-				Logger.Warn(DEBUG_TAG, "Workshift was signed unsuccessfull");
-			}
-			return workshift.State;
-		}
-
-		/// <summary>
-		/// Sends the delete and marks the shift Deleted for every answer handled below.
-		/// </summary>
-		internal async Task DeleteWorkshift(PerformedWorkshift workshift, ModelManager modelManager) {
-			var requestObject = new JSONDeleteWorkshiftRequest() {
-				WorkshiftId = workshift.ObjectId
-			};
-			var requestObjectString = JsonConvert.SerializeObject(requestObject);
-			var w = await ServerApi.DeleteWorkshift(workshift.ObjectId, requestObjectString);
-			// Every handled answer here leaves the shift Deleted, whether the server accepted,
-			// refused or did not find it. Only an unhandled status leaves it as it was.
-			if (w.StatusCode == HttpStatusCode.BadRequest) {
-				var failureMessage = await GetValidationFailureMessage(w);
-				Logger.Debug(DEBUG_TAG, string.Format("Server denied delete workshift {0} due to: {1}", workshift.ObjectId, failureMessage), "DeleteWorkshift");
-				// Unlike the other handlers, a refused delete still stores the failure text, next
-				// to the Deleted state.
-				await workshift.UpdateWithServerEnd(modelManager, WorkshiftState.Deleted, failureMessage);
-			} else if (w.StatusCode == HttpStatusCode.Conflict) {
-				Logger.Debug(DEBUG_TAG, string.Format("Server denied delete workshift {0} due to Conflict", workshift.ObjectId), "DeleteWorkshift");
-				await workshift.UpdateWithServerEnd(modelManager, WorkshiftState.Deleted, string.Empty);
-			} else if (w.StatusCode == HttpStatusCode.NotFound) {
-				Logger.Debug(DEBUG_TAG, string.Format("Server couldnt find workshift {0} to be deleted", workshift.ObjectId), "DeleteWorkshift");
-				await workshift.UpdateWithServerEnd(modelManager, WorkshiftState.Deleted, string.Empty);
-			} else if (VerifyHTTPStatusCode(w.StatusCode)) {
-				Logger.Debug(DEBUG_TAG, string.Format("Server delete workshift {0} Successfully", workshift.ObjectId), "DeleteWorkshift");
-				await workshift.UpdateWithServerEnd(modelManager, WorkshiftState.Deleted, string.Empty);
-			}
 		}
 
 		/// <summary>

@@ -8,11 +8,8 @@ using System.Threading.Tasks;
 using DalviDex.AssistedLiving.Model.Reports;
 using DalviDex.AssistedLiving.Storage.SQLite;
 using DalviDex.AssistedLiving.TimeAndAttendance.Model;
-using DalviDex.AssistedLiving.TimeAndAttendance.Model.Model_Converter;
 using DalviDex.AssistedLiving.TimeAndAttendance.Model.Reports;
 using DalviDex.AssistedLiving.TimeAndAttendance.Storage.SQLite.Model;
-using DalviDex.AssistedLiving.TimeAndAttendance.Storage.SQLite.Model.Calendar;
-using DalviDex.AssistedLiving.TimeAndAttendance.Storage.SQLite.Model.Model_Converter;
 using DalviDex.AssistedLiving.TimeAndAttendance.Storage.SQLite.Model.Reports;
 using Xamarin.Forms;
 
@@ -33,51 +30,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
                 (comment => comment.PlannedClientActivityId == plannedClientActivityId);
         }
 
-        /// <summary>
-        /// Tries to store a collection of plannedActivityComment objects in the database. If an ActivityComment with the same id already
-        /// exists, it will be updated.
-        /// </summary>
-        /// <param name="plannedActivityComments">The ActivityComment objects to store.</param>
-        /// <returns>A boolean indicating if the process was successful or not.</returns>
-        internal async Task<bool> StorePlannedClientActivityComments(PlannedClientActivityCommentCollection plannedActivityComments)
-        {
-            Logger.Debug(DEBUG_TAG, "Storing plannedActivity comments: " + plannedActivityComments.Count, "StorePlannedClientActivityComments");
-
-            // A null plannedActivityComments throws a NullReferenceException already at the Count
-            // in the log line above, before any conversion runs.
-            List<SQLitePlannedClientActivityComment> storableComments 
-                = new List<SQLitePlannedClientActivityComment>(plannedActivityComments.ConvertAll(new PlannedClientActivityCommentToSQLConverter()));
-
-            // The null-coalescing throw never fires here, because the list is created with new on
-            // the line above; an empty input collection still reaches BatchStore as an empty list.
-            bool success = await storage.BatchStore(storableComments
-                ?? throw new Exception("Cannot store plannedActivity comment objects, the collection is null or empty."),
-                    typeof(SQLitePlannedClientActivityComment), AbstractSQLiteStorage.SaveOption.InsertOrReplace);
-
-            return success;
-        }
-
         // Store Service //
-
-        /// <summary>
-        /// Tries to store a planned service object in the database. If a service with the same id already
-        /// exists, it will be updated.
-        /// </summary>
-        /// <param name="plannedService">The planned service object to store.</param>
-        /// <returns>A boolean indicating if the process was successful or not.</returns>
-        internal async Task<bool> StorePlannedService(PlannedService plannedService)
-        {
-            Logger.Debug(DEBUG_TAG, "Storing plannedService with id " + plannedService.Id, "StorePlannedService");
-            SQLitePlannedService storableService = new PlannedServiceToSQLConverter().ConvertToSQLModel(plannedService);
-
-            // The throw only fires if the converter returns null; a null plannedService fails
-            // earlier, when the log line reads its Id.
-            bool success = await storage.StoreObject(storableService
-                ?? throw new Exception("Cannot store plannedService object, the object is null."),
-                typeof(SQLitePlannedService), AbstractSQLiteStorage.SaveOption.InsertOrReplace);
-
-            return success;
-        }
 
         /// <summary>
         /// Gets all planned services of a planned client activity.
@@ -95,41 +48,6 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         }
 
         /// <summary>
-        /// Tries to delete the planned services of a planned client activity in the database.
-        /// </summary>
-        /// <returns>The number of deleted planned services, or -1 if no id was given.</returns>
-        internal async Task<int> RemovePlannedServicesByPlannedClientActivityId(string plannedClientActivityId)
-        {
-            // -1 means no id was given and nothing was attempted; 0 means the id was valid but no
-            // rows matched. Callers that add counts must treat -1 apart.
-            int response = -1;
-            // A null, empty or whitespace-only id skips the delete, so it can never remove
-            // services whose PlannedClientActivityId is empty.
-            if (!string.IsNullOrWhiteSpace(plannedClientActivityId))
-            {
-                response = await storage.RemoveObjects<SQLitePlannedService>
-                (service => service.PlannedClientActivityId == plannedClientActivityId);
-            }
-
-            return response;
-        }
-
-        /// <summary>
-        /// Stores the activity note types in one batch. Unlike the comment batch, no save option is
-        /// passed, so the store's default decides what happens to rows whose id already exists.
-        /// </summary>
-        internal async Task<bool> StoreActivityNoteTypes(List<ActivityNoteType> activityNoteTypes)
-        {
-            // The trailing number is passed on to the logger as its own argument.
-            Logger.Debug(DEBUG_TAG, "Store activityNoteTypes count: " + activityNoteTypes.Count, "StoreActivityNoteTypes", 364);
-            List<SQLiteActivityNoteType> convertedActivityNoteTypes =
-                new List<SQLiteActivityNoteType>(activityNoteTypes.ConvertAll(new ActivityNoteTypeToSQLConverter()));
-            bool success = await this.storage.BatchStore(convertedActivityNoteTypes);
-
-            return success;
-        }
-
-        /// <summary>
         /// Returns every stored activity note type.
         /// </summary>
         internal Task<ActivityNoteTypeCollection> GetAllActivityNoteTypes()
@@ -138,18 +56,6 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
             // A null filter asks for every row of the table rather than a filtered subset.
             return storage.FindAndExtractObjects
             <SQLiteActivityNoteType, ActivityNoteType, ActivityNoteTypeCollection>(null);
-        }
-
-        /// <summary>
-        /// Stores a single activity note with no explicit save option, so the store's default
-        /// decides how an existing id is handled.
-        /// </summary>
-        internal async Task<bool> StoreActivityNote(ActivityNote activityNote)
-        {
-            Logger.Debug(DEBUG_TAG, "Storing activitynote with id " + activityNote.Id, "StoreActivityNote");
-            SQLiteActivityNote convertedActivityNote = new ActivityNoteToSQLConverter().ConvertToSQLModel(activityNote);
-            bool success = await storage.StoreObject(convertedActivityNote, typeof(SQLiteActivityNote));
-            return success;
         }
 
         /// <summary>
@@ -170,39 +76,6 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
             Logger.Debug(DEBUG_TAG, "Getting activity notes for activity id " + activityId, "GetActivityNotesByActivityId", 391);
             return storage.FindAndExtractObjects
             <SQLiteActivityNote, ActivityNote, ActivityNoteCollection>(sqlNote => sqlNote.ActivityId == activityId);
-        }
-
-        /// <summary>
-        /// Deletes the note with the given id. The number of deleted rows is discarded and true is
-        /// returned even when no row matched.
-        /// </summary>
-        internal async Task<bool> RemoveActivityNoteById(string noteId)
-        {
-            await storage.RemoveObjects
-            <SQLiteActivityNote>(sqlNote => sqlNote.Id == noteId);
-            return true;
-        }
-
-        /// <summary>
-        /// Returns the number of notes deleted for the activity. There is no whitespace guard here,
-        /// so an empty id deletes notes whose ActivityId is empty.
-        /// </summary>
-        internal async Task<int> RemoveActivityNotesByActivityId(string activityId)
-        {
-            int deletedNotes = await storage.RemoveObjects
-            <SQLiteActivityNote>(sqlNote => sqlNote.ActivityId == activityId);
-            return deletedNotes;
-        }
-
-        /// <summary>
-        /// Stores one performed client activity with the store's default save option.
-        /// </summary>
-        internal async Task<bool> StorePerformedClientActivity(PerformedClientActivity activity)
-        {
-            Logger.Debug(DEBUG_TAG, "Storing performed activity with id " + activity.Id, "StorePerformedClientActivity");
-            SQLitePerformedClientActivity convertedActivity = new PerformedClientActivityToSQLConverter().ConvertToSQLModel(activity);
-            bool success = await storage.StoreObject(convertedActivity, typeof(SQLitePerformedClientActivity));
-            return success;
         }
 
         /// <summary>
@@ -229,29 +102,6 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         }
 
         /// <summary>
-        /// Returns true only if at least one row was deleted, so a missing id gives false.
-        /// </summary>
-        internal async Task<bool> RemovePerformedClientActivityById(string id)
-        {
-            bool success = false;
-            // The lambda parameter is named workshift, but it filters the performed client
-            // activity table by Id.
-            success = await storage.RemoveObjects<SQLitePerformedClientActivity>(workshift => workshift.Id == id) > 0;
-            return success;
-        }
-
-        /// <summary>
-        /// Stores one performed resource activity with the store's default save option.
-        /// </summary>
-        internal async Task<bool> StorePerformedResourceActivity(PerformedResourceActivity activity)
-        {
-            Logger.Debug(DEBUG_TAG, "Storing performed resource activity with id " + activity.Id, "StorePerformedResourceActivity");
-            SQLitePerformedResourceActivity convertedActivity = new PerformedResourceActivityToSQLConverter().ConvertToSQLModel(activity);
-            bool success = await storage.StoreObject(convertedActivity, typeof(SQLitePerformedResourceActivity));
-            return success;
-        }
-
-        /// <summary>
         /// Looks up one performed resource activity by its object id.
         /// </summary>
         internal Task<PerformedResourceActivity> GetPerformedResourceActivityById(string resourceActivityId)
@@ -275,23 +125,12 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         }
 
         /// <summary>
-        /// Returns true only when at least one row matched the id and was deleted.
-        /// </summary>
-        internal async Task<bool> RemovePerformedResourceActivityById(string id)
-        {
-            bool success = false;
-            success = await storage.RemoveObjects<SQLitePerformedResourceActivity>(workshift => workshift.Id == id) > 0;
-            return success;
-        }
-
-        /// <summary>
         /// Stores one performed workshift with the store's default save option.
         /// </summary>
         internal async Task<bool> StoreWorkshift(PerformedWorkshift workshift)
         {
-            Logger.Debug(DEBUG_TAG, "Storing workshift with id " + workshift.Id, "StoreWorkshift");
-            SQLitePerformedWorkshift convertedWorkshift = new PerformedWorkshiftToSQLConverter().ConvertToSQLModel(workshift);
-            bool success = await storage.StoreObject(convertedWorkshift, typeof(SQLitePerformedWorkshift));
+            Logger.Debug(DEBUG_TAG, "Storing workshift with id " + workshift.ObjectId, "StoreWorkshift");
+            bool success = await storage.InsertOrUpdateObject<SQLitePerformedWorkshift, PerformedWorkshift>(workshift) != null;
             return success;
         }
 
@@ -355,33 +194,12 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         }
 
         /// <summary>
-        /// Returns true only when a workshift with that id existed and was deleted.
-        /// </summary>
-        internal async Task<bool> RemoveWorkshiftById(string workshiftId)
-        {
-            bool success = false;
-            success = (await storage.RemoveObjects<SQLitePerformedWorkshift>(workshift => workshift.Id == workshiftId)) > 0;
-            return success;
-        }
-
-        /// <summary>
         /// Stores one provided service with the store's default save option.
         /// </summary>
         internal async Task<bool> StoreProvidedService(ProvidedService providedService)
         {
-            Logger.Debug(DEBUG_TAG, "Storing provided service with id " + providedService.Id, "StoreProvidedService");
-            SQLiteProvidedService convertedProvidedService = new ProvidedServiceToSQLConverter().ConvertToSQLModel(providedService);
-            bool success = await storage.StoreObject(convertedProvidedService, typeof(SQLiteProvidedService));
-            return success;
-        }
-
-        /// <summary>
-        /// Returns true only when at least one provided service with the id was deleted.
-        /// </summary>
-        internal async Task<bool> RemoveProvidedService(string providedServiceId)
-        {
-            bool success = false;
-            success = (await storage.RemoveObjects<SQLiteProvidedService>(providedService => providedService.Id == providedServiceId)) > 0;
+            Logger.Debug(DEBUG_TAG, "Storing provided service with id " + providedService.ObjectId, "StoreProvidedService");
+            bool success = await storage.InsertOrUpdateObject<SQLiteProvidedService, ProvidedService>(providedService) != null;
             return success;
         }
 
@@ -409,22 +227,6 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         }
 
         /// <summary>
-        /// Follows the same rule as RemovePlannedServicesByPlannedClientActivityId: -1 for a blank
-        /// id, otherwise the count of deleted rows, which may be 0.
-        /// </summary>
-        internal async Task<int> RemoveProvidedServicesByClientActivityId(string clientActivityId)
-        {
-            int response = -1;
-            if (!string.IsNullOrWhiteSpace(clientActivityId))
-            {
-                response = await storage.RemoveObjects<SQLiteProvidedService>
-                (service => service.ClientActivityId == clientActivityId);
-            }
-
-            return response;
-        }
-
-        /// <summary>
         /// Gets the ArrivedNFCReport with the given Id from the database.
         /// </summary>
         /// <param name="id">The id of the report to get.</param>
@@ -432,27 +234,6 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         internal Task<ArrivedNFCReport> GetArrivedNFCReportByObjectId(string id)
         {
             return storage.FindAndExtractObject<SQLiteArrivedNFCReport, ArrivedNFCReport>(id);
-        }
-
-        /// <summary>
-        /// Tries to store a ArrivedNFCReport in the database. If a ArrivedNFCReport with the same id already
-        /// exists, it will be updated.
-        /// </summary>
-        /// <param name="reportObject">The ArrivedNFCReport to store.</param>
-        /// <returns>A boolean indicating if the process was successful or not.</returns>
-        internal async Task<bool> StoreArrivedNFCReport(ArrivedNFCReport reportObject)
-        {
-            Logger.Debug(DEBUG_TAG, "Storing Arrived NFC report with id " + reportObject.Id, "StoreArrivedNFCReport");
-            // This reads KeyValue.TagSerial, so a report with a null KeyValue throws here before
-            // anything is stored.
-            Debug.WriteLine("Storing ArrivedNFCReport data: Id="+reportObject.Id+"   Key="+reportObject.KeyValue.TagSerial);
-
-            SQLiteArrivedNFCReport storableAccessLock = new ArrivedNFCReportToSQLConverter().ConvertToSQLModel(reportObject);
-
-            // No save option is passed here, so whether an existing id is updated, as the summary
-            // says, depends on the store's default.
-            bool success = await storage.StoreObject(storableAccessLock, typeof(SQLiteArrivedNFCReport));
-            return success;
         }
 
         /// <summary>
@@ -464,7 +245,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         {
             // The delete count is ignored, so true is returned even when no report with this id
             // existed.
-            await storage.RemoveObjects<SQLiteArrivedNFCReport>(accessLock => accessLock.Id == id);
+            await storage.FindAndRemoveObjects<SQLiteArrivedNFCReport, ArrivedNFCReport>(accessLock => accessLock.ObjectId == id);
             return true;
         }
 
@@ -486,15 +267,11 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         /// <returns>A boolean indicating if the process was successful or not.</returns>
         internal async Task<bool> StoreWentNFCReport(WentNFCReport reportObject)
         {
-            Logger.Debug(DEBUG_TAG, "Storing Went NFC report with id " + reportObject.Id, "StoreWentNFCReport");
+            Logger.Debug(DEBUG_TAG, "Storing Went NFC report with id " + reportObject.ObjectId, "StoreWentNFCReport");
 
-            // As with arrived reports, a null KeyValue throws here before the report is converted
-            // or stored.
-            Debug.WriteLine("Storing WentNFCReport data: Id="+reportObject.Id+"   Key="+reportObject.KeyValue.TagSerial);
+            Debug.WriteLine("Storing WentNFCReport data: Id="+reportObject.ObjectId+"   Key="+reportObject.NFCId);
 
-            SQLiteWentNFCReport storableReportObject = new WentNFCReportToSQLConverter().ConvertToSQLModel(reportObject);
-
-            bool success = await storage.StoreObject(storableReportObject, typeof(SQLiteWentNFCReport));
+            bool success = await storage.InsertOrUpdateObject<SQLiteWentNFCReport, WentNFCReport>(reportObject) != null;
             return success;
         }
 
@@ -506,7 +283,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         internal async Task<bool> RemoveWentNFCReportByObjectId(string id)
         {
             // The delete count is ignored, so true is returned even when nothing was removed.
-            await storage.RemoveObjects<SQLiteWentNFCReport>(reportObject => reportObject.Id == id);
+            await storage.FindAndRemoveObjects<SQLiteWentNFCReport, WentNFCReport>(reportObject => reportObject.ObjectId == id);
             return true;
         }
 
@@ -543,24 +320,6 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         }
 
         /// <summary>
-        /// Tries to store a ArrivedBluetoothTagReport in the database. If a ArrivedBluetoothTagReport with the same id already
-        /// exists, it will be updated.
-        /// </summary>
-        /// <param name="reportObject">The ArrivedBluetoothTagReport to store.</param>
-        /// <returns>A boolean indicating if the process was successful or not.</returns>
-        internal async Task<bool> StoreArrivedBluetoothTagReport(ArrivedBluetoothTagReport reportObject)
-        {
-            Logger.Debug(DEBUG_TAG, "Storing Arrived Bluetooth Tag report with id " + reportObject.Id, "StoreArrivedBluetoothTagReport");
-
-            SQLiteArrivedBluetoothTagReport storableAccessLock = new ArrivedBluetoothTagReportToSQLConverter().ConvertToSQLModel(reportObject);
-
-            // No save option is passed, so the store's default decides how an existing id is
-            // handled.
-            bool success = await storage.StoreObject(storableAccessLock, typeof(SQLiteArrivedBluetoothTagReport));
-            return success;
-        }
-
-        /// <summary>
         /// Tries to delete a ArrivedBluetoothTagReport in the database.
         /// </summary>
         /// <param name="id">The id of the ArrivedBluetoothTagReport to delete</param>
@@ -568,7 +327,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         internal async Task<bool> RemoveArrivedBluetoothTagReportByObjectId(string id)
         {
             // The delete result is ignored, so true is returned even when no report matched.
-            await storage.RemoveObjects<SQLiteArrivedBluetoothTagReport>(accessLock => accessLock.Id == id);
+            await storage.FindAndRemoveObjects<SQLiteArrivedBluetoothTagReport, ArrivedBluetoothTagReport>(accessLock => accessLock.ObjectId == id);
             return true;
         }
 
@@ -593,13 +352,9 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         /// <returns>A boolean indicating if the process was successful or not.</returns>
         internal async Task<bool> StoreWentBluetoothTagReport(WentBluetoothTagReport reportObject)
         {
-            Logger.Debug(DEBUG_TAG, "Storing Went Bluetooth Tag report with id " + reportObject.Id, "StoreWentBluetoothTagReport");
+            Logger.Debug(DEBUG_TAG, "Storing Went Bluetooth Tag report with id " + reportObject.ObjectId, "StoreWentBluetoothTagReport");
 
-            SQLiteWentBluetoothTagReport storableReportObject = new WentBluetoothTagReportToSQLConverter().ConvertToSQLModel(reportObject);
-
-            // No save option is passed, so the store's default decides how an existing id is
-            // handled.
-            bool success = await storage.StoreObject(storableReportObject, typeof(SQLiteWentBluetoothTagReport));
+            bool success = await storage.InsertOrUpdateObject<SQLiteWentBluetoothTagReport, WentBluetoothTagReport>(reportObject) != null;
             return success;
         }
 

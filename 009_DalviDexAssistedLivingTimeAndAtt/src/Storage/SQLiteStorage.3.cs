@@ -1,9 +1,7 @@
 using SharedCore.Logging;
-using SharedCore.Models;
 using System;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using Essential.Interfaces.Storage;
 using DalviDex.AssistedLiving.DigitalKey.Model;
 using DalviDex.AssistedLiving.Storage;
 using DalviDex.AssistedLiving.Storage.SQLite;

@@ -5,10 +5,7 @@ using DalviDex.AssistedLiving.TimeAndAttendance.Model.Reports;
 using SQLiteEntities = DalviDex.AssistedLiving.TimeAndAttendance.Storage.SQLite.Model;
 using SQLiteEntitiesReports = DalviDex.AssistedLiving.TimeAndAttendance.Storage.SQLite.Model.Reports;
 
-using DalviDex.AssistedLiving.TimeAndAttendance.Startup;
-using TimeAndAttendanceParameters = DalviDex.AssistedLiving.TimeAndAttendance.Startup.Parameter;
 
-using SharedResources.Strings;
 using SharedCore.Logging;
 using System.Collections.Generic;
 

@@ -5,7 +5,6 @@ using SharedCore.Logging;
 using SharedCore.Storage.BaseSQLite;
 using DalviDex.AssistedLiving.TimeAndAttendance.Storage.SQLite.Model;
 using System.Collections.Generic;
-using SharedCore.Repositories.SQLiteRepositories;
 using System.Linq;
 using System;
 using SharedCore.Device;
@@ -66,18 +65,8 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         /// </summary>
         internal async Task<bool> ClearCacheData()
         {
-            await this.storage.DeleteAllAsync<SQLiteNFCTag>();
+            await this.storage.ClearTable<SQLiteNFCTag, NFCTag>();
 
-            return true;
-        }
-
-        /// <summary>
-        /// Rows whose key already exists are replaced, so storing the same tag collection twice
-        /// leaves one row per tag rather than duplicates.
-        /// </summary>
-        internal async Task<bool> StoreNFCTags(NFCTagCollection nfcTags)
-        {
-            await this.storage.ReplaceInsertAllAsync(nfcTags);
             return true;
         }
 
@@ -115,7 +104,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
 
         internal async Task<bool> StoreServices(List<Service> services)
         {
-            await this.storage.ReplaceInsertAllAsync(services);
+            foreach (var item in services) await this.storage.InsertOrUpdateObject<SQLiteService, Service>(item);
             return true;
         }
 
@@ -132,12 +121,12 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         {
             Logger.Debug(DEBUG_TAG, $"Getting all services");
 
-            return this.storage.FindAndExtractObjects<SQLiteService, Service, ServiceCollection>();
+            return this.storage.FindAndExtractObjects<SQLiteService, Service, ServiceCollection>(null);
         }
 
         internal async Task<bool> StoreResourceTasks(List<ResourceTask> resourceTasks)
         {
-            await this.storage.ReplaceInsertAllAsync(resourceTasks);
+            foreach (var item in resourceTasks) await this.storage.InsertOrUpdateObject<SQLiteResourceTask, ResourceTask>(item);
             return true;
         }
 
@@ -152,12 +141,12 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         {
             Logger.Debug(DEBUG_TAG, $"Getting all ResourceTasks");
 
-            return this.storage.FindAndExtractObjects<SQLiteResourceTask, ResourceTask, ResourceTaskCollection>();
+            return this.storage.FindAndExtractObjects<SQLiteResourceTask, ResourceTask, ResourceTaskCollection>(null);
         }
 
         internal async Task<bool> StoreResourceTaskCategories(List<ResourceTaskCategory> resourceTaskCategories)
         {
-            await this.storage.ReplaceInsertAllAsync(resourceTaskCategories);
+            foreach (var item in resourceTaskCategories) await this.storage.InsertOrUpdateObject<SQLiteResourceTaskCategory, ResourceTaskCategory>(item);
             return true;
         }
 
@@ -168,20 +157,6 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
             // An unknown or null clientId yields whatever FindAndExtractObjects returns for no
             // matches, not an exception from this method.
             return this.storage.FindAndExtractObjects<SQLiteClientOrderedServiceMapping, ClientOrderedServiceMapping, ClientOrderedServiceMappingCollection>(map => map.ClientId == clientId);
-        }
-
-        internal async Task<bool> StoreClientOrderedServiceMappings(List<ClientOrderedServiceMapping> orderdServiceMappings)
-        {
-            await this.storage.ReplaceInsertAllAsync(orderdServiceMappings);
-            return true;
-        }
-
-        internal async Task<bool> RemoveClientOrderedServiceMapping(ClientOrderedServiceMapping mapping)
-        {
-            // The domain mapping is cast to its SQLite row type so the delete targets the mapping
-            // table; the row is identified by the key carried over by that conversion.
-            await this.storage.DeleteAsync((SQLiteClientOrderedServiceMapping)mapping);
-            return true;
         }
 
         /// <summary>
@@ -200,13 +175,13 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
 
         internal async Task<bool> StoreServiceCategories(List<ServiceCategory> serviceCategories)
         {
-            await this.storage.ReplaceInsertAllAsync(serviceCategories);
+            foreach (var item in serviceCategories) await this.storage.InsertOrUpdateObject<SQLiteServiceCategory, ServiceCategory>(item);
             return true;
         }
 
         internal async Task<bool> StoreSpecifiedTimeCategories(List<SpecifiedTimeCategory> specifiedTimeCategories)
         {
-            await this.storage.ReplaceInsertAllAsync(specifiedTimeCategories);
+            foreach (var item in specifiedTimeCategories) await this.storage.InsertOrUpdateObject<SQLiteSpecifiedTimeCategory, SpecifiedTimeCategory>(item);
             return true;
         }
 
@@ -221,14 +196,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         {
             Logger.Debug(DEBUG_TAG, $"Getting all SpecifiedTimeCategories");
 
-            return this.storage.FindAndExtractObjects<SQLiteSpecifiedTimeCategory, SpecifiedTimeCategory, SpecifiedTimeCategoryCollection>();
-        }
-
-        internal async Task<bool> StorePerformedSpecifiedTime(PerformedSpecifiedTime specifiedTime)
-        {
-            // Replace-insert makes this both the create and the update path for a recorded time.
-            await this.storage.ReplaceInsertAsync((SQLitePerformedSpecifiedTime)specifiedTime);
-            return true;
+            return this.storage.FindAndExtractObjects<SQLiteSpecifiedTimeCategory, SpecifiedTimeCategory, SpecifiedTimeCategoryCollection>(null);
         }
 
         internal Task<PerformedSpecifiedTime> GetPerformedSpecifiedTimeById(string id)
@@ -245,27 +213,9 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
             return this.storage.FindAndExtractObjects<SQLitePerformedSpecifiedTime, PerformedSpecifiedTime, PerformedSpecifiedTimeCollection>(specifiedTime => specifiedTime.PerformedClientActivityId == id);
         }
 
-        /// <summary>
-        /// Returns true whether or not any row matched the id.
-        /// </summary>
-        internal async Task<bool> RemovePerformedSpecifiedTimeById(string id)
-        {
-            await this.storage.DeleteByConditionAsync<SQLitePerformedSpecifiedTime>(a => a.ObjectId == id);
-            return true;
-        }
-
-        /// <summary>
-        /// Returns the number of deleted rows, so zero means no times were recorded for that
-        /// activity.
-        /// </summary>
-        internal async Task<int> RemovePerformedSpecifiedTimesByPerformedClientActivityId(string id)
-        {
-            return await this.storage.DeleteByConditionAsync<SQLitePerformedSpecifiedTime>(a => a.PerformedClientActivityId == id);
-        }
-
         internal async Task<bool> StorePlannedWorkshift(PlannedWorkshift plannedWorkshift)
         {
-            await this.storage.ReplaceInsertAsync((SQLitePlannedWorkshift)plannedWorkshift);
+            await this.storage.InsertOrUpdateObject<SQLitePlannedWorkshift, PlannedWorkshift>(plannedWorkshift);
             return true;
         }
 
@@ -291,25 +241,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         {
             Logger.Debug(DEBUG_TAG, $"Getting all planned workshifts");
 
-            return this.storage.FindAndExtractObjects<SQLitePlannedWorkshift, PlannedWorkshift, PlannedWorkshiftCollection>();
-        }
-
-        /// <summary>
-        /// Removes only the workshift row; its planned client and resource activities are removed
-        /// through their own methods.
-        /// </summary>
-        internal async Task<bool> RemovePlannedWorkshiftById(string plannedWorkshiftId)
-        {
-            await this.storage.DeleteByConditionAsync<SQLitePlannedWorkshift>(plannedWorkshift => plannedWorkshift.ObjectId == plannedWorkshiftId);
-            return true;
-        }
-
-        internal async Task<bool> StorePlannedClientActivity(PlannedClientActivity plannedClientActivity)
-        {
-            // Replace-insert makes this both the create and the update path for a planned client
-            // activity.
-            await this.storage.ReplaceInsertAsync((SQLitePlannedClientActivity)plannedClientActivity);
-            return true;
+            return this.storage.FindAndExtractObjects<SQLitePlannedWorkshift, PlannedWorkshift, PlannedWorkshiftCollection>(null);
         }
 
         internal Task<PlannedClientActivity> GetPlannedClientActivityById(string plannedClientActivityId)
@@ -326,22 +258,6 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
             return this.storage.FindAndExtractObjects<SQLitePlannedClientActivity, PlannedClientActivity, PlannedClientActivityCollection>(activity => activity.WorkshiftId == plannedWorkshiftId);
         }
 
-        /// <summary>
-        /// Comments belonging to this activity are not removed here;
-        /// RemoveAllPlannedClientActivityCommentsByPlannedClientActivityId does that.
-        /// </summary>
-        internal async Task<bool> RemovePlannedClientActivityById(string id)
-        {
-            await this.storage.DeleteByConditionAsync<SQLitePlannedClientActivity>(a => a.ObjectId == id);
-            return true;
-        }
-
-        internal async Task<bool> StorePlannedResourceActivity(PlannedResourceActivity plannedResourceActivity)
-        {
-            await this.storage.ReplaceInsertAsync((SQLitePlannedResourceActivity)plannedResourceActivity);
-            return true;
-        }
-
         internal Task<PlannedResourceActivity> GetPlannedResourceActivityById(string plannedResourceActivityId)
         {
             Logger.Debug(DEBUG_TAG, $"Getting planned resource activity by Id {plannedResourceActivityId}");
@@ -354,20 +270,6 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
             // rather than comparing with ==.
             return await this.storage.FindAndExtractObjects<SQLitePlannedResourceActivity, PlannedResourceActivity, PlannedResourceActivityCollection>
                 (plannedResourceActivity => plannedResourceActivity.WorkshiftId.Equals(plannedWorkshiftId));
-        }
-
-        internal async Task<bool> RemovePlannedResourceActivityById(string id)
-        {
-            await this.storage.DeleteByConditionAsync<SQLitePlannedResourceActivity>(a => a.ObjectId == id);
-            return true;
-        }
-
-        /// <summary>
-        /// Returns the number of deleted comments; zero when the activity had none.
-        /// </summary>
-        internal async Task<int> RemoveAllPlannedClientActivityCommentsByPlannedClientActivityId(string plannedClientActivityId)
-        {
-            return await this.storage.DeleteByConditionAsync<SQLitePlannedClientActivityComment>(comment => comment.PlannedClientActivityId == plannedClientActivityId);
         }
 
         #endregion
