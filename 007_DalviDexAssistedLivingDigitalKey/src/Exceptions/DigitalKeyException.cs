@@ -38,6 +38,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Exceptions
         // Some BluetoothTransport errors
         BluetoothCommandNotSupported = 75,
         BluetoothInvalidCommand = 76,
+        NoServicesAvailable = 77,
 
         // Unsorted
         MissingLock = 100,
@@ -55,6 +56,8 @@ namespace DalviDex.AssistedLiving.DigitalKey.Exceptions
         MissingAccessByLockAccessScheduleTimeValidationFailed = 112,
         IncompatibleLockTransport = 113,
         B3FotaFirmwareUpgradeFailed = 114,
+        DigitalKeyRequestInvalid = 115,
+        ProtocolError = DigitalKeyRequestInvalid,
 
         LockControlCancelled = 131,
 
@@ -65,6 +68,18 @@ namespace DalviDex.AssistedLiving.DigitalKey.Exceptions
     }
 
 #pragma warning restore CA1008
+
+    public static class DigitalKeyErrorCodeExtensions
+    {
+        /// <summary>
+        /// The same number as a SharedCoreErrorCode, for a SharedCoreException that carries a
+        /// Digital Key code.
+        /// </summary>
+        public static SharedCoreErrorCode GetSharedCoreErrorCode(this DigitalKeyErrorCode errorCode)
+        {
+            return (SharedCoreErrorCode)(int)errorCode;
+        }
+    }
 
     /// <summary>
     /// Exception for Digital Key

@@ -156,7 +156,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Helpers
         /// </summary>
         /// <returns>The firmware version.</returns>
         /// <param name="firmwareFile">Firmware file.</param>
-        public static SoftwareVersion ExtractFirmwareVersion(FirmwareFile firmwareFile)
+        public static SoftwareVersion ExtractFirmwareVersion(this FirmwareFile firmwareFile)
         {
             const string pattern = @"[Vv](\d)+\.(\d)+\.(\d)+";
 

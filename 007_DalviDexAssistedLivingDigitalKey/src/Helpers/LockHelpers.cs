@@ -143,7 +143,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Helpers
         /// Transport for upgrades. For dual and mixed mode locks Classic is preferred over BLE, the
         /// reverse of ExtractDefaultLockTransport.
         /// </summary>
-        public static LockTransportType ExtractUpgradeLockTransport(Lock lockObject, INativeImplementations nativeImplementations)
+        public static LockTransportType ExtractUpgradeLockTransport(this Lock lockObject, INativeImplementations nativeImplementations)
         {
             if (lockObject != null)
             {
@@ -441,7 +441,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Helpers
             await func(hasDischagerdLocks, hasCriticalLocks, criticalTimeLeft);
         }
 
-        public static bool SupportsB3fotaDuringEngineControl(Lock lockObject)
+        public static bool SupportsB3fotaDuringEngineControl(this Lock lockObject)
         {
             // Only KE380 Taurus models, T4 and T6, qualify. Tyra locks never do.
             if (GetLockModel(lockObject) == LockModelType.KE380_T4 || GetLockModel(lockObject) == LockModelType.KE380_T6)

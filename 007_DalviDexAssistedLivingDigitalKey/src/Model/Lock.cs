@@ -111,5 +111,11 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
         internal string DiscoveredIdentifier { get; set; } = string.Empty;
 
         internal string SecondaryDeviceAddress { get; set; } = string.Empty;
+
+        /// <summary>
+        /// True for a lock downloaded as disconnected (for locksmiths), false for the locks of
+        /// the user's organizations.
+        /// </summary>
+        public bool Disconnected { get; set; }
     }
 }

@@ -58,5 +58,12 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
                 OnPropertyChanged(nameof(AccessIsDenied));
             }
         }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
     }
 }

@@ -8,6 +8,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
     public enum LockAccessScheduleState
     {
         Granted = 0,
+        Allowed = Granted,
         DeniedAccordningToSchedule = 1,
         DeniedUnableToVerifyTime = 2
     }

@@ -13,6 +13,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
         Harald,
         Tyra,
 		August,
+        Taurus,
         Unknown = 255
     }
 }

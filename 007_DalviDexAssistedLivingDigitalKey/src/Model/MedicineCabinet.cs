@@ -13,7 +13,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
 
         public override RenritoObjectHolderType GetRenritoObjectHolderType()
         {
-            return RenritoObjectHolderType.Cabinet;
+            return RenritoObjectHolderType.MedicineCabinet;
         }
 
         public string Description { get; set; } = string.Empty;

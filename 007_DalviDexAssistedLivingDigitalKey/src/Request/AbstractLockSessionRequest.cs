@@ -303,7 +303,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
     }
 
     /// <summary>
-    /// Each report is stamped with this request's LockId, and only for a Room holder also with
+    /// Each report is stamped with this request's LockId, and only for a Location holder also with
     /// ObjectHolderId as LocationId; for other holder types LocationId stays as the session set it.
     /// </summary>
     private void Session_OnLockReportCreated(object sender, LockReportCreatedEventArgs e)
@@ -311,7 +311,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
       LockReport report = e.Report;
       report.LockId = LockId;
 
-      if (TypeOfObjectHolder == RenritoObjectHolderType.Room)
+      if (TypeOfObjectHolder == RenritoObjectHolderType.Location)
       {
         // LocationId -> ObjectHolderId
         report.LocationId = ObjectHolderId;

@@ -162,7 +162,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
         } // ExtractedLockProperties()
 
         /// <summary>
-        /// A non-DigitalKeyException still yields a report, with Generic and NONE as its error
+        /// A non-DigitalKeyException still yields a report, with Unknown and NONE as its error
         /// codes.
         /// </summary>
         internal override void CreateSessionFailedReport(System.Exception exception)
@@ -173,7 +173,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
 
             var localLock = new CreateLockReportRequest(new CommunicationFailedLockReport
             {
-                ErrorCode = digitalKeyException?.ErrorCode ?? DigitalKeyErrorCode.Generic,
+                ErrorCode = digitalKeyException?.ErrorCode ?? (int)DigitalKeyErrorCode.Unknown,
                 MinorErrorCode = digitalKeyException?.MinorErrorCode ?? DigitalKeyMinorErrorCode.NONE,
                 LockId = LockId,
                 LocationId = TypeOfObjectHolder == RenritoObjectHolderType.Location ? ObjectHolderId : string.Empty

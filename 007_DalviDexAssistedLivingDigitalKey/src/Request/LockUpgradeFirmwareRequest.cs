@@ -342,7 +342,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
 				var result = connectionResult;
 				// Moves to TransferingFirmware only after a successful connection. A failed
 				// connection raises no state change here.
-				if (result == ConnectionResult.Success)
+				if (result == ConnectionResult.Successfull)
 				{
 					FirmwareUpgradeStateChanged?.Invoke(FirmwareUpgradeState.TransferingFirmware);
 				}

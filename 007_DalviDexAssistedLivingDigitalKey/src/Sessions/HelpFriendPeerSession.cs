@@ -55,9 +55,9 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
                     FoundClientDeviceAddress = await Communicator.WhoAmI();
                     Logger.Debug(DEBUG_TAG, "Client address found: " + FoundClientDeviceAddress);
                     break;
-                case PeerRoleType.Administrator:
+                case PeerRoleType.Server:
                     Logger.Debug(DEBUG_TAG, "As server, let's just wait until the communicator is disconnected...");
-                    // The administrator side waits up to 10 seconds for the peer to disconnect; a
+                    // The server side waits up to 10 seconds for the peer to disconnect; a
                     // timeout is logged but the session still succeeds.
                     var cleanup = await Communicator.AwaitCleanup(TimeSpan.FromSeconds(10));
                     if(!cleanup)

@@ -138,10 +138,10 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
 
                 // Storing lock software version when complete
                 var applyEventArgs = new B3fotaSessionFirmwareAppliedEventArgs();
-                // Only bundled firmware images carry a version stored on the lock object; for
-                // other content types AppliedFirmwareVersion keeps its default empty
-                // SoftwareVersion.
-                if (FirmwareFile.ContentType == FirmwareContentType.BootloaderBundledFirmware || FirmwareFile.ContentType == FirmwareContentType.ApplicationBundledFirmware)
+                // Only application firmware images (alone or bundled with a bootloader) carry a
+                // version stored on the lock object; for a bootloader alone
+                // AppliedFirmwareVersion keeps its default empty SoftwareVersion.
+                if (FirmwareFile.ContentType == FirmwareContentType.BootloaderBundledFirmware || FirmwareFile.ContentType == FirmwareContentType.Firmware)
                 {
                     var lockObject = await GetLockObject();
                     var newVersion = FirmwareHelpers.ExtractFirmwareVersion(FirmwareFile);

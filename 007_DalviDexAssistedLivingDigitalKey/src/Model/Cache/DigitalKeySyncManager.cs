@@ -457,7 +457,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model.Cache
                 // of its clients, while the other categories are tied to their holder object and
                 // need a non-null holder id. If that id is null, or the category is none of these,
                 // no mapping is made.
-                if (lockRow.Category == LockCategoryType.Conventional && jsonlock.ClientIds.Count > 0)
+                if (lockRow.Category == LockCategoryType.ClientLock && jsonlock.ClientIds.Count > 0)
                 {
                     foreach (var clientId in jsonlock.ClientIds)
                     {

@@ -265,7 +265,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server.Model
             if (!string.IsNullOrEmpty(s.MedicineCabinetId) && s.ManualWakeUp)
                 return LockWakeUpType.Push; // Medicine cabinets always use push connection.
             if (s.ManualWakeUp)
-                return s.Transport == (int) LockTransportType.BluetoothLE &&
+                return s.Transport == (int) LockTransportType.BLE &&
                        nativeImplementations.IsBluetoothLESupported()
                     ? LockWakeUpType.None
                     : LockWakeUpType.Knock;

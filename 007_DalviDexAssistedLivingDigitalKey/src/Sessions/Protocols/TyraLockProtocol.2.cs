@@ -331,8 +331,8 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols
 
 			if (isUpstream)
 			{
-				if (cmd == TyraLockProtocolCommand.KeypadActionNotification ||
-					cmd == TyraLockProtocolCommand.TestRequest)
+				if (cmd == TyraLockProtocolCommand.CMD_B3FOTA_REQUEST_DATA ||
+					cmd == TyraLockProtocolCommand.CMD_B3FOTA_TRANSFER_COMPLETE)
 				{
 					isResponse = false;
 				}
