@@ -1,0 +1,10 @@
+namespace DalviDex.AssistedLiving.DigitalKey.Storage.Model.SQLite.Reports
+{
+    /// <summary>
+    /// Queued PassthruUsedLockReport; the report adds no fields, so the table holds only the columns of
+    /// SQLiteLockReport.
+    /// </summary>
+    internal class SQLitePassthruUsedLockReport : SQLiteLockReport
+    {
+    }
+}
