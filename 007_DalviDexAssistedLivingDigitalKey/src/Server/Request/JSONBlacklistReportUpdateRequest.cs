@@ -1,0 +1,41 @@
+using SharedCore.Model.Mapper;
+using Newtonsoft.Json;
+using SharedCore.Helpers;
+using DalviDex.AssistedLiving.DigitalKey.Model.Reports;
+
+namespace DalviDex.AssistedLiving.DigitalKey.Server.Request
+{
+    /// <summary>
+    /// Blacklist version that this session installed in a lock; it does not extend the common lock
+    /// report base.
+    /// </summary>
+    internal class JSONBlacklistReportUpdateRequest : IMappedModelObject
+    {
+        [JsonProperty("InstalledVersion")]
+        internal uint InstalledVersion { get; set; }
+        [JsonProperty("UpdatedAt")]
+        internal string UpdatedAt { get; set; } = string.Empty;
+
+        public virtual bool MapFromModel(object modelObject)
+        {
+            if (modelObject is LockBlacklistInstalledVersionLockReport report)
+            {
+                InstalledVersion = report.InstalledVersion;
+                UpdatedAt = report.Created.GetISO8601UTCString();
+                return true;
+            }
+            return false;
+        }
+
+        public virtual bool MapToModel(object modelObject)
+        {
+            if (modelObject is LockBlacklistInstalledVersionLockReport report)
+            {
+                report.InstalledVersion = InstalledVersion;
+                report.Created = UpdatedAt.GetUTCDateTimeFromISO8601UTCString();
+                return true;
+            }
+            return false;
+        }
+    }
+}
