@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Threading.Tasks;
 using SharedCore;
 using SharedCore.Analytics;
-using SharedCore.Device.SharedEssentials;
+using static SharedCore.Device.SharedEssentials;
 using SharedCore.Exceptions;
 using SharedCore.Helpers;
 using SharedCore.Logging;
