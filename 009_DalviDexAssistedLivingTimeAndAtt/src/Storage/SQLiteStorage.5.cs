@@ -5,7 +5,6 @@ using DalviDex.AssistedLiving.TimeAndAttendance.Model.Reports;
 using SQLiteEntities = DalviDex.AssistedLiving.TimeAndAttendance.Storage.SQLite.Model;
 using SQLiteEntitiesReports = DalviDex.AssistedLiving.TimeAndAttendance.Storage.SQLite.Model.Reports;
 
-
 using SharedCore.Logging;
 using System.Collections.Generic;
 
