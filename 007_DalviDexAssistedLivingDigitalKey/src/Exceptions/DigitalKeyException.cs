@@ -60,6 +60,13 @@ namespace DalviDex.AssistedLiving.DigitalKey.Exceptions
         ProtocolError = DigitalKeyRequestInvalid,
 
         LockControlCancelled = 131,
+        // Names the time-and-attendance visit requests use for the lock control failures above.
+        CouldNotOpenLock = BluetoothLockControlUnlockFailed,
+        ClientUnLockingFailed = BluetoothLockControlUnlockFailed,
+        CouldNotCloseLock = BluetoothLockControlLockFailed,
+        ClientLockingFailed = BluetoothLockControlLockFailed,
+        OperationCancelled = LockControlCancelled,
+        RequestCancelled = LockControlCancelled,
 
         /// <summary>
         /// Default code for exceptions built from a message alone.

@@ -15,6 +15,11 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
         NFC,
         QRCode,
         BluetoothTag,
+        // Names the time-and-attendance visit receipts use for the types above.
+        NFCTag = NFC,
+        BarCode = Lock,
+        Bluetooth = BluetoothTag,
+        PhysicalKey = QRCode,
         Unknown = 255
     }
 }

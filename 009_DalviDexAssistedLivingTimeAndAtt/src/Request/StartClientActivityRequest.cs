@@ -107,7 +107,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Request
                     NFCId = RecieptIdentifier,
                     OrganizationId = Core.AssistedLivingManager.Authorization.CurrentOrganizationId,
                     ResourceId = Core.AssistedLivingManager.Authorization.CurrentUserId,
-                    MobilePhoneId = Core.Settings.GetCoreSetting<string>(Settings.SharedSettingTypes.DeviceId)
+                    MobilePhoneId = Core.Settings.GetCoreSetting<string>(SharedCore.Settings.SharedSettingTypes.DeviceId)
                 })
                 {
                     Token = Token
@@ -126,7 +126,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Request
                     BluetoothTagId = RecieptIdentifier,
                     OrganizationId = Core.AssistedLivingManager.Authorization.CurrentOrganizationId,
                     ResourceId = Core.AssistedLivingManager.Authorization.CurrentUserId,
-                    MobilePhoneId = Core.Settings.GetCoreSetting<string>(Settings.SharedSettingTypes.DeviceId)
+                    MobilePhoneId = Core.Settings.GetCoreSetting<string>(SharedCore.Settings.SharedSettingTypes.DeviceId)
                 })
                 {
                     Token = Token
@@ -188,7 +188,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Request
                 setProvidedReq.SetExecutingCore(Core);
                 setProvidedReq.ClientActivityId = clientActivity.ObjectId;
                 setProvidedReq.ServiceId = s.ObjectId;
-                setProvidedReq.Token = Core.Settings.GetCoreSetting<string>(Settings.SharedSettingTypes.CoreToken);
+                setProvidedReq.Token = Core.Settings.GetCoreSetting<string>(SharedCore.Settings.SharedSettingTypes.CoreToken);
 
                 await setProvidedReq.Process();
             }
@@ -208,7 +208,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Request
             ControlRequest = new ControlClientLockRequest();
             ControlRequest.ClientIds.Add(ClientId);
             ControlRequest.LockId = RecieptIdentifier;
-            ControlRequest.Token = Core.Settings.GetCoreSetting<string>(Settings.SharedSettingTypes.CoreToken);
+            ControlRequest.Token = Core.Settings.GetCoreSetting<string>(SharedCore.Settings.SharedSettingTypes.CoreToken);
             ControlRequest.Type = LockControlType.Value;
             ControlRequest.SetExecutingCore(Core);
             // ControlRequest is assigned before this await so that Cancel and IsCancellable can

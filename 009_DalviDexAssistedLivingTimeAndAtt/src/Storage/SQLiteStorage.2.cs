@@ -307,6 +307,20 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
             (u => u.Submitted == false);
         }
 
+        // Get Unsynronized ArrivedBluetoothTagReports //
+        internal Task<ReportCollection<ArrivedBluetoothTagReport>> GetAllUnsynchronizedArrivedBluetoothTagReports()
+        {
+            return FindAndExtractUnsubmittedReports
+            <SQLiteArrivedBluetoothTagReport, ArrivedBluetoothTagReport, ReportCollection<ArrivedBluetoothTagReport>>();
+        }
+
+        // Get Unsynronized WentBluetoothTagReports //
+        internal Task<ReportCollection<WentBluetoothTagReport>> GetAllUnsynchronizedWentBluetoothTagReports()
+        {
+            return FindAndExtractUnsubmittedReports
+            <SQLiteWentBluetoothTagReport, WentBluetoothTagReport, ReportCollection<WentBluetoothTagReport>>();
+        }
+
         // ARRIVED BLUETOOTH //
 
         /// <summary>

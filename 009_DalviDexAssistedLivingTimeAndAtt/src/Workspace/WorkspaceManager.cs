@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using SharedCore.Helpers;
 using SharedCore.Logging;
 using SharedCore.Model;
+using EventManager = SharedCore.Model.EventManager;
 using SharedCore.Notifications;
 using SharedCore.Time;
 using SharedResources.Resources;
@@ -113,29 +114,29 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Workspace
 
             // Every listener uses an empty filter string and gets the changed entity's id as its
             // last argument. Each handler reloads the entity itself from the database.
-            modelManager.EventManager.ListenFor<PerformedWorkshift>(this, EventManager.EventType.Create, string.Empty, OnWorkshiftChanged);
+            modelManager.EventManager.ListenFor<PerformedWorkshift>(this, EventManager.EventType.Insert, string.Empty, OnWorkshiftChanged);
             modelManager.EventManager.ListenFor<PerformedWorkshift>(this, EventManager.EventType.Update, string.Empty, OnWorkshiftChanged);
-            modelManager.EventManager.ListenFor<PerformedClientActivity>(this, EventManager.EventType.Create, string.Empty, ClientActivityChanged);
+            modelManager.EventManager.ListenFor<PerformedClientActivity>(this, EventManager.EventType.Insert, string.Empty, ClientActivityChanged);
             modelManager.EventManager.ListenFor<PerformedClientActivity>(this, EventManager.EventType.Update, string.Empty, ClientActivityChanged);
-            modelManager.EventManager.ListenFor<PerformedClientActivity>(this, EventManager.EventType.Delete, string.Empty, ClientActivityRemoved);
-            modelManager.EventManager.ListenFor<PlannedClientActivity>(this, EventManager.EventType.Create, string.Empty, OnPlannedClientActivityChanged);
+            modelManager.EventManager.ListenFor<PerformedClientActivity>(this, EventManager.EventType.Remove, string.Empty, ClientActivityRemoved);
+            modelManager.EventManager.ListenFor<PlannedClientActivity>(this, EventManager.EventType.Insert, string.Empty, OnPlannedClientActivityChanged);
             modelManager.EventManager.ListenFor<PlannedClientActivity>(this, EventManager.EventType.Update, string.Empty, OnPlannedClientActivityChanged);
-            modelManager.EventManager.ListenFor<PlannedClientActivity>(this, EventManager.EventType.Delete, string.Empty, OnPlannedClientActivityRemoved);
-            modelManager.EventManager.ListenFor<PerformedResourceActivity>(this, EventManager.EventType.Create, string.Empty, ResourceActivityChanged);
+            modelManager.EventManager.ListenFor<PlannedClientActivity>(this, EventManager.EventType.Remove, string.Empty, OnPlannedClientActivityRemoved);
+            modelManager.EventManager.ListenFor<PerformedResourceActivity>(this, EventManager.EventType.Insert, string.Empty, ResourceActivityChanged);
             modelManager.EventManager.ListenFor<PerformedResourceActivity>(this, EventManager.EventType.Update, string.Empty, ResourceActivityChanged);
-            modelManager.EventManager.ListenFor<PerformedResourceActivity>(this, EventManager.EventType.Delete, string.Empty, ResourceActivityRemoved);
-            modelManager.EventManager.ListenFor<PlannedResourceActivity>(this, EventManager.EventType.Create, string.Empty, OnPlannedResourceActivityChanged);
+            modelManager.EventManager.ListenFor<PerformedResourceActivity>(this, EventManager.EventType.Remove, string.Empty, ResourceActivityRemoved);
+            modelManager.EventManager.ListenFor<PlannedResourceActivity>(this, EventManager.EventType.Insert, string.Empty, OnPlannedResourceActivityChanged);
             modelManager.EventManager.ListenFor<PlannedResourceActivity>(this, EventManager.EventType.Update, string.Empty, OnPlannedResourceActivityChanged);
-            modelManager.EventManager.ListenFor<PlannedResourceActivity>(this, EventManager.EventType.Delete, string.Empty, OnPlannedResourceActivityRemoved);
-            modelManager.EventManager.ListenFor<ActivityNote>(this, EventManager.EventType.Create, string.Empty, ActivityNotesChanged);
+            modelManager.EventManager.ListenFor<PlannedResourceActivity>(this, EventManager.EventType.Remove, string.Empty, OnPlannedResourceActivityRemoved);
+            modelManager.EventManager.ListenFor<ActivityNote>(this, EventManager.EventType.Insert, string.Empty, ActivityNotesChanged);
             modelManager.EventManager.ListenFor<ActivityNote>(this, EventManager.EventType.Update, string.Empty, ActivityNotesChanged);
-            modelManager.EventManager.ListenFor<ActivityNote>(this, EventManager.EventType.Delete, string.Empty, ActivityNotesRemoved);
-            modelManager.EventManager.ListenFor<ProvidedService>(this, EventManager.EventType.Create, string.Empty, ProvidedServiceChanged);
+            modelManager.EventManager.ListenFor<ActivityNote>(this, EventManager.EventType.Remove, string.Empty, ActivityNotesRemoved);
+            modelManager.EventManager.ListenFor<ProvidedService>(this, EventManager.EventType.Insert, string.Empty, ProvidedServiceChanged);
             modelManager.EventManager.ListenFor<ProvidedService>(this, EventManager.EventType.Update, string.Empty, ProvidedServiceChanged);
-            modelManager.EventManager.ListenFor<ProvidedService>(this, EventManager.EventType.Delete, string.Empty, ProvidedServiceRemoved);
-            modelManager.EventManager.ListenFor<PerformedSpecifiedTime>(this, EventManager.EventType.Create, string.Empty, SpecifiedTimeChanged);
+            modelManager.EventManager.ListenFor<ProvidedService>(this, EventManager.EventType.Remove, string.Empty, ProvidedServiceRemoved);
+            modelManager.EventManager.ListenFor<PerformedSpecifiedTime>(this, EventManager.EventType.Insert, string.Empty, SpecifiedTimeChanged);
             modelManager.EventManager.ListenFor<PerformedSpecifiedTime>(this, EventManager.EventType.Update, string.Empty, SpecifiedTimeChanged);
-            modelManager.EventManager.ListenFor<PerformedSpecifiedTime>(this, EventManager.EventType.Delete, string.Empty, SpecifiedTimeRemoved);
+            modelManager.EventManager.ListenFor<PerformedSpecifiedTime>(this, EventManager.EventType.Remove, string.Empty, SpecifiedTimeRemoved);
         }
 
 
