@@ -22,7 +22,6 @@ using DalviDex.AssistedLiving.DigitalKey.Lighthouse;
 using DalviDex.AssistedLiving.DigitalKey.ResourcePermissions;
 using DalviDex.AssistedLiving.DigitalKey.Settings;
 using DalviDex.AssistedLiving.Model.Cache;
-using DalviDex.AssistedLiving.DigitalKey.Model.Objects;
 using SharedCore.Discovery;
 using SharedCore.Sessions.Transports;
 using Xamarin.Forms;

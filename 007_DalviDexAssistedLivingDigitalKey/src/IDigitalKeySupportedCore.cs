@@ -1,4 +1,3 @@
-using Essential;
 using SharedCore;
 using DalviDex.AssistedLiving.DigitalKey.Authorization;
 using DalviDex.AssistedLiving.DigitalKey.Lighthouse;

@@ -5,10 +5,11 @@ using SharedResources.Resources;
 using SharedCore.Logging;
 using SharedCore.Model;
 using SharedCore.Model.EventManager;
+using EventManager = SharedCore.Model.EventManager;
 
 using DalviDex.AssistedLiving.Model;
+using ModelManager = DalviDex.AssistedLiving.DigitalKey.Model.ModelManager;
 
-using DalviDex.AssistedLiving.DigitalKey.Locks;
 using DalviDex.AssistedLiving.DigitalKey.Model;
 using DalviDex.AssistedLiving.DigitalKey.Model.Comparers;
 using DalviDex.AssistedLiving.DigitalKey.Authorization;

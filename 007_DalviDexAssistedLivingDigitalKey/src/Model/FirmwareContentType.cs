@@ -1,4 +1,3 @@
-using OfflineSync.Model;
 using SQLite;
 
 namespace DalviDex.AssistedLiving.DigitalKey.Model

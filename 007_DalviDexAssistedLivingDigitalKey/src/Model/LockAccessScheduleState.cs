@@ -1,4 +1,3 @@
-using OfflineSync.Model;
 
 namespace DalviDex.AssistedLiving.DigitalKey.Model
 {

@@ -1,7 +1,4 @@
 using SharedCore.Model;
-using SharedCore.Binary;
-using SharedCore.Model.Enums;
-using SharedCore.Converters.Text;
 
 namespace DalviDex.AssistedLiving.DigitalKey.Model
 {

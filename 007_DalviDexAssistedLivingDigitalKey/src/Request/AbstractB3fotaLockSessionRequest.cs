@@ -1,5 +1,4 @@
 using SharedCore.Logging;
-using SharedCore.Structs.Requests;
 using System;
 using System.Threading.Tasks;
 using DalviDex.AssistedLiving.Model;
@@ -11,7 +10,6 @@ using DalviDex.AssistedLiving.DigitalKey.Settings;
 using SharedCore;
 using TaskExtensions = SharedCore.Helpers.TaskExtensions;
 using SharedCore.Exceptions;
-using SharedCore.Exceptions.ErrorCodes;
 
 namespace DalviDex.AssistedLiving.DigitalKey.Request
 {

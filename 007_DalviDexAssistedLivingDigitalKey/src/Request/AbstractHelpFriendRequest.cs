@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using SharedCore.Sessions;
 using SharedCore.Sessions.Transports;
-using DalviDex.AssistedLiving.DigitalKey.Analytics;
 using DalviDex.AssistedLiving.DigitalKey.Response;
 using DalviDex.AssistedLiving.DigitalKey.Sessions;
 

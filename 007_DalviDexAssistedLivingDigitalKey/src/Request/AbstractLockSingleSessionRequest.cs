@@ -10,12 +10,10 @@ using SharedCore.Sessions.Transports;
 using DalviDex.AssistedLiving.DigitalKey.Exceptions;
 using DalviDex.AssistedLiving.DigitalKey.Helpers;
 using DalviDex.AssistedLiving.DigitalKey.Model;
-using DalviDex.AssistedLiving.DigitalKey.Model.Settings;
 using DalviDex.AssistedLiving.DigitalKey.Response;
 using DalviDex.AssistedLiving.DigitalKey.Sessions;
 using DalviDex.AssistedLiving.Request;
 using DalviDex.AssistedLiving.Response;
-using DalviDex.AssistedLiving.Services;
 
 namespace DalviDex.AssistedLiving.DigitalKey.Request
 {

@@ -3,7 +3,6 @@ using SharedCore.Device;
 using SharedCore.Exceptions;
 using SharedCore.Helpers;
 using SharedCore.Logging;
-using SharedCore.Request.DataHelper;
 using DalviDex.AssistedLiving.DigitalKey.Model;
 using DalviDex.AssistedLiving.DigitalKey.Model.Reports;
 using DalviDex.AssistedLiving.DigitalKey.Response;

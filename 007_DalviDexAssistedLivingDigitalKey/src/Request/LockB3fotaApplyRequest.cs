@@ -7,7 +7,6 @@ using DalviDex.AssistedLiving.DigitalKey.Model;
 using DalviDex.AssistedLiving.DigitalKey.Model.Reports;
 using DalviDex.AssistedLiving.DigitalKey.Response;
 using DalviDex.AssistedLiving.DigitalKey.Sessions;
-using DalviDex.AssistedLiving.Security;
 
 namespace DalviDex.AssistedLiving.DigitalKey.Request
 {

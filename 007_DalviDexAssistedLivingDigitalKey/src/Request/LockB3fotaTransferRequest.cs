@@ -7,7 +7,7 @@ using SharedCore.Logging;
 using SharedCore.Sessions.Transports;
 using SharedResources.Resources;
 using DalviDex.AssistedLiving.DigitalKey.Model;
-using DalviDex.AssistedLiving.DigitalKey.Notification;
+using Lock = DalviDex.AssistedLiving.DigitalKey.Model.Lock;
 using DalviDex.AssistedLiving.DigitalKey.Response;
 using DalviDex.AssistedLiving.DigitalKey.Sessions;
 using DalviDex.AssistedLiving.DigitalKey.Settings;

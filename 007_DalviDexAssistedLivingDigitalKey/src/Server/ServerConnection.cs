@@ -9,7 +9,6 @@ using SharedCore.Logging;
 using SharedCore.Server;
 using SharedCore.Settings;
 using SharedCore.Settings.Model;
-using SharedCore.Settings.Model.AccessSetting;
 using DalviDex.AssistedLiving.Authorization;
 using DalviDex.AssistedLiving.DigitalKey.Authorization;
 using DalviDex.AssistedLiving.DigitalKey.Model;

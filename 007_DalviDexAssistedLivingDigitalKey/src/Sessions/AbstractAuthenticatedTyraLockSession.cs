@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Essential.Helpers;
 using SharedCore.Analytics;
 using SharedCore.Device;
 using SharedCore.Helpers;

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using SharedCore.Analytics;
-using SharedCore.Bluetooth;
 using SharedCore.Device;
 using SharedCore.Logging;
 using SharedCore.Settings;

@@ -7,8 +7,6 @@ using DalviDex.AssistedLiving.DigitalKey.Exceptions;
 using DalviDex.AssistedLiving.DigitalKey.Model;
 using DalviDex.AssistedLiving.DigitalKey.Sessions.Communicators;
 using DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols;
-using DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols.Commands.Halock;
-using DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols.Responses.Halock;
 
 namespace DalviDex.AssistedLiving.DigitalKey.Sessions
 {

@@ -8,7 +8,7 @@ using SharedCore.Settings;
 using DalviDex.AssistedLiving.DigitalKey.Exceptions;
 using DalviDex.AssistedLiving.DigitalKey.Model;
 using DalviDex.AssistedLiving.Model;
-using DalviDex.AssistedLiving.Server.DTO.AugustRestApi;
+using ModelManager = DalviDex.AssistedLiving.DigitalKey.Model.ModelManager;
 
 namespace DalviDex.AssistedLiving.DigitalKey.Sessions
 {

@@ -7,13 +7,13 @@ using DalviDex.AssistedLiving.DigitalKey.Server;
 using DalviDex.AssistedLiving.DigitalKey.Sessions.Communicators;
 using DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols;
 using DalviDex.AssistedLiving.Model;
+using ModelManager = DalviDex.AssistedLiving.DigitalKey.Model.ModelManager;
 using SharedCore.Analytics;
 using SharedCore.Logging;
 using SharedCore.Model;
 using SharedCore.Server;
 using SharedCore.Settings;
 using SharedCore.Sessions.Transports;
-using SharedCore.Sessions.Transports.Bluetooth;
 using SharedResources.Resources;
 using DalviDex.AssistedLiving.DigitalKey.Helpers;
 

@@ -5,7 +5,6 @@ using SharedCore.Settings;
 using System;
 using DalviDex.AssistedLiving.DigitalKey.Model;
 using System.Threading.Tasks;
-using DalviDex.AssistedLiving.DigitalKey.Sessions.Peers;
 using SharedResources.Resources;
 
 namespace DalviDex.AssistedLiving.DigitalKey.Sessions

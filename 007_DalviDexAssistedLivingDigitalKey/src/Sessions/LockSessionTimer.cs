@@ -2,10 +2,6 @@ using System.Net.Http;
 using System.Threading;
 using System.Net.Http.Headers;
 
-using SharedCore.Global;
-using SharedCore.Globalization;
-using SharedCore.Services;
-using SharedCore.Services.CriticalErrors;
 using SharedResources;
 
 using DalviDex.AssistedLiving.DigitalKey.Server;

@@ -2,15 +2,8 @@ using System;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 
-using SharedCore.Global;
-using SharedCore.Services;
-using SharedCore.Globalization;
 using SharedCore.Helpers;
-using SharedCore.Extensions.Services;
-using SharedCore.Services.CriticalErrors;
 using SharedResources;
-using SharedCore.Binary;
-using SharedCore.DbContext;
 
 using System.Net.Http;
 
