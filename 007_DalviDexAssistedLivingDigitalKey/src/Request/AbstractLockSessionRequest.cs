@@ -5,6 +5,7 @@ using DalviDex.AssistedLiving.DigitalKey.Model;
 using DalviDex.AssistedLiving.DigitalKey.Model.Reports;
 using DalviDex.AssistedLiving.DigitalKey.Response;
 using DalviDex.AssistedLiving.DigitalKey.Sessions;
+using DalviDex.AssistedLiving.DigitalKey.Settings;
 using DalviDex.AssistedLiving.Exceptions;
 using DalviDex.AssistedLiving.Model;
 using DalviDex.AssistedLiving.Request;

@@ -90,7 +90,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
                 // Tyra needs no target Version, but it takes the assisted-living authorization
                 // that Harald does not.
                 case LockProtocolType.Tyra:
-                    AbstractSession tyraBootmodeSession = new TyraBootModeSession(transport, ClientIds, lockObject.ObjectId, BootModeLockTransport, AssistedLivingManager.Authorization, Core.Settings, Core.Analytics, Core.DigitalKeyManager.Model, Core.NativeImplementations);
+                    AbstractSession tyraBootmodeSession = new TyraBootModeSession(transport, ClientIds, lockObject.ObjectId, BootModeLockTransport, Core.AssistedLivingManager.Authorization, Core.Settings, Core.Analytics, Core.DigitalKeyManager.Model, Core.NativeImplementations);
                     return Task.FromResult(tyraBootmodeSession);
 
                 default:

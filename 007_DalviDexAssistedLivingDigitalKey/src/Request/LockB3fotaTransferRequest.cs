@@ -67,7 +67,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
                     // third time.
                     if (session.B3fotaSyncIdChangedFirstTransferSkipped)
                     {
-                        Core.SetStatus(this, new SharedCore.CoreStatusUpdateEventArgs(Resources.SharedResource.TextInitializationCompletedPreparingFirmwareTransfer));
+                        Core.SetStatus(this, new SharedCore.CoreStatusUpdateEventArgs(SharedResource.TextInitializationCompletedPreparingFirmwareTransfer));
 
                         await Task.Delay(SecondInitialTransferDelay);
 

@@ -54,7 +54,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
 			// stays empty.
 			var proxy = new CreateLockReportRequest(new Model.Reports.CommunicationFailedLockReport()
 			{
-				ErrorCode = dkException?.ErrorCode ?? SharedCore.Exceptions.SharedCoreErrorCode.General,
+				ErrorCode = dkException?.ErrorCode ?? (int)SharedCore.Exceptions.SharedCoreErrorCode.General,
 				MinorErrorCode = dkException?.MinorErrorCode ?? 0,
 				LockId = this.LockId,
 				LocationId = this.TypeOfObjectHolder == RenritoObjectHolderType.Location ? this.ObjectHolderId : string.Empty

@@ -248,7 +248,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
 
                     // A clone is stored so the cached lock object does not share the version
                     // instance held in lockInformation.
-                    lockObject.SoftwareVersion = (SoftwareVersion)version.Clone();
+                    lockObject.SoftwareVersion = (SharedCore.Model.SoftwareVersion)version.Clone();
                     await modelManager.StoreLock(lockObject);
                 }
             }
