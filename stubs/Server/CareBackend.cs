@@ -67,6 +67,7 @@ namespace Stubs.Server
             AssistedLivingRoutes.Map(app, data);
             LicenseServerRoutes.Map(app, data);
             LogServerRoutes.Map(app, data);
+            LockRoutes.Map(app, data);
         }
 
         public void Dispose()
