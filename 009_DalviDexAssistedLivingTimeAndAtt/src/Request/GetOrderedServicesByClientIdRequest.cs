@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using SharedCore.Request;
 using DalviDex.AssistedLiving.TimeAndAttendance.Model;
-using SharedConstantsTimeAndAttendance = DalviDex.AssistedLiving.TimeAndAttendance.Model.Constants;
 
 
 namespace DalviDex.AssistedLiving.TimeAndAttendance.Request

@@ -15,7 +15,6 @@ using DalviDex.AssistedLiving.TimeAndAttendance.Model.Reports;
 using DalviDex.AssistedLiving.TimeAndAttendance.Response;
 using SharedCore.Logging;
 using SharedCore.Request;
-using SharedCore.Scheduling.Model;
 using SharedCore.Helpers;
 using SharedCore.Time;
 

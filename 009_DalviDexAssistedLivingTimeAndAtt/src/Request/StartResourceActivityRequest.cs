@@ -10,7 +10,6 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Request
     using DalviDex.AssistedLiving.Authorization;
     using DalviDex.AssistedLiving.TimeAndAttendance.Exceptions;
     using DalviDex.AssistedLiving.TimeAndAttendance.Model;
-    using DalviDex.AssistedLiving.TimeAndAttendance.Model.Storage.Persistent;
     using DalviDex.AssistedLiving.TimeAndAttendance.Response;
 
     /// <summary>

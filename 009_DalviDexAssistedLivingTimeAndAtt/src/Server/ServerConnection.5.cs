@@ -12,7 +12,6 @@ using DalviDex.AssistedLiving.TimeAndAttendance.Model;
 using DalviDex.AssistedLiving.TimeAndAttendance.Server.Model;
 using DalviDex.AssistedLiving.TimeAndAttendance.Server.Request;
 using DalviDex.AssistedLiving.TimeAndAttendance.Server.Response;
-using DalviDex.AssistedLiving.DigitalKey.Model;
 using Newtonsoft.Json;
 
 namespace DalviDex.AssistedLiving.TimeAndAttendance.Server

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using SharedCore.Server.Request;
 
 namespace DalviDex.AssistedLiving.TimeAndAttendance.Server.Request
 {
