@@ -98,7 +98,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance
             NextReportTime = TimeManager.GetTimeLocal().AddMinutes(1);
             try
             {
-                if (await ConnectionStatus.GetConnectionStatus<ServerConnection>(false) == ServerConnectionState.ConnectionReady
+                if (await ConnectionStatus.GetConnectionStatus<ServerConnection>(true) == ServerConnectionState.ConnectionReady
                     && await cacheManager.ReportWorkshiftsAndActivities())
                 {
                     NextReportTime = DateTime.MinValue;
