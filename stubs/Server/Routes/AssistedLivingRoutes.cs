@@ -40,20 +40,7 @@ namespace Stubs.Server.Routes
                 ["ServerTimeUtc"] = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffffff"),
             }));
 
-            RouteGroupBuilder v1 = app.MapGroup(BasePath);
-            v1.AddEndpointFilter(async (context, next) =>
-            {
-                HttpContext http = context.HttpContext;
-                if (http.Request.Headers[HEADER_API_KEY].ToString() != data.Customer.ApiKey)
-                {
-                    return Results.StatusCode(StatusCodes.Status403Forbidden);
-                }
-                if (!await VerifySignature(http, data))
-                {
-                    return Results.Unauthorized();
-                }
-                return await next(context);
-            });
+            RouteGroupBuilder v1 = VersionedGroup(app, data);
 
             // Registration
             v1.MapPost("/MobilePhones/Register", Handler(http => Register(http, data)));
@@ -105,10 +92,34 @@ namespace Stubs.Server.Routes
         }
 
         /// <summary>
+        /// The routes under {WebServiceURL}/AssistedLiving/V1, which need the customer's Api-Key
+        /// and, when signed, a valid HMAC signature. Other modules map their paths on a group made
+        /// here.
+        /// </summary>
+        internal static RouteGroupBuilder VersionedGroup(IEndpointRouteBuilder app, CareData data)
+        {
+            RouteGroupBuilder group = app.MapGroup(BasePath);
+            group.AddEndpointFilter(async (context, next) =>
+            {
+                HttpContext http = context.HttpContext;
+                if (http.Request.Headers[HEADER_API_KEY].ToString() != data.Customer.ApiKey)
+                {
+                    return Results.StatusCode(StatusCodes.Status403Forbidden);
+                }
+                if (!await VerifySignature(http, data))
+                {
+                    return Results.Unauthorized();
+                }
+                return await next(context);
+            });
+            return group;
+        }
+
+        /// <summary>
         /// Typed as a route handler, so the IResult is written to the response (a bare
         /// HttpContext lambda would bind as a RequestDelegate and drop it).
         /// </summary>
-        private static Delegate Handler(Func<HttpContext, Task<IResult>> handler)
+        internal static Delegate Handler(Func<HttpContext, Task<IResult>> handler)
         {
             return handler;
         }
@@ -123,7 +134,7 @@ namespace Stubs.Server.Routes
         /// Runs the handler for the phone the App-Token belongs to, under the data lock. A path
         /// device id must be that phone's. The JSON body is read first and kept in Items["body"].
         /// </summary>
-        private static async Task<IResult> WithDevice(HttpContext http, CareData data, string pathDeviceId, Func<Device, IResult> handler)
+        internal static async Task<IResult> WithDevice(HttpContext http, CareData data, string pathDeviceId, Func<Device, IResult> handler)
         {
             http.Items["body"] = await Http.ReadJson(http.Request);
             lock (data.Lock)
@@ -138,7 +149,7 @@ namespace Stubs.Server.Routes
         }
 
         /// <summary>Like WithDevice, for a logged-in user's Session-Token.</summary>
-        private static Task<IResult> WithSession(HttpContext http, CareData data, Func<Session, IResult> handler)
+        internal static Task<IResult> WithSession(HttpContext http, CareData data, Func<Session, IResult> handler)
         {
             return WithDevice(http, data, null, device =>
             {
@@ -151,7 +162,7 @@ namespace Stubs.Server.Routes
             });
         }
 
-        private static JsonNode Body(HttpContext http)
+        internal static JsonNode Body(HttpContext http)
         {
             return http.Items["body"] as JsonNode;
         }
@@ -392,9 +403,11 @@ namespace Stubs.Server.Routes
         }
 
         /// <summary>
-        /// A request carrying "Authorization: HMAC-SHA256 deviceId:time:nonce:signature" must be
-        /// signed with the key of its phone's latest login over method, path and query, time, nonce
-        /// and the Base64 SHA-256 of the body. Unsigned requests pass.
+        /// A request carrying "Authorization: HMAC-SHA256 deviceId:time:signature" (the form of
+        /// SharedCore's HmacSha256Authenticator) must be signed with the key of its phone's latest
+        /// login over the method, the path and query, the time and the body, one per line. The time
+        /// holds colons itself, so the device id ends at the first colon and the signature starts
+        /// after the last. Unsigned requests pass.
         /// </summary>
         private static async Task<bool> VerifySignature(HttpContext http, CareData data)
         {
@@ -404,17 +417,22 @@ namespace Stubs.Server.Routes
                 return true;
             }
 
-            string[] parts = authorization.Substring(HMAC_SCHEME.Length + 1).Split(':');
-            if (parts.Length != 4)
+            string credentials = authorization.Substring(HMAC_SCHEME.Length + 1);
+            int first = credentials.IndexOf(':');
+            int last = credentials.LastIndexOf(':');
+            if (first < 0 || last <= first)
             {
                 return false;
             }
+            string deviceId = credentials.Substring(0, first);
+            string time = credentials.Substring(first + 1, last - first - 1);
+            string signature = credentials.Substring(last + 1);
 
             string key;
             lock (data.Lock)
             {
                 Device device = data.FindDeviceByAppToken(http.Request.Headers[HEADER_APP_TOKEN].ToString());
-                if (device == null || device.DeviceId.ToString() != parts[0] || string.IsNullOrEmpty(device.DataEncryptionKey))
+                if (device == null || device.DeviceId.ToString() != deviceId || string.IsNullOrEmpty(device.DataEncryptionKey))
                 {
                     return false;
                 }
@@ -422,19 +440,14 @@ namespace Stubs.Server.Routes
             }
 
             http.Request.EnableBuffering();
-            byte[] body;
-            using (var buffer = new System.IO.MemoryStream())
-            {
-                await http.Request.Body.CopyToAsync(buffer);
-                body = buffer.ToArray();
-            }
+            string body = await new System.IO.StreamReader(http.Request.Body).ReadToEndAsync();
             http.Request.Body.Position = 0;
 
             string pathAndQuery = http.Features.Get<IHttpRequestFeature>().RawTarget;
-            string textToSign = string.Join("\n", http.Request.Method, pathAndQuery, parts[1], parts[2], Convert.ToBase64String(SHA256.HashData(body)));
+            string signedText = string.Join("\n", http.Request.Method, pathAndQuery, time, body);
             using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(key)))
             {
-                return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(textToSign))) == parts[3];
+                return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(signedText))) == signature;
             }
         }
     }
