@@ -21,8 +21,8 @@ using Stubs.Server.Data;
 namespace Stubs.Server.Routes
 {
     /// <summary>
-    /// Every call of the versioned API needs the customer's Api-Key, the App-Token of a registered
-    /// phone and the Session-Token of a user logged in on it. A workshift, client activity or
+    /// Every call of the versioned API needs the customer's Api-Key (and a valid signature when
+    /// signed), the App-Token of a registered phone and the Session-Token of a user logged in on it. A workshift, client activity or
     /// resource activity is started once (a second start is a 409 Conflict), ended once (409 when
     /// already ended), edited only when ended (409 otherwise); an unknown workshift or activity is
     /// a 404, and missing or inconsistent times are a 400 with validation failures. Tag reports are
@@ -31,10 +31,6 @@ namespace Stubs.Server.Routes
     /// </summary>
     public static class TimeAndAttendanceRoutes
     {
-        private const string HEADER_API_KEY = "Api-Key";
-        private const string HEADER_APP_TOKEN = "App-Token";
-        private const string HEADER_SESSION_TOKEN = "Session-Token";
-
         private static readonly ConditionalWeakTable<CareData, JsonObject> workshifts = new ConditionalWeakTable<CareData, JsonObject>();
 
         /// <summary>
@@ -59,88 +55,53 @@ namespace Stubs.Server.Routes
 
         public static void Map(IEndpointRouteBuilder app, CareData data)
         {
-            RouteGroupBuilder v1 = app.MapGroup(AssistedLivingRoutes.BasePath);
+            RouteGroupBuilder v1 = AssistedLivingRoutes.VersionedGroup(app, data);
 
             // Lookups and planned workshifts
-            v1.MapGet("/NFCTags", Handler(http => Answer(http, data, session => Http.Json(new JsonObject { ["NFCTags"] = ForOrganizations(data, "NFCTags", http) }))));
-            v1.MapGet("/Services", Handler(http => Answer(http, data, session => Section(data, "Services"))));
-            v1.MapGet("/ServiceCategories", Handler(http => Answer(http, data, session => Section(data, "ServiceCategories"))));
-            v1.MapGet("/Tasks", Handler(http => Answer(http, data, session => Section(data, "Tasks"))));
-            v1.MapGet("/TaskCategories", Handler(http => Answer(http, data, session => Section(data, "TaskCategories"))));
-            v1.MapGet("/SpecifiedTimeCategories", Handler(http => Answer(http, data, session => Section(data, "SpecifiedTimeCategories"))));
-            v1.MapGet("/NoteTypes", Handler(http => Answer(http, data, session => Section(data, "NoteTypes"))));
-            v1.MapGet("/PlannedWorkshifts", Handler(http => Answer(http, data, session => PlannedWorkshifts(data, http))));
-            v1.MapGet("/PlannedWorkShifts/{id}", (HttpContext http, string id) => Answer(http, data, session =>
+            v1.MapGet("/NFCTags", AssistedLivingRoutes.Handler(http => AssistedLivingRoutes.WithSession(http, data, session => Http.Json(new JsonObject { ["NFCTags"] = ForOrganizations(data, "NFCTags", http) }))));
+            v1.MapGet("/Services", AssistedLivingRoutes.Handler(http => AssistedLivingRoutes.WithSession(http, data, session => Section(data, "Services"))));
+            v1.MapGet("/ServiceCategories", AssistedLivingRoutes.Handler(http => AssistedLivingRoutes.WithSession(http, data, session => Section(data, "ServiceCategories"))));
+            v1.MapGet("/Tasks", AssistedLivingRoutes.Handler(http => AssistedLivingRoutes.WithSession(http, data, session => Section(data, "Tasks"))));
+            v1.MapGet("/TaskCategories", AssistedLivingRoutes.Handler(http => AssistedLivingRoutes.WithSession(http, data, session => Section(data, "TaskCategories"))));
+            v1.MapGet("/SpecifiedTimeCategories", AssistedLivingRoutes.Handler(http => AssistedLivingRoutes.WithSession(http, data, session => Section(data, "SpecifiedTimeCategories"))));
+            v1.MapGet("/NoteTypes", AssistedLivingRoutes.Handler(http => AssistedLivingRoutes.WithSession(http, data, session => Section(data, "NoteTypes"))));
+            v1.MapGet("/PlannedWorkshifts", AssistedLivingRoutes.Handler(http => AssistedLivingRoutes.WithSession(http, data, session => PlannedWorkshifts(data, http))));
+            v1.MapGet("/PlannedWorkShifts/{id}", (HttpContext http, string id) => AssistedLivingRoutes.WithSession(http, data, session =>
                 Find(data, "PlannedWorkshifts", id) is JsonNode found ? Http.Json(new JsonObject { ["PlannedWorkShift"] = found.DeepClone() }) : Results.NotFound()));
-            v1.MapGet("/Clients/{clientId}/PlannedActivities", (HttpContext http, string clientId) => Answer(http, data, session => PlannedActivitiesOfClient(data, http, clientId)));
-            v1.MapGet("/Clients/{clientId}/Associations/Services", (HttpContext http, string clientId) => Answer(http, data, session => OrderedServices(data, clientId)));
+            v1.MapGet("/Clients/{clientId}/PlannedActivities", (HttpContext http, string clientId) => AssistedLivingRoutes.WithSession(http, data, session => PlannedActivitiesOfClient(data, http, clientId)));
+            v1.MapGet("/Clients/{clientId}/Associations/Services", (HttpContext http, string clientId) => AssistedLivingRoutes.WithSession(http, data, session => OrderedServices(data, clientId)));
 
             // Workshifts
-            v1.MapPut("/WorkShifts/{id}/Start", (HttpContext http, string id) => Answer(http, data, session => StartWorkshift(data, Body(http), session, id)));
-            v1.MapPut("/WorkShifts/{id}/End", (HttpContext http, string id) => Answer(http, data, session => EndWorkshift(data, Body(http), id)));
-            v1.MapPut("/WorkShifts/{id}/Sign", (HttpContext http, string id) => Answer(http, data, session => SignWorkshift(data, Body(http), id)));
-            v1.MapDelete("/WorkShifts/{id}", (HttpContext http, string id) => Answer(http, data, session =>
+            v1.MapPut("/WorkShifts/{id}/Start", (HttpContext http, string id) => AssistedLivingRoutes.WithSession(http, data, session => StartWorkshift(data, Body(http), session, id)));
+            v1.MapPut("/WorkShifts/{id}/End", (HttpContext http, string id) => AssistedLivingRoutes.WithSession(http, data, session => EndWorkshift(data, Body(http), id)));
+            v1.MapPut("/WorkShifts/{id}/Sign", (HttpContext http, string id) => AssistedLivingRoutes.WithSession(http, data, session => SignWorkshift(data, Body(http), id)));
+            v1.MapDelete("/WorkShifts/{id}", (HttpContext http, string id) => AssistedLivingRoutes.WithSession(http, data, session =>
                 Workshifts(data).Remove(Normalize(id)) ? Results.Ok() : Results.NotFound()));
 
             // Client and resource activities
             foreach (string kind in new[] { "ClientActivities", "ResourceActivities" })
             {
                 v1.MapPut($"/WorkShifts/{{workshiftId}}/{kind}/{{id}}/Start", (HttpContext http, string workshiftId, string id) =>
-                    Answer(http, data, session => StartActivity(data, Body(http), kind, workshiftId, id)));
+                    AssistedLivingRoutes.WithSession(http, data, session => StartActivity(data, Body(http), kind, workshiftId, id)));
                 v1.MapPut($"/WorkShifts/{{workshiftId}}/{kind}/{{id}}/End", (HttpContext http, string workshiftId, string id) =>
-                    Answer(http, data, session => ChangeActivity(data, Body(http), kind, workshiftId, id, mustBeEnded: false)));
+                    AssistedLivingRoutes.WithSession(http, data, session => ChangeActivity(data, Body(http), kind, workshiftId, id, mustBeEnded: false)));
                 v1.MapPut($"/WorkShifts/{{workshiftId}}/{kind}/{{id}}/Edit", (HttpContext http, string workshiftId, string id) =>
-                    Answer(http, data, session => ChangeActivity(data, Body(http), kind, workshiftId, id, mustBeEnded: true)));
+                    AssistedLivingRoutes.WithSession(http, data, session => ChangeActivity(data, Body(http), kind, workshiftId, id, mustBeEnded: true)));
                 v1.MapDelete($"/WorkShifts/{{workshiftId}}/{kind}/{{id}}", (HttpContext http, string workshiftId, string id) =>
-                    Answer(http, data, session => Activities(data, workshiftId, kind) is JsonObject activities && activities.Remove(Normalize(id)) ? Results.Ok() : Results.NotFound()));
+                    AssistedLivingRoutes.WithSession(http, data, session => Activities(data, workshiftId, kind) is JsonObject activities && activities.Remove(Normalize(id)) ? Results.Ok() : Results.NotFound()));
             }
 
             // Tag reports
-            v1.MapPost("/NFCTags/{id}/{report}", (HttpContext http, string id, string report) => Answer(http, data, session => StoreTagReport(data, Body(http), session, "NFCTags", "NFCTag", id, report)));
-            v1.MapPut("/BluetoothTags/{id}/{report}", (HttpContext http, string id, string report) => Answer(http, data, session => StoreTagReport(data, Body(http), session, "BluetoothTags", "BluetoothTag", id, report)));
+            v1.MapPost("/NFCTags/{id}/{report}", (HttpContext http, string id, string report) => AssistedLivingRoutes.WithSession(http, data, session => StoreTagReport(data, Body(http), session, "NFCTags", "NFCTag", id, report)));
+            v1.MapPut("/BluetoothTags/{id}/{report}", (HttpContext http, string id, string report) => AssistedLivingRoutes.WithSession(http, data, session => StoreTagReport(data, Body(http), session, "BluetoothTags", "BluetoothTag", id, report)));
 
             // Report files, outside the versioned API
-            app.MapPost("/api/report", Handler(http => UploadReport(http, data)));
-        }
-
-        /// <summary>
-        /// Typed as a route handler, so the IResult is written to the response.
-        /// </summary>
-        private static Delegate Handler(Func<HttpContext, Task<IResult>> handler)
-        {
-            return handler;
-        }
-
-        /// <summary>
-        /// Runs the handler under the data lock for the session of the Session-Token, when the
-        /// Api-Key and the App-Token of the phone that session was opened on are given.
-        /// </summary>
-        private static async Task<IResult> Answer(HttpContext http, CareData data, Func<Session, IResult> handler)
-        {
-            http.Items["body"] = await Http.ReadJson(http.Request);
-            lock (data.Lock)
-            {
-                if (http.Request.Headers[HEADER_API_KEY].ToString() != data.Customer.ApiKey)
-                {
-                    return Results.StatusCode(StatusCodes.Status403Forbidden);
-                }
-                Device device = data.FindDeviceByAppToken(http.Request.Headers[HEADER_APP_TOKEN].ToString());
-                if (device == null)
-                {
-                    return Results.StatusCode(StatusCodes.Status403Forbidden);
-                }
-                Session session = data.FindSession(http.Request.Headers[HEADER_SESSION_TOKEN].ToString());
-                if (session == null || session.DeviceId != device.DeviceId)
-                {
-                    return Results.Unauthorized();
-                }
-                return handler(session);
-            }
+            app.MapPost("/api/report", AssistedLivingRoutes.Handler(http => UploadReport(http, data)));
         }
 
         private static JsonObject Body(HttpContext http)
         {
-            return http.Items["body"] as JsonObject;
+            return AssistedLivingRoutes.Body(http) as JsonObject;
         }
 
         /// <summary>Ids go through Guid parsing in the app, so "N" and "D" forms name the same item.</summary>
