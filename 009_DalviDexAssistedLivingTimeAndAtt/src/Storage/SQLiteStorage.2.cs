@@ -125,7 +125,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         }
 
         /// <summary>
-        /// Stores one performed workshift with the store's default save option.
+        /// Stores one performed workshift; a stored one with the same id is updated.
         /// </summary>
         internal async Task<bool> StoreWorkshift(PerformedWorkshift workshift)
         {
@@ -194,7 +194,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         }
 
         /// <summary>
-        /// Stores one provided service with the store's default save option.
+        /// Stores one provided service; a stored one with the same id is updated.
         /// </summary>
         internal async Task<bool> StoreProvidedService(ProvidedService providedService)
         {
