@@ -11,12 +11,13 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
 using Stubs.Server.Data;
+using static Stubs.Server.Routes.AssistedLivingRoutes;
 
 namespace Stubs.Server.Routes
 {
     /// <summary>
-    /// Every call needs the customer's Api-Key, the App-Token of a registered phone and the
-    /// Session-Token of a user logged in on it. Lists are filtered by the organizationId values of
+    /// Every call needs the Session-Token of a user logged in on the phone of the App-Token
+    /// (AssistedLivingRoutes.WithSession, on its versioned group). Lists are filtered by the organizationId values of
     /// the query through each seed item's OrganizationId; locks with "Disconnected": true are only
     /// handed out when the app asks for disconnected locks. A report is stored as a ReceivedReport
     /// whose Type is the last path segment (e.g. "ReportUnlocked") and whose Body is the JSON the
@@ -24,77 +25,38 @@ namespace Stubs.Server.Routes
     /// </summary>
     public static class LockRoutes
     {
-        private const string HEADER_API_KEY = "Api-Key";
-        private const string HEADER_APP_TOKEN = "App-Token";
-        private const string HEADER_SESSION_TOKEN = "Session-Token";
-
         public static void Map(IEndpointRouteBuilder app, CareData data)
         {
-            RouteGroupBuilder v1 = app.MapGroup(AssistedLivingRoutes.BasePath);
+            RouteGroupBuilder v1 = AssistedLivingRoutes.VersionedGroup(app, data);
 
             // Cached lock data
-            v1.MapGet("/Locations", Handler(http => Answer(http, data, device => List(data, "Locations", http))));
-            v1.MapGet("/KeySafes", Handler(http => Answer(http, data, device => List(data, "KeySafes", http))));
-            v1.MapGet("/MedicineCabinets", Handler(http => Answer(http, data, device => List(data, "MedicineCabinets", http))));
-            v1.MapGet("/BluetoothTags", Handler(http => Answer(http, data, device => List(data, "BluetoothTags", http))));
-            v1.MapGet("/Blacklists", Handler(http => Answer(http, data, device => List(data, "Blacklists", http))));
-            v1.MapGet("/Locks", Handler(http => Answer(http, data, device => Locks(data, http))));
-            v1.MapGet("/Locks/{lockId}", (HttpContext http, string lockId) => Answer(http, data, device =>
+            v1.MapGet("/Locations", Handler(http => WithSession(http, data, session => List(data, "Locations", http))));
+            v1.MapGet("/KeySafes", Handler(http => WithSession(http, data, session => List(data, "KeySafes", http))));
+            v1.MapGet("/MedicineCabinets", Handler(http => WithSession(http, data, session => List(data, "MedicineCabinets", http))));
+            v1.MapGet("/BluetoothTags", Handler(http => WithSession(http, data, session => List(data, "BluetoothTags", http))));
+            v1.MapGet("/Blacklists", Handler(http => WithSession(http, data, session => List(data, "Blacklists", http))));
+            v1.MapGet("/Locks", Handler(http => WithSession(http, data, session => Locks(data, http))));
+            v1.MapGet("/Locks/{lockId}", (HttpContext http, string lockId) => WithSession(http, data, session =>
                 Find(data, "Locks", lockId) is JsonObject found ? Http.Json(found) : Results.NotFound()));
-            v1.MapGet("/Locks/BatteryStatus", Handler(http => Answer(http, data, device => LocksWithBatteryStatus(data, http))));
-            v1.MapGet("/Locks/{lockId}/BatteryStatus", (HttpContext http, string lockId) => Answer(http, data, device => BatteryStatus(data, lockId)));
-            v1.MapGet("/Locks/Parameters", Handler(http => Answer(http, data, device => Http.Json(data.Seed["LockParameters"]?.DeepClone() ?? new JsonObject()))));
-            v1.MapGet("/Locks/AccessSchedules", Handler(http => Answer(http, data, device =>
+            v1.MapGet("/Locks/BatteryStatus", Handler(http => WithSession(http, data, session => LocksWithBatteryStatus(data, http))));
+            v1.MapGet("/Locks/{lockId}/BatteryStatus", (HttpContext http, string lockId) => WithSession(http, data, session => BatteryStatus(data, lockId)));
+            v1.MapGet("/Locks/Parameters", Handler(http => WithSession(http, data, session => Http.Json(data.Seed["LockParameters"]?.DeepClone() ?? new JsonObject()))));
+            v1.MapGet("/Locks/AccessSchedules", Handler(http => WithSession(http, data, session =>
                 Http.Json(new JsonObject { ["Schedules"] = Items(data, "LockAccessSchedules", http) }))));
-            v1.MapGet("/LockKeys", Handler(http => Answer(http, data, device => LockKeys(data, http, DateTime.MinValue))));
-            v1.MapGet("/LockKeys/New", Handler(http => Answer(http, data, device =>
+            v1.MapGet("/LockKeys", Handler(http => WithSession(http, data, session => LockKeys(data, http, DateTime.MinValue))));
+            v1.MapGet("/LockKeys/New", Handler(http => WithSession(http, data, session =>
                 LockKeys(data, http, DateTime.Parse(http.Request.Query["upToDate"].ToString(), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal)))));
-            v1.MapGet("/Locks/KeyFiles", Handler(http => Answer(http, data, device => KeyFiles(data, http))));
-            v1.MapGet("/Locks/{lockId}/KeyFile", (HttpContext http, string lockId) => Answer(http, data, device =>
+            v1.MapGet("/Locks/KeyFiles", Handler(http => WithSession(http, data, session => KeyFiles(data, http))));
+            v1.MapGet("/Locks/{lockId}/KeyFile", (HttpContext http, string lockId) => WithSession(http, data, session =>
                 Http.Json(new JsonObject { ["KeyFile"] = Find(data, "KeyFiles", lockId)?["KeyFile"]?.DeepClone() })));
 
             // Lock reports
             v1.MapMethods("/Locks/{lockId}/{report}", new[] { "POST", "PUT" }, (HttpContext http, string lockId, string report) =>
-                Answer(http, data, device => StoreReport(http, data, device, lockId, null, report)));
+                WithSession(http, data, session => StoreReport(http, data, session, lockId, null, report)));
             v1.MapMethods("/Locks/{lockId}/KeyFile/{report}", new[] { "PUT" }, (HttpContext http, string lockId, string report) =>
-                Answer(http, data, device => StoreReport(http, data, device, lockId, null, "KeyFile" + report)));
+                WithSession(http, data, session => StoreReport(http, data, session, lockId, null, "KeyFile" + report)));
             v1.MapMethods("/Locks/{lockId}/Blacklist/{blacklistId}/{report}", new[] { "PUT" }, (HttpContext http, string lockId, string blacklistId, string report) =>
-                Answer(http, data, device => StoreReport(http, data, device, lockId, blacklistId, "Blacklist" + report)));
-        }
-
-        /// <summary>
-        /// Typed as a route handler, so the IResult is written to the response.
-        /// </summary>
-        private static Delegate Handler(Func<HttpContext, Task<IResult>> handler)
-        {
-            return handler;
-        }
-
-        /// <summary>
-        /// Runs the handler under the data lock for the phone of the App-Token, when the Api-Key
-        /// and the Session-Token of a user logged in on that phone are given.
-        /// </summary>
-        private static async Task<IResult> Answer(HttpContext http, CareData data, Func<Device, IResult> handler)
-        {
-            http.Items["body"] = await Http.ReadJson(http.Request);
-            lock (data.Lock)
-            {
-                if (http.Request.Headers[HEADER_API_KEY].ToString() != data.Customer.ApiKey)
-                {
-                    return Results.StatusCode(StatusCodes.Status403Forbidden);
-                }
-                Device device = data.FindDeviceByAppToken(http.Request.Headers[HEADER_APP_TOKEN].ToString());
-                if (device == null)
-                {
-                    return Results.StatusCode(StatusCodes.Status403Forbidden);
-                }
-                Session session = data.FindSession(http.Request.Headers[HEADER_SESSION_TOKEN].ToString());
-                if (session == null || session.DeviceId != device.DeviceId)
-                {
-                    return Results.Unauthorized();
-                }
-                return handler(device);
-            }
+                WithSession(http, data, session => StoreReport(http, data, session, lockId, blacklistId, "Blacklist" + report)));
         }
 
         /// <summary>The seed items of a section that belong to the organizations of the query.</summary>
@@ -194,13 +156,13 @@ namespace Stubs.Server.Routes
             return Http.Json(new JsonObject { ["Locks"] = new JsonArray(pairs.ToArray()) });
         }
 
-        private static IResult StoreReport(HttpContext http, CareData data, Device device, string lockId, string blacklistId, string report)
+        private static IResult StoreReport(HttpContext http, CareData data, Session session, string lockId, string blacklistId, string report)
         {
             if (Find(data, "Locks", lockId) == null)
             {
                 return Results.NotFound();
             }
-            if (!(http.Items["body"] is JsonObject body))
+            if (!(Body(http) is JsonObject body))
             {
                 return Http.ValidationFailure("The report is empty");
             }
@@ -209,7 +171,7 @@ namespace Stubs.Server.Routes
             {
                 body["BlacklistId"] = blacklistId;
             }
-            data.Reports.Add(new ReceivedReport { Type = report.Trim(), DeviceId = device.DeviceId, ReceivedAtUtc = DateTime.UtcNow, Body = body });
+            data.Reports.Add(new ReceivedReport { Type = report.Trim(), DeviceId = session.DeviceId, ReceivedAtUtc = DateTime.UtcNow, Body = body });
             return Results.Ok();
         }
     }

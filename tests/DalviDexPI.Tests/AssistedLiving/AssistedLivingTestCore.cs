@@ -43,11 +43,11 @@ namespace DalviDexPI.Tests.AssistedLiving
     /// stand-in (started in-process on 127.0.0.1) through the QR-configuration path of the
     /// registration request.
     /// </summary>
-    internal sealed class AssistedLivingTestCore : global::SharedCore.Core, IAssistedLivingSupportedCore, IDisposable
+    internal class AssistedLivingTestCore : global::SharedCore.Core, IAssistedLivingSupportedCore, IDisposable
     {
         public const string CoreToken = "assisted-living-test-token";
 
-        private AssistedLivingTestCore() : base(new TestAnalytics(), "1.0.0")
+        protected AssistedLivingTestCore() : base(new TestAnalytics(), "1.0.0")
         {
         }
 
@@ -56,20 +56,23 @@ namespace DalviDexPI.Tests.AssistedLiving
         public CareBackend Backend { get; private set; }
 
         /// <param name="prepareBackend">Changes the stand-in's data before the phone registers.</param>
-        public static async Task<AssistedLivingTestCore> StartRegistered(Action<CareData> prepareBackend = null)
+        /// <param name="core">A core of a module's tests (a subclass), started here.</param>
+        public static async Task<AssistedLivingTestCore> StartRegistered(Action<CareData> prepareBackend = null, AssistedLivingTestCore core = null)
         {
-            AssistedLivingTestCore core = await Start();
+            core = await Start(core);
             prepareBackend?.Invoke(core.Backend.Data);
             await core.ProcessRequest<RegistrationRequest, ApplicationRegistrationResponse>(new RegistrationRequest(core.Backend.Url));
             return core;
         }
 
         /// <summary>An initialized core that has not registered yet.</summary>
-        public static async Task<AssistedLivingTestCore> Start()
+        public static async Task<AssistedLivingTestCore> Start(AssistedLivingTestCore core = null)
         {
             Forms.Init();
             CareBackend backend = CareBackend.Start("http://127.0.0.1:0", Path.Combine(AppContext.BaseDirectory, "AssistedLiving", "care-seed.json"));
-            AssistedLivingTestCore core = new AssistedLivingTestCore { InitCompleted = true, Backend = backend };
+            core ??= new AssistedLivingTestCore();
+            core.InitCompleted = true;
+            core.Backend = backend;
 
             DependencyService.RegisterSingleton<IConnectivity>(new OnlineConnectivity());
             DependencyService.RegisterSingleton<INativeTime>(new AutomaticTime());

@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+using DalviDex.AssistedLiving.DigitalKey;
+using DalviDex.AssistedLiving.DigitalKey.Lighthouse;
+using DalviDex.AssistedLiving.DigitalKey.Server;
+using DalviDex.AssistedLiving.Request;
+using DalviDex.AssistedLiving.Response;
+using DalviDexPI.Tests.AssistedLiving;
+using SharedCore.Device;
+using Stubs.Server.Data;
+using Xamarin.Forms;
+
+namespace DalviDexPI.Tests.DigitalKey
+{
+    /// <summary>
+    /// The AssistedLiving test core with the DigitalKey manager, made and initialized as 011's
+    /// InitRequest does, against the care stand-in whose seed gets the lock sections of
+    /// lock-seed.json; "anna" (organisation 1) is logged in and the cache, lock data included, is
+    /// synchronized.
+    /// </summary>
+    internal sealed class DigitalKeyTestCore : AssistedLivingTestCore, IDigitalKeySupportedCore
+    {
+        public DigitalKeyManager DigitalKeyManager { get; private set; }
+
+        public static async Task<DigitalKeyTestCore> StartLoggedIn(Action<CareData> prepareBackend = null)
+        {
+            Forms.Init();
+            DependencyService.RegisterSingleton<IDigitalKeyApi>(new DigitalKeyApi());
+            DependencyService.Register<ILightHouseDriveApi, LightHouseDriveApi>();
+            INativeImplementations phone = DispatchProxy.Create<INativeImplementations, BluetoothPhone>();
+            DependencyService.RegisterSingleton(phone);
+
+            DigitalKeyTestCore core = new DigitalKeyTestCore();
+            await StartRegistered(data =>
+            {
+                foreach (var section in JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "DigitalKey", "lock-seed.json"))).AsObject())
+                {
+                    data.Seed[section.Key] = section.Value.DeepClone();
+                }
+                prepareBackend?.Invoke(data);
+            }, core);
+
+            var assistedLiving = core.AssistedLivingManager;
+            core.DigitalKeyManager = new DigitalKeyManager(assistedLiving.Authorization, core.BaseStorage, core.Settings, core.ConnectionStatus,
+                assistedLiving.NotificationManager, core.Analytics, phone, assistedLiving.Permissions, assistedLiving.Cache);
+            await core.DigitalKeyManager.Initialize();
+
+            await core.Run<BasicAuthenticateRequest, AuthenticateResponse>(new BasicAuthenticateRequest { Username = "anna", Password = "1234" });
+            await assistedLiving.Cache.SynchronizeCache();
+            return core;
+        }
+
+        /// <summary>A phone with Bluetooth (Classic and LE) switched on.</summary>
+        public class BluetoothPhone : AssistedLivingTestCore.NativeImplementations
+        {
+            protected override object Invoke(MethodInfo targetMethod, object[] args)
+            {
+                bool bluetooth = targetMethod.Name is nameof(INativeImplementations.IsBluetoothEnabled)
+                    or nameof(INativeImplementations.IsBluetoothLESupported) or nameof(INativeImplementations.IsBluetoothClassicSupported);
+                return bluetooth ? true : base.Invoke(targetMethod, args);
+            }
+        }
+    }
+}
