@@ -121,7 +121,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         {
             Logger.Debug(DEBUG_TAG, $"Getting all services");
 
-            return this.storage.FindAndExtractObjects<SQLiteService, Service, ServiceCollection>(null);
+            return this.storage.FindAndExtractObjects<SQLiteService, Service, ServiceCollection>();
         }
 
         internal async Task<bool> StoreResourceTasks(List<ResourceTask> resourceTasks)
@@ -141,7 +141,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         {
             Logger.Debug(DEBUG_TAG, $"Getting all ResourceTasks");
 
-            return this.storage.FindAndExtractObjects<SQLiteResourceTask, ResourceTask, ResourceTaskCollection>(null);
+            return this.storage.FindAndExtractObjects<SQLiteResourceTask, ResourceTask, ResourceTaskCollection>();
         }
 
         internal async Task<bool> StoreResourceTaskCategories(List<ResourceTaskCategory> resourceTaskCategories)
@@ -196,7 +196,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         {
             Logger.Debug(DEBUG_TAG, $"Getting all SpecifiedTimeCategories");
 
-            return this.storage.FindAndExtractObjects<SQLiteSpecifiedTimeCategory, SpecifiedTimeCategory, SpecifiedTimeCategoryCollection>(null);
+            return this.storage.FindAndExtractObjects<SQLiteSpecifiedTimeCategory, SpecifiedTimeCategory, SpecifiedTimeCategoryCollection>();
         }
 
         internal Task<PerformedSpecifiedTime> GetPerformedSpecifiedTimeById(string id)
@@ -241,7 +241,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         {
             Logger.Debug(DEBUG_TAG, $"Getting all planned workshifts");
 
-            return this.storage.FindAndExtractObjects<SQLitePlannedWorkshift, PlannedWorkshift, PlannedWorkshiftCollection>(null);
+            return this.storage.FindAndExtractObjects<SQLitePlannedWorkshift, PlannedWorkshift, PlannedWorkshiftCollection>();
         }
 
         internal Task<PlannedClientActivity> GetPlannedClientActivityById(string plannedClientActivityId)
