@@ -23,7 +23,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Settings
         /// <summary>
         /// Registers the core setting types.
         /// </summary>
-        public new static async Task RegisterCoreSettingTypes(ISettingsManager settingsManager)
+        public static async Task RegisterCoreSettingTypes(ISettingsManager settingsManager)
         {
             foreach (TimeAndAttendanceSettingTypes coreSetting in GetAll<TimeAndAttendanceSettingTypes>())
             {
