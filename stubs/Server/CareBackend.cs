@@ -68,6 +68,8 @@ namespace Stubs.Server
             CommunicationRoutes.Map(app, data);
             LicenseServerRoutes.Map(app, data);
             LogServerRoutes.Map(app, data);
+            LockRoutes.Map(app, data);
+            TimeAndAttendanceRoutes.Map(app, data);
         }
 
         public void Dispose()

@@ -1,4 +1,3 @@
-using OfflineSync.Model;
 
 namespace DalviDex.AssistedLiving.DigitalKey.Model
 {
@@ -8,6 +7,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
     public enum LockAccessScheduleState
     {
         Granted = 0,
+        Allowed = Granted,
         DeniedAccordningToSchedule = 1,
         DeniedUnableToVerifyTime = 2
     }
