@@ -1,7 +1,4 @@
 using SharedCore.Model;
-using SharedCore.Binary;
-using SharedCore.Model.Enums;
-using SharedCore.Converters.Text;
 
 namespace DalviDex.AssistedLiving.DigitalKey.Model
 {
@@ -15,6 +12,11 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
         NFC,
         QRCode,
         BluetoothTag,
+        // Names the time-and-attendance visit receipts use for the types above.
+        NFCTag = NFC,
+        BarCode = Lock,
+        Bluetooth = BluetoothTag,
+        PhysicalKey = QRCode,
         Unknown = 255
     }
 }
