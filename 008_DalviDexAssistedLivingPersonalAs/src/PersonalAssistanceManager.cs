@@ -14,7 +14,6 @@ namespace DalviDex.AssistedLiving.PersonalAssistance
 	using DalviDex.AssistedLiving.DigitalKey;
 	using DalviDex.AssistedLiving.PersonalAssistance.Authorization;
 	using DalviDex.AssistedLiving.PersonalAssistance.Model;
-	using DalviDex.AssistedLiving.PersonalAssistance.Model.Cache;
 	using DalviDex.AssistedLiving.PersonalAssistance.ResourcePermissions;
 	using DalviDex.AssistedLiving.PersonalAssistance.Server;
 	using DalviDex.AssistedLiving.PersonalAssistance.Workspace;

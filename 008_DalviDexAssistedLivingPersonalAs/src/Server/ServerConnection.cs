@@ -147,9 +147,9 @@ namespace DalviDex.AssistedLiving.PersonalAssistance.Server
                 // The times are mapped from AssistanceTimesheetItems into a new collection,
                 // replacing whatever the mapper assigned.
                 timesheet.AssistanceTimes = new AssistanceTimeCollection();
-                foreach (var JSONAssistanceTime in parsedResponse.AssistanceTimesheetItems)
+                foreach (var jsonAssistanceTime in parsedResponse.AssistanceTimesheetItems)
                 {
-                    timesheet.AssistanceTimes.Add(Mapper.MapToModel<JSONAssistanceTime, AssistanceTime>(JSONAssistanceTime));
+                    timesheet.AssistanceTimes.Add(Mapper.MapToModel<JSONAssistanceTime, AssistanceTime>(jsonAssistanceTime));
                 }
 
                 return timesheet;

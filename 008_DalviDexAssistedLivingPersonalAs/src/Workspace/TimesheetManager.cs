@@ -89,9 +89,9 @@ namespace DalviDex.AssistedLiving.PersonalAssistance.Workspace
 			TimesheetCollection dones = new TimesheetCollection();
 
 
-			// forceCheck makes this query the connection again instead of relying on a cached
+			// doHeartbeat makes this query the connection again instead of relying on a cached
 			// state.
-			var connectionStatus = await this.connectionStatusManager.GetConnectionStatus<ServerConnection>(forceCheck: true);
+			var connectionStatus = await this.connectionStatusManager.GetConnectionStatus<ServerConnection>(doHeartbeat: true);
 			if (connectionStatus == SharedCore.Server.ServerConnectionState.ServerAndInternetOnline)
 			{
 				// query todo data and parse towards unsigned or rejected timesheets
@@ -183,7 +183,7 @@ namespace DalviDex.AssistedLiving.PersonalAssistance.Workspace
 			// state changes while offline.
 			Logger.Debug(DEBUG_TAG, string.Format("Attempting to Save Timesheet {0}", timesheetToSave.ObjectId));
 
-			var connectionStatus = await this.connectionStatusManager.GetConnectionStatus<ServerConnection>(forceCheck: true);
+			var connectionStatus = await this.connectionStatusManager.GetConnectionStatus<ServerConnection>(doHeartbeat: true);
 			if (connectionStatus != SharedCore.Server.ServerConnectionState.ServerAndInternetOnline)
 			{
 				throw new SharedCoreException(SharedCoreErrorCode.NOT_CONNECTED_TO_SERVER, SharedResource.TextDeviceMissingConnectionToRenritoCare);
@@ -241,7 +241,7 @@ namespace DalviDex.AssistedLiving.PersonalAssistance.Workspace
 		{
 			// Requires a live server connection and a previous load; both checks run before
 			// anything is deleted.
-			var connectionStatus = await this.connectionStatusManager.GetConnectionStatus<ServerConnection>(forceCheck: true);
+			var connectionStatus = await this.connectionStatusManager.GetConnectionStatus<ServerConnection>(doHeartbeat: true);
 			if (connectionStatus != SharedCore.Server.ServerConnectionState.ServerAndInternetOnline)
 			{
 				throw new SharedCoreException(SharedCoreErrorCode.NOT_CONNECTED_TO_SERVER);

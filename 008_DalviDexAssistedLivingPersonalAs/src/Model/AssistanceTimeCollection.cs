@@ -1,0 +1,8 @@
+using SharedCore.Model;
+
+namespace DalviDex.AssistedLiving.PersonalAssistance.Model
+{
+    public class AssistanceTimeCollection : BaseObjectCollection<AssistanceTime>
+    {
+    }
+}
