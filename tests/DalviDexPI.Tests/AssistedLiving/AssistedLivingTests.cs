@@ -19,6 +19,20 @@ namespace DalviDexPI.Tests.AssistedLiving
         }
 
         [Fact]
+        public async Task ALicenceKeyIsRefusedByTheLicenceServerAndLeavesThePhoneUnregistered()
+        {
+            using AssistedLivingTestCore core = await AssistedLivingTestCore.Start();
+
+            SharedCoreException refused = await Assert.ThrowsAsync<SharedCoreException>(() =>
+                core.ProcessRequest<AssistedLivingTestCore.RegistrationRequest, ApplicationRegistrationResponse>(
+                    new AssistedLivingTestCore.RegistrationRequest(null) { LicenseKey = "ABCD-1234" }));
+
+            Assert.Equal(SharedCoreErrorCode.LicenseRegistrationFailed, refused.GetEnumErrorCode());
+            Assert.False(core.IsCoreRegistered());
+            Assert.Equal("ABCD-1234", Assert.Single(core.Backend.Data.LicenseRequests)["LicenseKey"].ToString());
+        }
+
+        [Fact]
         public async Task BasicLoginChecksThePasswordAndAuthorizesWithoutExpiry()
         {
             using AssistedLivingTestCore core = await AssistedLivingTestCore.StartRegistered();
@@ -97,6 +111,21 @@ namespace DalviDexPI.Tests.AssistedLiving
             Assert.Equal(AssistedLivingErrorCode.PhoneNotInOrganisation, failed.GetEnumErrorCode());
             Assert.Equal(4, (await model.GetAllClients()).Count);
             Assert.Equal(2, (await model.GetAllOrganizations()).Count);
+        }
+
+        [Fact]
+        public async Task WithDataEncryptionTheCallsAfterLoginAreSignedWithTheLoginKey()
+        {
+            using AssistedLivingTestCore core = await AssistedLivingTestCore.StartRegistered(data => data.Customer.EnableDataEncryption = true);
+
+            await Login(core, "erik", "5678");
+            Assert.True(await core.AssistedLivingManager.Cache.SynchronizeCache());
+
+            lock (core.Backend.Data.Lock)
+            {
+                core.Backend.Data.Devices.Single().DataEncryptionKey = "a key the phone does not have";
+            }
+            await Assert.ThrowsAsync<AssistedLivingException>(() => core.AssistedLivingManager.Cache.SynchronizeCache());
         }
     }
 }
