@@ -69,6 +69,7 @@ namespace Stubs.Server
             LogServerRoutes.Map(app, data);
             LockRoutes.Map(app, data);
             TimeAndAttendanceRoutes.Map(app, data);
+            PersonalAssistanceRoutes.Map(app, data);
         }
 
         public void Dispose()
