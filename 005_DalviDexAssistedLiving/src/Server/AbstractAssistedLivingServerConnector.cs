@@ -41,6 +41,16 @@ namespace DalviDex.AssistedLiving.Server
         }
 
         /// <summary>
+        /// The backend address stored at registration.
+        /// </summary>
+        protected string ServerSettings => settingsManager.GetCoreSetting<string>(AssistedLivingSettingTypes.WebServiceURL);
+
+        /// <summary>
+        /// For requests that send a file as it is rather than JSON through the API.
+        /// </summary>
+        protected HttpClient HttpClient { get; } = new HttpClient();
+
+        /// <summary>
         /// The device id handed out at registration; an integer as a string.
         /// </summary>
         protected string DeviceId => settingsManager.GetCoreSetting<string>(SharedSettingTypes.DeviceId);

@@ -20,6 +20,16 @@ namespace DalviDex.AssistedLiving.Model.Reports
          */
         public DateTime Created { get; set; }
 
+        /**
+         * Path of the report's file, for reports uploaded as a file
+         */
+        public string Path { get; set; }
+
+        /**
+         * Name the uploaded file is given on the server
+         */
+        public string FileName { get; set; }
+
     }
 
     public class ReportCollection<T> : IdentifiableObjectCollection<T> where T : Report, new()
