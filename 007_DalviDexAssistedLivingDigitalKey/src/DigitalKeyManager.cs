@@ -61,9 +61,6 @@ namespace DalviDex.AssistedLiving.DigitalKey
 			Authorization = new DigitalKeyAuthorization(authorization, Permissions);
 			Model = new ModelManager(baseSQLiteStorage, Settings);
 			Server = new ServerConnection(Authorization, Settings);
-			// A login's session token (and the user in the user agent) reaches this server's API
-			// here; the login request hands it only to the AssistedLiving server.
-			Authorization.AuthorizationChanged += e => { Server.Setup(); return Task.CompletedTask; };
 			LightHouseDriveConnector = new LightHouseDriveConnector(Settings);
 			cacheManager = new DigitalKeySyncManager(assistedLivingSyncManager, Authorization, Model, Settings, Permissions, Server, ConnectionStatus, analytics, nativeImplementations);
 			// Subscribed here so that both sync refreshes and local sanitizing go through

@@ -48,9 +48,6 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance
             Authorization = new TimeAndAttendanceAuthorization(authorization, Permissions);
             Model = new ModelManager(baseSQLiteStorage, Settings);
             Server = new ServerConnection(Authorization, Settings);
-            // A login's session token (and the user in the user agent) reaches this server's API
-            // here; the login request hands it only to the AssistedLiving server.
-            Authorization.AuthorizationChanged += e => { Server.Setup(); return Task.CompletedTask; };
             cacheManager = new TimeAndAttendanceSyncManager(assistedLivingSyncManager, Authorization, Model, Settings, Permissions, Server, ConnectionStatus, analytics, notificationManager);
             CurrentWorkspace = new WorkspaceManager(Authorization, cacheManager, Model, notificationManager);
             cacheManager.CacheUpdated += CurrentWorkspace.OnCacheUpdated;

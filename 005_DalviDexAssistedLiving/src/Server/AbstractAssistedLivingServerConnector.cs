@@ -31,12 +31,12 @@ namespace DalviDex.AssistedLiving.Server
         }
 
         /// <summary>
-        /// A login or logout hands its session token to every module's connection, not only to the
-        /// one that logged in.
+        /// A login or logout hands its session token (and its user, in the user agent) to every
+        /// module's connection, not only to the one that logged in.
         /// </summary>
         private Task Authorization_AuthorizationChanged(SharedCore.Authorization.AuthorizationChangedEventArgs args)
         {
-            SetSessionToken(authorization.SessionToken);
+            Setup();
             return Task.CompletedTask;
         }
 
