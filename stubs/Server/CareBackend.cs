@@ -68,6 +68,7 @@ namespace Stubs.Server
             LicenseServerRoutes.Map(app, data);
             LogServerRoutes.Map(app, data);
             LockRoutes.Map(app, data);
+            FirmwareStoreRoutes.Map(app, data);
         }
 
         public void Dispose()

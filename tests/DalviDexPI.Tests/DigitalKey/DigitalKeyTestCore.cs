@@ -11,6 +11,8 @@ using DalviDex.AssistedLiving.Response;
 using DalviDexPI.Tests.AssistedLiving;
 using SharedCore.Device;
 using Stubs.Server.Data;
+using Stubs.Server.Routes;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 
 namespace DalviDexPI.Tests.DigitalKey
@@ -32,6 +34,7 @@ namespace DalviDexPI.Tests.DigitalKey
             DependencyService.Register<ILightHouseDriveApi, LightHouseDriveApi>();
             INativeImplementations phone = DispatchProxy.Create<INativeImplementations, BluetoothPhone>();
             DependencyService.RegisterSingleton(phone);
+            DependencyService.RegisterSingleton<IBluetoothPermission>(new GrantedBluetoothPermission());
 
             DigitalKeyTestCore core = new DigitalKeyTestCore();
             await StartRegistered(data =>
@@ -40,6 +43,8 @@ namespace DalviDexPI.Tests.DigitalKey
                 {
                     data.Seed[section.Key] = section.Value.DeepClone();
                 }
+                data.Settings["UrlToLighthouseDrive"] = core.Backend.Url + FirmwareStoreRoutes.BasePath;
+                data.Settings["LighthouseDriveLabels"] = new JsonArray("tyra");
                 prepareBackend?.Invoke(data);
             }, core);
 
@@ -51,6 +56,13 @@ namespace DalviDexPI.Tests.DigitalKey
             await core.Run<BasicAuthenticateRequest, AuthenticateResponse>(new BasicAuthenticateRequest { Username = "anna", Password = "1234" });
             await assistedLiving.Cache.SynchronizeCache();
             return core;
+        }
+
+        private class GrantedBluetoothPermission : IBluetoothPermission
+        {
+            public Task<PermissionStatus> CheckStatusAsync() => Task.FromResult(PermissionStatus.Granted);
+
+            public Task<PermissionStatus> RequestAsync() => Task.FromResult(PermissionStatus.Granted);
         }
 
         /// <summary>A phone with Bluetooth (Classic and LE) switched on.</summary>
