@@ -5,6 +5,7 @@ using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using DalviDex.AssistedLiving.DigitalKey;
 using DalviDex.AssistedLiving.DigitalKey.Lighthouse;
+using DalviDex.AssistedLiving.DigitalKey.Model.Reports;
 using DalviDex.AssistedLiving.DigitalKey.Server;
 using DalviDex.AssistedLiving.Request;
 using DalviDex.AssistedLiving.Response;
@@ -56,6 +57,23 @@ namespace DalviDexPI.Tests.DigitalKey
             await core.Run<BasicAuthenticateRequest, AuthenticateResponse>(new BasicAuthenticateRequest { Username = "anna", Password = "1234" });
             await assistedLiving.Cache.SynchronizeCache();
             return core;
+        }
+
+        /// <summary>
+        /// Completes when a report of the type has been stored: a lock session queues its reports
+        /// without waiting for them.
+        /// </summary>
+        public Task Queued<T>() where T : LockReport
+        {
+            TaskCompletionSource stored = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+            BaseStorage.Inserted += (sender, e) =>
+            {
+                if (e.Type == typeof(T))
+                {
+                    stored.TrySetResult();
+                }
+            };
+            return stored.Task.WaitAsync(TimeSpan.FromSeconds(10));
         }
 
         private class GrantedBluetoothPermission : IBluetoothPermission

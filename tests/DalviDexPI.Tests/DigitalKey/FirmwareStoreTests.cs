@@ -18,20 +18,21 @@ namespace DalviDexPI.Tests.DigitalKey
         public async Task TheFirmwaresOfTheDriveLabelsAreListedAndOneIsDownloaded()
         {
             using DigitalKeyTestCore core = await DigitalKeyTestCore.StartLoggedIn();
-            var firmwares = core.DigitalKeyManager.FirmwareManager;
+            var model = core.DigitalKeyManager.Model;
 
             await core.Run<DownloadFirmwaresMetaDataRequest, GetFirmwaresResponse>(new DownloadFirmwaresMetaDataRequest());
 
-            Assert.Equal(new[] { "APP_TYRA_ARM_v9.42.0", "APP_TYRA_ARM_v9.42.1", "APP_TYRA_PIC_v13.6.0" }, firmwares.FirmwaresToDownload.ToList().Select(f => f.Name));
-            Assert.Empty(firmwares.DownloadedFirmwares.ToList());
+            var listed = (await model.GetAllFirmwareFiles()).ToList();
+            Assert.Equal(new[] { ("APP_KE350_H2_v5.52.0.hex", FirmwareArchitectureType.Pic), ("APP_KE380_H2_v9.42.0.hex", FirmwareArchitectureType.Arm), ("APP_KE380_H2_v9.42.1.hex", FirmwareArchitectureType.Arm) },
+                listed.Select(f => (f.Name, f.ArchitectureType)).OrderBy(f => f.Name));
+            Assert.DoesNotContain(listed, f => f.HasDownloadedContent);
 
             GetFirmwareResponse downloaded = await core.Run<DownloadFirmwareContentRequest, GetFirmwareResponse>(new DownloadFirmwareContentRequest { FirmwareFileId = "fw-arm-9420" });
 
-            Assert.Equal(FirmwareArchitectureType.Arm, downloaded.FirmwareFile.ArchitectureType);
-            Assert.Equal(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Firmwares", "APP_TYRA_ARM_v9.42.0.hex")),
+            Assert.Equal(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Firmwares", "APP_KE380_H2_v9.42.0.hex")),
                 Encoding.ASCII.GetString(Convert.FromBase64String(downloaded.FirmwareFile.FileContent.Content)));
-            Assert.Equal(new[] { "APP_TYRA_ARM_v9.42.0" }, firmwares.DownloadedFirmwares.ToList().Select(f => f.Name));
-            Assert.Equal(2, firmwares.FirmwaresToDownload.Count);
+            Assert.True((await model.GetFirmwareFileByUUID("fw-arm-9420")).HasDownloadedContent);
+            Assert.False((await model.GetFirmwareFileByUUID("fw-arm-9421")).HasDownloadedContent);
         }
     }
 }
