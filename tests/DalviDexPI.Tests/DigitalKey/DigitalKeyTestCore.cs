@@ -5,12 +5,15 @@ using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using DalviDex.AssistedLiving.DigitalKey;
 using DalviDex.AssistedLiving.DigitalKey.Lighthouse;
+using DalviDex.AssistedLiving.DigitalKey.Model.Reports;
 using DalviDex.AssistedLiving.DigitalKey.Server;
 using DalviDex.AssistedLiving.Request;
 using DalviDex.AssistedLiving.Response;
 using DalviDexPI.Tests.AssistedLiving;
 using SharedCore.Device;
 using Stubs.Server.Data;
+using Stubs.Server.Routes;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 
 namespace DalviDexPI.Tests.DigitalKey
@@ -32,6 +35,7 @@ namespace DalviDexPI.Tests.DigitalKey
             DependencyService.Register<ILightHouseDriveApi, LightHouseDriveApi>();
             INativeImplementations phone = DispatchProxy.Create<INativeImplementations, BluetoothPhone>();
             DependencyService.RegisterSingleton(phone);
+            DependencyService.RegisterSingleton<IBluetoothPermission>(new GrantedBluetoothPermission());
 
             DigitalKeyTestCore core = new DigitalKeyTestCore();
             await StartRegistered(data =>
@@ -40,6 +44,8 @@ namespace DalviDexPI.Tests.DigitalKey
                 {
                     data.Seed[section.Key] = section.Value.DeepClone();
                 }
+                data.Settings["UrlToLighthouseDrive"] = core.Backend.Url + FirmwareStoreRoutes.BasePath;
+                data.Settings["LighthouseDriveLabels"] = new JsonArray("tyra");
                 prepareBackend?.Invoke(data);
             }, core);
 
@@ -51,6 +57,30 @@ namespace DalviDexPI.Tests.DigitalKey
             await core.Run<BasicAuthenticateRequest, AuthenticateResponse>(new BasicAuthenticateRequest { Username = "anna", Password = "1234" });
             await assistedLiving.Cache.SynchronizeCache();
             return core;
+        }
+
+        /// <summary>
+        /// Completes when a report of the type has been stored: a lock session queues its reports
+        /// without waiting for them.
+        /// </summary>
+        public Task Queued<T>() where T : LockReport
+        {
+            TaskCompletionSource stored = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+            BaseStorage.Inserted += (sender, e) =>
+            {
+                if (e.Type == typeof(T))
+                {
+                    stored.TrySetResult();
+                }
+            };
+            return stored.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        }
+
+        private class GrantedBluetoothPermission : IBluetoothPermission
+        {
+            public Task<PermissionStatus> CheckStatusAsync() => Task.FromResult(PermissionStatus.Granted);
+
+            public Task<PermissionStatus> RequestAsync() => Task.FromResult(PermissionStatus.Granted);
         }
 
         /// <summary>A phone with Bluetooth (Classic and LE) switched on.</summary>
