@@ -813,8 +813,8 @@ namespace Stubs.Android.Devices
 
         /// <summary>
         /// The phone's answer to a data request: status, then the data from the offset asked for.
-        /// A status other than OK, or no data, ends the sync (the transfer resumes at the offset
-        /// reached when it is started again).
+        /// A status other than OK ends the sync (the transfer resumes at the offset reached when it
+        /// is started again); an OK with no data is asked again.
         /// </summary>
         void B3fotaDataReceived(byte[] payload)
         {
@@ -823,17 +823,19 @@ namespace Stubs.Android.Devices
                 return;
             }
 
-            var chunkLength = Math.Min(payload.Length - 1, B3fotaSize - B3fotaOffset);
-
-            if (payload.Length < 1 || payload[0] != OK || chunkLength <= 0)
+            if (payload.Length < 1 || payload[0] != OK)
             {
                 b3fotaRequesting = false;
                 return;
             }
 
-            Array.Copy(payload, 1, b3fotaData, B3fotaOffset, chunkLength);
-            B3fotaOffset += chunkLength;
-            B3fotaState = B3FOTA_TRANSFERING;
+            var chunkLength = Math.Min(payload.Length - 1, B3fotaSize - B3fotaOffset);
+            if (chunkLength > 0)
+            {
+                Array.Copy(payload, 1, b3fotaData, B3fotaOffset, chunkLength);
+                B3fotaOffset += chunkLength;
+                B3fotaState = B3FOTA_TRANSFERING;
+            }
 
             if (B3fotaOffset >= B3fotaSize)
             {

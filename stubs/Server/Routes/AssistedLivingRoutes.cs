@@ -247,10 +247,13 @@ namespace Stubs.Server.Routes
         private static IResult Settings(HttpContext http, CareData data)
         {
             JsonObject settings = data.Settings.DeepClone().AsObject();
-            string logServer = settings["UrlToLogServer"]?.ToString() ?? string.Empty;
-            if (logServer.StartsWith("/"))
+            foreach (string name in new[] { "UrlToLogServer", "UrlToLighthouseDrive" })
             {
-                settings["UrlToLogServer"] = $"{http.Request.Scheme}://{http.Request.Host}{logServer}";
+                string path = settings[name]?.ToString() ?? string.Empty;
+                if (path.StartsWith("/"))
+                {
+                    settings[name] = $"{http.Request.Scheme}://{http.Request.Host}{path}";
+                }
             }
             return Http.Json(new JsonObject { ["Settings"] = settings });
         }
