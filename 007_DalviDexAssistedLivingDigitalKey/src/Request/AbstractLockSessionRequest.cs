@@ -1,31 +1,23 @@
 using System.Threading.Tasks;
-using DalviDex.AssistedLiving.Data.Session;
 using DalviDex.AssistedLiving.DigitalKey.Exceptions;
 using DalviDex.AssistedLiving.DigitalKey.Helpers;
-using DalviDex.AssistedLiving.DigitalKey.Messages;
-using DalviDex.AssistedLiving.DigitalKey.Messages.Tyra;
 using DalviDex.AssistedLiving.DigitalKey.Model;
 using DalviDex.AssistedLiving.DigitalKey.Model.Reports;
 using DalviDex.AssistedLiving.DigitalKey.Response;
 using DalviDex.AssistedLiving.DigitalKey.Sessions;
-using DalviDex.AssistedLiving.DigitalKey.Sessions.Transports;
+using DalviDex.AssistedLiving.DigitalKey.Settings;
 using DalviDex.AssistedLiving.Exceptions;
-using DalviDex.AssistedLiving.Extensions;
-using DalviDex.AssistedLiving.Messages.Commands;
 using DalviDex.AssistedLiving.Model;
 using DalviDex.AssistedLiving.Request;
 using DalviDex.AssistedLiving.Response;
 using DalviDex.AssistedLiving.Server;
 using DalviDex.AssistedLiving.Settings;
-using DalviDex.AssistedLiving.Settings.Model;
 using SharedCore;
 using SharedCore.Device;
 using SharedCore.Exceptions;
-using SharedCore.Extensions;
 using SharedCore.Helpers;
 using SharedCore.Logging;
 using SharedCore.Request;
-using SharedCore.Request.Adapters;
 using SharedCore.Sessions;
 using SharedCore.Sessions.Transports;
 using SharedCore.Settings.Model;
@@ -35,7 +27,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Tyra.Messages;
 using Xamarin.Essentials;
 
 namespace DalviDex.AssistedLiving.DigitalKey.Request
@@ -303,7 +294,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
     }
 
     /// <summary>
-    /// Each report is stamped with this request's LockId, and only for a Room holder also with
+    /// Each report is stamped with this request's LockId, and only for a Location holder also with
     /// ObjectHolderId as LocationId; for other holder types LocationId stays as the session set it.
     /// </summary>
     private void Session_OnLockReportCreated(object sender, LockReportCreatedEventArgs e)
@@ -311,7 +302,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
       LockReport report = e.Report;
       report.LockId = LockId;
 
-      if (TypeOfObjectHolder == RenritoObjectHolderType.Room)
+      if (TypeOfObjectHolder == RenritoObjectHolderType.Location)
       {
         // LocationId -> ObjectHolderId
         report.LocationId = ObjectHolderId;

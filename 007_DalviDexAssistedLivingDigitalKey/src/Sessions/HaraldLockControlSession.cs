@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using DalviDex.AssistedLiving.DigitalKey.Exceptions;
+using DalviDex.AssistedLiving.DigitalKey.Server;
 using DalviDex.AssistedLiving.DigitalKey.Sessions.Communicators;
 using DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols;
 using DalviDex.AssistedLiving.Model;
+using ModelManager = DalviDex.AssistedLiving.DigitalKey.Model.ModelManager;
 using SharedCore.Analytics;
 using SharedCore.Device;
 using SharedCore.Helpers;
@@ -246,7 +248,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
 
                     // A clone is stored so the cached lock object does not share the version
                     // instance held in lockInformation.
-                    lockObject.SoftwareVersion = (SoftwareVersion)version.Clone();
+                    lockObject.SoftwareVersion = (SharedCore.Model.SoftwareVersion)version.Clone();
                     await modelManager.StoreLock(lockObject);
                 }
             }
