@@ -37,7 +37,7 @@ namespace RalriTra.Device
             return base.RequestAsync();
         }
 
-        public override (string androidPermission, bool isRuntime)[] RequiredPermissions
+        public (string androidPermission, bool isRuntime)[] RequiredPermissions
         {
             get
             {

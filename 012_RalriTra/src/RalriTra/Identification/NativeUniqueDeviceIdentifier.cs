@@ -7,7 +7,7 @@ using SharedCore.Identification;
 using SharedCore.Logging;
 using Android.Bluetooth;
 using Xamarin.Essentials;
-using SharedCore.Device.SharedEssentials;
+using static SharedCore.Device.SharedEssentials;
 
 namespace RalriTra.Identification
 {

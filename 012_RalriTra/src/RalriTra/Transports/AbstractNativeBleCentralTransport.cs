@@ -945,7 +945,7 @@ namespace RalriTra.Transports
         /// </summary>
         protected override async Task<bool> WriteTransportData(byte[] data)
         {
-            Logger.Debug(DEBUG_TAG, "Writing data: " + data.ByteArrayToString().MaskWithStars() + ", Length: " + data.Length);
+            Logger.Debug(DEBUG_TAG, "Writing data: " + ByteHelper.ByteArrayToString(data).MaskWithStars() + ", Length: " + data.Length);
 
             if ((CurrentGatt != null) && (ProtocolCharacteristic != null) && Connected)
             {
@@ -1455,7 +1455,7 @@ namespace RalriTra.Transports
             if (gatt.Equals(CurrentGatt) && characteristic.Equals(ProtocolCharacteristic))
             {
                 Logger.Developer(DEBUG_TAG, "Extracted value/data (" + dataReceived.Length + ") data: " +
-                    dataReceived.ByteArrayToString().MaskWithStars() + ", which is feed to my event-handle right now...");
+                    ByteHelper.ByteArrayToString(dataReceived).MaskWithStars() + ", which is feed to my event-handle right now...");
 
                 ReceivedTransportData(dataReceived);
             }

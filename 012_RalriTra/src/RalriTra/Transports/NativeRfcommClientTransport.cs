@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Android.Bluetooth;
-using Android.Util;
 using Java.Util;
 using SharedCore.Discovery;
 using SharedCore.Exceptions;
