@@ -1,8 +1,9 @@
 // Stands in for the phone the Android stand-in plays: what a real phone takes from its hardware, its
-// system image and its owner (package name, Bluetooth address, installer, managed configuration,
+// system image and its owner (package name, language, Bluetooth address, installer, managed configuration,
 // overlay permission, the app's assets and resources), settable by the host, and the end of the
 // app's process (Java.Lang.JavaSystem.Exit).
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -34,6 +35,11 @@ namespace Stubs.Android
         public static string BluetoothAddress { get; set; } = MakeBluetoothAddress();
 
         public static bool BluetoothEnabled { get; set; } = true;
+
+        /// <summary>
+        /// The phone's language and region in Java's form ("sv_SE"); by default this machine's.
+        /// </summary>
+        public static string Locale { get; set; } = string.IsNullOrEmpty(CultureInfo.CurrentUICulture.Name) ? "en_US" : CultureInfo.CurrentUICulture.Name.Replace('-', '_');
 
         /// <summary>
         /// Whether the user let the app draw over other apps (SYSTEM_ALERT_WINDOW).

@@ -74,6 +74,22 @@ namespace Android.App
             Trace.WriteLine($"Notification {id}: {notification}", nameof(NotificationManager));
         }
 
+        public void Cancel(int id)
+        {
+            lock (posted)
+            {
+                posted.Remove(id);
+            }
+        }
+
+        public void CancelAll()
+        {
+            lock (posted)
+            {
+                posted.Clear();
+            }
+        }
+
         public void CreateNotificationChannel(NotificationChannel channel)
         {
             lock (channels)

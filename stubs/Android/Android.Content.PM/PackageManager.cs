@@ -1,5 +1,5 @@
 // Stands in for the Android API (Mono.Android): Android.Content.PM.PackageManager for this phone:
-// it has Bluetooth and Bluetooth LE (reaching the simulated devices), the app was installed by
+// it has Bluetooth and Bluetooth LE (reaching the simulated devices) and no NFC, the app was installed by
 // Stubs.Android.Phone.InstallerPackageName, and its broadcast receivers are those its manifest
 // declares.
 using System.Collections.Generic;
@@ -11,6 +11,7 @@ namespace Android.Content.PM
     {
         public const string FeatureBluetooth = "android.hardware.bluetooth";
         public const string FeatureBluetoothLe = "android.hardware.bluetooth_le";
+        public const string FeatureNfc = "android.hardware.nfc";
 
         internal static readonly PackageManager Current = new PackageManager();
 
