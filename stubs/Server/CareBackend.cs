@@ -69,12 +69,9 @@ namespace Stubs.Server
             LicenseServerRoutes.Map(app, data);
             LogServerRoutes.Map(app, data);
             LockRoutes.Map(app, data);
-<<<<<<< HEAD
             TimeAndAttendanceRoutes.Map(app, data);
             PersonalAssistanceRoutes.Map(app, data);
-=======
             FirmwareStoreRoutes.Map(app, data);
->>>>>>> dk1
         }
 
         public void Dispose()
