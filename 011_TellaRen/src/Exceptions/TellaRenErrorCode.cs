@@ -16,5 +16,9 @@ namespace TellaRen.Exceptions
         UnsupportedOSVersion = 250,
         FunctionNotSupported = 254,
         Unknown = 255,
+
+        // Other names the UI uses for the same cases.
+        SoftwareOutOfDate = ForcedSoftwareUpgrade,
+        RequestWasCancelled = Cancelled,
     }
 }

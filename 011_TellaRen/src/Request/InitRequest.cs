@@ -3,19 +3,14 @@ using System.Diagnostics;
 using System.Threading;
 using System.Threading.Tasks;
 using SharedResources.Resources;
-using SharedCore.Connectivity;
-using SharedCore.Database;
 using SharedCore.Device;
 using SharedCore.Logging;
 using SharedCore.NFC;
 using SharedCore.Request;
 using SharedCore.Settings.Model;
-using SharedCore.Webservice;
 using DalviDex.AssistedLiving;
-using DalviDex.AssistedLiving.Authorization.Interface;
 using DalviDex.AssistedLiving.Communication;
 using DalviDex.AssistedLiving.DigitalKey;
-using DalviDex.AssistedLiving.DigitalKey.Interface;
 using DalviDex.AssistedLiving.PersonalAssistance;
 using DalviDex.AssistedLiving.Settings;
 using DalviDex.AssistedLiving.TimeAndAttendance;
@@ -24,17 +19,9 @@ using TellaRen.Response;
 using TellaRen.Settings;
 using TellaRen.Storage;
 using SharedCore.Exceptions;
-using SharedCore.Interfaces;
-using SharedCore.Management;
-using SharedCore.Native;
 using SharedCore.ResourcePermissions;
 using SharedCore.ResourcePermissions.Manager;
 using SharedCore.Settings;
-using SharedCore.Settings.Model.Setting;
-using SharedResources.Native;
-using DalviDex.AssistedLiving.Communication.Interface;
-using DalviDex.AssistedLiving.PersonalAssistance.Interface;
-using DalviDex.AssistedLiving.TimeAndAttendance.Interface;
 
 namespace TellaRen.Request
 {

@@ -1,14 +1,12 @@
 using System;
 
 using System.Threading.Tasks;
-using DalviDex.AssistedLiving.Util;
 using TellaRen.Exceptions;
 using TellaRen.Response;
 using TellaRen.Device;
 using SharedCore.Request;
 using SharedCore.Device;
 using Xamarin.Essentials;
-using SharedCore.Utilities;
 using SharedCore.Logging;
 using SharedResources.Resources;
 using SharedCore.Helpers;

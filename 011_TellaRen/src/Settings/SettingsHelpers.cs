@@ -39,7 +39,7 @@ namespace TellaRen.Settings
         public static async Task<String> GenerateNewToken(ISettingsManager settingsManager)
         {
             String customerName = settingsManager.GetCoreSetting<String>(SharedSettingTypes.CustomerName);
-            string token = global::SharedCore.Helpers.Rijndael.Encrypt("Created:" + TimeManager.GetTimeLocal().ToString() + ", CustomerName:" + customerName); //create mobile unique "license ym id" (token)
+            string token = global::SharedCore.Helpers.Rijndael.Encrypt("Created:" + TimeManager.GetTimeLocal().ToString() + ", CustomerName:" + customerName, global::SharedCore.Helpers.Rijndael.KeyType.Application); //create mobile unique "license ym id" (token)
             Logger.Debug(DEBUG_TAG, "New security token generated: " + StringExtensions.MaskWithStars(token));
             await settingsManager.UpdateCoreSetting(SharedSettingTypes.CoreToken, token);
             return token;

@@ -1,5 +1,4 @@
 using System;
-using SharedCore.WebService;
 
 namespace TellaRen.Response.DataObjects
 {
