@@ -71,6 +71,7 @@ namespace Stubs.Server
             LockRoutes.Map(app, data);
             TimeAndAttendanceRoutes.Map(app, data);
             PersonalAssistanceRoutes.Map(app, data);
+            FirmwareStoreRoutes.Map(app, data);
         }
 
         public void Dispose()
