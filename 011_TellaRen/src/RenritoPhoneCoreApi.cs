@@ -21,7 +21,7 @@ namespace TellaRen
     /// </summary>
     public class RenritoPhoneCoreApi : SharedCore.Core, IAssistedLivingSupportedCore, ITimeAndAttendanceSupportedCore,
                                         IDigitalKeySupportedCore, IAssistedLivingCommunicationSupportedCore,
-                                        IPersonalAssistanceSupportedCore
+                                        IPersonalAssistanceSupportedCore, IModuleSupportedCore
     {
         private const string DEBUG_TAG = "RenritoPhoneCoreApi";
 

@@ -322,6 +322,7 @@ namespace TellaRen.Request
                 // Only critical lock battery levels are checked at login.
                 var batteryStatusRequest = new UpdateLockBatteryStatusRequest
                 {
+                    Token = Token,
                     BatteryStatusToCheckFor = BatteryStatus.Critical
                 };
                 batteryStatusRequest.SetExecutingCore(Core);
