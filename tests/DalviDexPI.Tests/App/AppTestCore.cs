@@ -130,7 +130,7 @@ namespace DalviDexPI.Tests.App
 
         public void Dispose()
         {
-            UnsubscribeToSessionInvalid();
+            Clock.Offset = TimeSpan.Zero;
             Backend.Dispose();
         }
 
