@@ -26,8 +26,29 @@ namespace DalviDex.AssistedLiving.Server
         protected AbstractAssistedLivingServerConnector(ICommonAssistedLivingAuthorization authorization, ISettingsManager settings, TApi serverApi) : base(serverApi)
         {
             this.authorization = authorization;
+            this.authorization.AuthorizationChanged += Authorization_AuthorizationChanged;
             settingsManager = settings;
         }
+
+        /// <summary>
+        /// A login or logout hands its session token (and its user, in the user agent) to every
+        /// module's connection, not only to the one that logged in.
+        /// </summary>
+        private Task Authorization_AuthorizationChanged(SharedCore.Authorization.AuthorizationChangedEventArgs args)
+        {
+            Setup();
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// The backend address stored at registration.
+        /// </summary>
+        protected string ServerSettings => settingsManager.GetCoreSetting<string>(AssistedLivingSettingTypes.WebServiceURL);
+
+        /// <summary>
+        /// For requests that send a file as it is rather than JSON through the API.
+        /// </summary>
+        protected HttpClient HttpClient { get; } = new HttpClient();
 
         /// <summary>
         /// The device id handed out at registration; an integer as a string.
