@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using DalviDex.AssistedLiving.DigitalKey.Model;
 using DalviDex.AssistedLiving.Request;
 using DalviDex.AssistedLiving.Response;
 using DalviDex.AssistedLiving.Settings;
@@ -179,6 +180,27 @@ namespace DalviDexPI.Tests.App
 
             await core.Settings.UpdateCoreSetting(AssistedLivingSettingTypes.LockScreenDelay, 0);
             Assert.False(core.ShouldApplicationLockBeActive());
+        }
+    }
+
+    [Collection(AppCollection.Name)]
+    public class PushTests
+    {
+        [Fact]
+        public async Task APushGoesToTheModuleOfItsContentType()
+        {
+            using AppTestCore core = await AppTestCore.StartLoggedIn();
+            lock (core.Backend.Data.Lock)
+            {
+                core.Backend.Data.Seed["Locks"].AsArray().Single(l => l["Id"].ToString() == "1001")["BatteryStatus"] = 2;
+            }
+
+            await core.ProcessRequest<IncomingNotificationRequest, IncomingNotificationResponse>(
+                new IncomingNotificationRequest { Id = "1", MessageType = "ResourceMessageUpdated", Message = "{}" });
+            await core.ProcessRequest<IncomingNotificationRequest, IncomingNotificationResponse>(
+                new IncomingNotificationRequest { Id = "2", MessageType = "LockBatteryStatusChanged", Message = "{\"LockId\":\"1001\"}" });
+
+            Assert.Equal(BatteryStatus.Critical, (await core.DigitalKeyManager.Model.GetLockByObjectId("1001")).LastKnownBatteryStatus);
         }
     }
 }
