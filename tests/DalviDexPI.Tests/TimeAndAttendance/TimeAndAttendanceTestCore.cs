@@ -13,9 +13,11 @@ using DalviDex.AssistedLiving.TimeAndAttendance;
 using DalviDex.AssistedLiving.TimeAndAttendance.ResourcePermissions;
 using DalviDex.AssistedLiving.TimeAndAttendance.Server;
 using DalviDexPI.Tests.AssistedLiving;
+using DalviDexPI.Tests.DigitalKey;
 using SharedCore.Device;
 using SharedCore.Notifications;
 using Stubs.Server.Data;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
@@ -30,8 +32,9 @@ namespace DalviDexPI.Tests.TimeAndAttendance
     /// <summary>
     /// The AssistedLiving test core with the DigitalKey and TimeAndAttendance managers, made and
     /// initialized as 011's InitRequest does, against the care stand-in whose seed gets the
-    /// sections of ta-seed.json and the time and attendance permissions for caregivers; "anna"
-    /// (organisation 1) is logged in. Local notifications are recorded.
+    /// sections of ta-seed.json, the lock sections of the DigitalKey tests' lock-seed.json and the
+    /// time and attendance permissions for caregivers; "anna" (organisation 1) is logged in on a
+    /// phone with Bluetooth on. Local notifications are recorded.
     /// </summary>
     internal sealed class TimeAndAttendanceTestCore : AssistedLivingTestCore, ITimeAndAttendanceSupportedCore
     {
@@ -46,13 +49,19 @@ namespace DalviDexPI.Tests.TimeAndAttendance
             Forms.Init();
             DependencyService.RegisterSingleton<IDigitalKeyApi>(new DigitalKeyApi());
             DependencyService.RegisterSingleton<ITimeAndAttendanceApi>(new TimeAndAttendanceApi());
+            INativeImplementations phone = DispatchProxy.Create<INativeImplementations, DigitalKeyTestCore.BluetoothPhone>();
+            DependencyService.RegisterSingleton(phone);
+            DependencyService.RegisterSingleton<IBluetoothPermission>(new GrantedBluetoothPermission());
 
             TimeAndAttendanceTestCore core = new TimeAndAttendanceTestCore();
             await StartRegistered(data =>
             {
-                foreach (var section in JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "TimeAndAttendance", "ta-seed.json"))).AsObject())
+                foreach (string seed in new[] { Path.Combine("TimeAndAttendance", "ta-seed.json"), Path.Combine("DigitalKey", "lock-seed.json") })
                 {
-                    data.Seed[section.Key] = section.Value.DeepClone();
+                    foreach (var section in JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, seed))).AsObject())
+                    {
+                        data.Seed[section.Key] = section.Value.DeepClone();
+                    }
                 }
                 foreach (var permission in new[] { TimeAndAttendancePermissionType.TimeAndAttendance, TimeAndAttendancePermissionType.PlannedTimeAndAttendance })
                 {
@@ -62,15 +71,22 @@ namespace DalviDexPI.Tests.TimeAndAttendance
             }, core);
 
             var assistedLiving = core.AssistedLivingManager;
-            var phone = DispatchProxy.Create<INativeImplementations, NativeImplementations>();
             core.DigitalKeyManager = new DigitalKeyManager(assistedLiving.Authorization, core.BaseStorage, core.Settings, core.ConnectionStatus,
                 assistedLiving.NotificationManager, core.Analytics, phone, assistedLiving.Permissions, assistedLiving.Cache);
+            await core.DigitalKeyManager.Initialize();
             core.TimeAndAttendance = new TimeAndAttendanceManager(assistedLiving.Authorization, core.BaseStorage, assistedLiving.Permissions, core.ConnectionStatus,
                 core.Settings, core.Notifications, core.Analytics, assistedLiving.Cache);
             await core.TimeAndAttendance.Initialize();
 
             await core.Run<BasicAuthenticateRequest, AuthenticateResponse>(new BasicAuthenticateRequest { Username = "anna", Password = "1234" });
             return core;
+        }
+
+        private class GrantedBluetoothPermission : IBluetoothPermission
+        {
+            public Task<PermissionStatus> CheckStatusAsync() => Task.FromResult(PermissionStatus.Granted);
+
+            public Task<PermissionStatus> RequestAsync() => Task.FromResult(PermissionStatus.Granted);
         }
 
         /// <summary>Keeps the local notifications the app shows or schedules, and removes them on request.</summary>

@@ -3,12 +3,15 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using DalviDex.AssistedLiving.DigitalKey.Model;
+using DalviDex.AssistedLiving.DigitalKey.Request;
 using DalviDex.AssistedLiving.TimeAndAttendance.Model;
 using DalviDex.AssistedLiving.TimeAndAttendance.Request;
 using DalviDex.AssistedLiving.TimeAndAttendance.Request.Push;
 using DalviDex.AssistedLiving.TimeAndAttendance.Response;
 using SharedCore.Notifications.Response;
+using DalviDexPI.Tests.DigitalKey;
 using SharedCore.Time;
+using Stubs.Android.Devices;
 using Stubs.Server.Routes;
 using Xunit;
 
@@ -77,6 +80,37 @@ namespace DalviDexPI.Tests.TimeAndAttendance
             await Eventually(() => core.Backend.Data.Reports.Count(r => r.Type.StartsWith("NFCTag")) == 2);
             Assert.Equal(new[] { "NFCTagReportArrived", "NFCTagReportWent" },
                 core.Backend.Data.Reports.Where(r => r.Type.StartsWith("NFCTag")).Select(r => r.Type));
+        }
+
+        [Fact]
+        public async Task AVisitStartedOnUnlockingAndEndedOnLockingTheClientsLockIsReportedWithTheWorkshift()
+        {
+            TyraLock tyra = SimulatedLockTransports.Register()["KE38000001"];
+            using TimeAndAttendanceTestCore core = await TimeAndAttendanceTestCore.StartLoggedIn();
+            await core.AssistedLivingManager.Cache.SynchronizeCache();
+            string workshiftId = Guid.NewGuid().ToString("N");
+            await StartWorkshift(core, workshiftId, TimeManager.GetTimeUTC().AddHours(-1));
+
+            StartActivityResponse started = await core.Run<StartClientActivityRequest, StartActivityResponse>(new StartClientActivityRequest
+                { ClientId = "201", RecieptType = RenritoObjectType.Lock, RecieptIdentifier = "1001", LockControlType = LockControlRequestType.Unlock });
+            var visit = (await core.TimeAndAttendance.Model.GetPerformedClientActivitiesByWorkshiftId(workshiftId)).Single();
+            await core.TimeAndAttendance.TimerTicked();
+
+            Assert.True(started.LockControlResponse.LockEngineControlSuccessfull);
+            Assert.False(tyra.IsLocked);
+            var reported = BackendWorkshift(core, workshiftId)["ClientActivities"][visit.ObjectId];
+            Assert.Equal(("201", "1001", ""), (Text(reported, "ClientId"), Text(reported, "LockId"), Text(reported, "EndTime")));
+
+            EndActivityResponse ended = await core.Run<EndClientActivityRequest, EndActivityResponse>(new EndClientActivityRequest
+                { ClientActivityId = visit.ObjectId, RecieptType = RenritoObjectType.Lock, RecieptIdentifier = "1001", LockControlType = LockControlRequestType.Lock });
+            await core.TimeAndAttendance.TimerTicked();
+
+            Assert.True(ended.LockControlResponse.LockEngineControlSuccessfull);
+            Assert.True(tyra.IsLocked);
+            reported = BackendWorkshift(core, workshiftId)["ClientActivities"][visit.ObjectId];
+            Assert.Equal("1001", Text(reported, "LockId"));
+            Assert.False(string.IsNullOrEmpty(Text(reported, "EndTime")));
+            Assert.Equal(ActivityState.EndedReported, (await core.TimeAndAttendance.Model.GetPerformedClientActivityById(visit.ObjectId)).CurrentState);
         }
 
         [Fact]
