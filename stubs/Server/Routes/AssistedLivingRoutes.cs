@@ -144,6 +144,12 @@ namespace Stubs.Server.Routes
                 {
                     return Results.StatusCode(StatusCodes.Status403Forbidden);
                 }
+                // A Session-Token that is sent must still be known, even where the phone alone would do.
+                string sessionToken = http.Request.Headers[HEADER_SESSION_TOKEN].ToString();
+                if (!string.IsNullOrEmpty(sessionToken) && data.FindSession(sessionToken) == null)
+                {
+                    return Results.Unauthorized();
+                }
                 return handler(device);
             }
         }

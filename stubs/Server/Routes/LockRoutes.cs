@@ -16,8 +16,9 @@ using static Stubs.Server.Routes.AssistedLivingRoutes;
 namespace Stubs.Server.Routes
 {
     /// <summary>
-    /// Every call needs the Session-Token of a user logged in on the phone of the App-Token
-    /// (AssistedLivingRoutes.WithSession, on its versioned group). Lists are filtered by the organizationId values of
+    /// The cached lock data is handed to a registered phone (its App-Token, as the clients are:
+    /// an integration login has no session); a report needs the Session-Token of a user logged in
+    /// on that phone (AssistedLivingRoutes.WithDevice / WithSession, on its versioned group). Lists are filtered by the organizationId values of
     /// the query through each seed item's OrganizationId; locks with "Disconnected": true are only
     /// handed out when the app asks for disconnected locks. A report is stored as a ReceivedReport
     /// whose Type is the last path segment (e.g. "ReportUnlocked") and whose Body is the JSON the
@@ -30,24 +31,24 @@ namespace Stubs.Server.Routes
             RouteGroupBuilder v1 = AssistedLivingRoutes.VersionedGroup(app, data);
 
             // Cached lock data
-            v1.MapGet("/Locations", Handler(http => WithSession(http, data, session => List(data, "Locations", http))));
-            v1.MapGet("/KeySafes", Handler(http => WithSession(http, data, session => List(data, "KeySafes", http))));
-            v1.MapGet("/MedicineCabinets", Handler(http => WithSession(http, data, session => List(data, "MedicineCabinets", http))));
-            v1.MapGet("/BluetoothTags", Handler(http => WithSession(http, data, session => List(data, "BluetoothTags", http))));
-            v1.MapGet("/Blacklists", Handler(http => WithSession(http, data, session => List(data, "Blacklists", http))));
-            v1.MapGet("/Locks", Handler(http => WithSession(http, data, session => Locks(data, http))));
-            v1.MapGet("/Locks/{lockId}", (HttpContext http, string lockId) => WithSession(http, data, session =>
+            v1.MapGet("/Locations", Handler(http => WithDevice(http, data, null, device => List(data, "Locations", http))));
+            v1.MapGet("/KeySafes", Handler(http => WithDevice(http, data, null, device => List(data, "KeySafes", http))));
+            v1.MapGet("/MedicineCabinets", Handler(http => WithDevice(http, data, null, device => List(data, "MedicineCabinets", http))));
+            v1.MapGet("/BluetoothTags", Handler(http => WithDevice(http, data, null, device => List(data, "BluetoothTags", http))));
+            v1.MapGet("/Blacklists", Handler(http => WithDevice(http, data, null, device => List(data, "Blacklists", http))));
+            v1.MapGet("/Locks", Handler(http => WithDevice(http, data, null, device => Locks(data, http))));
+            v1.MapGet("/Locks/{lockId}", (HttpContext http, string lockId) => WithDevice(http, data, null, device =>
                 Find(data, "Locks", lockId) is JsonObject found ? Http.Json(found) : Results.NotFound()));
-            v1.MapGet("/Locks/BatteryStatus", Handler(http => WithSession(http, data, session => LocksWithBatteryStatus(data, http))));
-            v1.MapGet("/Locks/{lockId}/BatteryStatus", (HttpContext http, string lockId) => WithSession(http, data, session => BatteryStatus(data, lockId)));
-            v1.MapGet("/Locks/Parameters", Handler(http => WithSession(http, data, session => Http.Json(data.Seed["LockParameters"]?.DeepClone() ?? new JsonObject()))));
-            v1.MapGet("/Locks/AccessSchedules", Handler(http => WithSession(http, data, session =>
+            v1.MapGet("/Locks/BatteryStatus", Handler(http => WithDevice(http, data, null, device => LocksWithBatteryStatus(data, http))));
+            v1.MapGet("/Locks/{lockId}/BatteryStatus", (HttpContext http, string lockId) => WithDevice(http, data, null, device => BatteryStatus(data, lockId)));
+            v1.MapGet("/Locks/Parameters", Handler(http => WithDevice(http, data, null, device => Http.Json(data.Seed["LockParameters"]?.DeepClone() ?? new JsonObject()))));
+            v1.MapGet("/Locks/AccessSchedules", Handler(http => WithDevice(http, data, null, device =>
                 Http.Json(new JsonObject { ["Schedules"] = Items(data, "LockAccessSchedules", http) }))));
-            v1.MapGet("/LockKeys", Handler(http => WithSession(http, data, session => LockKeys(data, http, DateTime.MinValue))));
-            v1.MapGet("/LockKeys/New", Handler(http => WithSession(http, data, session =>
+            v1.MapGet("/LockKeys", Handler(http => WithDevice(http, data, null, device => LockKeys(data, http, DateTime.MinValue))));
+            v1.MapGet("/LockKeys/New", Handler(http => WithDevice(http, data, null, device =>
                 LockKeys(data, http, DateTime.Parse(http.Request.Query["upToDate"].ToString(), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal)))));
-            v1.MapGet("/Locks/KeyFiles", Handler(http => WithSession(http, data, session => KeyFiles(data, http))));
-            v1.MapGet("/Locks/{lockId}/KeyFile", (HttpContext http, string lockId) => WithSession(http, data, session =>
+            v1.MapGet("/Locks/KeyFiles", Handler(http => WithDevice(http, data, null, device => KeyFiles(data, http))));
+            v1.MapGet("/Locks/{lockId}/KeyFile", (HttpContext http, string lockId) => WithDevice(http, data, null, device =>
                 Http.Json(new JsonObject { ["KeyFile"] = Find(data, "KeyFiles", lockId)?["KeyFile"]?.DeepClone() })));
 
             // Lock reports

@@ -76,7 +76,7 @@ namespace DalviDexPI.Tests.App
             Assert.Equal(new[] { "1001" }, (await core.DigitalKeyManager.Model.GetLocksByClientId("201")).Select(l => l.ObjectId));
         }
 
-        [Fact(Skip = "The care stand-in hands out lock data only for a Session-Token (LockRoutes: WithSession), and an integration login is an offline login without one")]
+        [Fact]
         public async Task IntegrationLoginLogsInAndFillsTheCacheWithClientsAndLocks()
         {
             using AppTestCore core = await AppTestCore.StartRegistered();
