@@ -39,6 +39,16 @@ namespace DalviDex.AssistedLiving.DigitalKey.Exceptions
         BluetoothCommandNotSupported = 75,
         BluetoothInvalidCommand = 76,
         NoServicesAvailable = 77,
+        // Failures of the Bluetooth LE central, by the names the app pages use.
+        ERROR_LOCK_CONTROLREQUEST_CONNECTIONIMPOSSIBLE = BluetoothConnectionFailed,
+        ERROR_DKC_INTERNAL_BLE_CENTRALDEVICE_PERIPHERALISDISCONNECTED = BluetoothConnectionLost,
+        ERROR_DKC_INTERNAL_BLE_CENTRALDEVICE_ATTRIBUTETABLEREADFAILED = BluetoothReadFailed,
+        ERROR_DKC_INTERNAL_BLE_CENTRALDEVICE_SERVICESDISCOVERYNOSERVICES = NoServicesAvailable,
+        ERROR_DKC_INTERNAL_BLE_CENTRALDEVICE_FAIL = 78,
+        ERROR_DKC_INTERNAL_BLE_CENTRALDEVICE_SERVICEINFONOTFOUND = 79,
+        ERROR_DKC_INTERNAL_BLE_CENTRALDEVICE_SERVICESDISCOVERYFAILED = 80,
+        ERROR_DKC_INTERNAL_BLE_CENTRALDEVICE_CHARACTERISTICDISCOVERYNOCHARACTERISTICS = 81,
+        ERROR_DKC_INTERNAL_BLE_CENTRALDEVICE_CHARACTERISTICDISCOVERYFAILED = 82,
 
         // Unsorted
         MissingLock = 100,
@@ -58,6 +68,14 @@ namespace DalviDex.AssistedLiving.DigitalKey.Exceptions
         B3FotaFirmwareUpgradeFailed = 114,
         DigitalKeyRequestInvalid = 115,
         ProtocolError = DigitalKeyRequestInvalid,
+        // The lock does not know this phone, or the lock id is not known; names the app pages use.
+        UnknownMacAddress = MissingAccess,
+        UnknownLockObjectId = MissingLock,
+        // Failures of the remote service connection, by the names the app pages use.
+        ServiceConnectionError = 116,
+        WebRTCOfferPackageInvalid = 117,
+        ServerError = 118,
+        ConnectionRefused = 119,
 
         LockControlCancelled = 131,
         // Names the time-and-attendance visit requests use for the lock control failures above.

@@ -13,6 +13,8 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
         Low = 1,
         Critical = 2,
         Acute = 3,
-        Discharged = 4
+        Discharged = 4,
+        // Names the app pages use: Out and None are the empty battery, AlmostEmpty is low.
+        NORMAL = Normal, CRITICAL = Critical, ACUTE = Acute, AlmostEmpty = Low, Out = Discharged, None = Discharged
     }
 }

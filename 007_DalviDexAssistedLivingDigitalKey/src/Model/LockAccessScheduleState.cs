@@ -9,6 +9,8 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
         Granted = 0,
         Allowed = Granted,
         DeniedAccordningToSchedule = 1,
-        DeniedUnableToVerifyTime = 2
+        DeniedUnableToVerifyTime = 2,
+        // Names the app pages use.
+        InSchedule = Granted, OutOfSchedule = DeniedAccordningToSchedule, RequiresPairing = DeniedUnableToVerifyTime
     }
 }

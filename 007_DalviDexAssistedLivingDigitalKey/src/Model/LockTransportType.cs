@@ -9,6 +9,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
     {
         Classic,
         BLE,
+        BluetoothLowEnergy = BLE,
         DualMode,
         MixedMode,
         Unknown = 255

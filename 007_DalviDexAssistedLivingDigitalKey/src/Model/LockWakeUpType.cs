@@ -10,6 +10,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
         None,
         Knock,
         Push,
+        LongPush = Push,
         Unknown = 255
     }
 }

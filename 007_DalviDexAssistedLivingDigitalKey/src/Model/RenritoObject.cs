@@ -13,6 +13,11 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
         public string SerialNumber { get; set; } = string.Empty;
 
         public string DeviceAddress { get; set; } = string.Empty;
+
+        /// <summary>
+        /// Shown under the serial number in the app's lock lists; the backend sends none for locks.
+        /// </summary>
+        public string Description { get; set; } = string.Empty;
     }
 
     public class RenritoObjectCollection<T> : IdentifiableObjectCollection<T> where T : RenritoObject, new()

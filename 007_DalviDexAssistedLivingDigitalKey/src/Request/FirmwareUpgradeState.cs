@@ -29,6 +29,31 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
         ConfirmFirmwareUpgrade,
         AcceptBatteryDisconnectIncaseOfTrouble,
         TestLockGeneric,
-        TestLockGenericFailed
+        TestLockGenericFailed,
+
+        // The names PerformFirmwareUpgradePopup gives the steps it shows; its transitions and the
+        // states this request raises meet in one handler. Only the reboot-lock-lights advice is a
+        // step of its own.
+        UpgradeAvailable = FirmwareUpgradeAvailable,
+        UserConfirmedRebootBattey = AcceptBatteryDisconnectIncaseOfTrouble,
+        UserAdvisedTowardsRebootBattery = ConfirmFirmwareUpgrade,
+        LockNotAvailableInWirelessRange = WakeLock,
+        LockInWirelessRange = SettingBootMode,
+        AboutToStartUpgrade = StartingRequest,
+        WaitingForLockReboot = ButtonPressForBootloader,
+        UpgradingLock = TransferingFirmware,
+        FinishingUpgrade = RebootLockAfterTransfer,
+        UserAdvisedTowardsLockNotResponding = RebootLockWhenInTrouble,
+        RestartProcess = SearchForLockAfterTrouble,
+        LockFirmwareUpdatedVerifyingConnection = SearchForLockAfterTroubleSuccess,
+        VerifyLockLockNotFound = SearchForLockAfterTroubleFailed,
+        TestingLockOperation = TestLockAfterTransfer,
+        VerifyLockOperationSolidLight = TestLockAfterTransferFailed,
+        TestLockOperationFailed = UpgradeFailed,
+        FinalStateSoftFailed = TestLockGeneric,
+        VerifyLockOperationSolidLightIfLockIsStillWaitingForReboot = TestLockGenericFailed,
+        FinalStateSuccess = UpgradeComplete,
+        UserAdvisedTowardsUnknownLightButton = DisconnectBatteryAndReportLock,
+        UserAdvisedTowardsRebootLockLights = 22
     }
 }

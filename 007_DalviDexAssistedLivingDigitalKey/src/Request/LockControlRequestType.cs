@@ -11,6 +11,9 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
         Lock,
         Unlock,
         Arrive,
-        Depart
+        Depart,
+        // Names the app pages use, and the unlock-then-lock and start operations only they use.
+        Arrival = Arrive, Departure = Depart, LOCK = Lock, UNLOCK = Unlock,
+        UNLOCK_AND_LOCK = 4, Start = 5
     }
 }

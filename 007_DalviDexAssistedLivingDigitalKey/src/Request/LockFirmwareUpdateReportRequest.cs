@@ -22,7 +22,8 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
         {
             Started = 0,
             Ended = 1,
-            Aborted = 2
+            Aborted = 2,
+            Start = Started, End = Ended, Failed = Aborted
         } // LockFirmwareUpdateReportType
 
         public string LockId { get; set; } = string.Empty;

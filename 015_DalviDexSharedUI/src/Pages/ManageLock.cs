@@ -16,7 +16,6 @@ using DalviDex.AssistedLiving.DigitalKey.Request;
 using DalviDex.AssistedLiving.DigitalKey.Response;
 using TellaRen.Exceptions;
 using DalviDexSharedUI.Appearance;
-using DalviDexSharedUI.Core;
 using DalviDexSharedUI.CustomControls;
 using DalviDexSharedUI.Helpers;
 using Xamarin.Forms;
@@ -143,9 +142,9 @@ namespace DalviDexSharedUI.Pages
                 // stopped the upgrade.
                 var selectedFirmwareFile = await CriticalFirmwareAvailable(lockItem);
 
-                // Depends on the ordering of BatteryStatusType: Warning and every higher value
+                // Depends on the ordering of BatteryStatus: Critical and every higher value
                 // block the upgrade.
-                if (lockItem.LastKnownBatteryStatus >= BatteryStatusType.Warning)
+                if (lockItem.LastKnownBatteryStatus >= BatteryStatus.Critical)
                 {
                     await SharedAppUI.Current.NavigationService.ShowAlert(this,
                         $"{SharedResource.TextFirmwareUpgradeUnableToStart}{Environment.NewLine}{SharedResource.TextGenericReason} {SharedResource.TextAppInfoBatteryCritical}",
@@ -267,7 +266,7 @@ namespace DalviDexSharedUI.Pages
                 try
                 {
                     await SharedAppUI.Current.NavigationService.ShowProgress(
-                        SharedResource.TextLocksmithBatteryChangeInProgress, nativeControlsEnabled: true);
+                        SharedResource.TextLocksmithBatteryChangeInProgress);
                     await AbstractDalviDexSharedUI.Core.ProcessRequest<BatteryChangeRequest, BatteryChangeResponse>(request);
                 }
                 catch (TellaRenException ex)

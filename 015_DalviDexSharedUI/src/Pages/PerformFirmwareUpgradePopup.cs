@@ -32,7 +32,7 @@ using AutomationIds = SharedResources.AutomationIds.AutomationIds;
 using Color = Xamarin.Forms.Color;
 using GridExtension = SharedUI.Helpers.GridExtension;
 using Label = Xamarin.Forms.Label;
-using Resources = SharedResources.Resources.SharedResource;
+using SharedResources.Resources;
 using Span = Xamarin.Forms.Span;
 
 
@@ -164,7 +164,7 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
          headerLabel.VerticalTextAlignment  = TextAlignment.Center;
          messages.Children.Add(headerLabel);
 
-         this.headerLine = SharedControls.GetLineHorizontal(increaseThickness: 1);
+         this.headerLine = SharedControls.GetLineHorizontal(height: 1);
          this.headerLine.Margin = new Thickness(0, 8, 0, 8);
 
          text1Label = SharedControls.GetLabel(
@@ -178,7 +178,7 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
                                               textColor: SharedStyles.RoadConeOrange);
          text2Label.Margin = new Thickness(16, 0, 16, 16);
 
-         this.deviceControlLayout                 = new DeviceControlRepeater();
+         this.deviceControlLayout                 = new DeviceControlRepeater(0);
          this.deviceControlLayout.BackgroundColor = SharedStyles.BackgroundColor;
          this.deviceControlLayout.Padding         = new Thickness(0, 0, 0, 16);
          this.deviceControlLayout.UnlockEvent += this.DeviceControlLayout_UnlockEvent;
@@ -216,8 +216,8 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
 
          var solidLightColor = SharedStyles.PayDayGreen;
          var lockLightButtonWithCheck = new RenritoImageButton(
-                                                               Resources.TextLockButtonSolidLight,
-                                                               Resources.TextLockButtonGreenOrRed,
+                                                               SharedResource.TextLockButtonSolidLight,
+                                                               SharedResource.TextLockButtonGreenOrRed,
                                                                solidLightColor,
                                                                image: SharedControls.LoadImageSource(DalviDexSharedImages.ButtonGreenLightImage))
             {
@@ -228,7 +228,7 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
          lockLightButtonWithCheck.Clicked += this.LockSolidLightButton_Clicked;
 
          var lockLightButtonNo = new RenritoImageButton(
-                                                        Resources.TextLockButtonNoLight,
+                                                        SharedResource.TextLockButtonNoLight,
                                                         tertiaryText: "",
                                                         textColor: SharedStyles.PrimaryTextColor,
                                                         image: SharedControls.LoadImageSource(DalviDexSharedImages.ButtonNoLightImage))
@@ -241,7 +241,7 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
 
          var solidUnknownColor = SharedStyles.RoadConeOrange;
          var lockLightButtonUnknown = new RenritoImageButton(
-                                                             Resources.TextLockButtonUnknownLight,
+                                                             SharedResource.TextLockButtonUnknownLight,
                                                              "",
                                                              textColor: solidUnknownColor,
                                                              image: SharedControls.LoadIconAsSource("\uE950",
@@ -375,7 +375,7 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
                                                                                   {
                                                                                   req.Cancel();
                                                                                   SharedAppUI.Current.NavigationService.ResumeProgress();
-                                                                                  SharedAppUI.Current.NavigationService.SetProgressMessage(Resources.ButtonCancelling);
+                                                                                  SharedAppUI.Current.NavigationService.SetProgressMessage(SharedResource.ButtonCancelling);
                                                                                   hasBeenCanceled = true;
                                                                                   });
                                                                    };
@@ -387,7 +387,7 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
 
             // Progress text follows the requested operation: unlocking text for Unlock, locking
             // text otherwise.
-            await SharedAppUI.Current.NavigationService.ShowProgress(lockOperation == LockControlRequestType.Unlock ? Resources.TextLocksmithUnlocking : Resources.TextLocksmithLocking);
+            await SharedAppUI.Current.NavigationService.ShowProgress(lockOperation == LockControlRequestType.Unlock ? SharedResource.TextLocksmithUnlocking : SharedResource.TextLocksmithLocking);
 
             lockControlResponse = await AbstractDalviDexSharedUI.Core.ProcessRequest<ControlClientLockRequest, LockControlResponse>(request: req);
             hasBeenCanceled     = lockControlResponse.HasBeenCancelled;
@@ -421,7 +421,7 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
             {
             if (error is DigitalKeyException dkEx && dkEx.GetEnumErrorCode() == DigitalKeyErrorCode.UnknownMacAddress)
                {
-               await SharedAppUI.Current.NavigationService.ShowAlert(this, Resources.TextFirmwareUpgradeMissingAccess);
+               await SharedAppUI.Current.NavigationService.ShowAlert(this, SharedResource.TextFirmwareUpgradeMissingAccess);
                error = null;
                await this.EndCriticalFirmwareUpgradeWithSuccess(wasCompleteSuccess: false);
                return;
@@ -766,7 +766,7 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
             Logger.Error(DEBUG_TAG, $"{nameof(Exception)} during firmware upgrade request: {ex}", ex);
             // Only unexpected exception types show an error alert; the two known types go straight
             // to the failure screen.
-            await SharedAppUI.Current.NavigationService.ShowErrorAlert(this, ex, Resources.TextError);
+            await SharedAppUI.Current.NavigationService.ShowErrorAlert(this, ex, SharedResource.TextError);
             this.LockUpgradeFirmwareRequest_FirmwareUpgradeStateChanged(FirmwareUpgradeState.TestLockOperationFailed);
             }
          }
@@ -784,11 +784,11 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
             // in the seconds template.
             if (arg2.TotalSeconds >= 60)
                {
-               this.text2Label.Text = string.Format(Resources.TextFirmwareUpgradeTransferingTimeLeftMin, (int)arg2.TotalMinutes, arg1);
+               this.text2Label.Text = string.Format(SharedResource.TextFirmwareUpgradeTransferingTimeLeftMin, (int)arg2.TotalMinutes, arg1);
                }
             else
                {
-               this.text2Label.Text = string.Format(Resources.TextFirmwareUpgradeTransferingTimeLeftSec, (int)arg2.TotalSeconds, arg1);
+               this.text2Label.Text = string.Format(SharedResource.TextFirmwareUpgradeTransferingTimeLeftSec, (int)arg2.TotalSeconds, arg1);
                }
             }
          }
@@ -838,8 +838,8 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
                if (this.lockToUpgrade.ManualWakeUp)
                   {
                   this.stateImage.Source  = SharedControls.LoadImageSource(DalviDexSharedImages.PressLockButtonGreenImage);
-                  this.headerLabel.Text   = Resources.TextFirmwareUpgradeWakeLockHeader;
-                  this.SetTexts(text1: Resources.TextFirmwareUpgradeWakeLockDescription);
+                  this.headerLabel.Text   = SharedResource.TextFirmwareUpgradeWakeLockHeader;
+                  this.SetTexts(text1: SharedResource.TextFirmwareUpgradeWakeLockDescription);
                   }
                }
                break;
@@ -848,22 +848,22 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
             case FirmwareUpgradeState.AboutToStartUpgrade:
                {
                this.stateImage.Source = SharedControls.LoadImageSource(DalviDexSharedImages.LockAppCommunicationImage);
-               this.headerLabel.Text  = Resources.TextFirmwareUpgradePrepareUpgradeHeader;
-               this.SetTexts(text1: Resources.TextFirmwareUpgradePrepareUpgradeDescription);
+               this.headerLabel.Text  = SharedResource.TextFirmwareUpgradePrepareUpgradeHeader;
+               this.SetTexts(text1: SharedResource.TextFirmwareUpgradePrepareUpgradeDescription);
                }
                break;
             case FirmwareUpgradeState.WaitingForLockReboot:
                this.stateImage.Source = SharedControls.LoadImageSource(DalviDexSharedImages.PressLockButtonGreenImage);
-               this.headerLabel.Text  = Resources.TextFirmwareUpgradePressButtonHeader;
-               this.SetTexts(text1: Resources.TextFirmwareUpgradePressButtonDescription);
+               this.headerLabel.Text  = SharedResource.TextFirmwareUpgradePressButtonHeader;
+               this.SetTexts(text1: SharedResource.TextFirmwareUpgradePressButtonDescription);
                break;
             case FirmwareUpgradeState.UpgradingLock:
                {
                this.stateImage.Source = SharedControls.LoadImageSource(DalviDexSharedImages.LockAppCommunicationImage);
 
-               this.headerLabel.Text = Resources.TextFirmwareUpgradeTransferingHeader;
-               this.SetTexts(text1: Resources.TextFirmwareUpgradeTransferingDescription,
-                             text2: Resources.TextFirmwareUpgradeTransferingCalculatingTimeLeft,
+               this.headerLabel.Text = SharedResource.TextFirmwareUpgradeTransferingHeader;
+               this.SetTexts(text1: SharedResource.TextFirmwareUpgradeTransferingDescription,
+                             text2: SharedResource.TextFirmwareUpgradeTransferingCalculatingTimeLeft,
                              text2Color: SharedStyles.PrimaryTextColor);
                break;
                }
@@ -871,20 +871,20 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
                {
                this.stateImage.Source = SharedControls.LoadImageSource(DalviDexSharedImages.BatteryChangeImage);
 
-               this.headerLabel.Text = Resources.TextFirmwareUpgradeRebootLockHeader;
-               this.SetTexts(text1: Resources.TextFirmwareUpgradeRebootLockDescription);
-               this.SetButtons(acceptButton: Resources.TextFirmwareUpgradeRebootLockCompleteButton);
+               this.headerLabel.Text = SharedResource.TextFirmwareUpgradeRebootLockHeader;
+               this.SetTexts(text1: SharedResource.TextFirmwareUpgradeRebootLockDescription);
+               this.SetButtons(acceptButton: SharedResource.TextFirmwareUpgradeRebootLockCompleteButton);
                break;
                }
             case FirmwareUpgradeState.UserAdvisedTowardsLockNotResponding:
                {
                this.stateImage.Source = SharedControls.LoadImageSource(DalviDexSharedImages.BatteryDisconnectionWhenInTroubleImage);
 
-               this.headerLabel.Text = Resources.TextFirmwareUpgradeRebootLockWhenInTroubleHeader;
-               this.SetTexts(text1: Resources.TextFirmwareUpgradeRebootLockWhenInTroubleDescription1,
-                             text2: Resources.TextFirmwareUpgradeRebootLockWhenInTroubleDescription2);
-               this.SetButtons(Resources.ButtonDone,
-                               Resources.ButtonCancel);
+               this.headerLabel.Text = SharedResource.TextFirmwareUpgradeRebootLockWhenInTroubleHeader;
+               this.SetTexts(text1: SharedResource.TextFirmwareUpgradeRebootLockWhenInTroubleDescription1,
+                             text2: SharedResource.TextFirmwareUpgradeRebootLockWhenInTroubleDescription2);
+               this.SetButtons(SharedResource.ButtonDone,
+                               SharedResource.ButtonCancel);
                break;
                }
             // Manual-wake locks show the wake instruction for 3 seconds before the verifying
@@ -893,24 +893,24 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
                if (this.lockToUpgrade.ManualWakeUp)
                   {
                   this.stateImage.Source = SharedControls.LoadImageSource(DalviDexSharedImages.PressLockButtonGreenImage);
-                  this.headerLabel.Text  = Resources.TextFirmwareUpgradeWakeLockHeader;
-                  this.SetTexts(text1: Resources.TextFirmwareUpgradeWakeLockDescription2);
+                  this.headerLabel.Text  = SharedResource.TextFirmwareUpgradeWakeLockHeader;
+                  this.SetTexts(text1: SharedResource.TextFirmwareUpgradeWakeLockDescription2);
                   await Task.Delay(3000);
                   }
                this.stateImage.Source = SharedControls.LoadImageSource(DalviDexSharedImages.LockAppCommunicationImage);
-               this.headerLabel.Text  = Resources.TextFirmwareUpgradeVerifyLockHeader;
-               this.SetTexts(text1: Resources.TextFirmwareUpgradeVerifyLockDescription);
+               this.headerLabel.Text  = SharedResource.TextFirmwareUpgradeVerifyLockHeader;
+               this.SetTexts(text1: SharedResource.TextFirmwareUpgradeVerifyLockDescription);
                await this.VerifyLock();
                break;
             case FirmwareUpgradeState.LockFirmwareUpdatedVerifyingConnection:
                this.stateImage.IsVisible = false;
                this.headerLine.IsVisible = true;
 
-               this.headerLabel.Text = Resources.TextFirmwareUpgradeRebootedLockHeader;
-               this.SetTexts(text1: Resources.TextFirmwareUpgradeRebootedLockDescription1,
-                             text2: Resources.TextFirmwareUpgradeRebootedLockDescription2);
-               this.SetButtons(Resources.TextFirmwareUpgradeNowButton,
-                               Resources.ButtonCancel);
+               this.headerLabel.Text = SharedResource.TextFirmwareUpgradeRebootedLockHeader;
+               this.SetTexts(text1: SharedResource.TextFirmwareUpgradeRebootedLockDescription1,
+                             text2: SharedResource.TextFirmwareUpgradeRebootedLockDescription2);
+               this.SetButtons(SharedResource.TextFirmwareUpgradeNowButton,
+                               SharedResource.ButtonCancel);
                break;
             // Failure screen: the light-state buttons below decide the next step. Solid light
             // leads to the lock-not-responding advice, no light to the generic test screen,
@@ -921,8 +921,8 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
                this.headerLine.IsVisible            = true;
                this.lockLightButtonLayout.IsVisible = true;
 
-               this.headerLabel.Text = Resources.TextFirmwareUpgradeFailedHeader;
-               this.SetTexts(text1: Resources.TextFirmwareUpgradeFailedDescription);
+               this.headerLabel.Text = SharedResource.TextFirmwareUpgradeFailedHeader;
+               this.SetTexts(text1: SharedResource.TextFirmwareUpgradeFailedDescription);
                break;
             // Both retry screens look the same; the click handlers send them to different states.
             case FirmwareUpgradeState.VerifyLockOperationSolidLight:
@@ -931,11 +931,11 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
                this.stateImage.IsVisible = false;
                this.headerLine.IsVisible = true;
 
-               this.headerLabel.Text = Resources.TextFirmwareUpgradeTestLockFailedHeader;
-               this.SetTexts(text1: Resources.TextFirmwareUpgradeTestLockFailedDescription1,
-                             text2: Resources.TextFirmwareUpgradeTestLockFailedDescription2);
-               this.SetButtons(Resources.TextRetry,
-                               Resources.ButtonCancel);
+               this.headerLabel.Text = SharedResource.TextFirmwareUpgradeTestLockFailedHeader;
+               this.SetTexts(text1: SharedResource.TextFirmwareUpgradeTestLockFailedDescription1,
+                             text2: SharedResource.TextFirmwareUpgradeTestLockFailedDescription2);
+               this.SetButtons(SharedResource.TextRetry,
+                               SharedResource.ButtonCancel);
                break;
             // Shows the lock/unlock control; the test result is evaluated in ControlLock against
             // this state.
@@ -943,8 +943,8 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
                this.stateImage.IsVisible = false;
                this.headerLine.IsVisible = true;
 
-               this.headerLabel.Text = Resources.TextFirmwareUpgradeTransferCompleteHeader;
-               this.SetTexts(text1: Resources.TextFirmwareUpgradeTransferCompleteDescription);
+               this.headerLabel.Text = SharedResource.TextFirmwareUpgradeTransferCompleteHeader;
+               this.SetTexts(text1: SharedResource.TextFirmwareUpgradeTransferCompleteDescription);
                this.deviceControlLayout.IsVisible = true;
                break;
             // Same control as TestingLockOperation, but ControlLock reads a result here as a
@@ -953,24 +953,24 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
                this.stateImage.IsVisible = false;
                this.headerLine.IsVisible = true;
 
-               this.headerLabel.Text = Resources.TextFirmwareUpgradeGenericTestLockHeader;
-               this.SetTexts(text1: Resources.TextFirmwareUpgradeGenericTestLockDescription);
+               this.headerLabel.Text = SharedResource.TextFirmwareUpgradeGenericTestLockHeader;
+               this.SetTexts(text1: SharedResource.TextFirmwareUpgradeGenericTestLockDescription);
                this.deviceControlLayout.IsVisible = true;
                break;
             case FirmwareUpgradeState.FinalStateSuccess:
                this.stateImage.Source = SharedControls.LoadImageSource(DalviDexSharedImages.FirmwareUpgradeCompleteImage);
 
-               this.headerLabel.Text = Resources.TextFirmwareUpgradeCompletedHeader;
-               this.SetTexts(text1: Resources.TextFirmwareUpgradeCompletedDescription);
-               this.SetButtons(acceptButton: Resources.TextClose);
+               this.headerLabel.Text = SharedResource.TextFirmwareUpgradeCompletedHeader;
+               this.SetTexts(text1: SharedResource.TextFirmwareUpgradeCompletedDescription);
+               this.SetButtons(acceptButton: SharedResource.TextClose);
                break;
             case FirmwareUpgradeState.UserAdvisedTowardsUnknownLightButton:
                this.stateImage.Source = SharedControls.LoadImageSource(DalviDexSharedImages.BatteryDisconnectionWhenInTroubleImage);
 
-               this.headerLabel.Text = Resources.TextFirmwareUpgradeLocksmithNeededHeader;
-               this.SetTexts(text1: Resources.TextFirmwareUpgradeLocksmithNeededDescription,
-                             text2: Resources.TextFirmwareUpgradeLocksmithNeededDescription2);
-               this.SetButtons(acceptButton: Resources.ButtonOk, acceptButtonColor: SharedStyles.RoadConeOrange);
+               this.headerLabel.Text = SharedResource.TextFirmwareUpgradeLocksmithNeededHeader;
+               this.SetTexts(text1: SharedResource.TextFirmwareUpgradeLocksmithNeededDescription,
+                             text2: SharedResource.TextFirmwareUpgradeLocksmithNeededDescription2);
+               this.SetButtons(acceptButton: SharedResource.ButtonOk, acceptButtonColor: SharedStyles.RoadConeOrange);
                break;
             }
          }
@@ -981,7 +981,7 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
       /// </summary>
       private void SetupAcceptBatteryDisconnectIncaseOfTroubleLayout()
          {
-         this.headerLabel.Text = Resources.TextFirmwareUpgradeConfirmBatteryDisconnectionHeader;
+         this.headerLabel.Text = SharedResource.TextFirmwareUpgradeConfirmBatteryDisconnectionHeader;
          this.stateImage.Source  = SharedControls.LoadImageSource(DalviDexSharedImages.BatteryDisconnectionWhenInTroubleImage);
          this.text1Label.FormattedText = new FormattedString
             {
@@ -989,12 +989,12 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
                   {
                      new Span
                         {
-                           Text     = Resources.TextFirmwareUpgradeConfirmBatteryDisconnectionDescriptionPart1,
+                           Text     = SharedResource.TextFirmwareUpgradeConfirmBatteryDisconnectionDescriptionPart1,
                            FontSize = SharedStyles.GetFontSize(NamedSize.Medium, typeof(Label))
                         },
                      new Span
                         {
-                           Text       = $" {Resources.TextFirmwareUpgradeConfirmBatteryDisconnectionDescriptionPart2}",
+                           Text       = $" {SharedResource.TextFirmwareUpgradeConfirmBatteryDisconnectionDescriptionPart2}",
                            FontAttributes = FontAttributes.Bold,
                            FontSize = SharedStyles.GetFontSize(NamedSize.Medium, typeof(Label)),
                            TextColor = SharedStyles.RoadConeOrange
@@ -1005,8 +1005,8 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
          // Labels are deliberately swapped: the orange accept button reads Cancel and the plain
          // cancel button reads Continue. The click handlers treat UserConfirmedRebootBattey with
          // this swap in mind, so change both together.
-         this.SetButtons(Resources.ButtonCancel,
-                         Resources.TextContinue,
+         this.SetButtons(SharedResource.ButtonCancel,
+                         SharedResource.TextContinue,
                          SharedStyles.RoadConeOrange,
                          SharedStyles.DirtyWhite);
          }
@@ -1017,7 +1017,7 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
       /// </summary>
       private void SetupFirmwareAvailableLayout()
          {
-         this.headerLabel.Text = Resources.TextFirmwareUpgradeNeededHeader;
+         this.headerLabel.Text = SharedResource.TextFirmwareUpgradeNeededHeader;
          // The bold middle span is padded with spaces on both sides so it does not run into the
          // spans around it.
          if (LockHelpers.ExtractUpgradeLockTransport(this.lockToUpgrade, AbstractDalviDexSharedUI.Core.NativeImplementations) == LockTransportType.BluetoothLowEnergy)
@@ -1030,18 +1030,18 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
                      {
                         new Span
                            {
-                              Text     = Resources.TextFirmwareUpgradeNeededDescriptionPart1,
+                              Text     = SharedResource.TextFirmwareUpgradeNeededDescriptionPart1,
                               FontSize = SharedStyles.GetFontSize(NamedSize.Medium, typeof(Label))
                            },
                         new Span
                            {
-                              Text       = $" {string.Format(Resources.TextAboutMinutes, "15")} ",
+                              Text       = $" {string.Format(SharedResource.TextAboutMinutes, "15")} ",
                               FontAttributes = FontAttributes.Bold,
                               FontSize = SharedStyles.GetFontSize(NamedSize.Medium, typeof(Label))
                            },
                         new Span
                            {
-                              Text     = Resources.TextFirmwareUpgradeNeededDescriptionPart2,
+                              Text     = SharedResource.TextFirmwareUpgradeNeededDescriptionPart2,
                               FontSize = SharedStyles.GetFontSize(NamedSize.Medium, typeof(Label))
                            }
                      }
@@ -1055,19 +1055,19 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
                {
                   Spans =
                      {
-                        new Span { Text = Resources.TextFirmwareUpgradeNeededDescriptionPart1 },
+                        new Span { Text = SharedResource.TextFirmwareUpgradeNeededDescriptionPart1 },
                         new Span
                            {
-                              Text           = $" {string.Format(Resources.TextAboutMinutes, "5")} ",
+                              Text           = $" {string.Format(SharedResource.TextAboutMinutes, "5")} ",
                               FontAttributes = FontAttributes.Bold,
                               FontSize = SharedStyles.GetFontSize(NamedSize.Medium, typeof(Label))
                            },
-                        new Span { Text = Resources.TextFirmwareUpgradeNeededDescriptionPart2 }
+                        new Span { Text = SharedResource.TextFirmwareUpgradeNeededDescriptionPart2 }
                      }
                };
             this.text2Label.Text = string.Empty;
             }
-         this.SetButtons(Resources.TextNow, Resources.TextLater);
+         this.SetButtons(SharedResource.TextNow, SharedResource.TextLater);
          }
 
       /// <summary>
@@ -1076,7 +1076,7 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
       /// </summary>
       private void SetupConfirmFirmwareUpgradeLayout()
          {
-         this.headerLabel.Text = Resources.TextFirmwareUpgradeConfirmUpgradeHeader;
+         this.headerLabel.Text = SharedResource.TextFirmwareUpgradeConfirmUpgradeHeader;
          if (LockHelpers.ExtractUpgradeLockTransport(this.lockToUpgrade, AbstractDalviDexSharedUI.Core.NativeImplementations) == LockTransportType.BluetoothLowEnergy)
             {
             this.stateImage.Source = SharedControls.LoadImageSource(DalviDexSharedImages.FirmwareUpgradeConfirmation15min);
@@ -1086,12 +1086,12 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
                      {
                         new Span
                            {
-                              Text     = Resources.TextFirmwareUpgradeConfirmUpgradeDescriptionPart1,
+                              Text     = SharedResource.TextFirmwareUpgradeConfirmUpgradeDescriptionPart1,
                               FontSize = SharedStyles.GetFontSize(NamedSize.Medium, typeof(Label))
                            },
                         new Span
                            {
-                              Text           = $" {string.Format(Resources.TextAboutMinutes, "15")} ",
+                              Text           = $" {string.Format(SharedResource.TextAboutMinutes, "15")} ",
                               FontAttributes = FontAttributes.Bold,
                               FontSize = SharedStyles.GetFontSize(NamedSize.Medium, typeof(Label))
                            }
@@ -1107,12 +1107,12 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
                      {
                         new Span
                            {
-                              Text     = Resources.TextFirmwareUpgradeConfirmUpgradeDescriptionPart1,
+                              Text     = SharedResource.TextFirmwareUpgradeConfirmUpgradeDescriptionPart1,
                               FontSize = SharedStyles.GetFontSize(NamedSize.Medium, typeof(Label))
                            },
                         new Span
                            {
-                              Text           = $" {string.Format(Resources.TextAboutMinutes, "5")} ",
+                              Text           = $" {string.Format(SharedResource.TextAboutMinutes, "5")} ",
                               FontAttributes = FontAttributes.Bold,
                               FontSize = SharedStyles.GetFontSize(NamedSize.Medium, typeof(Label))
                            }
@@ -1126,15 +1126,15 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
          // Integrated mode uses its own second paragraph.
          if (AbstractDalviDexSharedUI.Core.IsIntegratedMode)
             {
-            this.text2Label.Text = Resources.TextFirmwareUpgradeConfirmUpgradeDescriptionPIPart2;
+            this.text2Label.Text = SharedResource.TextFirmwareUpgradeConfirmUpgradeDescriptionPIPart2;
             }
          else
             {
-            this.text2Label.Text = Resources.TextFirmwareUpgradeConfirmUpgradeDescriptionPart2;
+            this.text2Label.Text = SharedResource.TextFirmwareUpgradeConfirmUpgradeDescriptionPart2;
             }
 
-         this.SetButtons(Resources.TextFirmwareUpgradeNowButton,
-                         Resources.ButtonCancel);
+         this.SetButtons(SharedResource.TextFirmwareUpgradeNowButton,
+                         SharedResource.ButtonCancel);
          }
 
       /// <summary>
@@ -1258,7 +1258,7 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
          catch (Exception ex)
             {
             Logger.Error(DEBUG_TAG, $"{nameof(Exception)} during verify lock request: {ex}", ex);
-            await SharedAppUI.Current.NavigationService.ShowErrorAlert(this, ex, Resources.TextError);
+            await SharedAppUI.Current.NavigationService.ShowErrorAlert(this, ex, SharedResource.TextError);
             this.LockUpgradeFirmwareRequest_FirmwareUpgradeStateChanged(FirmwareUpgradeState.VerifyLockLockNotFound);
             }
          }

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
-using AbstractDalviDexSharedUI.Core;
 using SharedCore.Logging;
 using DalviDex.AssistedLiving.DigitalKey.Extensions;
 using DalviDex.AssistedLiving.DigitalKey.Model;
@@ -18,6 +17,11 @@ namespace DalviDexSharedUI.CustomControls.Repeaters.ClientsRepeater
     {
         private bool isSelected;
         private const string DEBUG_TAG = "ClientItem";
+
+        // The app core's managers and information, read through the app's core.
+        private static DalviDex.AssistedLiving.DigitalKey.DigitalKeyManager DigitalKeyManager => AbstractDalviDexSharedUI.Core.DigitalKeyManager;
+        private static DalviDex.AssistedLiving.AssistedLivingManager AssistedLivingManager => AbstractDalviDexSharedUI.Core.AssistedLivingManager;
+        private static TellaRen.Settings.CoreInformation CoreInfo => AbstractDalviDexSharedUI.Core.CoreInfo;
 
         private ClientItem(Client client)
         {

@@ -43,11 +43,11 @@ namespace DalviDexSharedUI.CustomControls.Repeaters.DeviceControlRepeater
             template.DescriptionLabel.SetBinding(AutomationIdProperty, nameof(DeviceControlItem.DescriptionTestAutomationId));
 
             // Visibility
-            template.HeaderLabel.SetBinding(IsVisibleProperty, nameof(DeviceControlItem.HeaderVisible));
-            template.DescriptionLabel.SetBinding(IsVisibleProperty, nameof(DeviceControlItem.DescriptionVisible));
-            template.HeaderLine.SetBinding(IsVisibleProperty, nameof(DeviceControlItem.HeaderLineVisible));
+            template.HeaderLabel.SetBinding(VisualElement.IsVisibleProperty, nameof(DeviceControlItem.HeaderVisible));
+            template.DescriptionLabel.SetBinding(VisualElement.IsVisibleProperty, nameof(DeviceControlItem.DescriptionVisible));
+            template.HeaderLine.SetBinding(VisualElement.IsVisibleProperty, nameof(DeviceControlItem.HeaderLineVisible));
 
-            template.BatteryStatusLayout.SetBinding(IsVisibleProperty, nameof(DeviceControlItem.ShowBatteryStatus));
+            template.BatteryStatusLayout.SetBinding(VisualElement.IsVisibleProperty, nameof(DeviceControlItem.ShowBatteryStatus));
             template.BatteryStatusLayout.SetBinding(AutomationIdProperty, nameof(DeviceControlItem.ShowBatteryStatusTestAutomationId));
 
             // Battery status image.
@@ -57,7 +57,7 @@ namespace DalviDexSharedUI.CustomControls.Repeaters.DeviceControlRepeater
             template.BatteryStatusLabel.SetBinding(Label.TextProperty, new Binding(nameof(DeviceControlItem.LastKnownBatteryStatus), BindingMode.Default, new BatteryStatusTextConverter(BatteryStatusTextConverter.TextMode.Lock)));
 
             // The device wake-up information container
-            template.WakeUpLayout.SetBinding(IsVisibleProperty, nameof(DeviceControlItem.ShowWakeUpInformation));
+            template.WakeUpLayout.SetBinding(VisualElement.IsVisibleProperty, nameof(DeviceControlItem.ShowWakeUpInformation));
             template.WakeUpLayout.SetBinding(AutomationIdProperty, nameof(DeviceControlItem.WakeUpTestAutomationId));
 
             // The device wake-up information label
@@ -67,20 +67,20 @@ namespace DalviDexSharedUI.CustomControls.Repeaters.DeviceControlRepeater
             template.WakeUpImage.SetBinding(Image.SourceProperty, new Binding(nameof(DeviceControlItem.WakeUpType), BindingMode.Default, new WakeUpTypeImageConverter()));
 
             // The device lift handle reminder notice before locking container
-            template.LiftHandleBeforeLockingLayout.SetBinding(IsVisibleProperty, nameof(DeviceControlItem.ShowLiftDoorHandleBeforeLockingInformation));
+            template.LiftHandleBeforeLockingLayout.SetBinding(VisualElement.IsVisibleProperty, nameof(DeviceControlItem.ShowLiftDoorHandleBeforeLockingInformation));
             template.LiftHandleBeforeLockingLayout.SetBinding(AutomationIdProperty, nameof(DeviceControlItem.LiftHandleBeforeLockingTestAutomationId));
 
             // Controls and their visibility (and 'enabled' properties)
-            template.UnlockButton.SetBinding(IsVisibleProperty, nameof(DeviceControlItem.UnlockButtonVisible));
+            template.UnlockButton.SetBinding(VisualElement.IsVisibleProperty, nameof(DeviceControlItem.UnlockButtonVisible));
             // One IsEnabled flag enables or disables all four action buttons together.
             template.UnlockButton.SetBinding(RenritoImageButton.IsEnabledProperty, nameof(DeviceControlItem.IsEnabled));
-            template.LockButton.SetBinding(IsVisibleProperty, nameof(DeviceControlItem.LockButtonVisible));
+            template.LockButton.SetBinding(VisualElement.IsVisibleProperty, nameof(DeviceControlItem.LockButtonVisible));
             template.LockButton.SetBinding(RenritoImageButton.IsEnabledProperty, nameof(DeviceControlItem.IsEnabled));
 
             // Client check-in/check-out controls and their visibility
-            template.ArrivalButton.SetBinding(IsVisibleProperty, nameof(DeviceControlItem.AllowArrivalRegistration));
+            template.ArrivalButton.SetBinding(VisualElement.IsVisibleProperty, nameof(DeviceControlItem.AllowArrivalRegistration));
             template.ArrivalButton.SetBinding(RenritoImageButton.IsEnabledProperty, nameof(DeviceControlItem.IsEnabled));
-            template.DepartureButton.SetBinding(IsVisibleProperty, nameof(DeviceControlItem.AllowDepartureRegistration));
+            template.DepartureButton.SetBinding(VisualElement.IsVisibleProperty, nameof(DeviceControlItem.AllowDepartureRegistration));
             template.DepartureButton.SetBinding(RenritoImageButton.IsEnabledProperty, nameof(DeviceControlItem.IsEnabled));
 
             // Set the columns for all the possible buttons
@@ -94,7 +94,7 @@ namespace DalviDexSharedUI.CustomControls.Repeaters.DeviceControlRepeater
             template.LockButton.SetBinding(Grid.ColumnSpanProperty, nameof(DeviceControlItem.LockButtonSpan));
 
             // Lock/Unlock and check-in/check-out controls and their visibility.
-            template.RegisterButtonsLayout.SetBinding(IsVisibleProperty, nameof(DeviceControlItem.RegistrationButtonsLayoutVisible));
+            template.RegisterButtonsLayout.SetBinding(VisualElement.IsVisibleProperty, nameof(DeviceControlItem.RegistrationButtonsLayoutVisible));
 
             // View must be assigned before this binding, since it is set on View itself.
             View = template;

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using AbstractDalviDexSharedUI;
 using SharedCore.Logging;
 using SharedResources.AutomationIds;
 using SharedResources.Styles;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using AbstractDalviDexSharedUI;
 using SharedResources.Styles;
 using SharedUI.Controls.Repeaters;
 using Xamarin.Forms;
