@@ -9,12 +9,10 @@ using TellaRen.Exceptions;
 using TellaRen.Request;
 using TellaRen.Response;
 using DalviDexPIUI;
-using DalviDexPIUI.Menu;
 using DalviDexPIUI.Pages;
 using DalviDexPIUI.Pages.Flyout;
 using DalviDexSharedUI;
 using Xamarin.Forms;
-using SharedCore.Exceptions.Processing;
 
 namespace DalviDexPIUI
 {

@@ -11,6 +11,8 @@ namespace DalviDex.AssistedLiving.Settings
 		Tyra = 0,
 		Mixed = 1,
 		AccessV2 = 2,
+		// No lock protocol in use (the PI flyout hides help-a-friend for it).
+		SLP_None = 254,
 		Unkown = 255
 	}
 }

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using SharedCore.Logging;
 using SharedUI;
 using SharedUI.Pages;
-using SharedUI.SharedNotifications;
 
 namespace DalviDexPIUI.Pages
 {

@@ -1,5 +1,4 @@
 using Rg.Plugins.Popup.Extensions;
-using SharedCore.Controls.WrappedXamarinControls;
 using SharedCore.Helpers;
 using SharedCore.Logging;
 using SharedResources.AutomationIds;
@@ -8,7 +7,6 @@ using SharedResources.Styles;
 using SharedUI;
 using SharedUI.Controls;
 using SharedUI.Controls.ListViews;
-using SharedUI.Util.FancyLogger;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -16,7 +14,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using DalviDex.AssistedLiving.CustomEventArgs;
 using DalviDex.AssistedLiving.Model;
 using DalviDex.AssistedLiving.Request;
 using DalviDex.AssistedLiving.Response;
@@ -449,7 +446,7 @@ namespace DalviDexPIUI.Pages
 			
 			var req = new GetClientsRequest();
             req.Token = await PIUI.AppToken();
-            var response = await PIUI.Current.Core.ProcessRequest<GetClientsRequest, GetClientsResponse>(req);
+            var response = await AbstractDalviDexSharedUI.Core.ProcessRequest<GetClientsRequest, GetClientsResponse>(req);
             availableClients = (ClientCollection)response.Clients;
             if (!isClientsLoaded)
             {

@@ -23,7 +23,7 @@ namespace DalviDexPIUI.Pages
         /// Start page with the app icon, app name, logo and a status line. It is not a base page
         /// and shows the menu toggle.
         /// </summary>
-        public MainPage() : base(isBasePage: false, hasMenuToggle: true)
+        public MainPage() : base(enableBackButton: false, enableNavigationBar: true)
         {
             PageTitle = "Renrito PI";
 

@@ -7,7 +7,6 @@ using SharedUI;
 using SharedUI.Controls.InformationSegments;
 using System.Threading.Tasks;
 using DalviDexSharedUI.Appearance;
-using DalviDex.AssistedLiving.DigitalKey.Pages;
 using DalviDexSharedUI.CustomControls;
 using DalviDexSharedUI.CustomControls.BindingConverters;
 using DalviDexPIUI.Viewmodels;

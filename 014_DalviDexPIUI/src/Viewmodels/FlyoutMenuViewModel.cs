@@ -15,8 +15,8 @@ using SharedUI.PopUp;
 using SharedUI.ViewModels;
 using SharedResources.Resources;
 using TellaRen;
+using DalviDex.AssistedLiving.Settings;
 using DalviDexPIUI.Pages;
-using SharedUI.SharedNotifications;
 using DalviDexSharedUI.Appearance;
 using DalviDexSharedUI.Helpers;
 using DalviDexSharedUI.Pages;
@@ -57,7 +57,7 @@ namespace DalviDexPIUI.ViewModels
             {
                 // Each command starts its task without awaiting it; ForgetOrThrow takes over
                 // whatever the task ends with, so the command handler itself returns at once.
-                Common.CheckSoftwareUpdate(navigation, core).ForgetOrThrow();
+                SharedUI.Helpers.Common.CheckSoftwareUpdate(navigation, core).ForgetOrThrow();
             });
             this.HelpAFriendCommand = new Command(() => this.HelpAFriend().ForgetOrThrow());
             this.HelpAFriendInfoCommand = new Command(this.HelpAFriendInfo);
@@ -110,7 +110,7 @@ namespace DalviDexPIUI.ViewModels
         /// <summary>
         /// Gets whether the help a friend segment should be visible.
         /// </summary>
-        public bool ShowHelpAFriendSegment => this.isAndroidDevice && this.core.CoreInfo?.SystemLockProtocol != SystemLockProtocol.SLP_None;
+        public bool ShowHelpAFriendSegment => this.isAndroidDevice && this.core.CoreInfo?.SystemLockProtocol != SystemLockProtocols.SLP_None;
 
         /// <summary>
         /// Always loads the logged-out header image, whatever the login state.

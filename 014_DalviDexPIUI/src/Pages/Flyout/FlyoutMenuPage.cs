@@ -4,19 +4,16 @@ using SharedResources.AutomationIds.SharedUI;
 using SharedResources.Resources;
 using SharedResources.Styles;
 using SharedUI;
-using SharedUI.Badge;
 using SharedUI.Controls;
 using SharedUI.Controls.InformationSegments;
 using SharedUI.DropDownLists;
 using SharedUI.Pages;
-using SharedUI.Services;
 using SharedUI.ViewModels;
 using Xamarin.Forms;
 using TellaRen.Helpers;
 using DalviDexPIUI.ViewModels;
 using DalviDexSharedUI;
 using DalviDexSharedUI.Helpers;
-using DalviDexSharedUI.NativeDependency;
 using DalviDexSharedUI.Pages;
 
 namespace DalviDexPIUI.Pages.Flyout

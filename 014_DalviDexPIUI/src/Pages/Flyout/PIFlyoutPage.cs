@@ -1,5 +1,4 @@
 using SharedResources.AutomationIds;
-using SharedResources.AutomationIds.SharedUI;
 using SharedResources.Resources;
 using SharedResources.Styles;
 using SharedUI;
