@@ -31,14 +31,24 @@ namespace DalviDex.AssistedLiving.Server
         }
 
         /// <summary>
-        /// A login or logout hands its session token to every module's connection, not only to the
-        /// one that logged in.
+        /// A login or logout hands its session token (and its user, in the user agent) to every
+        /// module's connection, not only to the one that logged in.
         /// </summary>
         private Task Authorization_AuthorizationChanged(SharedCore.Authorization.AuthorizationChangedEventArgs args)
         {
-            SetSessionToken(authorization.SessionToken);
+            Setup();
             return Task.CompletedTask;
         }
+
+        /// <summary>
+        /// The backend address stored at registration.
+        /// </summary>
+        protected string ServerSettings => settingsManager.GetCoreSetting<string>(AssistedLivingSettingTypes.WebServiceURL);
+
+        /// <summary>
+        /// For requests that send a file as it is rather than JSON through the API.
+        /// </summary>
+        protected HttpClient HttpClient { get; } = new HttpClient();
 
         /// <summary>
         /// The device id handed out at registration; an integer as a string.
