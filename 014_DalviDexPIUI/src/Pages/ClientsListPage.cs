@@ -7,6 +7,7 @@ using SharedResources.Styles;
 using SharedUI;
 using SharedUI.Controls;
 using SharedUI.Controls.ListViews;
+using SharedUI.Controls.SegmentControls;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -103,6 +104,45 @@ namespace DalviDexPIUI.Pages
 		/// the same offset together and add duplicate rows.
 		/// </summary>
 		readonly SemaphoreSlim LoadingClientsMutex = new SemaphoreSlim(1, 1);
+
+        /// <summary>
+        /// How long typing must pause before a search runs.
+        /// </summary>
+        private const double SearchDelayMilliseconds = 1000;
+
+        /// <summary>
+        /// The "all" tab shows first; the segment control switches between the tabs. The lists are
+        /// filled by InitializePage, and again after every cache synchronization.
+        /// </summary>
+        public ClientsListPage() : base(true, true)
+        {
+            AutomationId = AutomationIds.PI.DigitalKeyManagement.ClientsListPage.PageId;
+            IconImageSource = SharedControls.LoadIconAsSource("\uE91E", SharedStyles.RenritoBlue, 24);
+
+            numberOfClientsToLoad = 50;
+            clientToDisplay = new ObservableCollection<ClientItem>();
+
+            searchAllClientsTimer = new System.Timers.Timer(SearchDelayMilliseconds) { AutoReset = false };
+            searchAllClientsTimer.Elapsed += SearchAllClientsTimer_TimerTick;
+            searchLatestClientsTimer = new System.Timers.Timer(SearchDelayMilliseconds) { AutoReset = false };
+            searchLatestClientsTimer.Elapsed += SearchLatestClientsTimer_TimerTick;
+
+            var segmentControl = new SegmentControl { AutomationId = AutomationIds.PI.DigitalKeyManagement.ClientsListPage.ChangeSegmentController };
+            segmentControl.AddSegment(icon: SharedControls.LoadIconAsSource("\ue918"));
+            segmentControl.AddSegment(icon: SharedControls.LoadIconAsSource("\ue917"));
+            segmentControl.SelectedSegmentIndexChanged += SegmentControl_SelectedSegmentChanged;
+
+            allTab = CreateAllClientsTab();
+            latestTab = CreateLatestClientsTab();
+            latestTab.IsVisible = false;
+
+            TopLayout.Children.Add(segmentControl);
+            TopLayout.Children.Add(allTab);
+            TopLayout.Children.Add(latestTab);
+
+            DalviDexSharedUI.AbstractDalviDexSharedUI.Core.AssistedLivingManager.Cache.OnCacheSynchronizeCompleted += Cache_OnCacheSynchronizeCompleted;
+        }
+
         #region Interactions
 
         /// <summary>

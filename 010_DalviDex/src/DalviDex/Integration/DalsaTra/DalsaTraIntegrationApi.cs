@@ -17,7 +17,6 @@ using SharedUI;
 using SharedUI.Navigation;
 using SharedUI.Pages;
 using SharedUI.Popup;
-using SharedUI.ViewModels.Base;
 using DalviDex.AssistedLiving;
 using DalviDex.AssistedLiving.DigitalKey;
 using DalviDex.AssistedLiving.DigitalKey.Model.Views;
@@ -1024,16 +1023,16 @@ namespace DalviDex.Integration.DalsaTra
             switch (operationType)
             {
                 case DalsaTraIntegrationIntentContract.OperationType.Location:
-                    return DeviceControlRestrictions.LocationOnly;
+                    return DeviceControlRestrictions.OnlyLocations;
                 case DalsaTraIntegrationIntentContract.OperationType.MedicineCabinet:
-                    return DeviceControlRestrictions.CabinetOnly;
+                    return DeviceControlRestrictions.OnlyMedicalCabinets;
                 case DalsaTraIntegrationIntentContract.OperationType.VisitEnded:
-                    return DeviceControlRestrictions.EndVisitOnly;
+                    return DeviceControlRestrictions.OnlyForEndVisit;
                 case DalsaTraIntegrationIntentContract.OperationType.VisitStarted:
-                    return DeviceControlRestrictions.StartVisitOnly;
+                    return DeviceControlRestrictions.OnlyForStartVisit;
                 case DalsaTraIntegrationIntentContract.OperationType.Default:
                 default:
-                    return DeviceControlRestrictions.Unrestricted;
+                    return DeviceControlRestrictions.ShowEverything;
             }
         }
 

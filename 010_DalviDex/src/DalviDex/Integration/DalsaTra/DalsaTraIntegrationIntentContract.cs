@@ -145,6 +145,40 @@ namespace DalviDex.Integration.DalsaTra
             VisitEnded = 2,
             Location = 3,
             MedicineCabinet = 4,
+            // The value the broadcast receiver takes when the partner's number is none of the above.
+            CreatePalett = 5,
         }
+
+        // The names the Android broadcast receiver and reply intent use for the actions and extras.
+        public const string START_SERVICE = INTENT_REQUEST_START_SERVICE;
+        public const string STOP_SERVICE = INTENT_REQUEST_STOP_SERVICE;
+        public const string FOCUS = INTENT_REQUEST_FOCUS;
+        public const string REGISTER = INTENT_REQUEST_REGISTER;
+        public const string LOGIN = INTENT_REQUEST_LOGIN;
+        public const string CHECK_UPDATE = INTENT_REQUEST_CHK_UPDATE;
+        public const string CHANGE_BATTERY = INTENT_REQUEST_CHANGE_BATTERY;
+        public const string CHECK_LOCK = INTENT_REQUEST_CHK_LOCK;
+        public const string GET_CUSTOMERS = INTENT_REQUEST_GET_CUSTOMERS;
+        public const string GET_CORE_INFORMATION = INTENT_REQUEST_GET_CORE_INFORMATION;
+        public const string BT_OPERATION = INTENT_REQUEST_OPERATE_DEVICE;
+        public const string BT_SEARCH = INTENT_REQUEST_SEARCH_DEVICE;
+        public const string UPDATE = INTENT_REQUEST_UPDATE_APP;
+        public const string BundlePartnerPassOn = INTENT_EXTRAS_BNDL_PARTNER_PASS_ON;
+        public const string PartnerPackageName = INTENT_EXTRAS_PARTNER_PACKAGE_NAME;
+        public const string LicenseKey = INTENT_EXTRAS_LICENSE_KEY;
+        public const string PartnerDeviceId = INTENT_EXTRAS_PARTNER_DEVICE_ID;
+        public const string PhoneName = INTENT_EXTRAS_PHONE_NAME;
+        public const string PhoneNumber = INTENT_EXTRAS_PHONE_NUMBER;
+        public const string TokenId = INTENT_EXTRAS_TOKEN_ID;
+        public const string UserName = INTENT_EXTRAS_USERNAME;
+        public const string Password = INTENT_EXTRAS_PASSWORD;
+        public const string ExternalId = INTENT_EXTRAS_CUSTOMER_ID;
+        public const string BtOpType = INTENT_EXTRAS_BT_OP_TYPE;
+        public const string Version = INTENT_EXTRAS_VERSION;
+        public const string ResultCode = INTENT_EXTRAS_CODE;
+        public const string Result = INTENT_EXTRAS_MESSAGE;
+        public const string ResultData = INTENT_EXTRAS_RESULT_DATA;
+        public const string ResultDataExtra = INTENT_EXTRAS_RESULT_DATA_EXTRA;
+        public const string DeviceAddress = INTENT_EXTRAS_DEVICE_ADDRESS;
     }
 }
