@@ -26,6 +26,11 @@ namespace Android.Content
             actions.Add(action);
         }
 
+        public void AddAction(string action)
+        {
+            actions.Add(action);
+        }
+
         internal bool Matches(Intent intent)
         {
             return intent.Action != null && actions.Contains(intent.Action);

@@ -1,5 +1,6 @@
 using Android.Webkit;
 
+[assembly: Xamarin.Forms.Dependency(typeof(RalriTra.Device.ClearCookies))]
 
 namespace RalriTra.Device
 {

@@ -135,7 +135,7 @@ namespace DalviDexPIAndroid.Integration.DalsaTra
                             var strTokenId = intent.GetStringExtra(DalsaTraIntegrationIntentContract.TokenId) ?? string.Empty;
                             var opTypeInt = intent.GetIntExtra(DalsaTraIntegrationIntentContract.BtOpType, 0);
 
-                            var opType = opTypeInt.ToString().ParseEnum(DalsaTraIntegrationIntentContract.OperationType.CreatePalett);
+                            var opType = EnumUtils.ParseEnum(opTypeInt.ToString(), DalsaTraIntegrationIntentContract.OperationType.CreatePalett);
                             var strExternalId = intent.GetStringExtra(DalsaTraIntegrationIntentContract.ExternalId);
                             await MainActivity.DalsaTraIntegrationApi.OperateDevice(strTokenId, bndlPartnerPassOn, strExternalId, opType);
                             break;

@@ -48,7 +48,7 @@ namespace DalviDexPIAndroid.Integration.DalsaTra
 				.SetPassOnPartnerBundle(partnerBundle as Bundle)
 				.SetMessage(message), partnerPackageName);
 
-		public void Focus() => Xamarin.Essentials.MainThread.BeginInvokeOnMainThread(() =>
+		public void Focus() => Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
 		{
 			var _intent = new Intent(Plugin.CurrentActivity.CrossCurrentActivity.Current.AppContext, typeof(MainActivity));
 			_intent.AddFlags(ActivityFlags.ReorderToFront);
@@ -170,9 +170,9 @@ namespace DalviDexPIAndroid.Integration.DalsaTra
 			bundle.PutString("BluetoothAddress", $"{coreInformation.BluetoothAddress}");
 			// The three date fields are sent as ISO 8601 UTC strings; the other values use their
 			// default string form, and a null becomes an empty string.
-			bundle.PutString("CacheExpirationDate", $"{GetISO8601UTCString(coreInformation.CacheExpirationDate)}");
-			bundle.PutString("LastDataSynchronizationTime", $"{GetISO8601UTCString(coreInformation.LastDataSynchronizationTime)}");
-			bundle.PutString("LastAccessesSynchronizationTime", $"{GetISO8601UTCString(coreInformation.LastAccessesSynchronizationTime)}");
+			bundle.PutString("CacheExpirationDate", $"{coreInformation.CacheExpirationDate.GetISO8601UTCString()}");
+			bundle.PutString("LastDataSynchronizationTime", $"{coreInformation.LastDataSynchronizationTime.GetISO8601UTCString()}");
+			bundle.PutString("LastAccessesSynchronizationTime", $"{coreInformation.LastAccessesSynchronizationTime.GetISO8601UTCString()}");
 			bundle.PutString("InstallerName", $"{coreInformation.InstallerName}");
 			bundle.PutString("LastKnownServerTime", $"{coreInformation.LastKnownServerTime}");
 			bundle.PutString("RenritoCareApplicationVersion", $"{coreInformation.RenritoCareApplicationVersion}");
