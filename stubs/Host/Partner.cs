@@ -1,7 +1,6 @@
 // Stands in for the partner app (DalsaTra) on the phone: it sends the partner broadcasts to the
 // app's DalsaTraIntegrationBroadcastReceiver and receives the app's reply broadcasts.
 using System;
-using System.Collections.Generic;
 using Android.App;
 using Android.Content;
 using DalviDex.Integration.DalsaTra;
@@ -37,7 +36,7 @@ namespace Stubs.Host
         /// Sends a partner broadcast: the action by its short name (LOGIN) or in full, with extras
         /// that are strings, numbers (int) or string lists (string[]).
         /// </summary>
-        public static void Send(string action, IEnumerable<KeyValuePair<string, object>> extras)
+        public static void Send(string action, params (string Key, object Value)[] extras)
         {
             var intent = new Intent(action.StartsWith(ActionPrefix) ? action : ActionPrefix + action);
             intent.AddFlags(ActivityFlags.ReceiverForeground);

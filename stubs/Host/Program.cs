@@ -8,10 +8,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using DalviDexPIAndroid;
+using SharedCore.Device;
 using Stubs.Android;
 using Stubs.Android.Devices;
 using Stubs.Server;
@@ -70,6 +72,11 @@ namespace Stubs.Host
 
             output.WriteLine($"Care backend on {backend.Url}, {SimulatedDevices.All.Count} simulated devices, app data in {FileSystemImplementation.AppDataPath}.");
             Application.Context.StartActivity(new Intent(Application.Context, typeof(MainActivity)).AddFlags(ActivityFlags.NewTask));
+            while (!MainActivity.ApplicationCreated)
+            {
+                Thread.Sleep(50);
+            }
+            Xamarin.Forms.DependencyService.RegisterSingleton<IBluetoothPermission>(new BluetoothPermissionGranted());
             output.WriteLine(Help);
 
             var screen = new Screen();
@@ -124,7 +131,7 @@ namespace Stubs.Host
                         : $"Registered; the core token is {token = registration.Result.Token} ($token)"));
                     break;
                 case "send":
-                    Partner.Send(words[1], Extras(words.Length > 2 ? words[2] : string.Empty));
+                    Partner.Send(words[1], Extras(words.Length > 2 ? words[2] : string.Empty).ToArray());
                     break;
                 case "push":
                     var push = new Intent(Application.Context, typeof(DalviDexFirebaseMessagingService)) { Action = "com.google.firebase.MESSAGING_EVENT" };
@@ -144,13 +151,13 @@ namespace Stubs.Host
         /// "key=value key2=value 2": a value runs to the next " key=" (so it may hold spaces and
         /// JSON); keys starting with "int" give numbers, "[a,b]" a string list, "$token" the token.
         /// </summary>
-        private static IEnumerable<KeyValuePair<string, object>> Extras(string text)
+        private static IEnumerable<(string Key, object Value)> Extras(string text)
         {
             foreach (Match pair in Regex.Matches(text, @"(\w+)=(.*?)(?=\s+\w+=|$)"))
             {
                 string key = pair.Groups[1].Value;
                 string value = pair.Groups[2].Value.Replace("$token", token);
-                yield return new KeyValuePair<string, object>(key, key.StartsWith("int")
+                yield return (key, key.StartsWith("int")
                     ? int.Parse(value)
                     : value.StartsWith("[") && value.EndsWith("]")
                         ? value.Trim('[', ']').Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)

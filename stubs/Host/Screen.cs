@@ -181,6 +181,15 @@ namespace Stubs.Host
                         text.AppendLine($"{AddTarget(cell, () => list.NotifyRowTapped(tapped, cell))} row {Texts(cell)}");
                     }
                     return;
+                case ItemsView items when items.ItemsSource != null:
+                    foreach (object item in items.ItemsSource)
+                    {
+                        var template = items.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, items) : items.ItemTemplate;
+                        var shown = template?.CreateContent() as View ?? new Label { Text = item.ToString() };
+                        shown.BindingContext = item;
+                        text.AppendLine($"item {Texts(shown)}{(string.IsNullOrEmpty(shown.AutomationId) ? string.Empty : " #" + shown.AutomationId)}");
+                    }
+                    return;
                 case ITappable tappable:
                     text.AppendLine($"{AddTarget(element, tappable.TapObject)} {Texts(element)}");
                     insideTarget = true;
