@@ -22,24 +22,7 @@ namespace Stubs.Host
         /// <summary>The page in front and the open dialogs, as text; numbers the targets anew.</summary>
         public Task<string> Show()
         {
-            return Device.InvokeOnMainThreadAsync(() =>
-            {
-                targets.Clear();
-                var text = new StringBuilder();
-                Page page = CurrentPage();
-                if (page == null)
-                {
-                    return "(no app on the screen)";
-                }
-                text.AppendLine($"== {page.Title} #{page.AutomationId} ==");
-                Describe(page, text, false);
-                int number = 0;
-                foreach (HeadlessDialog dialog in HeadlessDialogs.Pending)
-                {
-                    text.AppendLine($"dialog {++number}: {dialog.Title} - {dialog.Message} [{string.Join("] [", dialog.Buttons)}]");
-                }
-                return text.ToString().TrimEnd();
-            });
+            return Device.InvokeOnMainThreadAsync(Describe);
         }
 
         public Task Tap(string target)
@@ -60,8 +43,8 @@ namespace Stubs.Host
         }
 
         /// <summary>
-        /// The back button: the page in front handles it, else a popup or modal page closes, else
-        /// the app goes to the back.
+        /// The back button: the page in front handles it, else a popup, modal page or the flyout
+        /// closes, else the app goes to the back.
         /// </summary>
         public Task Back()
         {
@@ -88,7 +71,12 @@ namespace Stubs.Host
                     return;
                 }
 
-                if (!application.MainPage.SendBackButtonPressed())
+                // An open flyout closes, as Android's drawer does.
+                if (application.MainPage is FlyoutPage flyout && flyout.IsPresented)
+                {
+                    flyout.IsPresented = false;
+                }
+                else if (!application.MainPage.SendBackButtonPressed())
                 {
                     DalviDexPIAndroid.MainActivity.MoveToBack();
                 }
@@ -135,8 +123,32 @@ namespace Stubs.Host
             }
         }
 
+        private string Describe()
+        {
+            targets.Clear();
+            var text = new StringBuilder();
+            Page page = CurrentPage();
+            if (page == null)
+            {
+                return "(no app on the screen)";
+            }
+            text.AppendLine($"== {page.Title} #{page.AutomationId} ==");
+            Describe(page, text, false);
+            int number = 0;
+            foreach (HeadlessDialog dialog in HeadlessDialogs.Pending)
+            {
+                text.AppendLine($"dialog {++number}: {dialog.Title} - {dialog.Message} [{string.Join("] [", dialog.Buttons)}]");
+            }
+            return text.ToString().TrimEnd();
+        }
+
+        /// <summary>A target by its number in the last show, or by its AutomationId on the screen now.</summary>
         private (Element Element, Action Tap) Find(string target)
         {
+            if (!int.TryParse(target, out _))
+            {
+                Describe();
+            }
             return int.TryParse(target, out int number) && number > 0 && number <= targets.Count
                 ? targets[number - 1]
                 : targets.FirstOrDefault(t => t.Element.AutomationId == target) is var found && found.Element != null
@@ -168,6 +180,9 @@ namespace Stubs.Host
             {
                 case Button button:
                     text.AppendLine($"{AddTarget(button, ((IButtonController)button).SendClicked)} button \"{button.Text}\"");
+                    return;
+                case ImageButton image:
+                    text.AppendLine($"{AddTarget(image, ((IButtonController)image).SendClicked)} image button");
                     return;
                 case InputView input:
                     text.AppendLine($"{AddTarget(input, () => input.Focus())} entry \"{input.Text}\" ({input.Placeholder})");
