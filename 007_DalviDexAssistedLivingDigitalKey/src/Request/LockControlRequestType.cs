@@ -12,8 +12,9 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
         Unlock,
         Arrive,
         Depart,
-        // Names the app pages use, and the unlock-then-lock and start operations only they use.
-        Arrival = Arrive, Departure = Depart, LOCK = Lock, UNLOCK = Unlock,
-        UNLOCK_AND_LOCK = 4, Start = 5
+        // Names the app pages use, and the unlock-then-lock operation only they use. A battery
+        // exercise started from the lock's page begins with a lock drive.
+        Arrival = Arrive, Departure = Depart, LOCK = Lock, UNLOCK = Unlock, Start = Lock,
+        UNLOCK_AND_LOCK = 4
     }
 }
