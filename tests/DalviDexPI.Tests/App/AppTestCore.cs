@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Text.Json.Nodes;
@@ -10,9 +9,10 @@ using DalviDex.AssistedLiving.PersonalAssistance.Server;
 using DalviDex.AssistedLiving.Response;
 using DalviDex.AssistedLiving.Server;
 using DalviDex.AssistedLiving.TimeAndAttendance.Server;
+using DalviDexPI.Tests.AssistedLiving;
+using DalviDexPI.Tests.DigitalKey;
 using SharedCore.Device;
 using SharedCore.Exceptions;
-using SharedCore.Identification;
 using SharedCore.Server.License;
 using SharedCore.Time;
 using Stubs.Server;
@@ -20,9 +20,7 @@ using Stubs.Server.Routes;
 using TellaRen;
 using TellaRen.Request;
 using TellaRen.Response;
-using Xamarin.Essentials;
 using Xamarin.Essentials.Implementation;
-using Xamarin.Essentials.Interfaces;
 using Xamarin.Forms;
 using Xunit;
 
@@ -57,19 +55,13 @@ namespace DalviDexPI.Tests.App
         {
             Forms.Init();
             FileSystemImplementation.AppDataPath = Path.Combine(Path.GetTempPath(), "DalviDexPI.Tests", Guid.NewGuid().ToString("N"));
-            CareBackend backend = CareBackend.Start("http://127.0.0.1:0", Path.Combine(AppContext.BaseDirectory, "AssistedLiving", "care-seed.json"));
-            foreach (var section in JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "DigitalKey", "lock-seed.json"))).AsObject())
-            {
-                backend.Data.Seed[section.Key] = section.Value.DeepClone();
-            }
+            CareBackend backend = AssistedLivingTestCore.StartBackend(DigitalKeyTestCore.LockSeed);
             backend.Data.Settings["UrlToLighthouseDrive"] = backend.Url + FirmwareStoreRoutes.BasePath;
             backend.Data.Settings["LighthouseDriveLabels"] = new JsonArray("tyra");
 
             AppTestCore core = new AppTestCore { Backend = backend };
             DependencyService.RegisterSingleton<IDateTimeWrapper>(core.Clock);
-            DependencyService.RegisterSingleton<IConnectivity>(new OnlineConnectivity());
-            DependencyService.RegisterSingleton<INativeTime>(new AutomaticTime());
-            DependencyService.RegisterSingleton<IUniqueDeviceIdentifier>(new TestPhone());
+            AssistedLivingTestCore.RegisterOnlinePhone();
             DependencyService.RegisterSingleton(DispatchProxy.Create<INativeImplementations, Phone>());
             DependencyService.RegisterSingleton<ILicenseApi>(new LicenseApi(backend.Url + LicenseServerRoutes.BasePath));
             DependencyService.RegisterSingleton<IAssistedLivingApi>(new AssistedLivingApi());
@@ -102,18 +94,7 @@ namespace DalviDexPI.Tests.App
 
         public ApplicationRegistrationRequest ScannedRegistration()
         {
-            return new ApplicationRegistrationRequest
-            {
-                RegistrationConfiguration = new ScanRegistrationQRCodeResponse
-                {
-                    CustomerName = "Test Care",
-                    LicenseKey = "TEST-LICENSE-KEY",
-                    DeviceName = "Test phone",
-                    DevicePhonenumber = "+46700000000",
-                    AssistedLivingBackendURL = Backend.Url,
-                    AssistedLivingAPIKey = "test-care-api-key",
-                }
-            };
+            return new ApplicationRegistrationRequest { RegistrationConfiguration = AssistedLivingTestCore.ScannedConfiguration(Backend.Url) };
         }
 
         public Task<R> Run<T, R>(T request) where T : global::SharedCore.Request.AbstractRequest<R> where R : global::SharedCore.Response.AbstractResponse
@@ -144,29 +125,6 @@ namespace DalviDexPI.Tests.App
             public DateTime UtcNow => DateTime.UtcNow + Offset;
 
             public Task<DateTime> NtpUtc() => Task.FromResult(UtcNow);
-        }
-
-        private class OnlineConnectivity : IConnectivity
-        {
-            public NetworkAccess NetworkAccess => NetworkAccess.Internet;
-
-            public IEnumerable<ConnectionProfile> ConnectionProfiles => new[] { ConnectionProfile.WiFi };
-
-            public event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged { add { } remove { } }
-        }
-
-        private class AutomaticTime : INativeTime
-        {
-            public bool IsSystemTimeAutomatic() => true;
-
-            public bool SetSystemTimeAutomatic(bool enabled) => enabled;
-        }
-
-        private class TestPhone : IUniqueDeviceIdentifier
-        {
-            public string GetUniqueDeviceIdentifier() => "test-phone-0011";
-
-            public string GetSecondaryDeviceIdentifier() => "00:11:22:33:44:11";
         }
 
         /// <summary>

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using DalviDex.AssistedLiving;
 using DalviDex.AssistedLiving.Request;
@@ -9,12 +11,12 @@ using DalviDex.AssistedLiving.Response;
 using DalviDex.AssistedLiving.Server;
 using DalviDex.AssistedLiving.Settings;
 using DalviDexPI.Tests.SharedCore;
-using SharedCore.Analytics;
 using SharedCore.Device;
 using SharedCore.Identification;
 using SharedCore.Logging.Lighthouse;
 using SharedCore.Model;
 using SharedCore.ResourcePermissions.Manager;
+using SharedCore.ResourcePermissions.Model;
 using SharedCore.Server.License;
 using SharedCore.Settings;
 using SharedCore.Settings.Storage;
@@ -47,7 +49,13 @@ namespace DalviDexPI.Tests.AssistedLiving
     {
         public const string CoreToken = "assisted-living-test-token";
 
-        protected AssistedLivingTestCore() : base(new TestAnalytics(), "1.0.0")
+        static AssistedLivingTestCore()
+        {
+            // The core's constructor asks Forms for the platform.
+            Forms.Init();
+        }
+
+        protected AssistedLivingTestCore() : base(new PipelineTestCore.TestAnalytics(), "1.0.0")
         {
         }
 
@@ -57,26 +65,25 @@ namespace DalviDexPI.Tests.AssistedLiving
 
         /// <param name="prepareBackend">Changes the stand-in's data before the phone registers.</param>
         /// <param name="core">A core of a module's tests (a subclass), started here.</param>
-        public static async Task<AssistedLivingTestCore> StartRegistered(Action<CareData> prepareBackend = null, AssistedLivingTestCore core = null)
+        /// <param name="moduleSeeds">Seed files of the module's tests, see <see cref="StartBackend"/>.</param>
+        public static async Task<AssistedLivingTestCore> StartRegistered(Action<CareData> prepareBackend = null, AssistedLivingTestCore core = null, params string[] moduleSeeds)
         {
-            core = await Start(core);
+            core = await Start(core, moduleSeeds);
             prepareBackend?.Invoke(core.Backend.Data);
             await core.ProcessRequest<RegistrationRequest, ApplicationRegistrationResponse>(new RegistrationRequest(core.Backend.Url));
             return core;
         }
 
         /// <summary>An initialized core that has not registered yet.</summary>
-        public static async Task<AssistedLivingTestCore> Start(AssistedLivingTestCore core = null)
+        public static async Task<AssistedLivingTestCore> Start(AssistedLivingTestCore core = null, params string[] moduleSeeds)
         {
             Forms.Init();
-            CareBackend backend = CareBackend.Start("http://127.0.0.1:0", Path.Combine(AppContext.BaseDirectory, "AssistedLiving", "care-seed.json"));
+            CareBackend backend = StartBackend(moduleSeeds);
             core ??= new AssistedLivingTestCore();
             core.InitCompleted = true;
             core.Backend = backend;
 
-            DependencyService.RegisterSingleton<IConnectivity>(new OnlineConnectivity());
-            DependencyService.RegisterSingleton<INativeTime>(new AutomaticTime());
-            DependencyService.RegisterSingleton<IUniqueDeviceIdentifier>(new TestPhone());
+            RegisterOnlinePhone();
             DependencyService.RegisterSingleton<IAssistedLivingApi>(new AssistedLivingApi());
             DependencyService.Register<ILightHouseConnector, LightHouseConnector>();
             DependencyService.RegisterSingleton<ILicenseApi>(new LicenseApi(backend.Url + Stubs.Server.Routes.LicenseServerRoutes.BasePath));
@@ -90,6 +97,70 @@ namespace DalviDexPI.Tests.AssistedLiving
                 DispatchProxy.Create<INativeImplementations, NativeImplementations>(), new PermissionManager(core.BaseStorage));
             await core.AssistedLivingManager.Initialize();
             return core;
+        }
+
+        /// <summary>
+        /// The care stand-in (in-process on a free port of 127.0.0.1) seeded with care-seed.json,
+        /// each section of the module seed files (paths under the test output) put in its place.
+        /// </summary>
+        internal static CareBackend StartBackend(params string[] moduleSeeds)
+        {
+            JsonObject seed = ReadSeed("AssistedLiving/care-seed.json");
+            foreach (string moduleSeed in moduleSeeds)
+            {
+                foreach (var section in ReadSeed(moduleSeed))
+                {
+                    seed[section.Key] = section.Value.DeepClone();
+                }
+            }
+            // The stand-in reads its seed from a file, once, as it starts.
+            string seedFile = Path.GetTempFileName();
+            File.WriteAllText(seedFile, seed.ToJsonString());
+            CareBackend backend = CareBackend.Start("http://127.0.0.1:0", seedFile);
+            File.Delete(seedFile);
+            return backend;
+        }
+
+        private static JsonObject ReadSeed(string seedFile)
+        {
+            return JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, seedFile))).AsObject();
+        }
+
+        /// <summary>Gives the seed's role "Caregiver" the permissions.</summary>
+        internal static void GrantCaregivers(CareData data, params ResourcePermission[] permissions)
+        {
+            foreach (ResourcePermission permission in permissions)
+            {
+                data.Permissions.Add(new PermissionSeed { Value = permission.Id.ToString() });
+                data.RoleTypes.Single(r => r.Name == "Caregiver").Permissions.Add(new PermissionSeed { Value = permission.Id.ToString() });
+            }
+        }
+
+        /// <summary>What a phone of these tests tells the app: online, automatic time, its ids.</summary>
+        internal static void RegisterOnlinePhone()
+        {
+            DependencyService.RegisterSingleton<IConnectivity>(new OnlineConnectivity());
+            DependencyService.RegisterSingleton<INativeTime>(new AutomaticTime());
+            DependencyService.RegisterSingleton<IUniqueDeviceIdentifier>(new TestPhone());
+        }
+
+        /// <summary>The registration data as a scanned registration QR code gives them.</summary>
+        internal static ScanRegistrationQRCodeResponse ScannedConfiguration(string backendUrl)
+        {
+            return new ScanRegistrationQRCodeResponse
+            {
+                CustomerName = "Test Care",
+                LicenseKey = "TEST-LICENSE-KEY",
+                DeviceName = "Test phone",
+                DevicePhonenumber = "+46700000000",
+                AssistedLivingBackendURL = backendUrl,
+                AssistedLivingAPIKey = "test-care-api-key",
+            };
+        }
+
+        public Task<AuthenticateResponse> Login(string username = "anna", string password = "1234")
+        {
+            return Run<BasicAuthenticateRequest, AuthenticateResponse>(new BasicAuthenticateRequest { Username = username, Password = password });
         }
 
         public Task<R> Run<T, R>(T request) where T : global::SharedCore.Request.AbstractRequest<R> where R : global::SharedCore.Response.AbstractResponse
@@ -127,15 +198,7 @@ namespace DalviDexPI.Tests.AssistedLiving
         {
             public RegistrationRequest(string backendUrl) : base(null)
             {
-                RegistrationConfiguration = backendUrl == null ? null : new ScanRegistrationQRCodeResponse
-                {
-                    CustomerName = "Test Care",
-                    LicenseKey = "TEST-LICENSE-KEY",
-                    DeviceName = "Test phone",
-                    DevicePhonenumber = "+46700000000",
-                    AssistedLivingBackendURL = backendUrl,
-                    AssistedLivingAPIKey = "test-care-api-key",
-                };
+                RegistrationConfiguration = backendUrl == null ? null : ScannedConfiguration(backendUrl);
             }
 
             protected override Task WaitForTimer() => Task.CompletedTask;
@@ -147,11 +210,6 @@ namespace DalviDexPI.Tests.AssistedLiving
                 Core.AssistedLivingManager.Server.Setup();
                 return Task.CompletedTask;
             }
-        }
-
-        private class TestAnalytics : AbstractAppCenterAnalytics
-        {
-            public override string AppVersion => "1.0.0";
         }
 
         private class OnlineConnectivity : IConnectivity

@@ -15,11 +15,6 @@ namespace DalviDexPI.Tests.AssistedLiving
     [Collection(AssistedLivingCollection.Name)]
     public class AssistedLivingTests
     {
-        private static Task<AuthenticateResponse> Login(AssistedLivingTestCore core, string username, string password)
-        {
-            return core.Run<BasicAuthenticateRequest, AuthenticateResponse>(new BasicAuthenticateRequest { Username = username, Password = password });
-        }
-
         [Fact]
         public async Task ALicenceKeyIsRefusedByTheLicenceServerAndLeavesThePhoneUnregistered()
         {
@@ -40,11 +35,11 @@ namespace DalviDexPI.Tests.AssistedLiving
             using AssistedLivingTestCore core = await AssistedLivingTestCore.StartRegistered();
             var authorization = core.AssistedLivingManager.Authorization;
 
-            SharedCoreException refused = await Assert.ThrowsAsync<SharedCoreException>(() => Login(core, "anna", "wrong"));
+            SharedCoreException refused = await Assert.ThrowsAsync<SharedCoreException>(() => core.Login("anna", "wrong"));
             Assert.Equal(SharedCoreErrorCode.LOGIN_NO_SERVER, refused.GetEnumErrorCode());
             Assert.False(authorization.IsAuthorized);
 
-            AuthenticateResponse response = await Login(core, "ANNA", "1234");
+            AuthenticateResponse response = await core.Login("ANNA", "1234");
 
             Assert.True(response.IsLoggedInOnline);
             Assert.True(authorization.IsAuthorized);
@@ -59,7 +54,7 @@ namespace DalviDexPI.Tests.AssistedLiving
         {
             using AssistedLivingTestCore core = await AssistedLivingTestCore.StartRegistered();
             Assert.True(await core.AssistedLivingManager.Cache.SynchronizeCache());
-            await Login(core, "anna", "1234");
+            await core.Login();
 
             GetClientsResponse all = await core.Run<GetClientsRequest, GetClientsResponse>(new GetClientsRequest());
             GetClientsResponse filtered = await core.Run<GetClientsRequest, GetClientsResponse>(new GetClientsRequest { ClientSearchFilter = "KAR" });
@@ -120,7 +115,7 @@ namespace DalviDexPI.Tests.AssistedLiving
         {
             using AssistedLivingTestCore core = await AssistedLivingTestCore.StartRegistered(data => data.Customer.EnableDataEncryption = true);
 
-            await Login(core, "erik", "5678");
+            await core.Login("erik", "5678");
             Assert.True(await core.AssistedLivingManager.Cache.SynchronizeCache());
 
             lock (core.Backend.Data.Lock)

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Reflection;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
@@ -7,8 +6,6 @@ using DalviDex.AssistedLiving.DigitalKey;
 using DalviDex.AssistedLiving.DigitalKey.Lighthouse;
 using DalviDex.AssistedLiving.DigitalKey.Model.Reports;
 using DalviDex.AssistedLiving.DigitalKey.Server;
-using DalviDex.AssistedLiving.Request;
-using DalviDex.AssistedLiving.Response;
 using DalviDexPI.Tests.AssistedLiving;
 using SharedCore.Device;
 using Stubs.Server.Data;
@@ -26,37 +23,51 @@ namespace DalviDexPI.Tests.DigitalKey
     /// </summary>
     internal sealed class DigitalKeyTestCore : AssistedLivingTestCore, IDigitalKeySupportedCore
     {
+        /// <summary>The lock sections of the seed.</summary>
+        internal const string LockSeed = "DigitalKey/lock-seed.json";
+
         public DigitalKeyManager DigitalKeyManager { get; private set; }
 
         public static async Task<DigitalKeyTestCore> StartLoggedIn(Action<CareData> prepareBackend = null)
         {
-            Forms.Init();
-            DependencyService.RegisterSingleton<IDigitalKeyApi>(new DigitalKeyApi());
             DependencyService.Register<ILightHouseDriveApi, LightHouseDriveApi>();
-            INativeImplementations phone = DispatchProxy.Create<INativeImplementations, BluetoothPhone>();
-            DependencyService.RegisterSingleton(phone);
-            DependencyService.RegisterSingleton<IBluetoothPermission>(new GrantedBluetoothPermission());
+            INativeImplementations phone = RegisterBluetoothPhone();
 
             DigitalKeyTestCore core = new DigitalKeyTestCore();
             await StartRegistered(data =>
             {
-                foreach (var section in JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "DigitalKey", "lock-seed.json"))).AsObject())
-                {
-                    data.Seed[section.Key] = section.Value.DeepClone();
-                }
                 data.Settings["UrlToLighthouseDrive"] = core.Backend.Url + FirmwareStoreRoutes.BasePath;
                 data.Settings["LighthouseDriveLabels"] = new JsonArray("tyra");
                 prepareBackend?.Invoke(data);
-            }, core);
+            }, core, LockSeed);
 
-            var assistedLiving = core.AssistedLivingManager;
-            core.DigitalKeyManager = new DigitalKeyManager(assistedLiving.Authorization, core.BaseStorage, core.Settings, core.ConnectionStatus,
-                assistedLiving.NotificationManager, core.Analytics, phone, assistedLiving.Permissions, assistedLiving.Cache);
-            await core.DigitalKeyManager.Initialize();
-
-            await core.Run<BasicAuthenticateRequest, AuthenticateResponse>(new BasicAuthenticateRequest { Username = "anna", Password = "1234" });
-            await assistedLiving.Cache.SynchronizeCache();
+            core.DigitalKeyManager = await NewDigitalKeyManager(core, phone);
+            await core.Login();
+            await core.AssistedLivingManager.Cache.SynchronizeCache();
             return core;
+        }
+
+        /// <summary>
+        /// Registers the DigitalKey API and a phone with Bluetooth on whose Bluetooth the app may
+        /// use; the phone is returned for the DigitalKey manager.
+        /// </summary>
+        internal static INativeImplementations RegisterBluetoothPhone()
+        {
+            DependencyService.RegisterSingleton<IDigitalKeyApi>(new DigitalKeyApi());
+            INativeImplementations phone = DispatchProxy.Create<INativeImplementations, BluetoothPhone>();
+            DependencyService.RegisterSingleton(phone);
+            DependencyService.RegisterSingleton<IBluetoothPermission>(new GrantedBluetoothPermission());
+            return phone;
+        }
+
+        /// <summary>The DigitalKey manager of a registered core, made and initialized as InitRequest does.</summary>
+        internal static async Task<DigitalKeyManager> NewDigitalKeyManager(AssistedLivingTestCore core, INativeImplementations phone)
+        {
+            var assistedLiving = core.AssistedLivingManager;
+            DigitalKeyManager manager = new DigitalKeyManager(assistedLiving.Authorization, core.BaseStorage, core.Settings, core.ConnectionStatus,
+                assistedLiving.NotificationManager, core.Analytics, phone, assistedLiving.Permissions, assistedLiving.Cache);
+            await manager.Initialize();
+            return manager;
         }
 
         /// <summary>

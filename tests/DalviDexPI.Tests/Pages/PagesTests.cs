@@ -23,13 +23,7 @@ using Xunit;
 
 namespace DalviDexPI.Tests.Pages
 {
-    [CollectionDefinition(Name, DisableParallelization = true)]
-    public class PagesCollection
-    {
-        public const string Name = "Pages";
-    }
-
-    [Collection(PagesCollection.Name)]
+    [Collection(AppCollection.Name)]
     public class PIUITests
     {
         [Fact]
@@ -96,7 +90,7 @@ namespace DalviDexPI.Tests.Pages
         }
     }
 
-    [Collection(PagesCollection.Name)]
+    [Collection(AppCollection.Name)]
     public class DalsaTraIntegrationApiTests
     {
         [Fact]

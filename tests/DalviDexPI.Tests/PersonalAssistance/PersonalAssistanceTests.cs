@@ -7,13 +7,14 @@ using DalviDex.AssistedLiving.Exceptions;
 using DalviDex.AssistedLiving.PersonalAssistance.Model;
 using DalviDex.AssistedLiving.PersonalAssistance.Request;
 using DalviDex.AssistedLiving.PersonalAssistance.Response;
+using DalviDexPI.Tests.AssistedLiving;
 using SharedCore.Exceptions;
 using Stubs.Server.Routes;
 using Xunit;
 
 namespace DalviDexPI.Tests.PersonalAssistance
 {
-    [Collection(PersonalAssistanceCollection.Name)]
+    [Collection(AssistedLivingCollection.Name)]
     public class PersonalAssistanceTests
     {
         private const string REJECTED = "6a0c3f52-1d7e-4c1b-9b7a-2f0e8d1c4a01";

@@ -58,7 +58,7 @@ namespace DalviDexPI.Tests.SharedCore
             return core;
         }
 
-        private class TestAnalytics : AbstractAppCenterAnalytics
+        internal class TestAnalytics : AbstractAppCenterAnalytics
         {
             public override string AppVersion => "1.0.0";
         }

@@ -9,6 +9,7 @@ using DalviDex.AssistedLiving.TimeAndAttendance.Request;
 using DalviDex.AssistedLiving.TimeAndAttendance.Request.Push;
 using DalviDex.AssistedLiving.TimeAndAttendance.Response;
 using SharedCore.Notifications.Response;
+using DalviDexPI.Tests.AssistedLiving;
 using DalviDexPI.Tests.DigitalKey;
 using SharedCore.Time;
 using Stubs.Android.Devices;
@@ -17,7 +18,7 @@ using Xunit;
 
 namespace DalviDexPI.Tests.TimeAndAttendance
 {
-    [Collection(TimeAndAttendanceCollection.Name)]
+    [Collection(AssistedLivingCollection.Name)]
     public class TimeAndAttendanceTests
     {
         private static async Task<PerformedWorkshift> StartWorkshift(TimeAndAttendanceTestCore core, string id, DateTime startTime, string plannedId = "")
