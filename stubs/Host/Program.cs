@@ -55,6 +55,8 @@ namespace Stubs.Host
             FileSystemImplementation.AppDataPath = Directory.CreateDirectory(args[0]).FullName;
             int port = args.Length > 1 ? int.Parse(args[1]) : 5080;
             using CareBackend backend = CareBackend.Start($"http://127.0.0.1:{port}", args.Length > 2 ? args[2] : Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            using TimeServer timeServer = TimeServer.Start();
+            Environment.SetEnvironmentVariable("DALVIDEX_NTP_SERVER", timeServer.Address);
             SimulatedDevices.Load(Path.Combine(AppContext.BaseDirectory, "Devices", "devices.json"));
             Phone.ApplicationRestrictions.PutString("license_server_url", backend.Url + LicenseServerRoutes.BasePath);
             Phone.Exited += status =>

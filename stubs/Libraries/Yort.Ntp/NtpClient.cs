@@ -44,11 +44,23 @@ namespace Yort.Ntp
 
         private readonly string serverAddress;
 
+        private readonly int serverPort = NtpPort;
+
         public NtpClient(string serverAddress)
         {
             if (string.IsNullOrEmpty(serverAddress))
             {
                 throw new ArgumentNullException(nameof(serverAddress));
+            }
+
+            // There is no Internet time here: the setting DALVIDEX_NTP_SERVER ("host:port") points
+            // the client at a time server on this machine instead of the one the caller names.
+            string localServer = Environment.GetEnvironmentVariable("DALVIDEX_NTP_SERVER");
+            if (!string.IsNullOrEmpty(localServer))
+            {
+                string[] hostAndPort = localServer.Split(':');
+                serverAddress = hostAndPort[0];
+                serverPort = hostAndPort.Length > 1 ? int.Parse(hostAndPort[1]) : NtpPort;
             }
 
             this.serverAddress = serverAddress;
@@ -67,7 +79,7 @@ namespace Yort.Ntp
                 using (var udpClient = new UdpClient())
                 using (var cancellation = new CancellationTokenSource(Timeout))
                 {
-                    await udpClient.SendAsync(new ReadOnlyMemory<byte>(request), serverAddress, NtpPort, cancellation.Token).ConfigureAwait(false);
+                    await udpClient.SendAsync(new ReadOnlyMemory<byte>(request), serverAddress, serverPort, cancellation.Token).ConfigureAwait(false);
                     var reply = await udpClient.ReceiveAsync(cancellation.Token).ConfigureAwait(false);
                     var receivedAt = DateTime.UtcNow;
 

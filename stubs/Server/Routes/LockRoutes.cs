@@ -16,9 +16,9 @@ using static Stubs.Server.Routes.AssistedLivingRoutes;
 namespace Stubs.Server.Routes
 {
     /// <summary>
-    /// The cached lock data is handed to a registered phone (its App-Token, as the clients are:
-    /// an integration login has no session); a report needs the Session-Token of a user logged in
-    /// on that phone (AssistedLivingRoutes.WithDevice / WithSession, on its versioned group). Lists are filtered by the organizationId values of
+    /// The cached lock data is handed to, and reports are taken from, a registered phone (its
+    /// App-Token, as for the clients: an integration login has no session;
+    /// AssistedLivingRoutes.WithDevice, on its versioned group). Lists are filtered by the organizationId values of
     /// the query through each seed item's OrganizationId; locks with "Disconnected": true are only
     /// handed out when the app asks for disconnected locks. A report is stored as a ReceivedReport
     /// whose Type is the last path segment (e.g. "ReportUnlocked") and whose Body is the JSON the
@@ -53,11 +53,11 @@ namespace Stubs.Server.Routes
 
             // Lock reports
             v1.MapMethods("/Locks/{lockId}/{report}", new[] { "POST", "PUT" }, (HttpContext http, string lockId, string report) =>
-                WithSession(http, data, session => StoreReport(http, data, session, lockId, null, report)));
+                WithDevice(http, data, null, device => StoreReport(http, data, device, lockId, null, report)));
             v1.MapMethods("/Locks/{lockId}/KeyFile/{report}", new[] { "PUT" }, (HttpContext http, string lockId, string report) =>
-                WithSession(http, data, session => StoreReport(http, data, session, lockId, null, "KeyFile" + report)));
+                WithDevice(http, data, null, device => StoreReport(http, data, device, lockId, null, "KeyFile" + report)));
             v1.MapMethods("/Locks/{lockId}/Blacklist/{blacklistId}/{report}", new[] { "PUT" }, (HttpContext http, string lockId, string blacklistId, string report) =>
-                WithSession(http, data, session => StoreReport(http, data, session, lockId, blacklistId, "Blacklist" + report)));
+                WithDevice(http, data, null, device => StoreReport(http, data, device, lockId, blacklistId, "Blacklist" + report)));
         }
 
         /// <summary>The seed items of a section that belong to the organizations of the query.</summary>
@@ -157,7 +157,7 @@ namespace Stubs.Server.Routes
             return Http.Json(new JsonObject { ["Locks"] = new JsonArray(pairs.ToArray()) });
         }
 
-        private static IResult StoreReport(HttpContext http, CareData data, Session session, string lockId, string blacklistId, string report)
+        private static IResult StoreReport(HttpContext http, CareData data, Device device, string lockId, string blacklistId, string report)
         {
             if (Find(data, "Locks", lockId) == null)
             {
@@ -172,7 +172,7 @@ namespace Stubs.Server.Routes
             {
                 body["BlacklistId"] = blacklistId;
             }
-            data.Reports.Add(new ReceivedReport { Type = report.Trim(), DeviceId = session.DeviceId, ReceivedAtUtc = DateTime.UtcNow, Body = body });
+            data.Reports.Add(new ReceivedReport { Type = report.Trim(), DeviceId = device.DeviceId, ReceivedAtUtc = DateTime.UtcNow, Body = body });
             return Results.Ok();
         }
     }
