@@ -15,7 +15,6 @@ namespace DalviDex.AssistedLiving.Model
 		///</summary>
 		Location = 2,
 		LOCATION = Location,
-		Room = Location,
 
 		///<summary>
 		/// The holder is a keysafe.
@@ -26,7 +25,6 @@ namespace DalviDex.AssistedLiving.Model
 		/// The holder is a medicine cabinet.
 		///</summary>
 		MedicineCabinet = 4,
-		Cabinet = MedicineCabinet,
 
 		/// <summary>
 		/// Unknown at 255 marks a holder type that is not recognised.

@@ -18,7 +18,6 @@ namespace DalviDex.AssistedLiving.Notifications
     {
         private const string DEBUG_TAG = "NotificationManager";
 
-        private readonly ISettingsManager settingsManager;
         private readonly ServerConnection server;
         private INativeNotifications nativeNotifications;
         private int lastNotificationId = Environment.TickCount & 0xFFFF;
@@ -27,7 +26,6 @@ namespace DalviDex.AssistedLiving.Notifications
 
         public NotificationManager(ISettingsManager settings, ServerConnection server)
         {
-            settingsManager = settings;
             this.server = server;
         }
 

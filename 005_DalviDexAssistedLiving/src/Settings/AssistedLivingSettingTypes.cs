@@ -19,14 +19,14 @@ namespace DalviDex.AssistedLiving.Settings
         }
 
         /// <summary>
-        /// Must run before any of these settings is read, so the manager knows the type and default
-        /// of each one.
-        /// </summary>
-        /// <summary>
         /// The setting's value type, under the name its callers use.
         /// </summary>
         public System.Type ValueType => Type;
 
+        /// <summary>
+        /// Must run before any of these settings is read, so the manager knows the type and default
+        /// of each one.
+        /// </summary>
         public static async Task RegisterCoreSettingTypes(ISettingsManager settingsManager)
         {
             // Every static instance of this type is registered, so a new setting only needs a new

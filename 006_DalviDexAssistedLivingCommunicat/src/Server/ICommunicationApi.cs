@@ -14,8 +14,6 @@ namespace DalviDex.AssistedLiving.Communication.Server
     {
         Task<HttpResponseMessage> GetOnlineDevices(List<string> organisationsIds);
 
-        Task<HttpResponseMessage> GetOnlineDevice(string id);
-
         Task<HttpResponseMessage> GetOnlineResources(List<string> organisationsIds);
 
         /// <summary>

@@ -10,8 +10,9 @@ using SharedCore.Storage.BaseSQLite;
 namespace DalviDex.AssistedLiving.Storage.SQLite
 {
     /// <summary>
-    /// Base of the assisted-living storage classes (005, 007, 009): holds the shared SQLite storage,
-    /// the transaction calls, the unsubmitted-report query, and the organization and group tables.
+    /// Base of the assisted-living storage classes (005 and 006; 007 and 009 through 005): holds the
+    /// shared SQLite storage, the transaction calls, the unsubmitted-report query, and the
+    /// organization and group tables.
     /// </summary>
     public abstract class AbstractAssistedLivingStorage
     {
