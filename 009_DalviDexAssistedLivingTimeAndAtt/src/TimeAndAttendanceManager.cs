@@ -33,7 +33,6 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance
         /// </summary>
         internal const int WorkshiftMaxAgeHours = 48;
 
-        public delegate Task AsyncEventHandler();
         public delegate Task<T> AsyncEventHandler<T>();
 
         internal readonly TimeAndAttendanceSyncManager cacheManager;
@@ -48,7 +47,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance
             Authorization = new TimeAndAttendanceAuthorization(authorization, Permissions);
             Model = new ModelManager(baseSQLiteStorage, Settings);
             Server = new ServerConnection(Authorization, Settings);
-            cacheManager = new TimeAndAttendanceSyncManager(assistedLivingSyncManager, Authorization, Model, Settings, Permissions, Server, ConnectionStatus, analytics, notificationManager);
+            cacheManager = new TimeAndAttendanceSyncManager(assistedLivingSyncManager, Authorization, Model, Settings, Server, ConnectionStatus);
             CurrentWorkspace = new WorkspaceManager(Authorization, cacheManager, Model, notificationManager);
             cacheManager.CacheUpdated += CurrentWorkspace.OnCacheUpdated;
 

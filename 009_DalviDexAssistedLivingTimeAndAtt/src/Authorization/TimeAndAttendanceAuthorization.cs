@@ -16,7 +16,6 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Authorization
     /// </summary>
     public class GrantedTimeAndAttendancePermission
     {
-        public bool IsInitialized { get; private set; }
         public bool IsTimeAndAttendanceEnabled { get; private set; }
         public bool IsPlannedTimeAndAttendanceEnabled { get; private set; }
 
@@ -30,8 +29,6 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Authorization
         {
             IsTimeAndAttendanceEnabled = await permissionManager.HasPermission(TimeAndAttendancePermissionType.TimeAndAttendance, resourceId, organisationId).ConfigureAwait(false);
             IsPlannedTimeAndAttendanceEnabled = await permissionManager.HasPermission(TimeAndAttendancePermissionType.PlannedTimeAndAttendance, resourceId, organisationId).ConfigureAwait(false);
-
-            IsInitialized = true;
         }
     }
 

@@ -99,11 +99,6 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Model
 
         #region Planned workshifts
 
-        internal Task<PlannedWorkshiftCollection> GetPlannedWorkshiftsByResourceId(string resourceId)
-        {
-            return Storage.GetPlannedWorkshiftsByResourceId(resourceId);
-        }
-
         internal Task<bool> StorePlannedWorkshift(PlannedWorkshift plannedWorkshift)
         {
             return Storage.StorePlannedWorkshift(plannedWorkshift);
@@ -124,24 +119,6 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Model
                     ServiceId = serviceId
                 });
             }
-        }
-
-        /// <summary>
-        /// Removes a planned workshift with its planned activities, their services and comments.
-        /// </summary>
-        internal async Task RemovePlannedWorkshift(string plannedWorkshiftId)
-        {
-            foreach (var plannedClientActivity in await Storage.GetPlannedClientActivitiesByPlannedWorkshiftId(plannedWorkshiftId))
-            {
-                await Storage.RemovePlannedServicesByPlannedClientActivityId(plannedClientActivity.ObjectId);
-                await Storage.RemoveAllPlannedClientActivityCommentsByPlannedClientActivityId(plannedClientActivity.ObjectId);
-                await Storage.RemovePlannedClientActivityById(plannedClientActivity.ObjectId);
-            }
-            foreach (var plannedResourceActivity in await Storage.GetPlannedResourceActivitiesByPlannedWorkshiftId(plannedWorkshiftId))
-            {
-                await Storage.RemovePlannedResourceActivityById(plannedResourceActivity.ObjectId);
-            }
-            await Storage.RemovePlannedWorkshiftById(plannedWorkshiftId);
         }
 
         #endregion

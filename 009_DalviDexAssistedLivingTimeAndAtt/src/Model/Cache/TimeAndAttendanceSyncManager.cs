@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using SharedCore.Analytics;
 using SharedCore.Helpers;
 using SharedCore.Logging;
-using SharedCore.Notifications;
-using SharedCore.ResourcePermissions;
 using SharedCore.Server;
 using SharedCore.Settings;
 using DalviDex.AssistedLiving.Model.Cache;
@@ -42,11 +39,8 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Model.Cache
             ITimeAndAttendanceAuthorization timeAndAttendanceAuthorization,
             ModelManager model,
             ISettingsManager settings,
-            IPermissionManager permission,
             ServerConnection server,
-            IConnectionStatusManager connectionStatus,
-            IAnalytics analytics,
-            INotificationManager notificationManager)
+            IConnectionStatusManager connectionStatus)
         {
             modelManager = model;
             settingsManager = settings;
