@@ -75,6 +75,48 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server
             return resourceActivity.CurrentState;
         }
 
+        /// <summary>
+        /// Ends a workshift
+        /// </summary>
+        public async Task<WorkshiftState> EndWorkshiftActivity(PerformedWorkshift workshift, ModelManager modelManager)
+        {
+
+            // Only the workshift id is sent; no end time or other content goes with the workshift
+            // end.
+            var result = await ServerApi.PutEndWorkshift(workshift.ObjectId, string.Empty);
+            if(result.StatusCode == HttpStatusCode.BadRequest)
+            {
+                var text = await GetValidationFailureMessage(result);
+                Logger.Debug(DEBUG_TAG, string.Format("Server denied workshift end due to: {0}", text));
+                // The server's validation message is stored with the workshift as the reason for
+                // the ValidationFailure state.
+                await workshift.UpdateWithServerEnd(modelManager, WorkshiftState.ValidationFailure, text);
+            }
+            else if(result.StatusCode == HttpStatusCode.Conflict)
+            {
+                Logger.Warn(DEBUG_TAG, "Workshift end is conflicting with server, end unsuccessfull");
+                await workshift.UpdateWithServerEnd(modelManager, WorkshiftState.Conflict, string.Empty);
+            }
+            else if (result.StatusCode == HttpStatusCode.NotFound)
+            {
+                Logger.Warn(DEBUG_TAG, string.Format("Server reporting NotFound Ending Workshift: {0} is proberly not found on server, end unsuccessfull", workshift.ObjectId));
+            }
+            else if (VerifyHTTPStatusCode(result.StatusCode))
+            {
+                Logger.Debug(DEBUG_TAG, "Workshift was ended successfull");
+                await workshift.UpdateWithServerEnd(modelManager, WorkshiftState.EndedReported, string.Empty);
+            }
+            else
+            {
+                Logger.Warn(DEBUG_TAG, "Workshift was ended unsuccessfull");
+            }
+
+
+            // Returns the workshift's state after any update, or unchanged on NotFound or any
+            // other unaccepted status.
+            return workshift.State;
+        }
+
         #endregion
 
 
