@@ -139,12 +139,6 @@ namespace SharedCore.Logging
                 return;
             }
 
-            if (newLevel == LogLevel.Off)
-            {
-                Warn(DEBUG_TAG, $"Log level Off is not allowed, keeping {minimumLevel}");
-                return;
-            }
-
             lock (ConfigurationLock)
             {
                 minimumLevel = newLevel;
@@ -223,10 +217,5 @@ namespace SharedCore.Logging
                 lighthouseTarget = null;
             }
         }
-
-        /// <summary>
-        /// The level currently written.
-        /// </summary>
-        public static string CurrentLogLevel => minimumLevel.Name;
     }
 }

@@ -119,11 +119,6 @@ namespace SharedCore.Model
 
         public void AddRange(IEnumerable<T> newItems)
         {
-            if (newItems == null)
-            {
-                throw new ArgumentNullException(nameof(newItems));
-            }
-
             foreach (var item in newItems.ToList())
             {
                 Add(item);

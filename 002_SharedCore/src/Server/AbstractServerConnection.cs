@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using SharedCore.Exceptions;
+using SharedCore.Helpers;
 using SharedCore.Logging;
 using SharedCore.Model;
 using SharedCore.Model.Mapper;
@@ -133,7 +134,7 @@ namespace SharedCore.Server
             try
             {
                 // Dates stay strings: the server time is read with its seven fraction digits.
-                HeartbeatContent content = JsonConvert.DeserializeObject<HeartbeatContent>(body, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
+                HeartbeatContent content = JsonHelper.DeserializeObject<HeartbeatContent>(body);
                 if (!string.IsNullOrWhiteSpace(content?.ApplicationName))
                 {
                     ServerName = content.ApplicationName;

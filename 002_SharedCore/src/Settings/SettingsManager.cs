@@ -37,7 +37,7 @@ namespace SharedCore.Settings
 
         public SettingsManager(ISettingsStorage storage)
         {
-            Storage = storage ?? throw new ArgumentNullException(nameof(storage));
+            Storage = storage;
         }
 
         public ISettingsStorage Storage { get; }

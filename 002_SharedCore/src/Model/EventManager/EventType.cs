@@ -9,15 +9,12 @@ namespace SharedCore.Model.EventManager
         Update,
         Remove,
         Cleared,
-        ClientMessageRead,
 
         // Other names the parts use.
         Added = Insert,
-        Create = Insert,
         Changed = Update,
         Updated = Update,
         Removed = Remove,
-        Delete = Remove,
         Clear = Cleared
     }
 }

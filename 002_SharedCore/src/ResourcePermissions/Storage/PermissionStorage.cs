@@ -24,7 +24,7 @@ namespace SharedCore.ResourcePermissions.Storage
 
         public PermissionStorage(IBaseSQLiteStorage storage)
         {
-            this.storage = storage ?? throw new ArgumentNullException(nameof(storage));
+            this.storage = storage;
         }
 
         public async Task<bool> ClearStorage()

@@ -1,20 +1,13 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
 
 namespace SharedCore.Settings.Model
 {
     /// <summary>
     /// One setting kept per resource (logged-in user): its storage key, name, default value and
-    /// value type. Two instances with the same key are the same setting.
+    /// value type.
     /// </summary>
     public class ResourceSettingType
     {
-        public ResourceSettingType()
-        {
-        }
-
         public ResourceSettingType(string settingKey, string name, object defaultValue, Type type)
         {
             SettingKey = settingKey;
@@ -30,41 +23,5 @@ namespace SharedCore.Settings.Model
         public object DefaultValue { get; }
 
         public Type Type { get; } = typeof(string);
-
-        /// <summary>
-        /// The public static fields of T that hold a T.
-        /// </summary>
-        public static IEnumerable<T> GetAll<T>() where T : ResourceSettingType
-        {
-            return typeof(T).GetFields(BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly)
-                .Select(f => f.GetValue(null))
-                .OfType<T>()
-                .ToList();
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is ResourceSettingType other && other.SettingKey == SettingKey;
-        }
-
-        public override int GetHashCode()
-        {
-            return SettingKey?.GetHashCode() ?? 0;
-        }
-
-        public static bool operator ==(ResourceSettingType a, ResourceSettingType b)
-        {
-            return a is null ? b is null : a.Equals(b);
-        }
-
-        public static bool operator !=(ResourceSettingType a, ResourceSettingType b)
-        {
-            return !(a == b);
-        }
-
-        public override string ToString()
-        {
-            return SettingKey;
-        }
     }
 }

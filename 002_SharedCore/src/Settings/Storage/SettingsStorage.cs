@@ -1,4 +1,3 @@
-using System;
 using System.Threading.Tasks;
 using SharedCore.Logging;
 using SharedCore.Settings.Model;
@@ -18,7 +17,7 @@ namespace SharedCore.Settings.Storage
 
         public SettingsStorage(IBaseSQLiteStorage storage)
         {
-            this.storage = storage ?? throw new ArgumentNullException(nameof(storage));
+            this.storage = storage;
         }
 
         public async Task<bool> ClearSettings()

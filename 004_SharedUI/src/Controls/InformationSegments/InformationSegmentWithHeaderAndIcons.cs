@@ -23,19 +23,13 @@ namespace SharedUI.Controls.InformationSegments
 
             if (icon != null)
             {
-                Icon = SharedControls.LoadIconAsImage(icon);
-                Children.Add(Icon, 0, 1, 0, 2);
+                Children.Add(SharedControls.LoadIconAsImage(icon), 0, 1, 0, 2);
             }
 
             if (optionalIcon != null)
             {
-                OptionalIcon = SharedControls.LoadIconAsImage(optionalIcon);
-                Children.Add(OptionalIcon, 2, 3, 0, 2);
+                Children.Add(SharedControls.LoadIconAsImage(optionalIcon), 2, 3, 0, 2);
             }
         }
-
-        public Image Icon { get; }
-
-        public Image OptionalIcon { get; }
     }
 }

@@ -19,18 +19,15 @@ namespace SharedUI.Controls.InformationSegments
                 new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) }
             };
 
-            Icon = SharedControls.LoadIconAsImage(icon);
             IconButton = new RoundIconButtonWithBorder(buttonBackgroundColor, buttonIcon)
             {
                 VerticalOptions = LayoutOptions.Center
             };
 
-            Children.Add(Icon, 0, 0);
+            Children.Add(SharedControls.LoadIconAsImage(icon), 0, 0);
             Children.Add(Information, 1, 0);
             Children.Add(IconButton, 2, 0);
         }
-
-        public Image Icon { get; }
 
         public RoundIconButtonWithBorder IconButton { get; }
     }
