@@ -213,7 +213,7 @@ namespace DalviDex.AssistedLiving.Model
             {
                 // The read event is sent only when the receipt was stored, so listeners never see
                 // a read that is not persisted.
-                EventManager.Send<ClientMessage>(SharedCore.Model.EventManager.EventType.Update, messageId);
+                EventManager.Send<ClientMessage>(SharedCore.Model.EventManager.EventType.ClientMessageRead, messageId);
             }
         }
 

@@ -9,6 +9,7 @@ namespace SharedCore.Model.EventManager
         Update,
         Remove,
         Cleared,
+        ClientMessageRead,
 
         // Other names the parts use.
         Added = Insert,
