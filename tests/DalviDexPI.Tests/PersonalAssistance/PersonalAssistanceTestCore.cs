@@ -37,6 +37,8 @@ namespace DalviDexPI.Tests.PersonalAssistance
 
             await assistedLiving.Cache.SynchronizeCache();
             await core.Login(username, password);
+            // The permissions reload the sync set off runs unawaited; the user's are loaded last.
+            await core.PersonalAssistanceManager.Authorization.RefreshPremissions();
             return core;
         }
     }
