@@ -16,8 +16,7 @@ namespace Android.App
     public enum Result
     {
         Ok = -1,
-        Canceled = 0,
-        FirstUser = 1
+        Canceled = 0
     }
 
     [AttributeUsage(AttributeTargets.Class)]

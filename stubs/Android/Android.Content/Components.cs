@@ -75,7 +75,6 @@ namespace Android.Content
 
         static IEnumerable<Type> AllTypes()
         {
-            var self = typeof(Components).Assembly;
             foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
                 if (assembly.IsDynamic)

@@ -13,8 +13,6 @@ namespace Android.Gms.Tasks
         }
 
         internal global::System.Threading.Tasks.Task<Java.Lang.Object> Work { get; }
-
-        public bool IsComplete => Work.IsCompleted;
     }
 }
 

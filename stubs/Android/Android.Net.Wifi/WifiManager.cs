@@ -1,7 +1,6 @@
 // Stands in for the Android API (Mono.Android): Android.Net.Wifi.WifiManager. This machine has no
 // Wi-Fi: it is disabled, its scan finds nothing and it is connected to no network; its locks are
 // held and released as asked.
-using System;
 using System.Collections.Generic;
 
 namespace Android.Net.Wifi
@@ -28,54 +27,10 @@ namespace Android.Net.Wifi
             return new WifiLock(tag);
         }
 
-        public sealed class WifiLock : Java.Lang.Object
+        public sealed class WifiLock : global::Stubs.Android.HeldLock
         {
-            readonly string tag;
-            bool referenceCounted = true;
-            int count;
-
-            internal WifiLock(string tag)
+            internal WifiLock(string tag) : base(tag)
             {
-                this.tag = tag;
-            }
-
-            public bool IsHeld
-            {
-                get
-                {
-                    lock (this)
-                    {
-                        return count > 0;
-                    }
-                }
-            }
-
-            public void SetReferenceCounted(bool refCounted)
-            {
-                lock (this)
-                {
-                    referenceCounted = refCounted;
-                }
-            }
-
-            public void Acquire()
-            {
-                lock (this)
-                {
-                    count = referenceCounted ? count + 1 : 1;
-                }
-            }
-
-            public void Release()
-            {
-                lock (this)
-                {
-                    if (referenceCounted && count == 0)
-                    {
-                        throw new InvalidOperationException("WifiLock under-locked " + tag);
-                    }
-                    count = referenceCounted ? count - 1 : 0;
-                }
             }
         }
     }

@@ -18,7 +18,7 @@ namespace Android.Net
 
         public static Uri Parse(string uriString)
         {
-            return new Uri(uriString ?? throw new global::System.ArgumentNullException(nameof(uriString)));
+            return new Uri(uriString);
         }
 
         public override string ToString()

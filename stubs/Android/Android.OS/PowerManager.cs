@@ -40,54 +40,10 @@ namespace Android.OS
             return new WakeLock(tag);
         }
 
-        public sealed class WakeLock : Java.Lang.Object
+        public sealed class WakeLock : global::Stubs.Android.HeldLock
         {
-            readonly string tag;
-            bool referenceCounted = true;
-            int count;
-
-            internal WakeLock(string tag)
+            internal WakeLock(string tag) : base(tag)
             {
-                this.tag = tag;
-            }
-
-            public bool IsHeld
-            {
-                get
-                {
-                    lock (this)
-                    {
-                        return count > 0;
-                    }
-                }
-            }
-
-            public void SetReferenceCounted(bool value)
-            {
-                lock (this)
-                {
-                    referenceCounted = value;
-                }
-            }
-
-            public void Acquire()
-            {
-                lock (this)
-                {
-                    count = referenceCounted ? count + 1 : 1;
-                }
-            }
-
-            public void Release()
-            {
-                lock (this)
-                {
-                    if (referenceCounted && count == 0)
-                    {
-                        throw new InvalidOperationException("WakeLock under-locked " + tag);
-                    }
-                    count = referenceCounted ? count - 1 : 0;
-                }
             }
         }
     }

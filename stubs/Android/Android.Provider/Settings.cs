@@ -1,7 +1,7 @@
 // Stands in for the Android API (Mono.Android): Android.Provider.Settings: the system settings
-// (Global, Secure, System) in an in-memory store with this phone's values (automatic time and time
-// zone on; its ANDROID_ID made from the machine, the user and the package; its Bluetooth address),
-// changed with PutInt/PutString; and the overlay permission (Stubs.Android.Phone.CanDrawOverlays).
+// (Global, Secure, System) with this phone's values (automatic time and time zone on, kept in
+// memory and changed with PutInt; its ANDROID_ID made from the machine, the user and the package;
+// its Bluetooth address); and the overlay permission (Stubs.Android.Phone.CanDrawOverlays).
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
@@ -49,20 +49,11 @@ namespace Android.Provider
             public const string AndroidId = "android_id";
             const string BluetoothAddress = "bluetooth_address";
 
-            static readonly Dictionary<string, string> Values = new Dictionary<string, string>();
-
             /// <summary>
             /// The setting, null when it is not there.
             /// </summary>
             public static string GetString(ContentResolver resolver, string name)
             {
-                lock (Values)
-                {
-                    if (Values.TryGetValue(name, out var value))
-                    {
-                        return value;
-                    }
-                }
                 switch (name)
                 {
                     case AndroidId:
@@ -72,11 +63,6 @@ namespace Android.Provider
                     default:
                         return null;
                 }
-            }
-
-            public static bool PutString(ContentResolver resolver, string name, string value)
-            {
-                return Write(Values, name, value);
             }
 
             static string MakeAndroidId()

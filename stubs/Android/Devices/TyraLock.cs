@@ -272,12 +272,6 @@ namespace Stubs.Android.Devices
         public int B3fotaState { get; set; } = B3FOTA_NOT_STARTED;
 
         [JsonIgnore]
-        public int? LastUserId { get; private set; }
-
-        [JsonIgnore]
-        public int? LastPhoneId { get; private set; }
-
-        [JsonIgnore]
         public bool InBootloader { get; private set; }
 
         /// <summary>
@@ -609,8 +603,6 @@ namespace Stubs.Android.Devices
                 challengedAccess = candidates[random.Next(candidates.Count)];
             }
 
-            LastUserId = userId;
-            LastPhoneId = phoneId;
             LastLoginTime = BitConverter.ToUInt32(payload, 8);
             Answer(CMD_LOGIN, OK, new[] { (byte)challengedAccess.Index });
         }

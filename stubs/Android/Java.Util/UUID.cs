@@ -17,10 +17,6 @@ namespace Java.Util
 
         public static UUID FromString(string name)
         {
-            if (name == null)
-            {
-                throw new ArgumentNullException(nameof(name));
-            }
             if (name.Split('-').Length != 5 || !Guid.TryParse(name, out var guid))
             {
                 throw new ArgumentException("Invalid UUID string: " + name);

@@ -1,5 +1,5 @@
 // Stands in for Xam.Plugin.Media's MediaFile (Plugin.Media.Abstractions): a picked photo on disk.
-// No photo is picked on this machine (see MediaImplementation), so none is made here yet.
+// No photo is picked on this machine (see MediaImplementation), so none is made here.
 using System.IO;
 
 namespace Plugin.Media.Abstractions

@@ -4,20 +4,15 @@ namespace Plugin.Media.Abstractions
 {
     public enum PhotoSize
     {
-        Small,
-        Medium,
-        Large,
-        Full,
-        Custom,
-        MaxWidthHeight
+        Medium
     }
 
     public class PickMediaOptions
     {
-        public PhotoSize PhotoSize { get; set; } = PhotoSize.Full;
+        public PhotoSize PhotoSize { get; set; }
 
-        public bool SaveMetaData { get; set; } = true;
+        public bool SaveMetaData { get; set; }
 
-        public int CompressionQuality { get; set; } = 100;
+        public int CompressionQuality { get; set; }
     }
 }

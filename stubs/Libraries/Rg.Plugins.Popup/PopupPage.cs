@@ -1,8 +1,8 @@
 // Stands in for Rg.Plugins.Popup's PopupPage (Rg.Plugins.Popup.Pages): a page shown above the
-// app's pages through PopupNavigation, with its appearing animation and background tap.
+// app's pages through PopupNavigation, with its appearing animation and whether a tap on its
+// background closes it.
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Interfaces.Animations;
-using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
 namespace Rg.Plugins.Popup.Pages
@@ -30,18 +30,6 @@ namespace Rg.Plugins.Popup.Pages
         protected virtual bool OnBackgroundClicked()
         {
             return CloseWhenBackgroundIsClicked;
-        }
-
-        /// <summary>
-        /// What the platform calls for a tap outside the popup's content: the popup closes when
-        /// OnBackgroundClicked says so.
-        /// </summary>
-        public async void SendBackgroundClick()
-        {
-            if (OnBackgroundClicked())
-            {
-                await PopupNavigation.Instance.RemovePageAsync(this);
-            }
         }
 
         internal void PreparingAnimation()

@@ -11,11 +11,6 @@ namespace Xamarin.CommunityToolkit.Extensions
     {
         public static async Task DisplayToastAsync(this VisualElement visualElement, string message, int durationMilliseconds = 3000)
         {
-            if (visualElement == null)
-            {
-                throw new ArgumentNullException(nameof(visualElement));
-            }
-
             Console.WriteLine($"[toast] {message}");
             await Task.Delay(durationMilliseconds);
         }

@@ -50,11 +50,6 @@ namespace Xamarin.Essentials.Implementation
     {
         public Task OpenAsync(Uri uri)
         {
-            if (uri == null)
-            {
-                throw new ArgumentNullException(nameof(uri));
-            }
-
             Console.WriteLine($"[Launcher] Open {uri}");
             return Task.CompletedTask;
         }
@@ -72,11 +67,6 @@ namespace Xamarin.Essentials.Implementation
     {
         public Task OpenAsync(Location location, MapLaunchOptions options)
         {
-            if (location == null)
-            {
-                throw new ArgumentNullException(nameof(location));
-            }
-
             var coordinates = string.Format(CultureInfo.InvariantCulture, "{0},{1}", location.Latitude, location.Longitude);
             var label = string.IsNullOrEmpty(options?.Name) ? string.Empty : $"({Uri.EscapeDataString(options.Name)})";
 
@@ -96,11 +86,6 @@ namespace Xamarin.Essentials.Implementation
 
         public Task SpeakAsync(string text, SpeechOptions options)
         {
-            if (string.IsNullOrWhiteSpace(text))
-            {
-                throw new ArgumentNullException(nameof(text), "Text cannot be null or empty string");
-            }
-
             Console.WriteLine($"[TextToSpeech] {text}");
             return Task.CompletedTask;
         }
@@ -119,11 +104,6 @@ namespace Xamarin.Essentials.Implementation
 
         public void Start(SensorSpeed sensorSpeed)
         {
-            if (isMonitoring)
-            {
-                throw new InvalidOperationException("Accelerometer has already been started.");
-            }
-
             isMonitoring = true;
         }
 
@@ -144,11 +124,6 @@ namespace Xamarin.Essentials.Implementation
     {
         public Task<IEnumerable<Location>> GetLocationsAsync(string address)
         {
-            if (address == null)
-            {
-                throw new ArgumentNullException(nameof(address));
-            }
-
             throw new FeatureNotSupportedException("No geocoding service is available on this machine.");
         }
     }

@@ -1,6 +1,6 @@
 // Stands in for Xamarin.Forms.Maps' Map, the model without a renderer: its pins, the region it
-// shows (MoveToRegion takes effect at once, as no native map has to move), and the tap on the map
-// that the platform reports through SendMapClicked.
+// shows (MoveToRegion takes effect at once, as no native map has to move), and the MapClicked
+// event of a tap on the map (no map is drawn here to tap).
 using System;
 using System.Collections.ObjectModel;
 
@@ -22,13 +22,8 @@ namespace Xamarin.Forms.Maps
 
         public void MoveToRegion(MapSpan mapSpan)
         {
-            VisibleRegion = mapSpan ?? throw new ArgumentNullException(nameof(mapSpan));
+            VisibleRegion = mapSpan;
             OnPropertyChanged(nameof(VisibleRegion));
-        }
-
-        public void SendMapClicked(Position position)
-        {
-            MapClicked?.Invoke(this, new MapClickedEventArgs(position));
         }
     }
 }

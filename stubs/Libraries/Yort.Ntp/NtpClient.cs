@@ -10,21 +10,15 @@ namespace Yort.Ntp
 {
     public class RequestTimeResult
     {
-        public RequestTimeResult(DateTime ntpTime, DateTime receivedAt)
+        public RequestTimeResult(DateTime ntpTime)
         {
             NtpTime = ntpTime;
-            ReceivedAt = receivedAt;
         }
 
         /// <summary>
         /// The server's transmit time, UTC.
         /// </summary>
         public DateTime NtpTime { get; }
-
-        /// <summary>
-        /// The local UTC time the answer arrived.
-        /// </summary>
-        public DateTime ReceivedAt { get; }
     }
 
     public class NtpNetworkException : Exception
@@ -40,6 +34,7 @@ namespace Yort.Ntp
     public class NtpClient
     {
         private const int NtpPort = 123;
+        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(5);
         private static readonly DateTime NtpEpoch = new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
         private readonly string serverAddress;
@@ -48,11 +43,6 @@ namespace Yort.Ntp
 
         public NtpClient(string serverAddress)
         {
-            if (string.IsNullOrEmpty(serverAddress))
-            {
-                throw new ArgumentNullException(nameof(serverAddress));
-            }
-
             // There is no Internet time here: the setting DALVIDEX_NTP_SERVER ("host:port") points
             // the client at a time server on this machine instead of the one the caller names.
             string localServer = Environment.GetEnvironmentVariable("DALVIDEX_NTP_SERVER");
@@ -65,8 +55,6 @@ namespace Yort.Ntp
 
             this.serverAddress = serverAddress;
         }
-
-        public TimeSpan Timeout { get; set; } = TimeSpan.FromSeconds(5);
 
         public async Task<RequestTimeResult> RequestTimeAsync()
         {
@@ -81,7 +69,6 @@ namespace Yort.Ntp
                 {
                     await udpClient.SendAsync(new ReadOnlyMemory<byte>(request), serverAddress, serverPort, cancellation.Token).ConfigureAwait(false);
                     var reply = await udpClient.ReceiveAsync(cancellation.Token).ConfigureAwait(false);
-                    var receivedAt = DateTime.UtcNow;
 
                     var data = reply.Buffer;
                     var mode = data.Length >= 48 ? data[0] & 0x07 : 0;
@@ -91,7 +78,7 @@ namespace Yort.Ntp
                         throw new NtpNetworkException("Invalid NTP reply.", (int)SocketError.ProtocolNotSupported);
                     }
 
-                    return new RequestTimeResult(ReadTimestamp(data, 40), receivedAt);
+                    return new RequestTimeResult(ReadTimestamp(data, 40));
                 }
             }
             catch (SocketException ex)
