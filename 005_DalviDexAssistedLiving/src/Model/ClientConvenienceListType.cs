@@ -14,14 +14,6 @@ namespace DalviDex.AssistedLiving.Model
 		///</summary>
 		LastVisited = 2,
 		///<summary>
-		/// Clients whose selection is no longer needed.
-		///</summary>
-		SelectionNoLongerNeeded = 3,
-		///<summary>
-		/// Clients whose client activity was last updated by the assistant.
-		///</summary>
-		LastClientActivityUpdate = 4,
-		///<summary>
 		/// Device internal use.
 		///</summary>
         Unknown = 255

@@ -204,13 +204,13 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
                         "Unsupported Lock protocol: " + lockObject.Protocol.ToString());
             }
 
-            // Mark the client selection as no longer needed, since we are about to interact
+            // Put the clients on the last visited list, since we are about to interact with their lock
             foreach (var clientId in this.ClientIds)
             {
                 await this.Core.AssistedLivingManager.Model.AddToClientConvenienceList(
                     this.Core.AssistedLivingManager.Authorization.CurrentUserId,
                     clientId,
-                    ClientConvenienceListType.SelectionNoLongerNeeded);
+                    ClientConvenienceListType.LastVisited);
             }
 
             return session;

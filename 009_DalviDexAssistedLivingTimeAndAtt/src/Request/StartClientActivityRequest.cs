@@ -164,7 +164,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Request
             if (startedActivity.IsPrePlanned)
                 await StartAllPlannedServices(startedActivity);
 
-            await Core.AssistedLivingManager.Model.AddToClientConvenienceList(Core.AssistedLivingManager.Authorization.CurrentUserId, ClientId, ClientConvenienceListType.LastClientActivityUpdate);
+            await Core.AssistedLivingManager.Model.AddToClientConvenienceList(Core.AssistedLivingManager.Authorization.CurrentUserId, ClientId, ClientConvenienceListType.LastVisited);
 
             Logger.Info(DEBUG_TAG, $"Successfully started ClientActivity with ID: {startedActivity.ObjectId}");
             result.NewActivityState = startedActivity.CurrentState;

@@ -1,5 +1,7 @@
 using System.Linq;
 using System.Threading.Tasks;
+using DalviDex.AssistedLiving.Request;
+using DalviDex.AssistedLiving.Response;
 using DalviDex.AssistedLiving.DigitalKey.Exceptions;
 using DalviDex.AssistedLiving.DigitalKey.Model.Reports;
 using DalviDex.AssistedLiving.DigitalKey.Request;
@@ -39,6 +41,18 @@ namespace DalviDexPI.Tests.DigitalKey
             await core.DigitalKeyManager.TimerTicked();
             Assert.Equal(new[] { "201" }, Assert.Single(core.Backend.Data.ReportsOfType("ReportUnlocked")).Body["ClientIds"].AsArray().Select(c => c.ToString()));
             Assert.Single(core.Backend.Data.ReportsOfType("ReportLocked"));
+        }
+
+        [Fact]
+        public async Task ALockOperationPutsTheClientOnTheLastVisitedList()
+        {
+            SimulatedLockTransports.Register();
+            using DigitalKeyTestCore core = await DigitalKeyTestCore.StartLoggedIn();
+
+            await Control(core, "1001", LockControlRequestType.Unlock, "201");
+
+            var latest = await core.Run<GetLastVisitedClientListRequest, GetClientConvenienceListResponse>(new GetLastVisitedClientListRequest());
+            Assert.Equal("201", Assert.Single(latest.Clients).ObjectId);
         }
 
         [Fact]
