@@ -36,7 +36,7 @@
 //   (base64: version LE32, then entries [kind (1 = phone id, 2 = user id), id LE32]), Parameters
 //   (base64 of the 26 parameter bytes, factory values when left out), IsLocked, MotorFailure,
 //   MotorRunMilliseconds, the counters (UnlockCount, LockCount, StartCount, ...).
-// devices.json places two locks, both locked, with no blocklist (version 0):
+// devices.json places three locks, all locked, with no blocklist (version 0):
 //   KE38000001 at 00:1A:7D:DA:71:01: firmware 9.41.2 (a KE380), bootloader 2.1.0, B3FOTA, battery
 //     resistance and motor effect among its features, battery 230; accesses 0, 1, 2 whose contents
 //     are the ASCII text "KE38000001-KEY-<index>" (base64 "S0UzODAwMDAwMS1LRVktMA==" for 0).
@@ -44,6 +44,8 @@
 //     battery (225 at rest, 45 less under the engine's load: 180, below the depassivation level
 //     190, rising by 5 each run); accesses 0, 1 with contents
 //     "KE13000002-KEY-<index>".
+//   KE1004 at 00:A0:C9:14:10:04 (the lock of medicine cabinet 601): firmware 13.50.1, battery 230;
+//     access 0 with the content "KE1004-KEY-0".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -276,7 +278,7 @@ namespace Stubs.Android.Devices
 
         /// <summary>
         /// The last firmware image written (the Intel HEX text the bootloader or B3FOTA received).
-        /// The firmware version stays as it was: the image does not tell it.
+        /// Its version is the lock's FirmwareVersion from then on (StartFirmware).
         /// </summary>
         [JsonIgnore]
         public byte[] Firmware { get; private set; }
@@ -892,9 +894,8 @@ namespace Stubs.Android.Devices
 
             if (B3fotaState == B3FOTA_TRANSFER_COMPLETE)
             {
-                Firmware = (byte[])b3fotaData.Clone();
+                StartFirmware((byte[])b3fotaData.Clone());
                 B3fotaState = B3FOTA_ALREADY_APPLIED;
-                StartCount++;
                 Report(TyraLockOperation.FirmwareApplied);
             }
 
@@ -931,13 +932,28 @@ namespace Stubs.Android.Devices
 
                 if (record[3] == 0x01)
                 {
-                    Firmware = bootloaderImage.ToArray();
+                    StartFirmware(bootloaderImage.ToArray());
                     InBootloader = false;
-                    StartCount++;
                     Report(TyraLockOperation.FirmwareFlashed);
                 }
 
                 SendRaw(new[] { (byte)'K' });
+            }
+        }
+
+        /// <summary>
+        /// The lock starts the firmware of the image, whose version is the data record at address
+        /// 0x0060: major, minor, revision (LE16), as the firmware files of the store stand-in hold it.
+        /// </summary>
+        void StartFirmware(byte[] image)
+        {
+            Firmware = image;
+            StartCount++;
+            var version = Encoding.ASCII.GetString(image).Split('\n').Select(l => ParseIntelHexRecord(l.TrimEnd('\r')))
+                .FirstOrDefault(r => r != null && r[0] == 4 && r[1] == 0x00 && r[2] == 0x60 && r[3] == 0x00);
+            if (version != null)
+            {
+                FirmwareVersion = $"{version[4]}.{version[5]}.{BitConverter.ToUInt16(version, 6)}";
             }
         }
 

@@ -2,7 +2,8 @@
 // lock firmware files the app lists by category and label and downloads, at
 // {host}/LighthouseDrive/Files. The catalogue is the seed section Firmwares
 // ([{Id, Name, Description, CategoryId, Labels, File}]); File names an Intel HEX file of the
-// Firmwares folder beside the program.
+// Firmwares folder beside the program, made-up images whose data record at address 0x0060 holds
+// their version (major, minor, revision LE16), which a simulated lock runs once flashed.
 using System;
 using System.IO;
 using System.Linq;

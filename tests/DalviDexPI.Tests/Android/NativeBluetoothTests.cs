@@ -58,7 +58,7 @@ namespace DalviDexPI.Tests.Android
             DiscoverLocksResponse found = await core.Run<DiscoverLocksRequest, DiscoverLocksResponse>(
                 new DiscoverLocksRequest { OverrideDiscoveryDuration = TimeSpan.FromSeconds(1) });
 
-            Assert.Equal(new[] { "KE13000002", "KE38000001" }, found.DiscoveredObjects.Select(l => l.SerialNumber).OrderBy(s => s));
+            Assert.Equal(new[] { "KE1004", "KE13000002", "KE38000001" }, found.DiscoveredObjects.Select(l => l.SerialNumber).OrderBy(s => s));
 
             // A scan for another service reports none of them.
             var reported = new List<string>();
