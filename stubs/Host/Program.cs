@@ -30,7 +30,9 @@ namespace Stubs.Host
   type <n|AutomationId> <text>  type into an entry or search field
   back                       the back button
   menu                       open the flyout menu
-  answer <dialog> <button> [text]  answer an open dialog with one of its buttons
+  answer <dialog> <button> [text]  answer an open dialog with one of its buttons (its number or whole text)
+  home                       the home button: the app goes behind the launcher
+  open                       the app's launcher icon: the running app comes to the front
   register [device name]     hold the registration QR code of the local care backend to the camera
   send <ACTION> [key=value ...]  a partner broadcast, e.g. send LOGIN strTokenId=$token strUserName=anna strPassWord=1234
                              (int... keys are numbers, [a,b] is a string list, $token the last core token)
@@ -59,6 +61,7 @@ namespace Stubs.Host
             Environment.SetEnvironmentVariable("DALVIDEX_NTP_SERVER", timeServer.Address);
             SimulatedDevices.Load(Path.Combine(AppContext.BaseDirectory, "Devices", "devices.json"));
             Phone.ApplicationRestrictions.PutString("license_server_url", backend.Url + LicenseServerRoutes.BasePath);
+            Phone.InstallerPackageName = "com.android.vending";
             Phone.Exited += status =>
             {
                 output.WriteLine($"The app ended its process (status {status}).");
@@ -120,8 +123,14 @@ namespace Stubs.Host
                     await screen.Menu();
                     break;
                 case "answer":
-                    string[] answer = rest.Split(' ', 3);
-                    await Screen.Answer(int.Parse(answer[0]), answer[1], answer.Length > 2 ? answer[2] : null);
+                    string[] answer = rest.Split(' ', 2);
+                    await Screen.Answer(int.Parse(answer[0]), answer.Length > 1 ? answer[1] : string.Empty);
+                    break;
+                case "home":
+                    Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity?.MoveTaskToBack(true);
+                    break;
+                case "open":
+                    Application.Context.StartActivity(new Intent(Application.Context, typeof(MainActivity)).AddFlags(ActivityFlags.NewTask));
                     break;
                 case "register":
                     string picture = Path.Combine(FileSystemImplementation.AppDataPath, "registration-qr.png");

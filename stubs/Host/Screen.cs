@@ -95,9 +95,17 @@ namespace Stubs.Host
             });
         }
 
-        public static Task Answer(int dialog, string button, string text = null)
+        /// <summary>
+        /// Answers an open dialog with the button that the answer starts with, named by its whole
+        /// text or by its number in show's list; the rest of the answer is the text typed into a prompt.
+        /// </summary>
+        public static Task Answer(int dialog, string answer)
         {
-            HeadlessDialogs.Answer(HeadlessDialogs.Pending[dialog - 1], button, text);
+            HeadlessDialog open = HeadlessDialogs.Pending[dialog - 1];
+            string named = open.Buttons.Where(button => answer == button || answer.StartsWith(button + " ")).OrderByDescending(button => button.Length).FirstOrDefault()
+                ?? answer.Split(' ')[0];
+            string chosen = !open.Buttons.Contains(named) && int.TryParse(named, out int number) && number > 0 && number <= open.Buttons.Count ? open.Buttons[number - 1] : named;
+            HeadlessDialogs.Answer(open, chosen, answer.Length > named.Length ? answer.Substring(named.Length + 1) : null);
             return Task.CompletedTask;
         }
 
@@ -137,7 +145,7 @@ namespace Stubs.Host
             int number = 0;
             foreach (HeadlessDialog dialog in HeadlessDialogs.Pending)
             {
-                text.AppendLine($"dialog {++number}: {dialog.Title} - {dialog.Message} [{string.Join("] [", dialog.Buttons)}]");
+                text.AppendLine($"dialog {++number}: {dialog.Title} - {dialog.Message} {string.Join(" ", dialog.Buttons.Select((button, index) => $"[{index + 1}] \"{button}\""))}");
             }
             return text.ToString().TrimEnd();
         }

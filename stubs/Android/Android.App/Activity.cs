@@ -1,6 +1,7 @@
 // Stands in for the Android API (Mono.Android): Android.App.Activity and the starting of
 // activities. The app's activities are created on the main thread (OnCreate, then OnStart); one
-// that is already created is brought to the front instead. The system activities the app starts
+// that is already created is brought to the front instead, and restarts (OnRestart) if it had
+// stopped: MoveTaskToBack, or the home button, stops it (OnStop). The system activities the app starts
 // for a result: the request to make Bluetooth discoverable (granted: the adapter is discoverable for
 // the asked duration, the result is that duration) and the overlay permission settings (left as
 // they are: Canceled). Anything else finds no activity on this phone (ActivityNotFoundException).
@@ -31,6 +32,8 @@ namespace Android.App
     {
         static readonly List<Activity> created = new List<Activity>();
 
+        bool stopped;
+
         public global::Android.Views.Window Window { get; } = new global::Android.Views.Window();
 
         protected virtual void OnCreate(Bundle savedInstanceState)
@@ -38,6 +41,14 @@ namespace Android.App
         }
 
         protected virtual void OnStart()
+        {
+        }
+
+        protected virtual void OnStop()
+        {
+        }
+
+        protected virtual void OnRestart()
         {
         }
 
@@ -51,11 +62,19 @@ namespace Android.App
         }
 
         /// <summary>
-        /// The app's task goes behind the others; nothing to show here, so only noted.
+        /// The app's task goes behind the others: the activity stops, on the main thread.
         /// </summary>
         public bool MoveTaskToBack(bool nonRoot)
         {
-            Trace.WriteLine($"{GetType().Name} moved its task to the back", nameof(Activity));
+            Looper.MainLooper.Dispatcher.Post(() =>
+            {
+                if (!stopped)
+                {
+                    Trace.WriteLine($"{GetType().Name} moved its task to the back", nameof(Activity));
+                    stopped = true;
+                    OnStop();
+                }
+            });
             return true;
         }
 
@@ -111,6 +130,11 @@ namespace Android.App
             {
                 Trace.WriteLine($"{type.Name} brought to the front", nameof(Activity));
                 global::Plugin.CurrentActivity.CrossCurrentActivity.Track(activity);
+                if (activity.stopped)
+                {
+                    activity.stopped = false;
+                    activity.OnRestart();
+                }
                 return;
             }
 

@@ -1,6 +1,7 @@
 // Stands in for Xamarin.Forms.Platform.Android.FormsAppCompatActivity of Forms' Android platform:
 // the activity that hosts a Forms Application. LoadApplication makes the application the current
-// one; when the activity starts, the application starts (its OnStart).
+// one; when the activity starts, the application starts (its OnStart), when it stops (the app goes
+// behind another app), the application sleeps (OnSleep), and when it restarts, it resumes (OnResume).
 namespace Xamarin.Forms.Platform.Android
 {
     public class FormsAppCompatActivity : global::Android.App.Activity
@@ -18,6 +19,18 @@ namespace Xamarin.Forms.Platform.Android
         {
             base.OnStart();
             application?.SendStart();
+        }
+
+        protected override void OnStop()
+        {
+            base.OnStop();
+            application?.SendSleep();
+        }
+
+        protected override void OnRestart()
+        {
+            base.OnRestart();
+            application?.SendResume();
         }
     }
 }

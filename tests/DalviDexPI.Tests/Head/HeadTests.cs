@@ -6,6 +6,7 @@ using Android.OS;
 using DalviDex.AssistedLiving.DigitalKey.Model;
 using DalviDexPI.Tests.UI;
 using DalviDexPIAndroid;
+using DalviDexPIUI;
 using Plugin.CurrentActivity;
 using SharedCore.Device;
 using Stubs.Android.Devices;
@@ -61,6 +62,16 @@ namespace DalviDexPI.Tests.Head
 
             Assert.Equal(0, reply.GetIntExtra("intResult", -1));
             Assert.IsType<MainActivity>(CrossCurrentActivity.Current.Activity);
+        }
+
+        [Fact]
+        public async Task TheAppGoingBehindSleepsAndResumesWhenFocused()
+        {
+            MainActivity.MoveToBack();
+            await Wait.Until(() => PIUI.Current.IsSleeping && MainActivity.RenritoCore.IsInSleep);
+
+            await app.Ask("FOCUS");
+            await Wait.Until(() => !PIUI.Current.IsSleeping && !MainActivity.RenritoCore.IsInSleep);
         }
 
         [Fact]
