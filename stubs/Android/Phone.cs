@@ -2,6 +2,7 @@
 // system image and its owner (package name, language, Bluetooth address, installer, managed configuration,
 // overlay permission, the app's assets and resources), settable by the host, and the end of the
 // app's process (Java.Lang.JavaSystem.Exit).
+// Its NFC reader: on or off (NfcEnabled), and a tag held to the phone (HoldNfcTag).
 using System;
 using System.Globalization;
 using System.IO;
@@ -55,6 +56,17 @@ namespace Stubs.Android
         /// The managed configuration a device management app pushed to the app.
         /// </summary>
         public static global::Android.OS.Bundle ApplicationRestrictions { get; set; } = new global::Android.OS.Bundle();
+
+        public static bool NfcEnabled { get; set; } = true;
+
+        /// <summary>
+        /// Holds an NFC tag to the phone: an NFC-A tag with the id (hex digits) and an NDEF text
+        /// record. True when the app read it (an activity was reading tags in reader mode).
+        /// </summary>
+        public static bool HoldNfcTag(string id, string text)
+        {
+            return global::Android.Nfc.NfcAdapter.Hold(Convert.FromHexString(id), text);
+        }
 
         /// <summary>
         /// Raised when the app ends its process (JavaSystem.Exit), with the exit status; the call then

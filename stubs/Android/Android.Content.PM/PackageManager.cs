@@ -1,5 +1,5 @@
 // Stands in for the Android API (Mono.Android): Android.Content.PM.PackageManager for this phone:
-// it has Bluetooth and Bluetooth LE (reaching the simulated devices) and no NFC, the app was installed by
+// it has Bluetooth and Bluetooth LE (reaching the simulated devices) and NFC, the app was installed by
 // Stubs.Android.Phone.InstallerPackageName, and its broadcast receivers are those its manifest
 // declares.
 using System.Collections.Generic;
@@ -21,7 +21,7 @@ namespace Android.Content.PM
 
         public bool HasSystemFeature(string name)
         {
-            return name == FeatureBluetooth || name == FeatureBluetoothLe;
+            return name == FeatureBluetooth || name == FeatureBluetoothLe || name == FeatureNfc;
         }
 
         public InstallSourceInfo GetInstallSourceInfo(string packageName)

@@ -8,6 +8,9 @@ using DalviDexPI.Tests.UI;
 using DalviDexPIAndroid;
 using Plugin.CurrentActivity;
 using SharedCore.Device;
+using SharedCore.Request;
+using SharedCore.Response;
+using Stubs.Android;
 using Stubs.Android.Devices;
 using Stubs.Host;
 using Xamarin.Forms.Platform.Android;
@@ -232,6 +235,27 @@ namespace DalviDexPI.Tests.Head
             Application.Context.StartService(push);
 
             await Wait.Until(() => MainActivity.RenritoCore.DigitalKeyManager.Model.GetLockByObjectId("1002").Result.LastKnownBatteryStatus == BatteryStatus.Critical, 10000);
+        }
+    }
+
+    [Collection(HeadCollection.Name)]
+    public class NfcTests
+    {
+        [Fact]
+        public async Task ATagHeldToThePhoneDuringAScanIsTheScannedTagAndACancelledScanEndsWithNone()
+        {
+            Task<StartPrecisionNfcScanResponse> scan = new StartPrecisionNfcScanRequest().SetExecutingCore(MainActivity.RenritoCore).Process();
+            Assert.True(Phone.HoldNfcTag("04A224B2C55C80", "otp/cccjgjgkhcbbirdrfdnlnghhfgrtnnlgedjlftrbdeut#"));
+
+            StartPrecisionNfcScanResponse scanned = await scan;
+            Assert.Equal("04A224B2C55C80", scanned.NfcScannedTag.Id);
+            Assert.Equal("otp/cccjgjgkhcbbirdrfdnlnghhfgrtnnlgedjlftrbdeut#", scanned.NfcScannedTag.Rtd);
+
+            var cancelled = new StartPrecisionNfcScanRequest();
+            scan = cancelled.SetExecutingCore(MainActivity.RenritoCore).Process();
+            Assert.True(cancelled.Cancel());
+            Assert.Null((await scan).NfcScannedTag);
+            Assert.False(Phone.HoldNfcTag("04A224B2C55C80", "otp/cccjgjgkhcbb"));
         }
     }
 }
