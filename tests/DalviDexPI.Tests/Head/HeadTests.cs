@@ -256,7 +256,7 @@ namespace DalviDexPI.Tests.Head
         public async Task ATagHeldToThePhoneDuringAScanIsTheScannedTagAndACancelledScanEndsWithNone()
         {
             Task<StartPrecisionNfcScanResponse> scan = new StartPrecisionNfcScanRequest().SetExecutingCore(MainActivity.RenritoCore).Process();
-            Assert.True(Phone.HoldNfcTag("04A224B2C55C80", "otp/cccjgjgkhcbbirdrfdnlnghhfgrtnnlgedjlftrbdeut#"));
+            await Wait.Until(() => Phone.HoldNfcTag("04A224B2C55C80", "otp/cccjgjgkhcbbirdrfdnlnghhfgrtnnlgedjlftrbdeut#"));
 
             StartPrecisionNfcScanResponse scanned = await scan;
             Assert.Equal("04A224B2C55C80", scanned.NfcScannedTag.Id);
