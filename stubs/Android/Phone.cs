@@ -1,7 +1,7 @@
 // Stands in for the phone the Android stand-in plays: what a real phone takes from its hardware, its
-// system image and its owner (package name, language, Bluetooth address, installer, managed configuration,
-// overlay permission, the app's assets and resources), settable by the host, and the end of the
-// app's process (Java.Lang.JavaSystem.Exit).
+// system image and its owner (package name, language, Bluetooth address and whether the app may
+// read it, installer, managed configuration, overlay permission, the app's assets and resources),
+// settable by the host, and the end of the app's process (Java.Lang.JavaSystem.Exit).
 using System;
 using System.Globalization;
 using System.IO;
@@ -33,6 +33,13 @@ namespace Stubs.Android
         /// The phone's Bluetooth address; by default one made from the machine's name.
         /// </summary>
         public static string BluetoothAddress { get; set; } = MakeBluetoothAddress();
+
+        /// <summary>
+        /// Whether the phone keeps its Bluetooth address from the app, as Android keeps it from
+        /// apps without the system's permission: the secure setting bluetooth_address is then not
+        /// there. The devices the phone connects to still see the address.
+        /// </summary>
+        public static bool BluetoothAddressHidden { get; set; }
 
         public static bool BluetoothEnabled { get; set; } = true;
 

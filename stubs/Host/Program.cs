@@ -1,6 +1,6 @@
 // Stands in for the phone the app runs on, as a console program: "Stubs.Host <app data folder>
 // [port] [seed file]" starts the care backend stand-in on http://127.0.0.1:<port> (default 5080)
-// with the seed file (default stubs/Server/seed.json), places the simulated locks of devices.json, starts the app as Android
+// with the seed file (default stubs/Server/seed.json), places the simulated devices of devices.json, starts the app as Android
 // starts it (MainActivity) with its data in the folder, and reads the user's commands (help lists
 // them). It ends when the user quits or the app ends its process.
 using System;
@@ -32,6 +32,8 @@ namespace Stubs.Host
   menu                       open the flyout menu
   answer <dialog> <button> [text]  answer an open dialog with one of its buttons
   register [device name]     hold the registration QR code of the local care backend to the camera
+  hide-address on|off        the phone keeps its Bluetooth address from the app (on), as many phones
+                             do, or not (off); a friend's phone (devices.json) can then help
   send <ACTION> [key=value ...]  a partner broadcast, e.g. send LOGIN strTokenId=$token strUserName=anna strPassWord=1234
                              (int... keys are numbers, [a,b] is a string list, $token the last core token)
   push key=value ...         a push message to the app, e.g. push message={""Id"":""1"",""ContentType"":""LockBatteryStatusChanged"",""JsonContent"":""{\""LockId\"":\""1001\""}""}
@@ -131,6 +133,10 @@ namespace Stubs.Host
                     _ = RegistrationCode.Scan(picture).ContinueWith(registration => output.WriteLine(registration.IsFaulted
                         ? "Registration failed: " + registration.Exception.GetBaseException().Message
                         : $"Registered; the core token is {token = registration.Result.Token} ($token)"));
+                    break;
+                case "hide-address":
+                    Phone.BluetoothAddressHidden = rest == "on";
+                    output.WriteLine($"The app {(Phone.BluetoothAddressHidden ? "cannot" : "can")} read the phone's Bluetooth address {Phone.BluetoothAddress}.");
                     break;
                 case "send":
                     Partner.Send(words[1], Extras(words.Length > 2 ? words[2] : string.Empty).ToArray());

@@ -172,10 +172,10 @@ namespace DalviDexSharedUI.Pages
 
             var exception = status.Exception;
 
-            // A missing peer Bluetooth address is the only error that triggers the help-a-friend
-            // flow; the registration is retried at most once, and only if that flow returned no
-            // exception.
-            if (exception is AssistedLivingException assistedLivingException && assistedLivingException.GetEnumErrorCode() == AssistedLivingErrorCode.MissingPeerBluetoothAddress)
+            // A missing Bluetooth address of this phone is the only error that triggers the
+            // help-a-friend flow; the registration is retried at most once, and only if that flow
+            // returned no exception.
+            if (exception is AssistedLivingException assistedLivingException && assistedLivingException.GetEnumErrorCode() == AssistedLivingErrorCode.MissingLocalBluetoothAddress)
             {
                 exception =await GetHelpWithBluetoothAddress();
 

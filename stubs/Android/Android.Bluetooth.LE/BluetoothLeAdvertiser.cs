@@ -1,12 +1,14 @@
 // Stands in for the Android API (Mono.Android): the BLE advertiser (Android.Bluetooth.LE
 // .BluetoothLeAdvertiser, AdvertiseCallback, AdvertiseSettings, AdvertiseData). It starts an
 // advertisement that fits a legacy advertising packet (31 bytes) and tells the callback, on a pool
-// thread; the simulated devices do not scan, so no one acts on it here.
+// thread; the simulated devices in range then see its service UUIDs
+// (SimulatedDevice.PhoneAdvertising).
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Android.OS;
+using Stubs.Android.Devices;
 
 namespace Android.Bluetooth.LE
 {
@@ -175,7 +177,19 @@ namespace Android.Bluetooth.LE
                 }
                 advertising[callback] = advertiseData;
             }
-            Task.Run(() => callback.OnStartSuccess(settings));
+            Task.Run(() =>
+            {
+                callback.OnStartSuccess(settings);
+                SimulatedDevice[] devices;
+                lock (SimulatedDevices.All)
+                {
+                    devices = SimulatedDevices.All.ToArray();
+                }
+                foreach (var device in devices)
+                {
+                    device.PhoneAdvertising(advertiseData.ServiceUuids.Select(uuid => uuid.Uuid.ToGuid()).ToList());
+                }
+            });
         }
 
         public void StopAdvertising(AdvertiseCallback callback)

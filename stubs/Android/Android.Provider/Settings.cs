@@ -1,7 +1,8 @@
 // Stands in for the Android API (Mono.Android): Android.Provider.Settings: the system settings
 // (Global, Secure, System) with this phone's values (automatic time and time zone on, kept in
 // memory and changed with PutInt; its ANDROID_ID made from the machine, the user and the package;
-// its Bluetooth address); and the overlay permission (Stubs.Android.Phone.CanDrawOverlays).
+// its Bluetooth address, not there while the phone hides it); and the overlay permission
+// (Stubs.Android.Phone.CanDrawOverlays).
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
@@ -59,7 +60,7 @@ namespace Android.Provider
                     case AndroidId:
                         return MakeAndroidId();
                     case BluetoothAddress:
-                        return global::Stubs.Android.Phone.BluetoothAddress;
+                        return global::Stubs.Android.Phone.BluetoothAddressHidden ? null : global::Stubs.Android.Phone.BluetoothAddress;
                     default:
                         return null;
                 }

@@ -1,6 +1,7 @@
 // Stand-in for a Bluetooth device near the phone: there is no radio here. The Android Bluetooth
 // stand-in finds these devices by scan and discovery, carries the app's writes to them and their
 // answers back (BLE: one write or indication per call, RFCOMM: the stream, characteristic Guid.Empty).
+// A device that acts as a central sees the phone's advertisements and reaches the app's GATT server.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,6 +52,22 @@ namespace Stubs.Android.Devices
         /// Data the phone wrote to the device on a characteristic.
         /// </summary>
         public abstract void Write(Guid characteristic, byte[] data);
+
+        /// <summary>
+        /// The phone started advertising the services (BluetoothLeAdvertiser); a device that acts
+        /// as a central may connect to it (BluetoothGattServer.ConnectCentral).
+        /// </summary>
+        public virtual void PhoneAdvertising(IReadOnlyList<Guid> serviceUuids)
+        {
+        }
+
+        /// <summary>
+        /// Data the phone's GATT server sent the device, connected to it as a central, on a
+        /// characteristic.
+        /// </summary>
+        public virtual void PhoneNotified(Guid characteristic, byte[] data)
+        {
+        }
 
         protected void Send(Guid characteristic, byte[] data)
         {

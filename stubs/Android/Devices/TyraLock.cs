@@ -1188,7 +1188,7 @@ namespace Stubs.Android.Devices
         /// CRC-16/CCITT-FALSE (polynomial 0x1021, start 0xFFFF, no reflection, no final xor), the
         /// packet checksum of the phone's ByteHelper.CalculateCRC16.
         /// </summary>
-        static int CalculateCRC16(byte[] data, int length)
+        internal static int CalculateCRC16(byte[] data, int length)
         {
             var crc = 0xFFFF;
 

@@ -49,6 +49,9 @@ namespace Rg.Plugins.Popup.Pages
                 await Animation.Appearing(Content, this);
             }
 
+            // The popup has appeared: a removal from here on, its own from this hook too, no
+            // longer waits for the push.
+            AppearingTransactionTask = null;
             await OnAppearingAnimationEndAsync();
         }
 

@@ -7,6 +7,7 @@ using DalviDex.AssistedLiving.DigitalKey.Model;
 using DalviDexPI.Tests.UI;
 using DalviDexPIAndroid;
 using Plugin.CurrentActivity;
+using Rg.Plugins.Popup.Services;
 using SharedCore.Device;
 using Stubs.Android.Devices;
 using Stubs.Host;
@@ -205,6 +206,30 @@ namespace DalviDexPI.Tests.Head
             Assert.Equal("Registered battery change", reply.GetStringExtra("strResult"));
 
             Assert.Equal(10, (await app.Ask("CHANGE_BATTERY", ("strTokenId", token), ("strExternalId", "EXT-999"))).GetIntExtra("intResult", -1));
+        }
+    }
+
+    [Collection(HeadCollection.Name)]
+    public class HelpAFriendTests
+    {
+        private readonly HeadApp app;
+
+        public HelpAFriendTests(HeadApp app)
+        {
+            this.app = app;
+        }
+
+        [Fact]
+        public async Task HelpAFriendFromTheMenuTellsTheFriendsPhoneItsAddressAndCloses()
+        {
+            FriendPhone friend = SimulatedDevices.All.OfType<FriendPhone>().Single();
+            await app.LoggedIn();
+
+            await app.Screen.Menu();
+            await app.Screen.Tap("com.renrito.Id.HelpAFriendButton");
+
+            // The friend connects to the app's peer service and asks WHOAMI; the popup closes itself.
+            await Wait.Until(() => friend.LearnedAddress == friend.Address && PopupNavigation.Instance.PopupStack.Count == 0, 10000);
         }
     }
 

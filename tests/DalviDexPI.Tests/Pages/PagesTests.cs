@@ -1,21 +1,33 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using DalviDex.AssistedLiving.Response;
+using DalviDex.AssistedLiving.Settings;
 using DalviDex.Integration.DalsaTra;
 using DalviDexPI.Tests.App;
+using DalviDexPI.Tests.AssistedLiving;
 using DalviDexPI.Tests.UI;
 using DalviDexPIUI;
 using DalviDexPIUI.Pages;
 using DalviDexSharedUI.CustomControls.Repeaters.ClientsRepeater;
+using DalviDexSharedUI.Pages;
+using RalriTra.Identification;
+using RalriTra.Transports;
 using SharedCore.Device;
+using SharedCore.Identification;
+using SharedCore.Sessions.Transports;
 using SharedResources.AutomationIds;
 using SharedResources.AutomationIds.SharedUI;
 using SharedResources.Resources;
 using SharedUI;
 using SharedUI.Controls.InformationSegments;
 using SharedUI.Navigation;
+using Stubs.Android;
+using Stubs.Android.Devices;
+using Stubs.Host;
 using TellaRen.Settings;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -87,6 +99,40 @@ namespace DalviDexPI.Tests.Pages
         private static string[] Names(ListView list)
         {
             return ((IEnumerable<ClientItem>)list.ItemsSource).Select(item => item.Name).OrderBy(name => name).ToArray();
+        }
+    }
+
+    [Collection(AppCollection.Name)]
+    public class PerformRegistrationPageTests
+    {
+        [Fact]
+        public async Task APhoneThatCannotReadItsBluetoothAddressRegistersWithTheAddressAFriendsPhoneGivesIt()
+        {
+            using AppTestCore core = AppTestCore.Start();
+            PIUI app = await PIApp.Load(PIApp.Create(core));
+            DependencyService.RegisterSingleton<IUniqueDeviceIdentifier>(new NativeUniqueDeviceIdentifier());
+            DependencyService.RegisterSingleton<ISessionTransportFactory>(new NativeTransportFactory());
+            DependencyService.RegisterSingleton<IBluetoothPermission>(new BluetoothPermissionGranted());
+            SimulatedDevices.Load(Path.Combine(AppContext.BaseDirectory, "DigitalKey", "devices.json"));
+            Phone.BluetoothAddressHidden = true;
+            try
+            {
+                var page = new PerformRegistrationPage(AssistedLivingTestCore.ScannedConfiguration(core.Backend.Url));
+                var registered = new TaskCompletionSource<ApplicationRegistrationResponse>(TaskCreationOptions.RunContinuationsAsynchronously);
+                page.RegistrationCompleted += (sender, response) => registered.TrySetResult(response);
+                page.RegistrationFailed += (sender, error) => registered.TrySetException(error);
+                Device.BeginInvokeOnMainThread(() => app.NavigationService.PushPopupAsync(page));
+                await registered.Task.WaitAsync(TimeSpan.FromSeconds(20));
+            }
+            finally
+            {
+                Phone.BluetoothAddressHidden = false;
+            }
+
+            // The friend answered WHOAMI with the address it sees, and the registration went on with it.
+            string address = Phone.BluetoothAddress.Replace(":", "");
+            Assert.Equal(address, core.Settings.GetCoreSetting<string>(AssistedLivingSettingTypes.DeviceBluetoothAddress));
+            Assert.Equal(address, Assert.Single(core.Backend.Data.Devices).BluetoothAddress);
         }
     }
 

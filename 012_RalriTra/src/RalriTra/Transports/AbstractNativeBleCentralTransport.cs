@@ -393,8 +393,8 @@ namespace RalriTra.Transports
         #endregion
 
         /// <summary>
-        /// An address with only whitespace makes CreateBluetoothDevice fail, so the connection
-        /// attempt stops before any Bluetooth call.
+        /// Without an address (empty or whitespace) the connection attempt first scans for a
+        /// peripheral with the service.
         /// </summary>
         public string RemoteDeviceAddress { get; set; } = string.Empty;
         public string SerialNumber { get; set; } = string.Empty;
@@ -471,19 +471,24 @@ namespace RalriTra.Transports
             Logger.Debug(DEBUG_TAG, "Waiting for valid connection");
             Connected = false;
 
-            // Clearing these fields first means every attempt starts from the address. A device
-            // left over from scanning or an earlier session is never reused.
+            // Clearing these fields first means every attempt starts from the address, or from a
+            // scan. A device left over from scanning or an earlier session is never reused.
             CurrentDevice = null;
             ProtocolCharacteristic = null;
 
-            if (CurrentDevice == null)
+            // Without an address (a peer phone) the peripheral is found by a scan for the service.
+            if (string.IsNullOrWhiteSpace(RemoteDeviceAddress))
+            {
+                await ScanAndWaitForPeripheral(timeoutGuard);
+            }
+            else if (CurrentDevice == null)
             {
                 await CreateBluetoothDevice(RemoteDeviceAddress);
             }
 
             // CreateBluetoothDevice can return before the handler sets CurrentDevice, for example
-            // after its 1 s timeout. That is why this checks the field itself rather than the
-            // method's result.
+            // after its 1 s timeout, and a scan can end without a device. That is why this checks
+            // the field itself rather than the method's result.
             if (timeoutGuard.HasTimedout() || CurrentDevice == null)
             {
                 Logger.Warn(DEBUG_TAG, $"Aborting since we timedout = {timeoutGuard.HasTimedout()} or Device was null = {CurrentDevice == null}");
@@ -1363,14 +1368,15 @@ namespace RalriTra.Transports
         }
 
         /// <summary>
-        /// Called by subclasses from their scan callback. A device matches only when its advertised
-        /// name equals SerialNumber exactly, so a null name never matches a non-null serial.
+        /// Called by subclasses from their scan callback. A device matches when its advertised name
+        /// equals SerialNumber exactly, so a null name never matches a non-null serial; without a
+        /// serial number (a peer phone) any device the scan's service filter lets through matches.
         /// </summary>
         protected async Task OnDiscoveredDevice(BluetoothDevice device, int rssi, byte[] scanRecord)
         {
             Logger.Debug(DEBUG_TAG, $"OnDiscoveredPeripheral for device '{device.Name}' and we are looking for '{SerialNumber}'. \n Rssi : {rssi} ScanRecord : {scanRecord}");
 
-            if (device.Name == SerialNumber)
+            if (string.IsNullOrEmpty(SerialNumber) || device.Name == SerialNumber)
             {
                 Logger.Debug(DEBUG_TAG, "It's the peripheral we're looking for!");
                 await StopScanning();
