@@ -30,7 +30,6 @@ namespace DalviDex.AssistedLiving.Exceptions
         GenerateReportFailed = 39,
         MissingExternalAppDocumentation = 41,
         MissingLocalBluetoothAddress = 70,
-        MissingPeerBluetoothAddress = 71,
         MissingClient = 125,
         CannotStartActivityWithMissingClient = 126,
         NoClientFound = 127,
