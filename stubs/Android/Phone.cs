@@ -2,7 +2,8 @@
 // system image and its owner (package name, language, Bluetooth address and whether the app may
 // read it, installer, managed configuration, overlay permission, the app's assets and resources),
 // settable by the host, and the end of the app's process (Java.Lang.JavaSystem.Exit).
-// Its NFC reader: on or off (NfcEnabled), and a tag held to the phone (HoldNfcTag).
+// Its NFC reader: on or off (NfcEnabled), and a tag held to the phone (HoldNfcTag). Its store app
+// (StorePackageName), which tells the pages it opens (StoreOpened).
 using System;
 using System.Globalization;
 using System.IO;
@@ -64,6 +65,16 @@ namespace Stubs.Android
         /// </summary>
         public static global::Android.OS.Bundle ApplicationRestrictions { get; set; } = new global::Android.OS.Bundle();
 
+        /// <summary>
+        /// The store app on the phone; it opens the market: pages of VIEW intents.
+        /// </summary>
+        public const string StorePackageName = "com.android.vending";
+
+        /// <summary>
+        /// Raised when the store app opens a page, with its address (market://details?id=...).
+        /// </summary>
+        public static event Action<string> StoreOpened;
+
         public static bool NfcEnabled { get; set; } = true;
 
         /// <summary>
@@ -80,6 +91,11 @@ namespace Stubs.Android
         /// throws ProcessExitException so that nothing after it runs.
         /// </summary>
         public static event Action<int> Exited;
+
+        internal static void OpenStore(string page)
+        {
+            StoreOpened?.Invoke(page);
+        }
 
         internal static void Exit(int status)
         {

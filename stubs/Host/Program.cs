@@ -61,9 +61,11 @@ namespace Stubs.Host
             using CareBackend backend = CareBackend.Start($"http://127.0.0.1:{port}", args.Length > 2 ? args[2] : Path.Combine(AppContext.BaseDirectory, "seed.json"));
             using TimeServer timeServer = TimeServer.Start();
             Environment.SetEnvironmentVariable("DALVIDEX_NTP_SERVER", timeServer.Address);
+            Environment.SetEnvironmentVariable("DALVIDEX_STORE_SERVER", backend.Url);
             SimulatedDevices.Load(Path.Combine(AppContext.BaseDirectory, "Devices", "devices.json"));
             Phone.ApplicationRestrictions.PutString("license_server_url", backend.Url + LicenseServerRoutes.BasePath);
-            Phone.InstallerPackageName = "com.android.vending";
+            Phone.InstallerPackageName = Phone.StorePackageName;
+            Phone.StoreOpened += page => output.WriteLine($"The store app opened {page}.");
             Phone.Exited += status =>
             {
                 output.WriteLine($"The app ended its process (status {status}).");

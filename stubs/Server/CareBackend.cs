@@ -1,5 +1,5 @@
-// Stands in for the servers the app talks to: the care backend, the licence server and the
-// Lighthouse log server, all on one ASP.NET Core host bound to 127.0.0.1.
+// Stands in for the servers the app talks to: the care backend, the licence server, the
+// Lighthouse log server and the app store's details page, all on one ASP.NET Core host bound to 127.0.0.1.
 using System;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
@@ -72,6 +72,7 @@ namespace Stubs.Server
             TimeAndAttendanceRoutes.Map(app, data);
             PersonalAssistanceRoutes.Map(app, data);
             FirmwareStoreRoutes.Map(app, data);
+            StoreRoutes.Map(app, data);
         }
 
         public void Dispose()

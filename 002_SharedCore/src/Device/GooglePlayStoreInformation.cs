@@ -65,7 +65,8 @@ namespace SharedCore.Device
         public Task<string> GetStoreUrl()
         {
             var culture = DependencyService.Get<ILocalize>().GetCurrentCultureInfo();
-            var link = "https://play.google.com/store/apps/details?id=" + packageName + "&hl=" + culture.TwoLetterISOLanguageName;
+            // The setting DALVIDEX_STORE_SERVER ("http://host:port") points the address at a store on this machine.
+            var link = (Environment.GetEnvironmentVariable("DALVIDEX_STORE_SERVER") ?? "https://play.google.com") + "/store/apps/details?id=" + packageName + "&hl=" + culture.TwoLetterISOLanguageName;
             return Task.FromResult(link);
         }
 

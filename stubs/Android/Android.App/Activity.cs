@@ -99,6 +99,13 @@ namespace Android.App
                 return;
             }
 
+            if (intent.Action == Intent.ActionView && (intent.Package ?? global::Stubs.Android.Phone.StorePackageName) == global::Stubs.Android.Phone.StorePackageName
+                && intent.Data?.ToString().StartsWith("market:") == true)
+            {
+                global::Stubs.Android.Phone.OpenStore(intent.Data.ToString());
+                return;
+            }
+
             if (!IsSystemActivity(intent.Action))
             {
                 throw new ActivityNotFoundException("No Activity found to handle " + intent);

@@ -14,14 +14,14 @@ using Xamarin.Essentials.Interfaces;
 namespace Xamarin.Essentials.Implementation
 {
     /// <summary>
-    /// The app is the entry assembly of the process: its name is the package name, its version the
-    /// app version (three parts) and build (fourth part).
+    /// The app's package is that of the phone's Android app, as on Android; the app is the entry
+    /// assembly of the process: its version is the app version (three parts) and build (fourth part).
     /// </summary>
     public class AppInfoImplementation : IAppInfo
     {
         private static Assembly AppAssembly => Assembly.GetEntryAssembly() ?? typeof(AppInfoImplementation).Assembly;
 
-        public string PackageName => AppAssembly.GetName().Name.ToLowerInvariant();
+        public string PackageName => global::Stubs.Android.Phone.PackageName;
 
         public string VersionString
         {

@@ -30,9 +30,9 @@ namespace DalviDexPI.Tests.Head
 
     /// <summary>
     /// The app as the phone runs it: MainActivity, started by the partner app's first broadcast,
-    /// with its data in a fresh folder, against the care stand-in seeded with the App tests' care
-    /// and lock data, the simulated locks in range, and the host's partner app receiving the
-    /// replies. One app for the collection, as the phone has one process.
+    /// installed from the store, with its data in a fresh folder, against the care stand-in seeded
+    /// with the App tests' care and lock data, the simulated locks in range, and the host's partner
+    /// app receiving the replies. One app for the collection, as the phone has one process.
     /// </summary>
     public sealed class HeadApp : IAsyncLifetime
     {
@@ -57,6 +57,7 @@ namespace DalviDexPI.Tests.Head
             Backend.Data.Settings["LighthouseDriveLabels"] = new JsonArray("tyra");
             SimulatedDevices.Load(Path.Combine(AppContext.BaseDirectory, "DigitalKey", "devices.json"));
             Phone.ApplicationRestrictions.PutString("license_server_url", Backend.Url + LicenseServerRoutes.BasePath);
+            Phone.InstallerPackageName = Phone.StorePackageName;
             Phone.Exited += Exits.Enqueue;
             new Partner().Replied += reply =>
             {

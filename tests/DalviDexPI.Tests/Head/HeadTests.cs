@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
@@ -292,6 +294,40 @@ namespace DalviDexPI.Tests.Head
             Assert.True(cancelled.Cancel());
             Assert.Null((await scan).NfcScannedTag);
             Assert.False(Phone.HoldNfcTag("04A224B2C55C80", "otp/cccjgjgkhcbb"));
+        }
+    }
+
+    [Collection(HeadCollection.Name)]
+    public class StoreTests
+    {
+        private readonly HeadApp app;
+
+        public StoreTests(HeadApp app)
+        {
+            this.app = app;
+        }
+
+        [Fact]
+        public async Task UpdateTheAppShowsTheStoresNewerVersionAndItsNotesAndUpgradeOpensTheStoreApp()
+        {
+            string newer = $"{Version.Parse(MainActivity.RenritoCore.AppVersion).Major + 1}.0.0";
+            app.Backend.Data.Seed["Store"] = new JsonObject { ["PackageName"] = Phone.PackageName, ["Version"] = newer, ["ReleaseNotes"] = "Faster unlocking." };
+            Environment.SetEnvironmentVariable("DALVIDEX_STORE_SERVER", app.Backend.Url);
+            string opened = null;
+            Phone.StoreOpened += page => opened = page;
+            await app.LoggedIn();
+
+            await app.Screen.Menu();
+            await app.Screen.Tap("com.renrito.Id.UpdateAppButton");
+            await Wait.Until(() => app.Screen.Show().Result.Contains(newer + "\nFaster unlocking."), 10000);
+            await app.Screen.Tap("com.renrito.Id.SoftwareUpdateNowButton");
+            await Wait.Until(() => opened == "market://details?id=" + Phone.PackageName);
+
+            // The page stays behind the upgrade's progress until the store app is open.
+            await Wait.Until(() => app.Screen.Show().Result.Contains("SoftwareUpdateLaterButton"));
+
+            await app.Screen.Tap("com.renrito.Id.SoftwareUpdateLaterButton");
+            await Wait.Until(() => !app.Screen.Show().Result.Contains("SoftwareUpdatePage"));
         }
     }
 }
