@@ -292,11 +292,17 @@ namespace SharedCore{
 
 
             // TimerTicked runs on the pool and this callback blocks until it ends. If TimerTicked
-            // throws, WaitAll throws and the flag is never cleared, so later ticks are skipped
-            // until StartTimer runs again.
+            // throws, the exception is logged and the flag is still cleared, so later ticks run.
             Task task = Task.Run(async () => {
-                await TimerTicked(args);
-                TimerIsCurrentlyTicking = false;
+                try {
+                    await TimerTicked(args);
+                }
+                catch (Exception ex) {
+                    Logger.Error(DEBUG_TAG, $"Unhandled exception in timer tick: {ex}", ex);
+                }
+                finally {
+                    TimerIsCurrentlyTicking = false;
+                }
                 return;
             });
             Task.WaitAll(task);
