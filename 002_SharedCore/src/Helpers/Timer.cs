@@ -48,7 +48,8 @@ namespace SharedCore.Helpers
             Logger.Info(DEBUG_TAG, "Timer starting...");
 
             CurrentTimerStatus = TimerStatus.Starting;
-            cancellationTokenSource = new CancellationTokenSource();
+            var loopTokenSource = new CancellationTokenSource();
+            cancellationTokenSource = loopTokenSource;
 
             (Task.Delay(initialDelayMillis)).ContinueWith(async (t, s) =>
             {
@@ -57,7 +58,7 @@ namespace SharedCore.Helpers
                 {
                     // Cancellation is only checked here, so Cancel takes effect after the current
                     // callback and delay have finished.
-                    if (cancellationTokenSource.IsCancellationRequested)
+                    if (loopTokenSource.IsCancellationRequested)
                         break;
 
                     try
