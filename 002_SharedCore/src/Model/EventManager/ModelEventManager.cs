@@ -220,7 +220,8 @@ namespace SharedCore.Model.EventManager
                 }
 
                 // The loop ends once the queue reads empty, and the next Send starts a new one.
-                processingTaskOngoing = queuedSubscriptions.Count > 0;
+                lock (processingBalanceLock)
+                    processingTaskOngoing = queuedSubscriptions.Count > 0;
             }
 
             Logger.Developer(DEBUG_TAG, $"Ending processing task!");
