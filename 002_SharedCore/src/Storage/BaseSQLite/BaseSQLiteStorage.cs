@@ -610,7 +610,7 @@ namespace SharedCore.Storage.BaseSQLite
                 {
                     Logger.Developer(DEBUG_TAG, "Insert -- new stuff");
                     dataObject = Mapper.MapFromModel(modelObject, default(T));
-                    await AttemptAndRetry(async () => dataObject.DatabaseId = await DatabaseConnection().InsertAsync(dataObject)).ConfigureAwait(false);
+                    await AttemptAndRetry(async () => await DatabaseConnection().InsertAsync(dataObject)).ConfigureAwait(false);
                     if (modelObject is IdentifiableObject identifiableObject)
                     {
                         // Events are raised while the table semaphore is still held. A handler
