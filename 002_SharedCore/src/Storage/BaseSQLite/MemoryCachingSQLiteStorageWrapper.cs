@@ -155,7 +155,7 @@ namespace SharedCore.Storage.BaseSQLite
             // just read. Otherwise the result is default.
             if (await baseSQLiteStorage.FindAndExtractObject<T, D>(objectId) is D modelObject)
             {
-                return AddGetFromMemoryCache<T, D>(modelObject);
+                return await AddGetFromMemoryCacheAsync<T, D>(modelObject);
             }
             // Cleanup also runs on a miss, so dead entries of T are pruned on every call.
             CleanupDeadWeakReferences<T>();
@@ -166,7 +166,7 @@ namespace SharedCore.Storage.BaseSQLite
         {
             if (await baseSQLiteStorage.FindAndExtractObject<T, D>(predicate) is D modelObject)
             {
-                return AddGetFromMemoryCache<T, D>(modelObject);
+                return await AddGetFromMemoryCacheAsync<T, D>(modelObject);
             }
             CleanupDeadWeakReferences<T>();
             return default;
@@ -179,7 +179,7 @@ namespace SharedCore.Storage.BaseSQLite
             // Each row goes through the cache in result order. An empty result gives an empty C.
             foreach(var modelObject in modelObjects)
             {
-                inMemoryObjects.Add(AddGetFromMemoryCache<T, D>(modelObject));
+                inMemoryObjects.Add(await AddGetFromMemoryCacheAsync<T, D>(modelObject));
             }
             CleanupDeadWeakReferences<T>();
             return inMemoryObjects;
@@ -260,7 +260,6 @@ namespace SharedCore.Storage.BaseSQLite
                         // under the same id. Failing here avoids handing back a wrongly typed
                         // object.
                         if (memoryObject is D cast) {
-                            memoryObject.Refresh(modelObject);
                             return cast;
                         }
                         throw new SharedCoreException(SharedCoreErrorCode.Unknown, $"MemoryObject type missmatch. Expected: {typeof(D)}, Acctual: {memoryObject.GetType()}");
@@ -278,6 +277,16 @@ namespace SharedCore.Storage.BaseSQLite
             memoryCache.TryAdd(typeof(T), new ConcurrentDictionary<int, WeakReference<BaseObject>>());
             memoryCache[typeof(T)].GetOrAdd(modelObject.DatabaseId, key => new WeakReference<BaseObject>(modelObject));
             return modelObject;
+        }
+
+        private async Task<D> AddGetFromMemoryCacheAsync<T, D>(D modelObject) where D : BaseObject
+        {
+            var memoryObject = AddGetFromMemoryCache<T, D>(modelObject);
+            if (!ReferenceEquals(memoryObject, modelObject))
+            {
+                await memoryObject.Refresh(modelObject);
+            }
+            return memoryObject;
         }
 
         private void RemoveFromMemoryCache<T>(int databaseId)
