@@ -49,6 +49,7 @@ namespace SharedUI.Controls.Buttons
             // the default. The branch below repeats the layout so the children are added in every
             // case.
             HasVerticalLayout = hasVerticalLayout;
+            Children.Clear();
             if (HasVerticalLayout)
             {
                 // The vertical layout gets 16 units of padding on every side. The horizontal
