@@ -56,7 +56,7 @@ namespace SharedUI.Controls.SegmentControls
         /// With a default of 0, the first segment added shows as selected.
         /// </summary>
         public static readonly BindableProperty SelectedIndexProperty =
-            BindableProperty.Create(nameof(SelectedSegmentIndex), typeof(int), typeof(SegmentControl), 0, BindingMode.OneWay, propertyChanged: SelectedIndexChanged);
+            BindableProperty.Create(nameof(SelectedSegmentIndex), typeof(int), typeof(SegmentControl), 0, BindingMode.TwoWay, propertyChanged: SelectedIndexChanged);
 
         /// <summary>
         /// This property and its member hide the inherited BackgroundColor. Values set here colour
