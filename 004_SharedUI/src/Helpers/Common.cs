@@ -57,19 +57,19 @@ public static class Common
         }
         catch (Exception ex)
         {
-            // Each branch adds "Outcome" once; the try block can throw after its own Add, and a
-            // second Add of the same key would throw inside this catch.
+            // Each branch sets "Outcome"; the try block can throw after its own Add, so the
+            // value is assigned rather than added a second time.
             if (ex is SharedCoreException sharedCoreException && sharedCoreException.GetEnumErrorCode() == SharedCoreErrorCode.NoServiceAvailable)
             {
-                checkApplicationSoftwareDict.Add("Outcome", "No server contact");
+                checkApplicationSoftwareDict["Outcome"] = "No server contact";
             }
             else if (ex is SharedCoreException sharedCore2Exception && sharedCore2Exception.GetEnumErrorCode() == SharedCoreErrorCode.NotSupportedOnThisPlatform)
             {
-                checkApplicationSoftwareDict.Add("Outcome", "Function not supported");
+                checkApplicationSoftwareDict["Outcome"] = "Function not supported";
             }
             else
             {
-                checkApplicationSoftwareDict.Add("Outcome", "Unexpected error");
+                checkApplicationSoftwareDict["Outcome"] = "Unexpected error";
             }
 
             Logger.Error(DEBUG_TAG, string.Format("Unhandled exception during UpdateApplicationRequest. {0}", ex), ex);
