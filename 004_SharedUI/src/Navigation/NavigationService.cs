@@ -286,7 +286,7 @@ namespace SharedUI.Navigation
             try
             {
                 // Pops the top page repeatedly until pageToPopTo is on top.
-                while (Navigation.NavigationStack.LastOrDefault() != pageToPopTo)
+                while (Navigation.NavigationStack.Contains(pageToPopTo) && Navigation.NavigationStack.LastOrDefault() != pageToPopTo)
                 {
                     await PopPageInternal(Navigation, Navigation.NavigationStack.LastOrDefault());
                 }
