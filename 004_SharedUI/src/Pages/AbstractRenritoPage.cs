@@ -118,6 +118,13 @@ namespace SharedUI.Pages
                 this.nfcScanToolbarItem = null;
             }
 
+            CustomNavigationPage navPage = SharedAppUI.Current.FlyoutPage?.Detail;
+            if (navPage != null)
+            {
+                navPage.Popped -= this.AbstractRenritoPage_Popped;
+                navPage.Pushed -= this.AbstractRenritoPage_Pushed;
+            }
+
             // Runs on every Dispose call, whatever the value of disposing, so CleanUpPage may run
             // more than once if Dispose is called repeatedly.
             this.CleanUpPage();
