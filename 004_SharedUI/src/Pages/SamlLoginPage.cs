@@ -66,18 +66,17 @@ namespace SharedUI.Pages
 			{
 				navigatingEvent.Cancel = true;
 
-				// The Uri constructor throws on a malformed URL, and this happens outside the try
+				// The Uri constructor throws on a malformed URL, so it is built inside the try
 				// block.
-				Uri navigationUri = new Uri(url);
-
 				try
 				{
+					Uri navigationUri = new Uri(url);
 					await SharedEssentials.GetLauncher.OpenAsync(navigationUri);
 				}
 				catch (Exception e)
 				{
 					Logger.Debug(DEBUG_TAG, $"Exception {e}");
-					Logger.Info(DEBUG_TAG, $"Failed to open Uri: {navigationUri}");
+					Logger.Info(DEBUG_TAG, $"Failed to open Uri: {url}");
 
 					// Steps back so the WebView does not stay on the page that issued the link
 					// that could not be opened.
