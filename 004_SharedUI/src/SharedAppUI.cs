@@ -129,9 +129,17 @@ namespace SharedUI
         /// </summary>
         private async Task SharedAppUI_SystemMessage(SystemMessage message)
         {
-            if (!SystemMessageQueue.Exists(m => m.Type == message.Type))
+            bool isNew;
+            lock (SystemMessageQueue)
             {
-                SystemMessageQueue.Add(message);
+                isNew = !SystemMessageQueue.Exists(m => m.Type == message.Type);
+                if (isNew)
+                {
+                    SystemMessageQueue.Add(message);
+                }
+            }
+            if (isNew)
+            {
                 // A blocking message is shown and awaited here before the handler returns, so the
                 // sender waits for the dialog.
                 if (message.IsBlockingMessage)
@@ -153,31 +161,52 @@ namespace SharedUI
             // Only one pass shows dialogs at a time, so each message is handled once, in the order
             // it was added.
             await MessageQueueMutex.WaitAsync();
-            while (SystemMessageQueue.Count > 0)
+            try
             {
-                // Waits until the app is in the foreground before showing each dialog.
-                await TestGurka();
-                SystemMessage message = SystemMessageQueue.FirstOrDefault();
-                // A plain message reports only agreement; a yes/no question passes the answer
-                // either way.
-                if (!message.IsYesNoQuestion)
+                while (QueuedMessageCount() > 0)
                 {
-                    var result = await NavigationService.AskQuestion(NavigationService.CurrentPage, message.Title, message.Content, SharedResource.ButtonOk, ButtonCancel);
-                    if (result)
+                    // Waits until the app is in the foreground before showing each dialog.
+                    await TestGurka();
+                    SystemMessage message;
+                    lock (SystemMessageQueue)
                     {
-                        message.OnAgreement?.Invoke(true);
+                        message = SystemMessageQueue.FirstOrDefault();
+                    }
+                    // A plain message reports only agreement; a yes/no question passes the answer
+                    // either way.
+                    if (!message.IsYesNoQuestion)
+                    {
+                        var result = await NavigationService.AskQuestion(NavigationService.CurrentPage, message.Title, message.Content, SharedResource.ButtonOk, ButtonCancel);
+                        if (result)
+                        {
+                            message.OnAgreement?.Invoke(true);
+                        }
+                    }
+                    else
+                    {
+                        var result = await NavigationService.AskQuestion(NavigationService.CurrentPage, message.Title, message.Content, SharedResource.ButtonOk, ButtonCancel);
+                        message.OnAgreement?.Invoke(result);
+                    }
+                    // Removed only after the dialog closes, so a message of the same Type arriving
+                    // meanwhile is still treated as a duplicate.
+                    lock (SystemMessageQueue)
+                    {
+                        SystemMessageQueue.Remove(message);
                     }
                 }
-                else
-                {
-                    var result = await NavigationService.AskQuestion(NavigationService.CurrentPage, message.Title, message.Content, SharedResource.ButtonOk, ButtonCancel);
-                    message.OnAgreement?.Invoke(result);
-                }
-                // Removed only after the dialog closes, so a message of the same Type arriving
-                // meanwhile is still treated as a duplicate.
-                SystemMessageQueue.Remove(message);
             }
-            MessageQueueMutex.Release();
+            finally
+            {
+                MessageQueueMutex.Release();
+            }
+        }
+
+        private int QueuedMessageCount()
+        {
+            lock (SystemMessageQueue)
+            {
+                return SystemMessageQueue.Count;
+            }
         }
         #endregion SystemMessage Events
 
