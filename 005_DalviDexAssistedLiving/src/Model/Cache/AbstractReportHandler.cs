@@ -56,6 +56,8 @@ namespace DalviDex.AssistedLiving.Model.Cache
             {
                 Logger.Debug(Config.TAG, "Sync thead NOT active!");
                 ReportSubmissionTaskActive = true;
+                try
+                {
                 await Task.Run(async () =>
                 {
                     ReportCollection<Report> unsubmittedReports = await GetAllUnsubmittedReports();
@@ -140,6 +142,11 @@ namespace DalviDex.AssistedLiving.Model.Cache
                     ReportSubmissionTaskActive = false;
                     Logger.Debug(Config.TAG, "Submit thread finished!");
                 });
+                }
+                finally
+                {
+                    ReportSubmissionTaskActive = false;
+                }
             }
             else
             {
