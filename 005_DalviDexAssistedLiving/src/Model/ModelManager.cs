@@ -109,9 +109,12 @@ namespace DalviDex.AssistedLiving.Model
             // single storage call.
             var clientMessagesReadBy = new ClientMessageReadByCollection();
 
-            // The result of the message store is not checked, so this method returns true even
-            // when storing fails.
-            await Storage.StoreClientMessages(clientMessages);
+            // Read receipts are stored only after the messages themselves are stored.
+            var result = await Storage.StoreClientMessages(clientMessages);
+            if (!result)
+            {
+                return false;
+            }
 
             // ReadBy must be non-null on every message, since AddRange is given each one directly.
             foreach (ClientMessage clientMessage in clientMessages)
