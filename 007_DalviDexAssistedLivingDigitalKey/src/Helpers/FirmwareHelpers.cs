@@ -132,15 +132,15 @@ namespace DalviDex.AssistedLiving.DigitalKey.Helpers
             {
                 case LockModelType.KE380_T4:
                     // Only KE380 with software version >= 13.48 is able to perform software upgrades
-                    return softwareVersion.Major > 13 || softwareVersion.Minor >= 48;
+                    return softwareVersion.Major > 13 || (softwareVersion.Major == 13 && softwareVersion.Minor >= 48);
                 case LockModelType.ME08_T4:
-                    return softwareVersion.Major > 1 || softwareVersion.Minor >= 52;
+                    return softwareVersion.Major > 1 || (softwareVersion.Major == 1 && softwareVersion.Minor >= 52);
                 case LockModelType.KE380_T6:
                 case LockModelType.ME08_T6:
                     return LockHelpers.ExtractUpgradeLockTransport(lockObject, nativeImplementations) != LockTransportType.BLE;
                 case LockModelType.KE330_H2:
                     // Only KE330 with software version >= 5.47 is able to perform software upgrades
-                    return softwareVersion.Major > 5 || softwareVersion.Minor >= 47;
+                    return softwareVersion.Major > 5 || (softwareVersion.Major == 5 && softwareVersion.Minor >= 47);
                 case LockModelType.KE300_H2:
                 case LockModelType.KE301_H2:
                     // KE301 is not able to perform software upgrades, they have to return & get a new lock!
