@@ -25,7 +25,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Helpers
             MemoryStream ms = new MemoryStream();
 
             // cyledatacounter.v 
-            var offset = 1;
+            var offset = 5;
             ms.Write(eeData, offset, 1);
 
             // batteryhistory
