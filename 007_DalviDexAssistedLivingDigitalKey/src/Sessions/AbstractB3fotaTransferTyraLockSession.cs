@@ -202,7 +202,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
 
 		/// <summary>
 		/// Returns at once; stopping B3FOTA and the base cancel run in the background in that
-		/// order, and nothing observes their errors.
+		/// order, and a failing stop is logged while the base cancel still runs.
 		/// </summary>
 		public override bool Cancel()
 		{
@@ -214,7 +214,14 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
 				var ret = Task.Run(async () =>
 				{
 					Logger.Debug(DEBUG_TAG, "Cancel any ongoing B3FOTA");
-					await B3fotaStop();
+					try
+					{
+						await B3fotaStop();
+					}
+					catch (Exception ex)
+					{
+						Logger.Warn(DEBUG_TAG, "Failed stopping B3FOTA on cancel (" + ex.Message + ")", ex);
+					}
 
 					Logger.Debug(DEBUG_TAG, "Cancel base");
 					base.Cancel();
@@ -240,7 +247,14 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
             OnB3fotaTransferComplete = null;
             OnFirmwareAlreadyApplied = null;
             OnB3fotaStarted = null;
-            await B3fotaStop();
+            try
+            {
+                await B3fotaStop();
+            }
+            catch (Exception ex)
+            {
+                Logger.Warn(DEBUG_TAG, "Failed stopping B3FOTA on cleanup (" + ex.Message + ")", ex);
+            }
             var ret = await base.Cleanup(behaviour);
             return ret;
         }
@@ -329,9 +343,11 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
             if (SyncId == 0)
             {
                 Logger.Debug(DEBUG_TAG, "Creating sync-id from file");
-                // Hash of the byte array object; no content hashing is shown here, so equal
-                // content loaded twice need not give the same id.
-                SyncId = FirmwareFile.FileContent.Content.GetHashCode();
+                // Hash of the file content, so equal content loaded twice gives the same id.
+                using (var sha = System.Security.Cryptography.SHA256.Create())
+                {
+                    SyncId = BitConverter.ToInt32(sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(FirmwareFile.FileContent.Content)), 0);
+                }
             }
 
             var tylo = await GetLockObject();
