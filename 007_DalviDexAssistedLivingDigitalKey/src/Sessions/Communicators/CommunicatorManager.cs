@@ -81,36 +81,45 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Communicators
 		{
 			await disconnectMutex.WaitAsync();
 
-			if (!Connected)
+			try
 			{
+				if (!Connected)
+				{
+					disconnectMutex.Release();
+
+					return false;
+				}
+
+				Logger.Debug(DEBUG_TAG, "Cleaning up Protocol");
+
+				var success = await Protocol.Cleanup(forced);
+
+				if (success)
+				{
+					Connected = false;
+
+					OnDisconnected?.Invoke(this, new CommunicatorDisconnectedEventArgs()
+					{
+						Forced = forced
+					});
+
+					Dispose();
+
+					disconnectMutex.Release();
+
+					return true;
+				}
+
 				disconnectMutex.Release();
 
 				return false;
 			}
-
-			Logger.Debug(DEBUG_TAG, "Cleaning up Protocol");
-
-			var success = await Protocol.Cleanup(forced);
-
-			if (success)
+			catch
 			{
-				Connected = false;
-
-				OnDisconnected?.Invoke(this, new CommunicatorDisconnectedEventArgs()
-				{
-					Forced = forced
-				});
-
-				Dispose();
-
 				disconnectMutex.Release();
 
-				return true;
+				throw;
 			}
-
-			disconnectMutex.Release();
-
-			return false;
 		}
 
 		public virtual Task<bool> AwaitCleanup(TimeSpan timeout)
