@@ -151,7 +151,16 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Communicators
 
                             // The byte array the handler returns is sent as the response payload,
                             // so the handler decides how many bytes go back, up to MaxNbrOfBytes.
-                            response = OnB3fotaRequestData(this, args);
+                            try
+                            {
+                                response = OnB3fotaRequestData(this, args);
+                            }
+                            catch (Exception ex)
+                            {
+                                Logger.Warn(DEBUG_TAG, "B3FOTA data-request handler failed!", ex);
+                                response = new byte[]{};
+                                errorCode = TyraLockProtocolErrorCode.CMD_ERROR_NOT_FOUND;
+                            }
                         }
 
                         break;
