@@ -113,11 +113,24 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols
             ResponseBufferLength = 0;
             ExpectedResponseLength = expectedNbrOfResponseBytes;
             ResponseException = null;
+            InquireResponseReceived.Reset();
             State = BootloaderProtocolState.INQUIRY_PENDING;
 
-            var isWriteSuccessful = await Transport.Write(ms.ToArray());
+            bool isWriteSuccessful;
+            try
+            {
+                isWriteSuccessful = await Transport.Write(ms.ToArray());
+            }
+            catch
+            {
+                ExpectedResponseLength = 0;
+                State = BootloaderProtocolState.INQUIRY_FAILED;
+                throw;
+            }
             if (!isWriteSuccessful)
             {
+                ExpectedResponseLength = 0;
+                State = BootloaderProtocolState.INQUIRY_FAILED;
                 throw new Exception("Failed writing packet data to transport");
             }
 
@@ -133,6 +146,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols
                 Logger.Warn(DEBUG_TAG, "Inquiry of command " + command + " timed out!");
 
                 ResponseException = new TimeoutException("Inquiry of command " + command + " timed out!");
+                ExpectedResponseLength = 0;
                 State = BootloaderProtocolState.INQUIRY_TIMEOUT;
             }
 
