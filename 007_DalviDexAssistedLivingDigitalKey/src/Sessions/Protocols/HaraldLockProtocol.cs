@@ -182,12 +182,15 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols
             ResponseException = null;
 
             // Start inquiry
+            InquireResponseReceived.Reset();
             State = HaraldLockProtocolState.INQUIRY_PENDING;
 
             // Write request to transport
             bool success = await Transport.Write(packetStream.ToArray());
             if (!success)
             {
+                State = HaraldLockProtocolState.IDLE;
+                LastSentCommand = 0x00;
                 throw new DigitalKeyException(DigitalKeyErrorCode.BluetoothWriteFailed, (int)command);
             }
 
@@ -321,7 +324,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols
             Logger.Debug(DEBUG_TAG, "Payload length: " + payloadLength);
 
             ResponsePayload = new byte[0];
-            if (payloadLength > 1)
+            if (payloadLength > 0)
             {
                 // Extract payload
                 ResponsePayload = new byte[payloadLength];
