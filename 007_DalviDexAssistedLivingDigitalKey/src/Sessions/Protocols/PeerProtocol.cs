@@ -93,8 +93,9 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols
             // Create packet
             byte[] packet = CreateProtocolPacket(request, PeerProtocolType.REQUEST, PeerProtocolStatus.IGNORE, payload);
 
-            // Reset response buffer
+            // Reset response buffer and any stale response signal
             ResponseBufferLength = 0;
+            RequestResponseReceived.Reset();
 
             // Store last sent request and clear last response exception
             LastSentRequest = request;
@@ -107,6 +108,8 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols
             bool success = await Transport.Write(packet);
             if (!success)
             {
+                State = PeerProtocolState.IDLE;
+                LastSentRequest = 0x00;
                 if (!Transport.Connected)
                 {
                     throw new DigitalKeyException(DigitalKeyErrorCode.BluetoothConnectionLost, (int)request, "Peer protocol failed writing to transport");
@@ -122,6 +125,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols
             if (isTimedOut)
             {
                 Logger.Debug(DEBUG_TAG, "Request " + request.ToString() + " timed out!");
+                LastSentRequest = 0x00;
                 if (Transport.Connected)
                 {
                     ResponseException = new DigitalKeyException(DigitalKeyErrorCode.BluetoothCommandTimeout, (int)request, string.Format("Inquiry of request {0} timed out!", request));
@@ -280,6 +284,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols
             if (ResponseBufferLength + receivedLength >= MAX_RESPONSE_BUFFER_SIZE)
             {
                 Logger.Warn(DEBUG_TAG, "Buffer flooded! This should *NOT* happen!");
+                ResponseBufferLength = 0;
                 return;
             }
 
@@ -385,6 +390,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols
 
                 default:
                     Logger.Debug(DEBUG_TAG, "Ignored recevied data/type...");
+                    ResponseBufferLength = 0;
                     break;
             }
         }
