@@ -93,12 +93,17 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols
 			if (payload.Length > 0)
 				packet.Write(payload, 0, payload.Length);
 
-			await WritePacket(TyraLockProtocolType.RESPONSE, command, packet.ToArray(), 0);
+			try
+			{
+				await WritePacket(TyraLockProtocolType.RESPONSE, command, packet.ToArray(), 0);
+			}
+			finally
+			{
+				Logger.Debug(DEBUG_TAG, "Release (any) blocked requests");
 
-			Logger.Debug(DEBUG_TAG, "Release (any) blocked requests");
-
-			// responded to incoming request, resume any blocked outgoing requests
-			WaitingForResponseOnIncomingRequest.Set();
+				// responded to incoming request, resume any blocked outgoing requests
+				WaitingForResponseOnIncomingRequest.Set();
+			}
 		}
 
 		private Task<byte[]> WritePacket(TyraLockProtocolType type, TyraLockProtocolCommand command, byte[] payload, int timeoutSeconds)
@@ -166,6 +171,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols
 				LastRequestedCommand = (TyraLockProtocolCommand)command;
 				ResponseException = null;
 				ResponseBufferLength = 0;
+				OutgoingRequestReceivedResponse.Reset();
 				State = TyraLockProtocolState.PENDING_RESPONSE;
 			}
 
@@ -220,14 +226,14 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols
 				OutgoingRequestReceivedResponse.Reset();
 			}
 
-			var error = ResponseException;
+			var error = (type == TyraLockProtocolType.REQUEST || !success) ? ResponseException : null;
 			var response = new byte[0];
 
 			if (State == TyraLockProtocolState.SUCCESS)
 			{
 				response = ResponsePayload;
 			}
-			else if (error == null)
+			else if (error == null && type == TyraLockProtocolType.REQUEST)
 			{
 				error = new SharedCoreException(SharedCoreErrorCode.DigitalKeyInteractionFailed, (int)command, $"Inquire failed for unknown reason. Current State: {State}");
 			}
@@ -249,6 +255,8 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols
 			if (ResponseBufferLength + bytesLen >= MAX_RESPONSE_BUFFER_SIZE)
 			{
 				Logger.Warn(DEBUG_TAG, $"Buffer flooded! This should *NOT* happen!");
+
+				ResponseBufferLength = 0;
 
 				return;
 			}
@@ -288,7 +296,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols
 
 			Logger.Debug(DEBUG_TAG, $"Full packet received; {ByteHelper.ByteArrayToString(ResponseBuffer, ResponseBufferLength).MaskWithStars()}");
 
-			if (ResponseBufferLength < 9)
+			if (ResponseBufferLength < 6 + 2)
 			{
 				Logger.Warn(DEBUG_TAG, $"Packet is invalid - too small. Length: {ResponseBufferLength}");
 
