@@ -81,7 +81,13 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
         {
             Logger.Info(DEBUG_TAG, $"Executing B3FOTA Apply session!");
 
-            await B3fotaStart();
+            // Without an active B3FOTA start there is nothing to apply, so the session fails at
+            // once instead of waiting.
+            if (await B3fotaStart() == false)
+            {
+                Logger.Info(DEBUG_TAG, $"Failed starting B3FOTA!");
+                throw new Exception("Failed starting apply-session");
+            }
 
             // Wait for firmware to be applied (or timeout within reasonable time)
             bool applyTimedOut = await Task.Run(() =>
