@@ -124,6 +124,8 @@ namespace DalviDex.AssistedLiving.DigitalKey.Storage
             await storage.ClearTable<Model.SQLite.Reports.SQLiteB3FotaSessionEndedLockReport, DigitalKey.Model.Reports.B3FotaSessionEndedLockReport>();
             await storage.ClearTable<Model.SQLite.Reports.SQLiteB3FotaSupportedLockReport, DigitalKey.Model.Reports.B3FotaSupportedLockReport>();
             await storage.ClearTable<Model.SQLite.Reports.SQLiteBootloaderVersionLockReport, DigitalKey.Model.Reports.BootloaderVersionLockReport>();
+            await storage.ClearTable<Model.SQLite.Reports.SQLiteMeasuringEnergyCostSupportedLockReport, DigitalKey.Model.Reports.MeasuringEnergyCostSupportedLockReport>();
+            await storage.ClearTable<Model.SQLite.Reports.SQLiteBatteryResistorSupportedLockReport, DigitalKey.Model.Reports.BatteryResistorSupportedLockReport>();
 
             return true;
         }
