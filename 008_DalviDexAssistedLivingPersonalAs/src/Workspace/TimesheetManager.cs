@@ -129,7 +129,7 @@ namespace DalviDex.AssistedLiving.PersonalAssistance.Workspace
 		}
 
 		/// <summary>
-		/// Collections are searched in the order unsigned, rejected, pending, awaiting, signed; the
+		/// Collections are searched in the order unsigned, rejected, pending, awaiting, signed, cosigned; the
 		/// first match wins. Returns null when nothing matches.
 		/// </summary>
 		public Timesheet? GetTimesheetById(string objectID)
@@ -163,6 +163,11 @@ namespace DalviDex.AssistedLiving.PersonalAssistance.Workspace
 			if (this.SignedTimesheets.Exists(timesheet => timesheet.ObjectId == objectID))
 			{
 				return this.SignedTimesheets.Find(timesheet => timesheet.ObjectId == objectID);
+			}
+
+			if (this.CosignedTimesheets.Exists(timesheet => timesheet.ObjectId == objectID))
+			{
+				return this.CosignedTimesheets.Find(timesheet => timesheet.ObjectId == objectID);
 			}
 
 			return null;
