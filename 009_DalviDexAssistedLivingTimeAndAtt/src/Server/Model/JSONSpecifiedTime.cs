@@ -36,8 +36,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server.Model
             {
                 // Map the own properties.
                 this.SpecifiedTimeCategoryId = specifiedTime.SpecifiedTimeCategoryId;
-                // Duration is sent to the server from the model, but MapToModel does not copy it
-                // back, so it flows in one direction only.
+                // Duration is sent to the server from the model, and MapToModel copies it back.
                 this.Duration = specifiedTime.Duration;
 
                 //Map was done return true.
@@ -60,6 +59,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server.Model
             {
                 // Map the own properties.
                 specifiedTime.SpecifiedTimeCategoryId = this.SpecifiedTimeCategoryId;
+                specifiedTime.Duration = this.Duration;
 
                 //Map was done return true.
                 return true;
