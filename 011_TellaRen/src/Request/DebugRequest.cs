@@ -37,6 +37,7 @@ namespace TellaRen.Request
             Logger.Info(nameof(DebugRequest), "Spamming storage started");
 
             Exception exception = null;
+            int removedCount = 0;
 
             // The list is read once before anything is removed, so the store pass writes back
             // these in-memory objects rather than rereading storage.
@@ -54,6 +55,7 @@ namespace TellaRen.Request
                     }
 
                     await this.Core.AssistedLivingManager.Model.RemoveClientByObjectId(allClients[i].ObjectId);
+                    removedCount++;
                     // The time check follows the remove, so at least one client is removed even
                     // when the limit is already passed; clients after the break stay stored.
                     if ((DateTime.Now - start).TotalSeconds > 10)
@@ -104,9 +106,9 @@ namespace TellaRen.Request
 
                     await this.Core.AssistedLivingManager.Model.StoreClient(allClients[i]);
                     // If the remove pass stopped early, the clients it never removed are still
-                    // stored again here, and a time-limited store pass leaves the rest of the
-                    // removed clients absent after commit.
-                    if ((DateTime.Now - start).TotalSeconds > 10)
+                    // stored again here; the time limit applies only once every removed client
+                    // has been stored again.
+                    if (i + 1 >= removedCount && (DateTime.Now - start).TotalSeconds > 10)
                     {
                         Logger.Info(nameof(DebugRequest), "10sec has passed, ending spamming during store");
                         break;
