@@ -158,10 +158,10 @@ namespace RalriTra.Device
             var wifiManager = (global::Android.Net.Wifi.WifiManager)global::Android.App.Application.Context.GetSystemService(global::Android.App.Application.WifiService);
             if (wifiManager != null)
             {
-                // A new lock object is created on every call, so Release only affects a lock
-                // acquired in this same call; a lock from an earlier call stays referenced only by
-                // the platform.
-                wifiLock = wifiManager.CreateWifiLock(global::Android.Net.WifiMode.FullHighPerf,"WifiLockRenrito");
+                // The lock object is created once and reused, so Release affects the lock acquired
+                // by an earlier call.
+                if (wifiLock == null)
+                    wifiLock = wifiManager.CreateWifiLock(global::Android.Net.WifiMode.FullHighPerf,"WifiLockRenrito");
             }
 
             if(wifiLock != null)
@@ -191,9 +191,10 @@ namespace RalriTra.Device
             var powerManager = (global::Android.OS.PowerManager)global::Android.App.Application.Context.GetSystemService(global::Android.App.Application.PowerService);
             if (powerManager != null)
             {
-                // Same pattern as the Wi-Fi lock: each call replaces the field with a fresh
-                // partial wake lock.
-                wakeLock = powerManager.NewWakeLock(global::Android.OS.WakeLockFlags.Partial, "RenritoPartialWakeLockTag");
+                // Same pattern as the Wi-Fi lock: the partial wake lock is created once and
+                // reused.
+                if (wakeLock == null)
+                    wakeLock = powerManager.NewWakeLock(global::Android.OS.WakeLockFlags.Partial, "RenritoPartialWakeLockTag");
             }
 
             if (wakeLock != null)
@@ -534,7 +535,9 @@ namespace RalriTra.Device
                     Intent.ActionView,
                     Android.Net.Uri.Parse(storeUrl));
 
-                // Unlike the Play Store intent, no NewTask flag is set on this fallback.
+                // Like the Play Store intent, NewTask is set because this starts from the
+                // application context.
+                intent.SetFlags(ActivityFlags.NewTask);
                 Android.App.Application.Context.StartActivity(intent);
             }
 
