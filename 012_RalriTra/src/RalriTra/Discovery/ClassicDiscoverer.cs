@@ -245,10 +245,10 @@ namespace RalriTra.Discovery
             var matches = 0;
             foreach (var filterMajorCoD in FilterMajorCoDs)
             {
-                // A device counts as matching when its major class enum value contains the
-                // filter's bits. Example: with filters {A, B} and the device matching only A,
+                // A device counts as matching when its major class enum value equals the
+                // filter's value. Example: with filters {A, B} and the device matching only A,
                 // matches is 1.
-                if (device.BluetoothClass.MajorDeviceClass.HasFlag(filterMajorCoD))
+                if (device.BluetoothClass.MajorDeviceClass == filterMajorCoD)
                 {
                     matches++;
                 }
