@@ -542,18 +542,17 @@ namespace RalriTra.Transports
             }
             Logger.Debug(DEBUG_TAG, "Protocol charateristic also identified!");
 
+            WriteDescriptorFinished.Reset();
             SendMessageToHandler(BleCentralHandlerMessage.WRITE_CHARACTERISTIC_NOTIFICATIONS,
                                  new WriteCharacteristicNotificationsBleCentralHandlerMessageData(CurrentGatt, 
                                                                                                   ProtocolCharacteristic, 
                                                                                                   true));
 
-            // The wait starts only after the request has been posted. An immediate
-            // OnDescriptorWrite could set the event before the Reset here, and that signal would
-            // then be lost. If no matching descriptor write is signalled within 5 s, the attempt
+            // The event is reset before the request is posted, so an immediate OnDescriptorWrite
+            // is still seen. If no matching descriptor write is signalled within 5 s, the attempt
             // fails.
             bool descriptorwrite_timedout = await Task.Run(delegate ()
             {
-                WriteDescriptorFinished.Reset();
                 return (!WriteDescriptorFinished.WaitOne(TimeSpan.FromMilliseconds(5000)));
             });
 
@@ -703,19 +702,19 @@ namespace RalriTra.Transports
                 SendMessageToHandler(BleCentralHandlerMessage.BOND_WITH_PERIPHERAL, new BondWithPeripheralBleCentralHandlerMessageData(bluetoothDeviceToBond));
 
                 // After a bond request the state is treated as Bonding, so the wait below still
-                // runs. A device that is already Bonded also passes through the wait.
+                // runs. A device that is already Bonded skips the wait.
                 getBondState = Bond.Bonding;
             }
 
-            if (getBondState != Bond.None)
+            if (getBondState == Bond.Bonding)
             {
                 Logger.Debug(DEBUG_TAG, "Bonding in progress -- await completion...");
 
                 bool bondwait_timedout = await Task.Run(delegate ()
                 {
                     BondingFinished.Reset();
-                    // A device that is already bonded gets no new broadcast. For it this wait runs
-                    // to the full timeout before the Bonded check below passes.
+                    // Only a bond in progress waits here, since an already bonded device gets
+                    // no new broadcast.
                     return (!BondingFinished.WaitOne(TimeSpan.FromSeconds(EnforcedBondingTimeoutSeconds)));
                 });
 
@@ -975,13 +974,13 @@ namespace RalriTra.Transports
                     var message = new WriteDataCharacteristicBleCentralHandlerMessageData(CurrentGatt, ProtocolCharacteristic, Chunk);
 
                     //Send the writedata-request to the looper
+                    WriteCharacteristicFinished.Reset();
                     SendMessageToHandler(BleCentralHandlerMessage.WRITE_DATA_TO_PERIPHERAL, message);
 
                     bool timed_out = await Task.Run(delegate ()
                     {
                         // WroteCharacteristicValue sets this event whatever the status, so a
                         // rejected write still counts as written.
-                        WriteCharacteristicFinished.Reset();
                         return (!WriteCharacteristicFinished.WaitOne(TimeSpan.FromSeconds(3)));
                     });
 
