@@ -132,9 +132,9 @@ namespace RalriTra.Transports
             if (ProtocolCharacteristicUUID != default)
             {
                 Logger.Warn(DEBUG_TAG, $"Setting up Protocol UUID: {ProtocolCharacteristicUUID}");
-                // Indicate, Notify and Write are all advertised. ValidateDescriptor and
-                // WriteTransportData read these flags back, so changing them changes which CCCD
-                // values are accepted and how chunks are sent.
+                // Indicate, Notify and Write are all advertised. ValidateDescriptor reads these
+                // flags back, so changing them changes which CCCD values are accepted;
+                // WriteTransportData sends indications or notifications as the CCCD value asks.
                 ProtocolCharateristic = new BluetoothGattCharacteristic(ProtocolCharacteristicUUID,
                     GattProperty.Indicate | GattProperty.Notify | GattProperty.Write,
                     GattPermission.Read | GattPermission.Write);
@@ -164,6 +164,8 @@ namespace RalriTra.Transports
 
             // Finish the connection setup in the GATT callbacks
             Logger.Debug(DEBUG_TAG, "Advertise and let a central find us...");
+            EnableNotificationsFinished.Reset();
+            ConnectionFinished.Reset();
             StartAdvertising();
 
             Logger.Debug(DEBUG_TAG, $"Awaiting connection from central... timeout = {timeout}");
@@ -172,18 +174,16 @@ namespace RalriTra.Transports
             // twice the timeout.
             await Task.Run(() =>
             {
-                ConnectionFinished.Reset();
                 bool didTimeout = !ConnectionFinished.WaitOne(timeout);
 
                 return didTimeout;
             });
 
             Logger.Debug(DEBUG_TAG, $"Awaiting notif/indicate enabled on protocol charateristic");
-            // Reset runs on a pool thread after advertising has started. A CCCD write that lands
-            // between those two points is lost, and the wait then times out.
+            // Both events are reset before advertising starts, so a connection or CCCD write that
+            // lands before its wait begins is still seen.
             bool notifActivated = await Task.Run(() =>
             {
-                EnableNotificationsFinished.Reset();
                 bool didTimeout = !EnableNotificationsFinished.WaitOne(timeout);
 
                 return didTimeout;
@@ -235,9 +235,10 @@ namespace RalriTra.Transports
             // and this class never negotiates a larger MTU.
             const int txLength = 20;
 
-            // This characteristic is always built with both Indicate and Notify, so this is always
-            // true and every chunk goes out as an indication.
-            bool supportsIndicateNotifications = ProtocolCharateristic.Properties.HasFlag(GattProperty.Indicate);
+            // Chunks go out as indications only when the central enabled indications through the
+            // CCCD; otherwise they go out as notifications.
+            BluetoothGattDescriptor cccd = ProtocolCharateristic.GetDescriptor(CLIENT_CHARACTERISTIC_CONFIG_UUID);
+            bool supportsIndicateNotifications = cccd != null && cccd.GetValue() != null && Arrays.Equals(System.Linq.Enumerable.ToArray(BluetoothGattDescriptor.EnableIndicationValue), cccd.GetValue());
             Logger.Debug(DEBUG_TAG, $"supportsIndicateNotifications: {supportsIndicateNotifications}");
 
             // Loop ends on bytesNotified, not bytesWritten, so a chunk counts as sent only once
@@ -261,6 +262,7 @@ namespace RalriTra.Transports
                     Logger.Warn(DEBUG_TAG, $"FAILED writing chunk of data to charatersitic");
                 }
 
+                NotifyCharacteristicFinished.Reset();
                 if (!GattServer.NotifyCharacteristicChanged(CurrentDevice, ProtocolCharateristic, supportsIndicateNotifications))
                 {
                     Logger.Warn(DEBUG_TAG, $"FAILED notifying change to remote device");
@@ -269,10 +271,8 @@ namespace RalriTra.Transports
                 // Wait for the send to complete
                 bool didTimeout = await Task.Run(() =>
                 {
-                    // Reset happens on the pool thread after NotifyCharacteristicChanged was
-                    // already called. A NotificationSent posted before this Reset is therefore
-                    // wiped, and the wait then lasts the full three seconds.
-                    NotifyCharacteristicFinished.Reset();
+                    // Reset happens before NotifyCharacteristicChanged is called, so a
+                    // NotificationSent posted before this wait begins is still seen.
                     bool timeout = !NotifyCharacteristicFinished.WaitOne(TimeSpan.FromSeconds(3));
 
                     return timeout;
