@@ -258,9 +258,10 @@ namespace DalviDexPIUI.Pages
         {
             Task.Run(async () =>
             {
-                // If an exception is thrown after this wait, Release below is never reached, and
-                // later load-more requests then wait forever.
+                // Release sits in the finally block below, so it runs even when the load throws.
                 await LoadingClientsMutex.WaitAsync();
+                try
+                {
 
                 Device.BeginInvokeOnMainThread(() => allClientList.IsRefreshing = true);
 
@@ -288,9 +289,13 @@ namespace DalviDexPIUI.Pages
                     Device.BeginInvokeOnMainThread(() => { clientToDisplay.Add(item); });
                 }
 
-                Device.BeginInvokeOnMainThread(() => allClientList.IsRefreshing = false);
+                }
+                finally
+                {
+                    Device.BeginInvokeOnMainThread(() => allClientList.IsRefreshing = false);
 
-                LoadingClientsMutex.Release();
+                    LoadingClientsMutex.Release();
+                }
             }).ForgetOrThrow(nameof(AllClientList_Refreshing));
         }
 
@@ -446,6 +451,8 @@ namespace DalviDexPIUI.Pages
             if (!isLoadingPage)
             {
                 isLoadingPage = true;
+                try
+                {
                 await SharedAppUI.Current.NavigationService.ShowProgress(string.Empty, false, true,nameof(ClientList_ItemTapped));
 
                 var item = (ClientItem)e.Item;
@@ -468,10 +475,13 @@ namespace DalviDexPIUI.Pages
                 await selectedClientPage.InitializePage();
 
                 await SharedAppUI.Current.NavigationService.PushAsync(selectedClientPage);
+                }
+                finally
+                {
+                    await SharedAppUI.Current.NavigationService.HideProgress(false,nameof(ClientList_ItemTapped));
 
-                await SharedAppUI.Current.NavigationService.HideProgress(false,nameof(ClientList_ItemTapped));
-
-                isLoadingPage = false;
+                    isLoadingPage = false;
+                }
             }
         }
 
