@@ -207,9 +207,8 @@ namespace DalviDexPIUI.Pages
             }
             catch (SharedCore.Exceptions.SharedCoreException ex)
             {
-                // Any SharedCoreException code other than the three handled here falls through
-                // with completedInit false and isRunning still true, leaving the page on the
-                // splash screen.
+                // Any SharedCoreException code other than the three handled here is shown as an
+                // error and isRunning is cleared, so a later OnAppearing can try startup again.
                 if (ex.GetEnumErrorCode() == SharedCoreErrorCode.BluetoothIsNotEnabledOrIsNotPresent)
                 {
                     Logger.Warn(DEBUG_TAG, "Bluetooth was not enabled");
@@ -235,6 +234,14 @@ namespace DalviDexPIUI.Pages
 
                     // This is an ugly hack, but for now we will run again
                     ReDoOnAppearing();
+                    return;
+                }
+                else
+                {
+                    Logger.Error("SplashPage", $"Unhandled SharedCoreException: {ex}", ex);
+                    statusLabel.Text = "SharedCoreException: " + ex.Message;
+                    await SharedAppUI.Current.NavigationService.ShowErrorAlert(this, ex);
+                    isRunning = false;
                     return;
                 }
             }
