@@ -58,11 +58,13 @@ namespace DalviDexPI.Tests.SharedCore
             Assert.NotEqual(0, note.DatabaseId);
 
             await storage.InsertOrUpdateObject<SQLiteNote, Note>(new Note { ObjectId = "n1", Text = "second" });
-            await storage.InsertOrUpdateObject<SQLiteNote, Note>(new Note { ObjectId = "n2", Text = "other" });
+            var other = new Note { ObjectId = "n2", Text = "other" };
+            await storage.InsertOrUpdateObject<SQLiteNote, Note>(other);
 
             var found = await storage.FindAndExtractObject<SQLiteNote, Note>("n1");
             Assert.Equal("second", found.Text);
             Assert.Equal(note.DatabaseId, found.DatabaseId);
+            Assert.Equal((await storage.FindAndExtractObject<SQLiteNote, Note>("n2")).DatabaseId, other.DatabaseId);
             Assert.Equal(2, (await storage.FindAndExtractObjects<SQLiteNote, Note, List<Note>>(null)).Count);
 
             Assert.NotNull(await storage.FindAndRemoveObject<SQLiteNote, Note>("n1"));
