@@ -114,5 +114,17 @@ namespace DalviDexPI.Tests.DigitalKey
             Assert.Empty(core.Backend.Data.ReportsOfType("ReportUnlocked"));
             Assert.Equal(72, Assert.Single(core.Backend.Data.ReportsOfType("ReportCommunicationFailed")).Body["ErrorCode"].GetValue<int>());
         }
+
+        [Fact]
+        public async Task ApplyingFirmwareOnALockWithoutB3fotaFailsAtOnce()
+        {
+            SimulatedLockTransports.Register();
+            using DigitalKeyTestCore core = await DigitalKeyTestCore.StartLoggedIn();
+
+            Task<B3FotaResponse> apply = core.Run<LockB3fotaApplyRequest, B3FotaResponse>(new LockB3fotaApplyRequest { LockId = "1002", ClientIds = new() { "202" } });
+
+            Assert.Same(apply, await Task.WhenAny(apply, Task.Delay(20000)));
+            await Assert.ThrowsAsync<DigitalKeyException>(() => apply);
+        }
     }
 }
