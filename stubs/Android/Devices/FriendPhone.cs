@@ -1,5 +1,5 @@
 // Stand-in for a colleague's phone with the app near the phone, the other phone of help a friend:
-// it speaks the peer protocol of 007's PeerProtocol and PeerCommunicator over Bluetooth LE (the
+// it speaks the peer protocol of DalviDex.AssistedLiving.DigitalKey's PeerProtocol and PeerCommunicator over Bluetooth LE (the
 // peer service B1876FD9-05DE-4D0D-A931-605FE11FE8B8, characteristic
 // D6516F7A-6CBA-4479-9DD6-71AEDAE1F503), on both sides as the app does, and keeps what it learns:
 // - as the helper it advertises the peer service and serves it: a phone that connects and asks

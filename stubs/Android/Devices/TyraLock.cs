@@ -1,10 +1,10 @@
-// Stand-in for a Tyra lock (a door lock spoken to over Bluetooth with the Tyra lock protocol of 007's
+// Stand-in for a Tyra lock (a door lock spoken to over Bluetooth with the Tyra lock protocol of DalviDex.AssistedLiving.DigitalKey's
 // TyraLockProtocol and TyraLockCommunicator): it answers the phone's packets from its own state as
 // the lock would, and reports what it did (Operations, Operated, IsLocked and the other state).
 //
 // Packets, both ways: command (1) | length of the whole packet, LE16 | challenge (3) | payload |
 // CRC16, LE, over all bytes before it (CRC-16/CCITT-FALSE: polynomial 0x1021, start 0xFFFF, the
-// CRC of 007's ByteHelper.CalculateCRC16). The lock puts a new random challenge in each packet it
+// CRC of DalviDex.AssistedLiving.DigitalKey's ByteHelper.CalculateCRC16). The lock puts a new random challenge in each packet it
 // sends; the phone's next packet must carry that challenge XOR {09, 05, 08} (any challenge on the
 // first packet of a connection), else the answer is CMD_ERROR_WRONG_CR (36); a bad CRC is answered
 // with CMD_ERROR_INVALID_CRC (9). An answer carries the command, then a status byte
@@ -156,7 +156,7 @@ namespace Stubs.Android.Devices
         const byte BLOCKED_USER = 2;
 
         /// <summary>
-        /// Capability flags of the properties (007's TyraPropertiesPositions) by the names the data
+        /// Capability flags of the properties (DalviDex.AssistedLiving.DigitalKey's TyraPropertiesPositions) by the names the data
         /// file's Features use.
         /// </summary>
         public static readonly IReadOnlyDictionary<string, int> FeaturePositions = new Dictionary<string, int>
@@ -1039,7 +1039,7 @@ namespace Stubs.Android.Devices
         }
 
         /// <summary>
-        /// The lock data block, format version 2, with its own CRC (007's TyraLockInformationPosition).
+        /// The lock data block, format version 2, with its own CRC (DalviDex.AssistedLiving.DigitalKey's TyraLockInformationPosition).
         /// </summary>
         byte[] GetLockData()
         {
@@ -1061,7 +1061,7 @@ namespace Stubs.Android.Devices
         }
 
         /// <summary>
-        /// The counter block (007's TyraLockCounterPosition): version 1, then two-byte counters.
+        /// The counter block (DalviDex.AssistedLiving.DigitalKey's TyraLockCounterPosition): version 1, then two-byte counters.
         /// </summary>
         byte[] GetCounters()
         {
@@ -1091,7 +1091,7 @@ namespace Stubs.Android.Devices
         }
 
         /// <summary>
-        /// Factory parameters (007's TyraParameterPositions), made-up values: parameter file
+        /// Factory parameters (DalviDex.AssistedLiving.DigitalKey's TyraParameterPositions), made-up values: parameter file
         /// version 0, brake PWM 50/80, motor current 100 x 10, snap hold 5, BLE advertising 500,
         /// microphone 5, 3 knocks (knocking off), battery powered, battery type 1, BLE range 3,
         /// release PWM 100, reverse pulse 20, PWM 100.

@@ -1,5 +1,5 @@
 // Stands in for Rg.Plugins.Popup's Rg.Plugins.Popup.Extensions namespace, which NavigationService
-// (004), ClientsListPage and SelectedClientPage (014) import without calling any of its
+// (SharedUI), ClientsListPage and SelectedClientPage (DalviDexPIUI) import without calling any of its
 // extensions; the namespace needs a type to exist.
 namespace Rg.Plugins.Popup.Extensions
 {

@@ -1,4 +1,4 @@
-// Stands in for the care backend's AssistedLiving API (paths of 005 Server/AssistedLivingApi.cs,
+// Stands in for the care backend's AssistedLiving API (paths of DalviDex.AssistedLiving Server/AssistedLivingApi.cs,
 // under {WebServiceURL}/AssistedLiving/V1, and the heartbeat at {WebServiceURL}/Heartbeat).
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stands in for the care backend's communication API (paths of 006 Server/CommunicationApi.cs,
+// Stands in for the care backend's communication API (paths of DalviDex.AssistedLiving.Communication Server/CommunicationApi.cs,
 // under {WebServiceURL}/AssistedLiving/V1): online devices, colleagues online and administration
 // messages ("resource messages") with their read marks.
 using System;
@@ -23,7 +23,7 @@ namespace Stubs.Server.Routes
     /// </summary>
     public static class CommunicationRoutes
     {
-        /// <summary>The app's number for itself (006 Model/AppType.PI).</summary>
+        /// <summary>The app's number for itself (DalviDex.AssistedLiving.Communication Model/AppType.PI).</summary>
         public const int APP_TYPE_PI = 2;
 
         public static void Map(IEndpointRouteBuilder app, CareData data)

@@ -1,4 +1,4 @@
-// Stands in for the LightHouse Drive firmware store (007 Lighthouse/LightHouseDriveApi.cs): the
+// Stands in for the LightHouse Drive firmware store (DalviDex.AssistedLiving.DigitalKey Lighthouse/LightHouseDriveApi.cs): the
 // lock firmware files the app lists by category and label and downloads, at
 // {host}/LighthouseDrive/Files. The catalogue is the seed section Firmwares
 // ([{Id, Name, Description, CategoryId, Labels, File}]); File names an Intel HEX file of the

@@ -1,4 +1,4 @@
-// Stands in for the care backend's lock API (paths of 007 Server/DigitalKeyApi.cs, under
+// Stands in for the care backend's lock API (paths of DalviDex.AssistedLiving.DigitalKey Server/DigitalKeyApi.cs, under
 // {WebServiceURL}/AssistedLiving/V1): the lock data the app caches and the lock reports it sends.
 // Answers come from the seed sections Locations, Locks, KeySafes, MedicineCabinets, BluetoothTags,
 // LockKeys, Blacklists, KeyFiles, LockAccessSchedules and LockParameters.

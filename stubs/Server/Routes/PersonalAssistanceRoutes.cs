@@ -1,4 +1,4 @@
-// Stands in for the care backend's personal assistance API (paths of 008
+// Stands in for the care backend's personal assistance API (paths of DalviDex.AssistedLiving.PersonalAssistance
 // Server/PersonalAssistanceApi.cs, under {WebServiceURL}/AssistedLiving/V1): the timesheets of the
 // logged-in resource, their saving, deletion and signing, and for Mobile BankID signing the outside
 // identity service, whose person answers an open signing order at {WebServiceURL}/BankID. The

@@ -1,4 +1,4 @@
-// Stands in for the app store's public details page that 002 GooglePlayStoreInformation reads
+// Stands in for the app store's public details page that SharedCore GooglePlayStoreInformation reads
 // (the app finds it by the setting DALVIDEX_STORE_SERVER, this host's address):
 // GET /store/apps/details?id=<package> answers, for the package of the seed section Store
 // ({PackageName, Description, Version, ReleaseNotes}), a page with the version block and the

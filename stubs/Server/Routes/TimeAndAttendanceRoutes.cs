@@ -1,4 +1,4 @@
-// Stands in for the care backend's time and attendance API (paths of 009
+// Stands in for the care backend's time and attendance API (paths of DalviDex.AssistedLiving.TimeAndAttendance
 // Server/TimeAndAttendanceApi.cs, under {WebServiceURL}/AssistedLiving/V1, and the report upload
 // at {WebServiceURL}/api/report): the lookups and planned workshifts the app caches, the
 // workshifts and activities it reports, and its NFC and Bluetooth tag reports. Lookups come from

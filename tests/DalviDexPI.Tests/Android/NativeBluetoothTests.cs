@@ -18,7 +18,7 @@ using Xunit;
 namespace DalviDexPI.Tests.Android
 {
     /// <summary>
-    /// 012's Bluetooth on the Android stand-in, reaching the simulated locks of
+    /// RalriTra's Bluetooth on the Android stand-in, reaching the simulated locks of
     /// stubs/Android/Devices/devices.json.
     /// </summary>
     [Collection(AssistedLivingCollection.Name)]

@@ -10,7 +10,7 @@ using Xunit;
 namespace DalviDexPI.Tests.Android
 {
     /// <summary>
-    /// 012's readers of the phone's settings, assets and managed configuration on the Android stand-in.
+    /// RalriTra's readers of the phone's settings, assets and managed configuration on the Android stand-in.
     /// </summary>
     public class PhoneConfigurationTests
     {
@@ -41,7 +41,7 @@ namespace DalviDexPI.Tests.Android
         public void ApplicationConfigurationReadsTheBundledAssetAndTheManagedConfiguration()
         {
             var configuration = new ApplicationConfiguration();
-            // The app's own asset (013's Assets folder) bundles no licence key.
+            // The app's own asset (DalviDexPIAndroid's Assets folder) bundles no licence key.
             Assert.True(File.Exists(Path.Combine(Phone.AssetsFolder, "application_data.dat")));
             Assert.Equal(string.Empty, configuration.GetBundledLicenseKey());
 

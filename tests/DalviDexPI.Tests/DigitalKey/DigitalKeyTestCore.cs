@@ -16,7 +16,7 @@ using Xamarin.Forms;
 namespace DalviDexPI.Tests.DigitalKey
 {
     /// <summary>
-    /// The AssistedLiving test core with the DigitalKey manager, made and initialized as 011's
+    /// The AssistedLiving test core with the DigitalKey manager, made and initialized as TellaRen's
     /// InitRequest does, against the care stand-in whose seed gets the lock sections of
     /// lock-seed.json; "anna" (organisation 1) is logged in and the cache, lock data included, is
     /// synchronized.

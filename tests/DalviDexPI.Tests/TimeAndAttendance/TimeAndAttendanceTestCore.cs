@@ -15,7 +15,7 @@ namespace DalviDexPI.Tests.TimeAndAttendance
 {
     /// <summary>
     /// The AssistedLiving test core with the DigitalKey and TimeAndAttendance managers, made and
-    /// initialized as 011's InitRequest does, against the care stand-in whose seed gets the
+    /// initialized as TellaRen's InitRequest does, against the care stand-in whose seed gets the
     /// sections of ta-seed.json, the lock sections of the DigitalKey tests' lock-seed.json and the
     /// time and attendance permissions for caregivers; "anna" (organisation 1) is logged in on a
     /// phone with Bluetooth on. Local notifications are recorded.
