@@ -103,17 +103,17 @@ namespace SharedUI
         /// </summary>
         public static async Task<string> AppToken(bool reRead = false) => string.IsNullOrEmpty(appToken) || reRead ? appToken = await AppStorage.LoadToken() : appToken;
 
-        public static async Task TestGurka()
+        public static async Task WaitUntilAppIsAwake()
         {
-            Logger.Info(DEBUG_TAG, "BeforeTestGurka", nameof(TestGurka));
+            Logger.Info(DEBUG_TAG, "BeforeWaitUntilAppIsAwake", nameof(WaitUntilAppIsAwake));
             // Blocks a pool thread rather than the caller while the app is asleep; the 100 ms
             // delay gives the resumed UI a moment before a dialog is shown.
             await Task.Run(async () =>
             {
-                Logger.Info(DEBUG_TAG, "Waiting for signaled ManualResetEvent, incase App is in backgound", nameof(TestGurka));
+                Logger.Info(DEBUG_TAG, "Waiting for signaled ManualResetEvent, incase App is in backgound", nameof(WaitUntilAppIsAwake));
                 Current.WaitIfInSleep.WaitOne();
                 await Task.Delay(100);
-                Logger.Info(DEBUG_TAG, "Event has been/was signaled, continuing... ", nameof(TestGurka));
+                Logger.Info(DEBUG_TAG, "Event has been/was signaled, continuing... ", nameof(WaitUntilAppIsAwake));
                 return true;
             });
         }
@@ -166,7 +166,7 @@ namespace SharedUI
                 while (QueuedMessageCount() > 0)
                 {
                     // Waits until the app is in the foreground before showing each dialog.
-                    await TestGurka();
+                    await WaitUntilAppIsAwake();
                     SystemMessage message;
                     lock (SystemMessageQueue)
                     {
@@ -220,7 +220,7 @@ namespace SharedUI
             base.OnStart();
             Logger.Debug(DEBUG_TAG, "App is Starting, setting Wait-event to SIGNALED", nameof(OnStart));
             IsSleeping = false;
-            // Releases any queue pass waiting in TestGurka.
+            // Releases any queue pass waiting in WaitUntilAppIsAwake.
             WaitIfInSleep.Set();
         }
 

@@ -190,7 +190,7 @@ namespace DalviDexPIUI.Pages
 
             try
             {
-                await PIUI.TestGurka(); isClientsLoaded = false;
+                await PIUI.WaitUntilAppIsAwake(); isClientsLoaded = false;
 
                 await InitializePage();
             }

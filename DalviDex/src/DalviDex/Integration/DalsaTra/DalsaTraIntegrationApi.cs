@@ -669,7 +669,7 @@ namespace DalviDex.Integration.DalsaTra
                     PIUI.Current.FlyoutPage.IsPresented = false;
                     await LoadAndFocus();
 
-                    await SharedAppUI.TestGurka();
+                    await SharedAppUI.WaitUntilAppIsAwake();
 
                     // The page is initialized behind a progress indicator and only pushed after it
                     // is ready.
@@ -712,7 +712,7 @@ namespace DalviDex.Integration.DalsaTra
                     PIUI.Current.FlyoutPage.IsPresented = false;
                     await LoadAndFocus();
 
-                    await SharedAppUI.TestGurka();
+                    await SharedAppUI.WaitUntilAppIsAwake();
 
                     await (PIUI.Current.NavigationService).ShowProgress("Loading...", false, true);
                     await clientsListPage.InitializePage();
@@ -886,7 +886,7 @@ namespace DalviDex.Integration.DalsaTra
                     waitForSearch.Set();
                 };
 
-                await SharedAppUI.TestGurka();
+                await SharedAppUI.WaitUntilAppIsAwake();
 
                 await SharedAppUI.Current.NavigationService.ShowProgress("Loading...", false, true);
                 // InitializePage is called a second time here, behind the progress indicator,
