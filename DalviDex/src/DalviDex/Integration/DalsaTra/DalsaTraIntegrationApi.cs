@@ -494,18 +494,16 @@ namespace DalviDex.Integration.DalsaTra
                 GetClientsResponse getClientsResponse = await DalviDexSharedUI.AbstractDalviDexSharedUI.Core.ProcessRequest<GetClientsRequest, GetClientsResponse>(request);
                 Logger.Info(DEBUG_TAG, "Got customers!");
                 
-                // The list holds each client's ExternalId, not last names, despite the variable
-                // name.
-                List<string> lastNames = new List<string>();
+                List<string> externalIds = new List<string>();
 
                 // No null check is made on the response. A null response ends up in the catch
                 // block and is answered with 10.
                 foreach (var client in getClientsResponse.Clients)
                 {
-                    lastNames.Add(client.ExternalId);
+                    externalIds.Add(client.ExternalId);
                 }
                 
-                await dalsaTraIntegrationTransport.SendGetCustomersResponse(passOnPartnerBundle, PartnerPackageName, lastNames);
+                await dalsaTraIntegrationTransport.SendGetCustomersResponse(passOnPartnerBundle, PartnerPackageName, externalIds);
             }
             catch (Exception ex)
             {
