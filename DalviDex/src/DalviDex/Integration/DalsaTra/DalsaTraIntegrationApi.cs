@@ -416,10 +416,10 @@ namespace DalviDex.Integration.DalsaTra
                 Logger.Info(DEBUG_TAG, $"Checking lock for {externalClientIds.Length} external ids");
 
                 // Get list of all clients and their locks
-                var caseSensitiveClientsAmountOfDevicesView = await DalviDexSharedUI.AbstractDalviDexSharedUI.Core.DigitalKeyManager.Model.GetClientsAmountOfDevicesView();
+                var clientsAmountOfDevicesViews = await DalviDexSharedUI.AbstractDalviDexSharedUI.Core.DigitalKeyManager.Model.GetClientsAmountOfDevicesView();
                 
                 // The above query is non case sensitive, so we need to do an extra step to match the case
-                var matchedClientsAmountOfDevicesViews = caseSensitiveClientsAmountOfDevicesView.FindAll(x => externalClientIds.Contains(x.ClientExternalId));
+                var matchedClientsAmountOfDevicesViews = clientsAmountOfDevicesViews.FindAll(x => externalClientIds.Contains(x.ClientExternalId));
                 
                 foreach (ClientsAmountOfDevicesView view in matchedClientsAmountOfDevicesViews)
                 {
