@@ -709,16 +709,16 @@ namespace DalviDexPIUI.Pages
 			// medicine-cabinet or location-only restrictions. In those cases the header is hidden.
 			if (clientLocks.Count > 0 && (deviceControlRestrictions == DeviceControlRestrictions.ShowEverything || deviceControlRestrictions == DeviceControlRestrictions.OnlyForStartVisit || deviceControlRestrictions == DeviceControlRestrictions.OnlyForEndVisit))
 			{
-				foreach (Lock locketLock in clientLocks)
+				foreach (Lock clientLock in clientLocks)
 				{
 					string deviceAddress = string.Empty;
 					// The serial number is shown only when it is needed to tell locks apart. With
 					// one lock the extra text stays empty.
 					if (clientLocks.Count > 1)
 					{
-						deviceAddress = locketLock.SerialNumber;
+						deviceAddress = clientLock.SerialNumber;
 					}
-					DeviceControlItem deviceControlItem = DeviceControlItem.CreateDeviceControlItem(locketLock, client.ObjectId, true, deviceAddress, "");
+					DeviceControlItem deviceControlItem = DeviceControlItem.CreateDeviceControlItem(clientLock, client.ObjectId, true, deviceAddress, "");
 					// Override required button on repeater if restriction is OnlyForStartVisit
 					if (deviceControlRestrictions == DeviceControlRestrictions.OnlyForStartVisit)
 					{
