@@ -731,7 +731,6 @@ namespace DalviDexPIUI.Pages
 						deviceControlItem.OverrideUnlockButtonVisibility = false;
 						deviceControlItem.OverrideArrivalButtonVisibility = false;
 					}
-					// If unknown then show like OnlyForStartVisit
 					else
 					{
 						// This branch runs for ShowEverything. It keeps lock and unlock but hides
