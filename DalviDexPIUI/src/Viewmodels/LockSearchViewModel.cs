@@ -158,11 +158,11 @@ namespace DalviDexPIUI.Viewmodels
                                 if (string.IsNullOrEmpty(displayName))
                                 {
                                     var locks = await cabinet.GetLocks(core.DigitalKeyManager.Model);
-                                    var firstDisconnectedLock = locks.FirstOrDefault();
+                                    var firstLock = locks.FirstOrDefault();
 
-                                    if (firstDisconnectedLock != null)
+                                    if (firstLock != null)
                                     {
-                                        displayName = firstDisconnectedLock.SerialNumber;
+                                        displayName = firstLock.SerialNumber;
                                     }
                                 }
 
