@@ -151,16 +151,16 @@ namespace DalviDexSharedUI.CustomControls.Repeaters.ClientsRepeater
             allResources.AddRange(await Item.ClientLocations(DigitalKeyManager.Model));
             allResources.AddRange(await Item.ClientKeySafes(DigitalKeyManager.Model));
 
-            var bestBatteryStatus = DigitalKeyModel.BatteryStatus.Unknown;
+            var worstBatteryStatus = DigitalKeyModel.BatteryStatus.Unknown;
 
             foreach (var resource in allResources)
             {
                 var status = await resource.GetWorstBatteryStatus(DigitalKeyManager.Model);
 
-                if (status > bestBatteryStatus)
+                if (status > worstBatteryStatus)
                 {
-                    bestBatteryStatus = status;
-                    if (bestBatteryStatus == DigitalKeyModel.BatteryStatus.None)
+                    worstBatteryStatus = status;
+                    if (worstBatteryStatus == DigitalKeyModel.BatteryStatus.None)
                         break;
                 }
             }
@@ -169,7 +169,7 @@ namespace DalviDexSharedUI.CustomControls.Repeaters.ClientsRepeater
             Logger.Debug(DEBUG_TAG,
                 $"Completed getting worst batterystus of any lock connected to client, time taken: {sw.ElapsedMilliseconds} ms");
 
-            return bestBatteryStatus;
+            return worstBatteryStatus;
         }
 
         public bool AnyMessageUnread { get; set; }
