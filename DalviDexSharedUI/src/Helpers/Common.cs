@@ -253,10 +253,10 @@ namespace DalviDexSharedUI.Helpers
 		/// <returns></returns>
 		public static async Task<LockCollection> FindLocksByMedicineCabinetId(String medicineCabinetId)
 		{
-			GetLocksByMedicineCabinetRequest getByLocationRequest = new GetLocksByMedicineCabinetRequest { Token = await App.AppToken(), MedicineCabinetId = medicineCabinetId };
-			DalviDex.AssistedLiving.DigitalKey.Response.GetLocksResponse getByLocationResponse = await AbstractDalviDexSharedUI.Core.ProcessRequest<GetLocksByMedicineCabinetRequest, DalviDex.AssistedLiving.DigitalKey.Response.GetLocksResponse>(getByLocationRequest);
+			GetLocksByMedicineCabinetRequest getByMedicineCabinetRequest = new GetLocksByMedicineCabinetRequest { Token = await App.AppToken(), MedicineCabinetId = medicineCabinetId };
+			DalviDex.AssistedLiving.DigitalKey.Response.GetLocksResponse getByMedicineCabinetResponse = await AbstractDalviDexSharedUI.Core.ProcessRequest<GetLocksByMedicineCabinetRequest, DalviDex.AssistedLiving.DigitalKey.Response.GetLocksResponse>(getByMedicineCabinetRequest);
 
-			return getByLocationResponse.Locks;
+			return getByMedicineCabinetResponse.Locks;
 		}
 
 		/// <summary>
@@ -266,10 +266,10 @@ namespace DalviDexSharedUI.Helpers
 		/// <returns></returns>
 		public static async Task<LockCollection> FindLocksByKeySafeId(String keySafeId)
 		{
-			GetLocksByKeySafeRequest getByLocationRequest = new GetLocksByKeySafeRequest { Token = await App.AppToken(), KeySafeId = keySafeId };
-			DalviDex.AssistedLiving.DigitalKey.Response.GetLocksResponse getByLocationResponse = await AbstractDalviDexSharedUI.Core.ProcessRequest<GetLocksByKeySafeRequest, DalviDex.AssistedLiving.DigitalKey.Response.GetLocksResponse>(getByLocationRequest);
+			GetLocksByKeySafeRequest getByKeySafeRequest = new GetLocksByKeySafeRequest { Token = await App.AppToken(), KeySafeId = keySafeId };
+			DalviDex.AssistedLiving.DigitalKey.Response.GetLocksResponse getByKeySafeResponse = await AbstractDalviDexSharedUI.Core.ProcessRequest<GetLocksByKeySafeRequest, DalviDex.AssistedLiving.DigitalKey.Response.GetLocksResponse>(getByKeySafeRequest);
 
-			return getByLocationResponse.Locks;
+			return getByKeySafeResponse.Locks;
 		}
 
 		/// <summary>
