@@ -539,22 +539,22 @@ namespace TellaRen.Request
             {
                 try
                 {
-                    var refreshOnlineResourcesRequest = new DalviDex.AssistedLiving.Communication.Request.RefreshAdministrationMessagesRequest
+                    var refreshAdministrationMessagesRequest = new DalviDex.AssistedLiving.Communication.Request.RefreshAdministrationMessagesRequest
                     {
                         Token = Token,
                         RefreshAll = true,
                         MinTimeSinceLastRefreshRequest = new TimeSpan(0)
                     };
-                    refreshOnlineResourcesRequest.SetExecutingCore(Core);
+                    refreshAdministrationMessagesRequest.SetExecutingCore(Core);
 
                     if (!EnableOnlineFunctionallityDuringLogin
                        || await Core.ConnectionStatus
                             .GetConnectionStatus<ServerConnection>(true) != ServerConnectionState.Ok)
                     {
-                        refreshOnlineResourcesRequest.RefreshFromBackend = false;
+                        refreshAdministrationMessagesRequest.RefreshFromBackend = false;
                     }
 
-                    await refreshOnlineResourcesRequest.Process();
+                    await refreshAdministrationMessagesRequest.Process();
                 }
                 catch (Exception e)
                 {
