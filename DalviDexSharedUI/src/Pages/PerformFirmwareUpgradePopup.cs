@@ -773,22 +773,22 @@ public class PerformFirmwareUpgradePopup : AbstractPopupPage
 
       /// <summary>
       /// Progress only updates the text while in UpgradingLock; progress that arrives in any other
-      /// state is dropped. arg1 is passed as the second format argument of both templates.
+      /// state is dropped. percentComplete is passed as the second format argument of both templates.
       /// </summary>
-      private void LockUpgradeFirmwareRequest_FirmwareTransferProgressChanged(int      arg1,
-                                                                              TimeSpan arg2)
+      private void LockUpgradeFirmwareRequest_FirmwareTransferProgressChanged(int      percentComplete,
+                                                                              TimeSpan timeLeft)
          {
          if (this.CurrentFirmwareUpgradeState == FirmwareUpgradeState.UpgradingLock)
             {
             // One minute or more is shown in whole minutes, truncated: 90 s shows 1, 59 s shows 59
             // in the seconds template.
-            if (arg2.TotalSeconds >= 60)
+            if (timeLeft.TotalSeconds >= 60)
                {
-               this.text2Label.Text = string.Format(SharedResource.TextFirmwareUpgradeTransferingTimeLeftMin, (int)arg2.TotalMinutes, arg1);
+               this.text2Label.Text = string.Format(SharedResource.TextFirmwareUpgradeTransferingTimeLeftMin, (int)timeLeft.TotalMinutes, percentComplete);
                }
             else
                {
-               this.text2Label.Text = string.Format(SharedResource.TextFirmwareUpgradeTransferingTimeLeftSec, (int)arg2.TotalSeconds, arg1);
+               this.text2Label.Text = string.Format(SharedResource.TextFirmwareUpgradeTransferingTimeLeftSec, (int)timeLeft.TotalSeconds, percentComplete);
                }
             }
          }
