@@ -182,7 +182,7 @@ namespace RalriTra.Transports
             Logger.Debug(DEBUG_TAG, $"Awaiting notif/indicate enabled on protocol charateristic");
             // Both events are reset before advertising starts, so a connection or CCCD write that
             // lands before its wait begins is still seen.
-            bool notifActivated = await Task.Run(() =>
+            bool notificationWaitTimedOut = await Task.Run(() =>
             {
                 bool didTimeout = !EnableNotificationsFinished.WaitOne(timeout);
 
@@ -190,9 +190,9 @@ namespace RalriTra.Transports
             });
 
             Logger.Debug(DEBUG_TAG, $"Setup of transport complete!");
-            // notifActivated actually holds "the notification wait timed out", so setup succeeds
-            // only once a central has enabled notifications or indications through the CCCD.
-            return !notifActivated;
+            // Setup succeeds only once a central has enabled notifications or indications through
+            // the CCCD.
+            return !notificationWaitTimedOut;
         }
 
         /// <inheritdoc />
