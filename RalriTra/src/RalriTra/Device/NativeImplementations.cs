@@ -100,24 +100,24 @@ namespace RalriTra.Device
         {
             try
             {
-                var memmemoryManager = new global::Android.App.ActivityManager.MemoryInfo();
+                var memoryInfo = new global::Android.App.ActivityManager.MemoryInfo();
                 var activityManager = (global::Android.App.ActivityManager)global::Android.App.Application.Context.GetSystemService(global::Android.App.Application.ActivityService);
                 var runtime = global::Java.Lang.Runtime.GetRuntime();
                 if (activityManager == null || runtime == null) return null;
 
                 // Fills the MemoryInfo object in place; its fields are zero until this call.
-                activityManager.GetMemoryInfo(memmemoryManager);
+                activityManager.GetMemoryInfo(memoryInfo);
 
                 return new MemoryInformation
                 {
-                    AvailableSystemMemory = memmemoryManager.AvailMem,
-                    TotalSystemMemory = memmemoryManager.TotalMem,
-                    LowMemoryThreshold = memmemoryManager.Threshold,
+                    AvailableSystemMemory = memoryInfo.AvailMem,
+                    TotalSystemMemory = memoryInfo.TotalMem,
+                    LowMemoryThreshold = memoryInfo.Threshold,
                     HeapCurrentSize = runtime.TotalMemory(),
                     HeapMaxSize = runtime.MaxMemory(),
                     AvailableHeap = runtime.FreeMemory(),
                     UsedMemory = (ulong)(runtime.TotalMemory() - runtime.FreeMemory()),
-                    IsInLowMemoryMode = memmemoryManager.LowMemory
+                    IsInLowMemoryMode = memoryInfo.LowMemory
                 };
             }
             catch
