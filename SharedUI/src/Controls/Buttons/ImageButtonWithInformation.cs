@@ -104,12 +104,12 @@ namespace SharedUI.Controls.Buttons
         {
             if (bindable is ImageButtonWithInformation imageButton)
             {
-                bool layout = (bool)newValue;
+                bool isVertical = (bool)newValue;
                 // Clearing first matters because each branch re-adds both children with a new grid
                 // span. Without the clear, the same views would be added twice.
                 imageButton.Children.Clear();
 
-                if (layout)
+                if (isVertical)
                 {
                     imageButton.Padding = new Thickness(16, 16);
                     imageButton.Image.HorizontalOptions = LayoutOptions.CenterAndExpand;
