@@ -39,7 +39,7 @@ namespace DalviDexPIAndroid
 						string jsonContent = data["message"];
 						var pushMessage = JsonConvert.DeserializeObject<JsonPushMessage>(jsonContent);
 
-                        await ((SharedCore.Core)MainActivity.RenritoCore).ProcessRequest<IncomingNotificationRequest, IncomingNotificationResponse>(new IncomingNotificationRequest
+                        await MainActivity.RenritoCore.ProcessRequest<IncomingNotificationRequest, IncomingNotificationResponse>(new IncomingNotificationRequest
 						{
 							Id = pushMessage.Id,
 							MessageType = pushMessage.ContentType,
@@ -54,7 +54,7 @@ namespace DalviDexPIAndroid
 						Logger.Debug(DEBUG_TAG, $"NotificationData Key: {pair.Key} Value: {pair.Value}");
 					}
 
-					await ((SharedCore.Core)MainActivity.RenritoCore).ProcessRequest<IncomingNotificationRequest, IncomingNotificationResponse>(new IncomingNotificationRequest
+					await MainActivity.RenritoCore.ProcessRequest<IncomingNotificationRequest, IncomingNotificationResponse>(new IncomingNotificationRequest
 					{
 						Id = data["Id"],
 						MessageType = data["ContentType"],
