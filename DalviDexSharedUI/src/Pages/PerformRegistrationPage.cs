@@ -166,7 +166,7 @@ namespace DalviDexSharedUI.Pages
             // it already started.
             hasStartedRegistration = true;
 
-            ((SharedCore.Core)AbstractDalviDexSharedUI.Core).CoreStatusUpdate += Core_CoreStatusUpdate;
+            AbstractDalviDexSharedUI.Core.CoreStatusUpdate += Core_CoreStatusUpdate;
 
             var status = await DoRegistreation();
 
@@ -186,7 +186,7 @@ namespace DalviDexSharedUI.Pages
                 }
             }
 
-            ((SharedCore.Core)AbstractDalviDexSharedUI.Core).CoreStatusUpdate -= Core_CoreStatusUpdate;
+            AbstractDalviDexSharedUI.Core.CoreStatusUpdate -= Core_CoreStatusUpdate;
 
             if (status.RegistrationResponse != null)
             {
@@ -267,7 +267,7 @@ namespace DalviDexSharedUI.Pages
                 helpFriendRequesterRequest = new HelpFriendRequesterRequest();
                 // The request is kept in a field so the cancel label can cancel it while this
                 // await is pending.
-                HelpFriendResponse helpFriendResponse = await ((SharedCore.Core)AbstractDalviDexSharedUI.Core).ProcessRequest<HelpFriendRequesterRequest, HelpFriendResponse>(helpFriendRequesterRequest);
+                HelpFriendResponse helpFriendResponse = await AbstractDalviDexSharedUI.Core.ProcessRequest<HelpFriendRequesterRequest, HelpFriendResponse>(helpFriendRequesterRequest);
 
                 // An empty address without cancellation means the peer gave nothing usable, so the
                 // original missing-address error is returned and no retry happens.
