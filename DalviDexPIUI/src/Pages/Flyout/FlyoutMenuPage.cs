@@ -34,7 +34,7 @@ namespace DalviDexPIUI.Pages.Flyout
             IconImageSource = SharedUI.SharedControls.LoadIconAsSource("\ue90f", SharedStyles.SnowWhite, 24);
             // The view model is created before the layout because the layout reads its commands
             // and context directly, not only through bindings.
-            ViewModel = new FlyoutMenuViewModel(((SharedAppUI)PIUI.Current).NavigationService, AbstractDalviDexSharedUI.Core);
+            ViewModel = new FlyoutMenuViewModel(PIUI.Current.NavigationService, AbstractDalviDexSharedUI.Core);
             Title = "Menu";
             Content = CreateLayout();
             // Bindings made by name in CreateLayout resolve only once this is set; until then they
@@ -72,7 +72,7 @@ namespace DalviDexPIUI.Pages.Flyout
                                                                             SharedUI.SharedControls.LoadIconAsSource("\ue97d", null, 24), null,
                                                                             true)
             {
-                AutomationId = ((SharedFlyoutMenuPage)AutomationIds.PI.CommonPI.FlyoutMenuPage).UpgradeAppButton
+                AutomationId = AutomationIds.PI.CommonPI.FlyoutMenuPage.UpgradeAppButton
             };
 
             upgradeAppButton.SetBinding(InformationSegmentWithHeaderAndIcons.CommandProperty, nameof(ViewModel.UpgradeCommand));
@@ -97,7 +97,7 @@ namespace DalviDexPIUI.Pages.Flyout
 
             var aboutButton = new InformationSegmentWithIcons(SharedResource.TextAppInfoAbout,
                                                               SharedUI.SharedControls.LoadIconAsSource("\uE92B", null, 24), SharedUI.SharedControls.LoadIconAsSource("\ue90b", null, 24))
-            { AutomationId = ((SharedFlyoutMenuPage)AutomationIds.PI.CommonPI.FlyoutMenuPage).AboutButton };
+            { AutomationId = AutomationIds.PI.CommonPI.FlyoutMenuPage.AboutButton };
 
             aboutButton.SetBinding(InformationSegmentWithIcons.CommandProperty, nameof(ViewModel.AboutCommand));
             stackLayout.Children.Add(aboutButton);
@@ -139,7 +139,7 @@ namespace DalviDexPIUI.Pages.Flyout
                                                                                 SharedUI.SharedControls.LoadIconAsSource("\ue95d", null, 24), null, true)
             {
                 Command = ViewModel.ChangeLogLevelCommand,
-                AutomationId = ((SharedFlyoutMenuPage)AutomationIds.PI.CommonPI.FlyoutMenuPage).ChangeLogLevelButton
+                AutomationId = AutomationIds.PI.CommonPI.FlyoutMenuPage.ChangeLogLevelButton
             };
 
             //---------------------------------------------------
@@ -147,7 +147,7 @@ namespace DalviDexPIUI.Pages.Flyout
             //---------------------------------------------------
             var dropDownTemplate = new DropDownTemplate(SharedResource.DropDownTroubleshooting)
             {
-                AutomationId = ((SharedFlyoutMenuPage)AutomationIds.PI.CommonPI.FlyoutMenuPage).TroubleshootingDropdown
+                AutomationId = AutomationIds.PI.CommonPI.FlyoutMenuPage.TroubleshootingDropdown
             };
 
             // The log level segment is shown only inside the Troubleshooting dropdown, not as a
