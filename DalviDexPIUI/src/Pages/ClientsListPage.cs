@@ -497,7 +497,7 @@ namespace DalviDexPIUI.Pages
 			var req = new GetClientsRequest();
             req.Token = await PIUI.AppToken();
             var response = await AbstractDalviDexSharedUI.Core.ProcessRequest<GetClientsRequest, GetClientsResponse>(req);
-            availableClients = (ClientCollection)response.Clients;
+            availableClients = response.Clients;
             if (!isClientsLoaded)
             {
                 await SetupAllClientsList();
