@@ -32,8 +32,7 @@ namespace DalviDexSharedUI.CustomControls.Repeaters.ClientsRepeater
         {
             if (ItemSelected != null && item != null)
             {
-                ClientItem clientItem = item as ClientItem;
-                ItemSelected(sender, new ItemTappedEventArgs(null, clientItem, ItemsSource.ToList().IndexOf(item)));
+                ItemSelected(sender, new ItemTappedEventArgs(null, item, ItemsSource.ToList().IndexOf(item)));
             }
         }
     }    
