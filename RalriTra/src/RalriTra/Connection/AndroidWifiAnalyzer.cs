@@ -65,7 +65,7 @@ namespace RalriTra.Connection
                 wifiInfo.CurrentWifiNetwork.FrequencyClass = NetworkHelper.ExtractFrequencyClass(currentNetwork.Frequency);
                 
                 wifiInfo.HiddenSSID = currentNetwork.HiddenSSID;
-                wifiInfo.LinkSpeed = (int)currentNetwork.LinkSpeed;
+                wifiInfo.LinkSpeed = currentNetwork.LinkSpeed;
                 // Compares the current channel against all scanned channels, which may include the
                 // current access point itself.
                 wifiInfo.ConcurrentChannels = NetworkHelper.CountConcurrentChannels(wifiInfo.CurrentWifiNetwork.Channel, surroundingChannels);
