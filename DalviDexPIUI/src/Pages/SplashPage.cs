@@ -105,7 +105,7 @@ namespace DalviDexPIUI.Pages
 			statusLabel = SharedControls.GetLabelCenter("Startar appen...", NamedSize.Medium, 0, SharedStyles.RenritoBlue, null, FontAttributes.None);
 			statusLabel.Margin = new Thickness(16, 48, 16, 48);
 
-			var grid2 = new StackLayout
+			return new StackLayout
 			{
 				Orientation = StackOrientation.Vertical,
 				Children =
@@ -114,7 +114,6 @@ namespace DalviDexPIUI.Pages
 					statusLabel
 				},
 			};
-			return grid2;
 		}
 
 		void Core_CoreStatusUpdate(string message, bool showCancel, int progress)
