@@ -90,8 +90,7 @@ namespace SharedCore.Device
                 if (pureVersionMatch.Success)
                 {
                     Logger.Info(DEBUG_TAG, $"Found GooglePlay version: {pureVersionMatch.Value}");
-                    var version = SoftwareVersion.Build(pureVersionMatch.Value);
-                    return version;
+                    return SoftwareVersion.Build(pureVersionMatch.Value);
                 }
             }
 
