@@ -694,8 +694,7 @@ namespace SharedCore.Storage.BaseSQLite
             // not tracked.
             if (result != null)
             {
-                var converted = Mapper.MapToModel<T, D>(result, default);
-                return converted;
+                return Mapper.MapToModel<T, D>(result, default);
             }
             return default;
         }
