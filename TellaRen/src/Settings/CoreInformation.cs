@@ -106,8 +106,7 @@ namespace TellaRen.Settings
             {
                 Assembly assembly = typeof(CoreInformation).GetTypeInfo().Assembly;
                 AssemblyName name = new AssemblyName(assembly.FullName);
-                string version = name.Version.ToString();
-                return version;
+                return name.Version.ToString();
             }
         }
 
