@@ -937,8 +937,7 @@ namespace RalriTra.Transports
                 Logger.Debug(DEBUG_TAG, "BondStateChangeReceiver already exists, skipping setup. This is ok for first ConnectionAttempt for a session");
             }
 
-            var waitForValidConnection = await WaitForValidConnection(timeoutGuard);
-            return (waitForValidConnection);
+            return await WaitForValidConnection(timeoutGuard);
         }
 
         /// <summary>
