@@ -559,8 +559,7 @@ namespace DalviDexSharedUI.Helpers
 						})
 					{ AutomationId = AutomationIds.DalviDexShared.LockControlFailedActionsheetQuestionPopupPage.MoreInfo });
 			}
-			bool retry = await SharedUI.SharedAppUI.Current.NavigationService.PushActionsheetAsync(pageToShow);
-			return retry;
+			return await SharedUI.SharedAppUI.Current.NavigationService.PushActionsheetAsync(pageToShow);
 		}
 
 		/// <summary>
