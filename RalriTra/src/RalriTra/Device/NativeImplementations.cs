@@ -54,7 +54,7 @@ namespace RalriTra.Device
 
             int sdkVersion = (int)global::Android.OS.Build.VERSION.SdkInt;
             // BLE is treated as unsupported below API 21 even if the feature flag is present.
-            if (sdkVersion < 21)
+            if (sdkVersion < (int)BuildVersionCodes.Lollipop)
             {
                 return false;
             }
