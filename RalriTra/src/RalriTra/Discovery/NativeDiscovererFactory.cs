@@ -22,7 +22,7 @@ namespace RalriTra.Discovery
 
             // The BLE discoverer uses the BluetoothLeScanner API, which requires API 21, so older
             // versions are rejected outright.
-            if (sdkVersion >= 21)
+            if (sdkVersion >= (int)BuildVersionCodes.Lollipop)
             {
                 this.bleCentralDiscoverer = new NativeApi21BleCentralDiscoverer();
             }
