@@ -27,10 +27,10 @@ namespace RalriTra.Transports
 
             // BLE transports exist only on API level 21 or higher. Below that the fields stay null
             // and the BLE getters throw.
-            if (sdk >= 21)
+            if (sdk >= (int)Android.OS.BuildVersionCodes.Lollipop)
                 bleCentralTransport = new NativeApi21BleCentralTransport();
 
-            if (sdk >= 21)
+            if (sdk >= (int)Android.OS.BuildVersionCodes.Lollipop)
                 blePeripheralTransport = new NativeApi21BlePeripheralTransport();
 
             rfcommClientTransport = new NativeRfcommClientTransport();
