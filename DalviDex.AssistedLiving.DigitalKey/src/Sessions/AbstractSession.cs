@@ -69,7 +69,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
         /// </summary>
         internal virtual int NbrOfSetupAttempts { get; set; } = 3;
 
-        protected readonly string apv = "AbstractSession";
+        protected readonly string DEBUG_TAG = "AbstractSession";
 
 
         // --- CONSTRUCTION ---------------
@@ -86,7 +86,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
         /// </summary>
         public virtual void Dispose()
         {
-            Logger.Debug(apv, "Dispsose");
+            Logger.Debug(DEBUG_TAG, "Dispsose");
             OnSettingUp = null;
             OnSetupComplete = null;
             OnCleaningUp = null;
@@ -105,7 +105,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
 
         public async Task Run()
         {
-            Logger.Debug(apv, "Running!");
+            Logger.Debug(DEBUG_TAG, "Running!");
             var connectionStopwatch = Stopwatch.StartNew();
 
             // A session cancelled before Run starts returns without setup or cleanup and raises no
@@ -125,7 +125,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
                 // Try to setup a number of times - until we've used up all setup attempts
                 while ((numberOfSetupAttemptsLeft > 0) && !setupSuccessful && !IsCancelled)
                 {
-                    Logger.Info(apv, "Setting up session!");
+                    Logger.Info(DEBUG_TAG, "Setting up session!");
 
                     // Decremented before the attempt, so after the last failure the count is 0,
                     // which is what the too-fast check tests.
@@ -137,7 +137,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
                     }
                     catch (Exception ex)
                     {
-                        Logger.Error(apv, string.Format("Failed setting up session... {0} ", ex), ex);
+                        Logger.Error(DEBUG_TAG, string.Format("Failed setting up session... {0} ", ex), ex);
                         // Only the latest setup exception is kept and becomes the inner exception
                         // of the failure thrown below.
                         caughtException = new DigitalKeyException(DigitalKeyErrorCode.BluetoothConnectionFailed, "Session Setup failed: " + ex.Message, ex);
@@ -146,7 +146,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
                     // Did setup succeed? If not - notify that we're about to retry - IF we have retries left
                     if (!setupSuccessful)
                     {
-                        Logger.Info(apv, "Session NOT setup (yet) ... there are " + numberOfSetupAttemptsLeft.ToString() + " attempts/retries left");
+                        Logger.Info(DEBUG_TAG, "Session NOT setup (yet) ... there are " + numberOfSetupAttemptsLeft.ToString() + " attempts/retries left");
 
                         // No retry status is shown after the final attempt or once cancelled.
                         if ((numberOfSetupAttemptsLeft > 0) && !IsCancelled)
@@ -183,7 +183,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
                             { "DeviceInformation", $"{GetDeviceInfo.Manufacturer} - {GetDeviceInfo.Model} - {GetDeviceInfo.VersionString}" }
                         });
 
-                    Logger.Warn(apv, "Session setup failed -- abort!", null);
+                    Logger.Warn(DEBUG_TAG, "Session setup failed -- abort!", null);
 
                     // Subscribers hear Failed before cleanup runs, so they see it before the
                     // OnCleaningUp event.
@@ -225,7 +225,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
             }
             else
             {
-                Logger.Debug(apv, "Cancelled before we even got started!");
+                Logger.Debug(DEBUG_TAG, "Cancelled before we even got started!");
                 return;
             }
 
@@ -236,7 +236,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
 
                 try
                 {
-                    Logger.Debug(apv, "Kicking execution of session");
+                    Logger.Debug(DEBUG_TAG, "Kicking execution of session");
 
                     var success = await Execute();
                     if (success)
@@ -252,17 +252,17 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
                 }
                 catch (DigitalKeyException ex)
                 {
-                    Logger.Error(apv, string.Format("DALVIDEX exception during execution of session. Code: {0} Minor: {1} Message: {2}", ex.ErrorCode, ex.MinorErrorCode, ex), ex);
+                    Logger.Error(DEBUG_TAG, string.Format("DALVIDEX exception during execution of session. Code: {0} Minor: {1} Message: {2}", ex.ErrorCode, ex.MinorErrorCode, ex), ex);
                     caughtException = ex;
                 }
                 catch (SharedCoreException scex)
                 {
-                    Logger.Error(apv, string.Format("Shared core exception during execution of session. Code: {0} Minor: {1} Message: {2}", scex.ErrorCode, scex.MinorErrorCode, scex), scex);
+                    Logger.Error(DEBUG_TAG, string.Format("Shared core exception during execution of session. Code: {0} Minor: {1} Message: {2}", scex.ErrorCode, scex.MinorErrorCode, scex), scex);
 
                     // Ignore [Cancelled] errors ... if we got one we're already in a cancel session
                     if (scex.GetEnumErrorCode() == SharedCoreErrorCode.Cancelled && IsCancelled)
                     {
-                        Logger.Debug(apv, "...ignored as we're cancelled AND got a 'cancelled' exception...");
+                        Logger.Debug(DEBUG_TAG, "...ignored as we're cancelled AND got a 'cancelled' exception...");
                     }
                     else
                     {
@@ -271,13 +271,13 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
                 }
                 catch (Exception ex)
                 {
-                    Logger.Error(apv, string.Format("Unhandled Exception during execution of session. Ex: {0}", ex), ex);
+                    Logger.Error(DEBUG_TAG, string.Format("Unhandled Exception during execution of session. Ex: {0}", ex), ex);
                     // Unexpected exceptions become DigitalKeyException with the Unknown code, so
                     // callers only see the two exception families.
                     caughtException = new DigitalKeyException(DigitalKeyErrorCode.Unknown, "Session execution failed: " + ex.Message, ex);
                 }
 
-                Logger.Debug(apv, "Cleaning up session");
+                Logger.Debug(DEBUG_TAG, "Cleaning up session");
                 // Cleanup runs on every execution path before any exception is rethrown.
                 await Cleanup(SessionCleanupBehaviour.Gracefully);
 
@@ -285,7 +285,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
             }
             else
             {
-                Logger.Debug(apv, "Cancelled while setting up - time to clean up");
+                Logger.Debug(DEBUG_TAG, "Cancelled while setting up - time to clean up");
                 await Cleanup(SessionCleanupBehaviour.Gracefully);
             }
         }
@@ -304,7 +304,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
         /// <returns>true if session supports cancellation</returns>
         public virtual Boolean Cancel()
         {
-            Logger.Debug(apv, "Cancel session requested");
+            Logger.Debug(DEBUG_TAG, "Cancel session requested");
 
             if (IsCancellable())
             {
@@ -317,7 +317,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
                 return true;
             }
 
-            Logger.Debug(apv, "Cancel ignored -- we've passed the point of no return");
+            Logger.Debug(DEBUG_TAG, "Cancel ignored -- we've passed the point of no return");
 
             return false;
         }
@@ -328,7 +328,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
         /// <returns></returns>
         protected virtual Task<Boolean> Setup()
         {
-            Logger.Debug(apv, $"Setting up session using timeout: {SetupAttemptTimeout}");
+            Logger.Debug(DEBUG_TAG, $"Setting up session using timeout: {SetupAttemptTimeout}");
 
             // The base setup fails once the session is cancelled, which also stops derived setups
             // that call it first.
@@ -350,7 +350,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
         /// <returns>Task</returns>
         protected virtual Task<Boolean> Cleanup(SessionCleanupBehaviour behaviour = SessionCleanupBehaviour.Gracefully)
         {
-            Logger.Debug(apv, $"Cleaning up session (cleanup behaviour: {behaviour}, result: {Result})");
+            Logger.Debug(DEBUG_TAG, $"Cleaning up session (cleanup behaviour: {behaviour}, result: {Result})");
 
             OnCleaningUp?.Invoke();
 
