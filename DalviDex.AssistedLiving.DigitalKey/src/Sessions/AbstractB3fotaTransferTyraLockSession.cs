@@ -350,7 +350,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
                 }
             }
 
-            var tylo = await GetLockObject();
+            await GetLockObject();
 
             Logger.Debug(DEBUG_TAG, "Initiate sync with syncId: " + SyncId);
             await Task.Delay(150);
