@@ -34,14 +34,14 @@ namespace DalviDex.AssistedLiving.DigitalKey.Storage
         /// </summary>
         internal async Task<bool> Initialize()
         {
-            String dburi = SharedCore.Device.SharedEssentials.GetPreferences.Get("StorageVersion", String.Empty, "TellaRenStorage");
+            String storageVersion = SharedCore.Device.SharedEssentials.GetPreferences.Get("StorageVersion", String.Empty, "TellaRenStorage");
 
             // An empty value means no version was ever recorded, for example on a first install.
             // In that case nothing is written, so the preference stays empty until some other code
             // sets it.
-            if (!String.IsNullOrEmpty(dburi) && dburi != "1.23.0.1")
+            if (!String.IsNullOrEmpty(storageVersion) && storageVersion != "1.23.0.1")
             {
-                SharedCore.Logging.Logger.Info(DEBUG_TAG, String.Format("Fetched DB version ({0}) is different from this build's DB version ({1})", dburi,
+                SharedCore.Logging.Logger.Info(DEBUG_TAG, String.Format("Fetched DB version ({0}) is different from this build's DB version ({1})", storageVersion,
                                           "1.23.0.1"));
 
                 // Only the version marker is updated. Data written under the older version stays
