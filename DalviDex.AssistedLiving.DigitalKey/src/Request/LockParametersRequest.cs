@@ -171,7 +171,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
 
             Logger.Debug("AbstractLockSessionRequest", "Adding comm-fail report for submission to backend 'later'");
 
-            var localLock = new CreateLockReportRequest(new CommunicationFailedLockReport
+            var submitReport = new CreateLockReportRequest(new CommunicationFailedLockReport
             {
                 ErrorCode = digitalKeyException?.ErrorCode ?? (int)DigitalKeyErrorCode.Unknown,
                 MinorErrorCode = digitalKeyException?.MinorErrorCode ?? DigitalKeyMinorErrorCode.NONE,
@@ -183,11 +183,11 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
                 ImmediateSync = false
             };
 
-            localLock.SetExecutingCore(Core);
+            submitReport.SetExecutingCore(Core);
 
             // Not awaited, so a failed session is reported without delaying the exception that
             // caused it.
-            localLock.Process().ForgetOrThrow("CreateSessionFailedReport");
+            submitReport.Process().ForgetOrThrow("CreateSessionFailedReport");
         } // CreateSessionFailedReport()
 
         protected override async Task<LockParametersResponse> CreateResponse()
