@@ -93,17 +93,17 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
 		private async Task ControlLock(LockControlRequestType type)
 		{
 			Logger.Info(DEBUG_TAG, $"Attempt to control lock (type: {type})");
-			var parent = new ControlClientLockRequest
+			var controlRequest = new ControlClientLockRequest
 			{
 				ClientIds = this.ClientId,
 				LockId = this.LockId,
 				Token = this.Token,
 				Type = type
 			};
-			parent.SetExecutingCore(this.Core);
+			controlRequest.SetExecutingCore(this.Core);
 			try
 			{
-				await parent.Process();
+				await controlRequest.Process();
 				this.LastSuccessfulControl = TimeManager.GetTimeLocal();
 			}
 			catch (Exception ex)
