@@ -132,9 +132,9 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols
 		{
 			Logger.Debug(DEBUG_TAG, $"Write packet (type: {type}) with command: {command}, timeout: {timeoutSeconds}s");
 
-			var written = await WriteMutex.WaitAsync(TimeSpan.FromSeconds(timeoutSeconds));
+			var acquired = await WriteMutex.WaitAsync(TimeSpan.FromSeconds(timeoutSeconds));
 
-			if (!written)
+			if (!acquired)
 				throw new DigitalKeyException(DigitalKeyErrorCode.BluetoothCommandTimeout, (int)command);
 
 			byte[] PACKET_HEADER = new byte[6];
