@@ -67,9 +67,9 @@ public abstract class AbstractFilterableClientsRequest<R, C>
         var mappings = new GroupClientMappingCollection();
 
         // One model query per group, run one after another.
-        foreach (var id in resourceGroups)
+        foreach (var group in resourceGroups)
         {
-            var result = await Core.AssistedLivingManager.Model.GetClientGroupMappingsByGroup(id.ObjectId);
+            var result = await Core.AssistedLivingManager.Model.GetClientGroupMappingsByGroup(group.ObjectId);
             mappings.AddRange(result);
         }
 
