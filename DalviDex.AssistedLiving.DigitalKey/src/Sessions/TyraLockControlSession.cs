@@ -196,12 +196,12 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
             
             Logger.Debug(DEBUG_TAG, $"Reading logs and counters from lock!");
 			var lockObject = await GetLockObject();
-			var countersBase64 = await Communicator.GetCounters();
-			var lockCounters = new LockCounters(countersBase64, lockObject);
-			var lockDataBase64 = await Communicator.GetInformation();
-			var lockInformation = new LockInformation(lockDataBase64, LockProperties, lockObject);
-			var parameterDataBase64 = await Communicator.GetParameters();
-			var parameterData = new LockParametersConfiguration(parameterDataBase64, LockProperties, lockObject);
+			var countersRaw = await Communicator.GetCounters();
+			var lockCounters = new LockCounters(countersRaw, lockObject);
+			var lockDataRaw = await Communicator.GetInformation();
+			var lockInformation = new LockInformation(lockDataRaw, LockProperties, lockObject);
+			var parameterDataRaw = await Communicator.GetParameters();
+			var parameterData = new LockParametersConfiguration(parameterDataRaw, LockProperties, lockObject);
 
 			ParameterFile paramFile = await modelManager.GetParameterFile("tyra");
 			// Parameters are written only when a "tyra" parameter file exists and the helper
