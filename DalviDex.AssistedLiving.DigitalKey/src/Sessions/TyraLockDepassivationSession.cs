@@ -151,9 +151,9 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
                 Logger.Debug(DEBUG_TAG, $"Awaiting lock control event!");
                 // Waits on a worker thread so the async flow is not blocked; a 30 second wait
                 // without the event ends the loop with no battery verdict.
-                bool couldTimeout = await Task.Run(() => !LockControlledEventReceived.WaitOne(TimeSpan.FromSeconds(30)));
+                bool timedOut = await Task.Run(() => !LockControlledEventReceived.WaitOne(TimeSpan.FromSeconds(30)));
             
-                if(couldTimeout)
+                if(timedOut)
                 {
                     Logger.Debug(DEBUG_TAG, "Depassivation attempt reporting timeout on LockControl, abort and resume LockControlSession");
                     break;
