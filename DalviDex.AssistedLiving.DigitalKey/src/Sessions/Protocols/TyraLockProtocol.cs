@@ -168,7 +168,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols
 
 			if (type == TyraLockProtocolType.REQUEST)
 			{
-				LastRequestedCommand = (TyraLockProtocolCommand)command;
+				LastRequestedCommand = command;
 				ResponseException = null;
 				ResponseBufferLength = 0;
 				OutgoingRequestReceivedResponse.Reset();
