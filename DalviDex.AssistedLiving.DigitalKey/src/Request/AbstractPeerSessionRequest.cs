@@ -127,7 +127,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
             Session = CreatePeerSession(transport);
             if (Session == null)
 			{
-				throw new SharedCoreException(((DigitalKeyErrorCode)DigitalKeyErrorCode.NoServicesAvailable).GetSharedCoreErrorCode(), "No session could be created!");
+				throw new SharedCoreException(DigitalKeyErrorCode.NoServicesAvailable.GetSharedCoreErrorCode(), "No session could be created!");
 			}
 
 			// The role is set after the session is created, since CreatePeerSession is given only
