@@ -26,7 +26,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
 
         internal override Task<AbstractSession> CreateLockSession(AbstractSessionTransport transport, Model.Lock lockObject)
         {
-            var session = new TyraB3fotaApplySession(transport, lockObject.ObjectId, ((IAssistedLivingSupportedCore)Core).AssistedLivingManager.Authorization, Core.Settings, Core.Analytics, Core.DigitalKeyManager.Model, Core.NativeImplementations);
+            var session = new TyraB3fotaApplySession(transport, lockObject.ObjectId, Core.AssistedLivingManager.Authorization, Core.Settings, Core.Analytics, Core.DigitalKeyManager.Model, Core.NativeImplementations);
 
             // The handler is attached before the session is returned, so the completion event is
             // not raised before reporting is wired up.
