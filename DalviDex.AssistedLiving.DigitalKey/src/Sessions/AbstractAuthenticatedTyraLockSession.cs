@@ -123,7 +123,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
                 CreateLockReport(new LockBlacklistInstalledVersionLockReport()
                 {
                     LockId = RenritoObjectId,
-                    InstalledVersion = (uint)lockBListVersion,
+                    InstalledVersion = lockBListVersion,
                     DidUpdateLock = didUpdateBlacklist,
                     BlacklistId = lockBlacklistObject.ObjectId
                 });
