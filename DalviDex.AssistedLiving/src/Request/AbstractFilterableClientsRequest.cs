@@ -60,7 +60,7 @@ public abstract class AbstractFilterableClientsRequest<R, C>
         // 3. Get all distinct ClientID's
         // 4. Remove where ClientID = mapped ClientID
 
-        var resourceGroups = await Core.AssistedLivingManager.Model.GetGroupsForResource(((ICommonAssistedLivingAuthorization)Core.AssistedLivingManager.Authorization).CurrentUserId);
+        var resourceGroups = await Core.AssistedLivingManager.Model.GetGroupsForResource(Core.AssistedLivingManager.Authorization.CurrentUserId);
         
         Logger.Info(DEBUG_TAG, string.Format("Removing unauthorized Step 1 ResourceGroups {0} Done", resourceGroups.Count));
 
