@@ -27,6 +27,6 @@ public abstract class AbstractGetClientConvenienceListRequest<R, C> : AbstractFi
 
     protected Task<List<string>> GetClientIdsConvenienceList()
     {
-        return Core.AssistedLivingManager.Model.GetClientIDsConvenienceList(((ICommonAssistedLivingAuthorization)Core.AssistedLivingManager.Authorization).CurrentUserId, Type);
+        return Core.AssistedLivingManager.Model.GetClientIDsConvenienceList(Core.AssistedLivingManager.Authorization.CurrentUserId, Type);
     }
 }
