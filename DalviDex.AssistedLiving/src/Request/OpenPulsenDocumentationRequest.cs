@@ -124,7 +124,7 @@ namespace DalviDex.AssistedLiving.Request
             report.OrganizationId = Core.AssistedLivingManager.Authorization.CurrentOrganizationId;
             // The current user id comes only through the ICommonAssistedLivingAuthorization view
             // of the authorization object.
-            report.ResourceId = ((ICommonAssistedLivingAuthorization)Core.AssistedLivingManager.Authorization).CurrentUserId;
+            report.ResourceId = Core.AssistedLivingManager.Authorization.CurrentUserId;
             report.PagePath = Page;
             await Core.AssistedLivingManager.cacheManager.ReportHandler.SubmitReport(report, false);
             return new ClientInformationDisplayedResponse();
