@@ -77,7 +77,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Request
             startedActivity.IsPrePlanned = false;
             // The current user is read through the assisted-living authorization interface, so the
             // cast throws if the core's authorization object does not implement it.
-            startedActivity.ResourceId = ((ICommonAssistedLivingAuthorization)this.Core.TimeAndAttendance.Authorization).CurrentUserId;
+            startedActivity.ResourceId = this.Core.TimeAndAttendance.Authorization.CurrentUserId;
             // Throws if there is no active workshift, so an activity can only be started during a
             // shift.
             startedActivity.WorkshiftId = this.Core.TimeAndAttendance.CurrentWorkspace.ActiveWorkshift.ObjectId;
