@@ -25,8 +25,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Helpers
             MemoryStream ms = new MemoryStream();
 
             // cyledatacounter.v 
-            var offset = 5;
-            ms.Write(eeData, offset, 1);
+            ms.Write(eeData, 5, 1);
 
             // batteryhistory
             ms.Write(eeData, 6, 2);
