@@ -298,7 +298,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Workspace
             if (workshift is object)
             {
                 // ignore any workshift older than 2 days
-                if ((TimeManager.GetTimeUTC() - workshift.StartTime).TotalHours <= 48) 
+                if ((TimeManager.GetTimeUTC() - workshift.StartTime).TotalHours <= TimeAndAttendanceManager.WorkshiftMaxAgeHours) 
                 {
                    
                     Logger.Info(DEBUG_TAG, $"Workshift {workshift.ObjectId}found, loading...");
