@@ -158,8 +158,8 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
 					{
 						CreateLockReport(new CommunicationFailedLockReport()
 						{
-							ErrorCode = LockControl == TyraLockControlType.Lock ? 73 : 72,
-							MinorErrorCode = 0
+							ErrorCode = LockControl == TyraLockControlType.Lock ? (int)DigitalKeyErrorCode.BluetoothLockControlLockFailed : (int)DigitalKeyErrorCode.BluetoothLockControlUnlockFailed,
+							MinorErrorCode = DigitalKeyMinorErrorCode.NONE
 						});
 					}
 				}
