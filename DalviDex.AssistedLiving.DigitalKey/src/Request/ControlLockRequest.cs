@@ -234,8 +234,8 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
             var request = new DalviDex.AssistedLiving.DigitalKey.Request.CreateLockReportRequest(
                 new CommunicationFailedLockReport()
                   {
-                      ErrorCode = dke != null ? dke.ErrorCode : 255,
-                      MinorErrorCode = dke != null ? dke.MinorErrorCode : 0,
+                      ErrorCode = dke != null ? dke.ErrorCode : (int)DigitalKeyErrorCode.Unknown,
+                      MinorErrorCode = dke != null ? dke.MinorErrorCode : DigitalKeyMinorErrorCode.NONE,
                       LockId = this.LockId,
                       LocationId = this.TypeOfObjectHolder == RenritoObjectHolderType.Location ? this.ObjectHolderId : string.Empty
                   },
