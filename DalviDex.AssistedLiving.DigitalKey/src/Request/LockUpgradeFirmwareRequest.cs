@@ -408,8 +408,8 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
 
 			var updateRequest = new CreateLockReportRequest(new CommunicationFailedLockReport
 			{
-				ErrorCode = digitalKeyException?.ErrorCode ?? 255,
-				MinorErrorCode = digitalKeyException?.MinorErrorCode ?? 0,
+				ErrorCode = digitalKeyException?.ErrorCode ?? (int)DigitalKeyErrorCode.Unknown,
+				MinorErrorCode = digitalKeyException?.MinorErrorCode ?? DigitalKeyMinorErrorCode.NONE,
 				LockId = LockId,
 				LocationId = string.Empty
 			}, ClientIds.ToArray())
