@@ -64,7 +64,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
             var submitReport = new CreateLockReportRequest(new CommunicationFailedLockReport()
             {
                 ErrorCode = digitalKeyException != null ? digitalKeyException.ErrorCode : (int)DigitalKeyErrorCode.Unknown,
-                MinorErrorCode = digitalKeyException != null ? digitalKeyException.MinorErrorCode : 0,
+                MinorErrorCode = digitalKeyException != null ? digitalKeyException.MinorErrorCode : DigitalKeyMinorErrorCode.NONE,
                 LockId = LockId,
                 LocationId = this.TypeOfObjectHolder == DalviDex.AssistedLiving.Model.RenritoObjectHolderType.Location ? ObjectHolderId : string.Empty
             }, ClientIds.ToArray())
