@@ -55,7 +55,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
 			var proxy = new CreateLockReportRequest(new Model.Reports.CommunicationFailedLockReport()
 			{
 				ErrorCode = dkException?.ErrorCode ?? (int)SharedCore.Exceptions.SharedCoreErrorCode.General,
-				MinorErrorCode = dkException?.MinorErrorCode ?? 0,
+				MinorErrorCode = dkException?.MinorErrorCode ?? DigitalKeyMinorErrorCode.NONE,
 				LockId = this.LockId,
 				LocationId = this.TypeOfObjectHolder == RenritoObjectHolderType.Location ? this.ObjectHolderId : string.Empty
 			}, this.ClientIds.ToArray());
