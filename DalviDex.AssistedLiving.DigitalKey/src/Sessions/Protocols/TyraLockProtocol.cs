@@ -443,7 +443,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols
 
 			Logger.Debug(DEBUG_TAG, $"Matches last sent request -- great!");
 
-			if (errorCode == 0)
+			if (errorCode == TyraLockProtocolErrorCode.CMD_ERROR_NO_ERROR)
 			{
 				State = TyraLockProtocolState.SUCCESS;
 			}
