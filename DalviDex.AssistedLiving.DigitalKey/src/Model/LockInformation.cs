@@ -39,7 +39,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
                 if (SupportsTemperatureValue)
                 {
                     // The reading is a two-byte value starting at offset 12.
-                    return ByteHelper.ByteArrayToShort(lockInformationRaw, 12);
+                    return ByteHelper.ByteArrayToShort(lockInformationRaw, TyraLockInformationPosition.Temperature);
                 }
 
                 // Callers should check SupportsTemperatureValue first; unsupported devices throw
@@ -60,21 +60,21 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
                 {
                     // Four-byte value starting at offset 15, present only when the properties
                     // report B3 FOTA support.
-                    return ByteHelper.ByteArrayToInt(lockInformationRaw, 15);
+                    return ByteHelper.ByteArrayToInt(lockInformationRaw, TyraLockInformationPosition.B3FotaSyncId);
                 }
 
                 throw new NotSupportedException("B3FotaSyncId not supporter for this device.");
             }
         }
 
-        internal int BatteryValueBefore => lockInformationRaw[1];
-        internal int BatteryValueAfter => lockInformationRaw[2];
+        internal int BatteryValueBefore => lockInformationRaw[TyraLockInformationPosition.BatteryBefore];
+        internal int BatteryValueAfter => lockInformationRaw[TyraLockInformationPosition.BatteryAfter];
         /// <summary>
         /// Null when the feature flag is absent, so a missing value is never mistaken for a reading
         /// of zero.
         /// </summary>
-        internal int? BatteryResistorValueAfter => lockProperties.SupportsBatteryResistance ? (int?)ByteHelper.ByteArrayToShort(lockInformationRaw, 32) : null;
-        internal int? MotorEffect => lockProperties.SupportsMotorEffect ? (int?)ByteHelper.ByteArrayToInt(lockInformationRaw, 28) : null;
+        internal int? BatteryResistorValueAfter => lockProperties.SupportsBatteryResistance ? (int?)ByteHelper.ByteArrayToShort(lockInformationRaw, TyraLockInformationPosition.BattResistance) : null;
+        internal int? MotorEffect => lockProperties.SupportsMotorEffect ? (int?)ByteHelper.ByteArrayToInt(lockInformationRaw, TyraLockInformationPosition.MtrEffect) : null;
         public string ToBase64String() => Convert.ToBase64String(lockInformationRaw);
     }
 }
