@@ -106,11 +106,11 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
             int maxDepassivationAttempts = 30;
             // Byte 1 holds the battery value before a lock operation and byte 2 the value after
             // it; starting values are kept to measure change.
-            byte startingBeforeBatteryValue = information[1];
-            byte startingAfterBatteryValue = information[2];
-            byte lastKnownBeforeBatteryValue = information[1];
-            byte lastKnownAfterBatteryValue = information[2];
-            int? lastKnownTemperature = supportsTemperature ? (int?)information[12] : null;
+            byte startingBeforeBatteryValue = information[TyraLockInformationPosition.BatteryBefore];
+            byte startingAfterBatteryValue = information[TyraLockInformationPosition.BatteryAfter];
+            byte lastKnownBeforeBatteryValue = information[TyraLockInformationPosition.BatteryBefore];
+            byte lastKnownAfterBatteryValue = information[TyraLockInformationPosition.BatteryAfter];
+            int? lastKnownTemperature = supportsTemperature ? (int?)information[TyraLockInformationPosition.Temperature] : null;
 
             bool performDepassivation = true;
 
@@ -163,17 +163,17 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
 
                 byte[] currentInformation = await Communicator.GetInformation();
 
-                lastKnownBeforeBatteryValue = currentInformation[1];
-                lastKnownAfterBatteryValue = currentInformation[2];
-                lastKnownTemperature = supportsTemperature ? (int?)currentInformation[12] : null;
+                lastKnownBeforeBatteryValue = currentInformation[TyraLockInformationPosition.BatteryBefore];
+                lastKnownAfterBatteryValue = currentInformation[TyraLockInformationPosition.BatteryAfter];
+                lastKnownTemperature = supportsTemperature ? (int?)currentInformation[TyraLockInformationPosition.Temperature] : null;
 
                 // A stored value of 255 on either reading is replaced by the first real reading,
                 // so later gain and loss checks compare against real data.
                 if(startingAfterBatteryValue == 255 || startingBeforeBatteryValue == 255)
                 {
                     Logger.Debug(DEBUG_TAG, $"Detected hardcoded battery values, proberly after battery change, resetting starting values to correct values.");
-                    startingBeforeBatteryValue = currentInformation[1];
-                    startingAfterBatteryValue = currentInformation[2];
+                    startingBeforeBatteryValue = currentInformation[TyraLockInformationPosition.BatteryBefore];
+                    startingAfterBatteryValue = currentInformation[TyraLockInformationPosition.BatteryAfter];
                 }
 
                 OnDepassivationProgress?.Invoke(this, new DepassivationProgressEventArgs { Count = currentDepassivationCount, MaxCount = maxDepassivationAttempts, CurrentBatteryValue = lastKnownAfterBatteryValue });
