@@ -23,13 +23,13 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
         /// Reads the value at offset 1. The array must hold at least 13 bytes for the highest
         /// offset, 11, to be read.
         /// </summary>
-        public short NoOfUnlockings => (short) ByteHelper.ByteArrayToShort(countersRaw, 1);
+        public short NoOfUnlockings => (short) ByteHelper.ByteArrayToShort(countersRaw, TyraLockCounterPosition.UnlockCounter);
 
-        public short NoOfLockings => (short) ByteHelper.ByteArrayToShort(countersRaw, 3);
+        public short NoOfLockings => (short) ByteHelper.ByteArrayToShort(countersRaw, TyraLockCounterPosition.LockCounter);
 
-        public short BLEConnections => (short) ByteHelper.ByteArrayToShort(countersRaw, 9);
+        public short BLEConnections => (short) ByteHelper.ByteArrayToShort(countersRaw, TyraLockCounterPosition.BLEConnectionCounter);
 
-        public short BTConnections => (short) ByteHelper.ByteArrayToShort(countersRaw, 11);
+        public short BTConnections => (short) ByteHelper.ByteArrayToShort(countersRaw, TyraLockCounterPosition.BTConnectionCounter);
 
         /// <summary>
         /// Returns the raw bytes unchanged, including any bytes that no property reads.
