@@ -212,10 +212,10 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
                 });
 
                 /// [!!!] [BATTERY]
-                lockInformation.BatteryValueBefore = Convert.ToInt32(eeData[1]);
+                lockInformation.BatteryValueBefore = Convert.ToInt32(eeData[HaraldEEDataPositions.BattBefore]);
                 // Bytes 1 and 2 of the EE data hold the battery values before and after the
                 // operation.
-                lockInformation.BatteryValueAfter = Convert.ToInt32(eeData[2]);
+                lockInformation.BatteryValueAfter = Convert.ToInt32(eeData[HaraldEEDataPositions.BattAfter]);
                 Logger.Info(DEBUG_TAG, $"Lock reporting battery value, Before: {lockInformation.BatteryValueBefore} After: {lockInformation.BatteryValueAfter}");
 
                 // Battery reports are made only for a physical lock or unlock, not for arrive or
