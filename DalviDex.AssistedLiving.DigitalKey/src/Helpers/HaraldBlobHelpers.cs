@@ -89,8 +89,8 @@ namespace DalviDex.AssistedLiving.DigitalKey.Helpers
             if (eeData != null && eeData.Length >= 5)
             {
                 // extract version number from file
-                int major = System.Convert.ToInt32(eeData[3]);
-                int minor = System.Convert.ToInt32(eeData[4]);
+                int major = System.Convert.ToInt32(eeData[HaraldEEDataPositions.SWMajor]);
+                int minor = System.Convert.ToInt32(eeData[HaraldEEDataPositions.SWMinor]);
 
                 int write = 0;
 
