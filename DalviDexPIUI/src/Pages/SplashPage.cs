@@ -237,7 +237,7 @@ namespace DalviDexPIUI.Pages
                 }
                 else
                 {
-                    Logger.Error("SplashPage", $"Unhandled SharedCoreException: {ex}", ex);
+                    Logger.Error(DEBUG_TAG, $"Unhandled SharedCoreException: {ex}", ex);
                     statusLabel.Text = "SharedCoreException: " + ex.Message;
                     await SharedAppUI.Current.NavigationService.ShowErrorAlert(this, ex);
                     isRunning = false;
