@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 
 using SharedCore.Settings;
-using SharedCore.Settings.Model;
 using SharedCore.Time;
 using SharedCore.Device;
 using SharedCore.Model;
@@ -32,13 +31,13 @@ namespace DalviDex.AssistedLiving.DigitalKey.Helpers
         {
             // All three must hold: a recorded critical start time, a battery-powered lock, and the
             // deny-communication setting switched on.
-            if (lockObject.BatteryStatusCriticalSince.HasValue && lockObject.BatteryPowered && settingsManager.GetCoreSetting<bool>((CoreSettingType)DigitalKeySettingTypes.CriticalBatteryDenyLockCommunication))
+            if (lockObject.BatteryStatusCriticalSince.HasValue && lockObject.BatteryPowered && settingsManager.GetCoreSetting<bool>(DigitalKeySettingTypes.CriticalBatteryDenyLockCommunication))
             {
                 // Relies on the enum order, so Critical and every status ranked after it,
                 // Discharged included, count as critical.
                 if (lockObject.LastKnownBatteryStatus >= BatteryStatus.Critical)
                 {
-                    TimeSpan batteryStatusCriticalDenyCommunicationDelay = settingsManager.GetCoreSetting<TimeSpan>((CoreSettingType)DigitalKeySettingTypes.CriticalBatteryDenyLockCommunicationDelay);
+                    TimeSpan batteryStatusCriticalDenyCommunicationDelay = settingsManager.GetCoreSetting<TimeSpan>(DigitalKeySettingTypes.CriticalBatteryDenyLockCommunicationDelay);
                     // The start time is compared against UTC now, so BatteryStatusCriticalSince
                     // must be stored in UTC.
                     TimeSpan difference = TimeManager.GetTimeUTC() - lockObject.BatteryStatusCriticalSince.Value;
@@ -55,12 +54,12 @@ namespace DalviDex.AssistedLiving.DigitalKey.Helpers
                         }
                         return TimeSpan.Zero;
                     }
-                    else if (difference > settingsManager.GetCoreSetting<TimeSpan>((CoreSettingType)DigitalKeySettingTypes.CriticalBatteryDenyLockCommunicationWarningDelay))
+                    else if (difference > settingsManager.GetCoreSetting<TimeSpan>(DigitalKeySettingTypes.CriticalBatteryDenyLockCommunicationWarningDelay))
                     {
                         // Time left before blocking. With a 72-hour delay and 60 hours elapsed
                         // this returns 12 hours. It stays positive because this branch is reached
                         // only when the difference does not exceed the delay.
-                        return settingsManager.GetCoreSetting<TimeSpan>((CoreSettingType)DigitalKeySettingTypes.CriticalBatteryDenyLockCommunicationDelay).Subtract(difference);
+                        return settingsManager.GetCoreSetting<TimeSpan>(DigitalKeySettingTypes.CriticalBatteryDenyLockCommunicationDelay).Subtract(difference);
                     }
                 }
             }
@@ -74,12 +73,12 @@ namespace DalviDex.AssistedLiving.DigitalKey.Helpers
         /// </summary>
         public static void CalculateBatteryStatusDischarged(Lock lockObject, ISettingsManager settingsManager)
         {
-            if (settingsManager.GetCoreSetting<bool>((CoreSettingType)DigitalKeySettingTypes.CriticalBatteryDenyLockCommunication) && lockObject.BatteryPowered)
+            if (settingsManager.GetCoreSetting<bool>(DigitalKeySettingTypes.CriticalBatteryDenyLockCommunication) && lockObject.BatteryPowered)
             {
                 if (lockObject.BatteryStatusCriticalSince.HasValue && lockObject.LastKnownBatteryStatus >= BatteryStatus.Critical)
                 {
                     TimeSpan difference = TimeManager.GetTimeUTC() - lockObject.BatteryStatusCriticalSince.Value;
-                    if (difference > settingsManager.GetCoreSetting<TimeSpan>((CoreSettingType)DigitalKeySettingTypes.CriticalBatteryDenyLockCommunicationDelay))
+                    if (difference > settingsManager.GetCoreSetting<TimeSpan>(DigitalKeySettingTypes.CriticalBatteryDenyLockCommunicationDelay))
                     {
                         // Only ever moves the status to Discharged. It never clears it, even if
                         // the delay setting is later raised.
