@@ -6,7 +6,6 @@ using SharedCore.Helpers;
 using SharedCore.Logging;
 using SharedCore.Server;
 using SharedCore.Settings;
-using SharedCore.Settings.Model;
 using DalviDex.AssistedLiving.DigitalKey.Lighthouse.Objects;
 using DalviDex.AssistedLiving.DigitalKey.Lighthouse.Response;
 using DalviDex.AssistedLiving.DigitalKey.Model;
@@ -50,7 +49,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Lighthouse
         {
             Logger.Debug(DEBUG_TAG, "Setting up LightHouseDriveConnector...");
 
-            ServerApi.Setup(this.settingsManager.GetCoreSetting<string>((CoreSettingType)DigitalKeySettingTypes.UrlToLightHouseDrive));
+            ServerApi.Setup(this.settingsManager.GetCoreSetting<string>(DigitalKeySettingTypes.UrlToLightHouseDrive));
 
             Logger.Debug(DEBUG_TAG, "LightHouseDriveConnector Setup Complete.");
         }
@@ -66,7 +65,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Lighthouse
         {
             List<FirmwareFile> allFirmwareFiles = new List<FirmwareFile>();
 
-            var json_driveLabelsList = this.settingsManager.GetCoreSetting<string>((CoreSettingType)DigitalKeySettingTypes.LighthouseDriveLabels);
+            var json_driveLabelsList = this.settingsManager.GetCoreSetting<string>(DigitalKeySettingTypes.LighthouseDriveLabels);
             string[] driveLabels = JsonConvert.DeserializeObject<string[]>(json_driveLabelsList);
 
             if (driveLabels == null)
