@@ -10,7 +10,6 @@ using SharedCore.Storage.BaseSQLite;
 using System.Threading.Tasks;
 using SharedCore.Settings;
 using DalviDex.AssistedLiving.DigitalKey.Settings;
-using SharedCore.Settings.Model;
 using SharedCore.Logging;
 using SharedCore.Time;
 using DalviDex.AssistedLiving.Model.Reports;
@@ -56,7 +55,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
             {
                 // DateTime.MinValue makes the stored sync time earlier than any real sync, so no
                 // data counts as already synced.
-                await settingsManager.UpdateCoreSetting<System.DateTime>((CoreSettingType)DigitalKeySettingTypes.AccessesSyncedTime, DateTime.MinValue.ToUniversalTime());
+                await settingsManager.UpdateCoreSetting<System.DateTime>(DigitalKeySettingTypes.AccessesSyncedTime, DateTime.MinValue.ToUniversalTime());
             }
             return clearedDatabase;
         }
@@ -69,7 +68,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
             var clearedDatabase = await Storage.ClearCacheData();
             if (clearedDatabase)
             {
-                await settingsManager.UpdateCoreSetting<System.DateTime>((CoreSettingType)DigitalKeySettingTypes.AccessesSyncedTime, DateTime.MinValue.ToUniversalTime());
+                await settingsManager.UpdateCoreSetting<System.DateTime>(DigitalKeySettingTypes.AccessesSyncedTime, DateTime.MinValue.ToUniversalTime());
             }
             return clearedDatabase;
         }
