@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using SharedCore.Helpers;
 using SharedCore.Logging;
-using SharedCore.Settings.Model;
 using DalviDex.AssistedLiving.DigitalKey.Exceptions;
 using DalviDex.AssistedLiving.DigitalKey.Model;
 using DalviDex.AssistedLiving.DigitalKey.Model.Reports;
@@ -40,7 +39,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
 
             // The critical-battery deny delay is read from core settings and passed on with the
             // status update.
-            var deniedLockCommunicationTime = Core.Settings.GetCoreSetting<TimeSpan>((CoreSettingType)DigitalKeySettingTypes.CriticalBatteryDenyLockCommunicationDelay);
+            var deniedLockCommunicationTime = Core.Settings.GetCoreSetting<TimeSpan>(DigitalKeySettingTypes.CriticalBatteryDenyLockCommunicationDelay);
             await Core.DigitalKeyManager.Model.UpdateLockBatteryStatus(lockObject.ObjectId, BatteryStatus.Normal, default, deniedLockCommunicationTime);
 
             var report = new BatteryChangeLockReport
