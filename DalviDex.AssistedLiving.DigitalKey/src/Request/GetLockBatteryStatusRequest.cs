@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using SharedCore.Settings.Model;
 using DalviDex.AssistedLiving.DigitalKey.Model;
 using DalviDex.AssistedLiving.DigitalKey.Response;
 using DalviDex.AssistedLiving.DigitalKey.Settings;
@@ -23,7 +22,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
             var result = await Core.DigitalKeyManager.Server.GetBatteryStatus(LockId);
             if (result != null)
             {
-                var criticalBatteryDenyLockCommunicationDelay = Core.Settings.GetCoreSetting<TimeSpan>((CoreSettingType)DigitalKeySettingTypes.CriticalBatteryDenyLockCommunicationDelay);
+                var criticalBatteryDenyLockCommunicationDelay = Core.Settings.GetCoreSetting<TimeSpan>(DigitalKeySettingTypes.CriticalBatteryDenyLockCommunicationDelay);
                 await Core.DigitalKeyManager.Model.UpdateLockBatteryStatus(LockId, (BatteryStatus)result.BatteryStatus, result.BatteryCriticalSince, criticalBatteryDenyLockCommunicationDelay);
             }
 
