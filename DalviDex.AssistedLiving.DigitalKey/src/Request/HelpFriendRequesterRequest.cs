@@ -3,7 +3,6 @@ using SharedCore.Device;
 using SharedCore.Exceptions;
 using SharedCore.Helpers;
 using SharedCore.Logging;
-using SharedCore.Settings.Model;
 using DalviDex.AssistedLiving.DigitalKey.Model;
 using DalviDex.AssistedLiving.DigitalKey.Model.Reports;
 using DalviDex.AssistedLiving.DigitalKey.Response;
@@ -38,7 +37,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
             // The address is stored only when the pairing was not cancelled and an address came
             // back; colons are removed first, so "AA:BB:CC" is saved as "AABBCC".
             if (response.HasBeenCancelled == false && string.IsNullOrEmpty(response.LocalDeviceAddress) == false)
-                await Core.Settings.UpdateCoreSetting((CoreSettingType)AssistedLivingSettingTypes.DeviceBluetoothAddress, response.LocalDeviceAddress.Replace(":", ""));
+                await Core.Settings.UpdateCoreSetting(AssistedLivingSettingTypes.DeviceBluetoothAddress, response.LocalDeviceAddress.Replace(":", ""));
 
             return response;
         }
