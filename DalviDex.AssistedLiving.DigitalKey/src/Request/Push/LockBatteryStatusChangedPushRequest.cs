@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using SharedCore.Exceptions;
 using SharedCore.Helpers;
 using SharedCore.Logging;
-using SharedCore.Settings.Model;
 using DalviDex.AssistedLiving.DigitalKey.Notifications.MessageContent;
 using SharedCore.Notifications.Request;
 using SharedCore.Notifications.Response;
@@ -47,9 +46,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request.Push
                 // A null result leaves the stored battery state unchanged.
                 if (result != null)
                 {
-                    // The setting is cast from the digital-key setting enum because the core
-                    // settings store is keyed by CoreSettingType.
-                    var criticalBatteryDenyLockCommunicationDelay = Core.Settings.GetCoreSetting<TimeSpan>((CoreSettingType)DigitalKeySettingTypes.CriticalBatteryDenyLockCommunicationDelay);
+                    var criticalBatteryDenyLockCommunicationDelay = Core.Settings.GetCoreSetting<TimeSpan>(DigitalKeySettingTypes.CriticalBatteryDenyLockCommunicationDelay);
                     await Core.DigitalKeyManager.Model.UpdateLockBatteryStatus(changedLock.LockId, (BatteryStatus)result.BatteryStatus, result.BatteryCriticalSince, criticalBatteryDenyLockCommunicationDelay);
                 }
             }
