@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using SharedCore.Logging;
-using SharedCore.Settings.Model;
 using DalviDex.AssistedLiving.DigitalKey.Model;
 using DalviDex.AssistedLiving.DigitalKey.Response;
 using DalviDex.AssistedLiving.DigitalKey.Settings;
@@ -26,7 +25,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
             var serverLocks = await Core.DigitalKeyManager.Server.GetLocksWithBatteryStatus(organizations, BatteryStatusToCheckFor);
             Logger.Info(DEBUG_TAG, $"{serverLocks.Locks.Count} locks have battery status {BatteryStatusToCheckFor}");
 
-            var criticalBatteryDenyLockCommunicationDelay = Core.Settings.GetCoreSetting<TimeSpan>((CoreSettingType)DigitalKeySettingTypes.CriticalBatteryDenyLockCommunicationDelay);
+            var criticalBatteryDenyLockCommunicationDelay = Core.Settings.GetCoreSetting<TimeSpan>(DigitalKeySettingTypes.CriticalBatteryDenyLockCommunicationDelay);
             foreach (var serverLock in serverLocks.Locks)
             {
                 await Core.DigitalKeyManager.Model.UpdateLockBatteryStatus(serverLock.Id, (BatteryStatus)serverLock.BatteryStatus, serverLock.BatteryCriticalSince, criticalBatteryDenyLockCommunicationDelay);
