@@ -8,7 +8,6 @@ using SharedCore.Helpers;
 using SharedCore.Logging;
 using SharedCore.Server;
 using SharedCore.Settings;
-using SharedCore.Settings.Model;
 using DalviDex.AssistedLiving.Authorization;
 using DalviDex.AssistedLiving.DigitalKey.Authorization;
 using DalviDex.AssistedLiving.DigitalKey.Model;
@@ -238,7 +237,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
 
             // This is read even when downloadAll is set, and the value is then unused. An unset
             // setting yields DateTime's default, so the delta request would start from that value.
-            DateTime lastSyncedTime = settingsManager.GetCoreSetting<DateTime>((CoreSettingType)DigitalKeySettingTypes.AccessesSyncedTime);
+            DateTime lastSyncedTime = settingsManager.GetCoreSetting<DateTime>(DigitalKeySettingTypes.AccessesSyncedTime);
 
             HttpResponseMessage httpResponse;
             if (downloadAll)
