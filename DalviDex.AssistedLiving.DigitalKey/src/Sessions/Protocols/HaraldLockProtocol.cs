@@ -7,7 +7,6 @@ using SharedCore.Exceptions;
 using SharedCore.Helpers;
 using SharedCore.Logging;
 using SharedCore.Settings;
-using SharedCore.Settings.Model;
 using SharedCore.Sessions.Transports;
 using DalviDex.AssistedLiving.DigitalKey.Exceptions;
 using DalviDex.AssistedLiving.Settings;
@@ -393,7 +392,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols
         private byte[] CreateSeedBase()
         {
             string bluetoothDeviceAddr = Transport.GetRemoteAddress();
-            string bluetoothLockAddr = settingsManager.GetCoreSetting<string>((CoreSettingType)AssistedLivingSettingTypes.DeviceBluetoothAddress);
+            string bluetoothLockAddr = settingsManager.GetCoreSetting<string>(AssistedLivingSettingTypes.DeviceBluetoothAddress);
 
             // Check if we found a valid bluetooth device address and session transport target address
             if (bluetoothLockAddr != null && bluetoothDeviceAddr != null)
