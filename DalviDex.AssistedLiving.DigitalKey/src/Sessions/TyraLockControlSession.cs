@@ -16,7 +16,6 @@ using SharedCore.Logging;
 using SharedCore.Model;
 using SharedCore.Sessions.Transports;
 using SharedCore.Settings;
-using SharedCore.Settings.Model;
 
 namespace DalviDex.AssistedLiving.DigitalKey.Sessions
 {
@@ -376,7 +375,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
 			// the setting on, and only after an engine run (lock or unlock). Example: level 0 so
 			// 190, BatteryValueAfter 185, then flagged; 195 is not.
 			if (lockObject?.BatteryResistorSupported == false && 
-				settingsManager.GetCoreSetting<bool>((CoreSettingType)DigitalKeySettingTypes.EnableBatteryDepassivation) && 
+				settingsManager.GetCoreSetting<bool>(DigitalKeySettingTypes.EnableBatteryDepassivation) && 
 				lockFirmwareVersion.Major == 13 &&
 				lockInformation.BatteryValueAfter < batteryDepassivationLevel &&
 				(LockControl == TyraLockControlType.Lock || LockControl == TyraLockControlType.Unlock))
@@ -386,7 +385,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
 			}
 			else
             {
-                Logger.Debug(DEBUG_TAG, $"No Lock battery depassivation since, Enabled: {settingsManager.GetCoreSetting<bool>((CoreSettingType)DigitalKeySettingTypes.EnableBatteryDepassivation)} BatteryValue: {lockInformation.BatteryValueAfter} MajorVersion: {lockFirmwareVersion.Major}");
+                Logger.Debug(DEBUG_TAG, $"No Lock battery depassivation since, Enabled: {settingsManager.GetCoreSetting<bool>(DigitalKeySettingTypes.EnableBatteryDepassivation)} BatteryValue: {lockInformation.BatteryValueAfter} MajorVersion: {lockFirmwareVersion.Major}");
             }
 
 			OnLockInformationExtracted?.Invoke(this, extractedLockInformation);
