@@ -67,12 +67,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
                 matchingObject = await Core.DigitalKeyManager.Model.GetLockByDeviceAddress(macAddress.Replace(":","").ToUpper());
             }
 
-            // A lookup result that is not a Lock is treated as no match.
-            if (matchingObject is Lock matchingLock) {
-                return matchingLock;
-            }
-
-            return null;
+            return matchingObject;
         }
     }
 }
