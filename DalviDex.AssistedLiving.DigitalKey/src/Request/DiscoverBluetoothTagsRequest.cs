@@ -65,7 +65,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
         {
             Logger.Debug(DEBUG_TAG, $"Attempting to find matching lock for discovered serial number: {name} macaddress: {macAddress}");
 
-            RenritoObject foundObj = null;
+            BluetoothTag foundObj = null;
 
             // Prefer the MAC address, otherwise attempt to find by serial number
             if (!string.IsNullOrWhiteSpace(macAddress))
@@ -79,9 +79,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
                 foundObj = await Core.DigitalKeyManager.Model.GetBluetoothTagBySerialnumber(name);
             }
 
-            // Yields null when nothing was found or the stored object is not a BluetoothTag, so
-            // non-tag matches never count.
-            return foundObj as BluetoothTag;
+            return foundObj;
         }
     }
 }
