@@ -56,17 +56,17 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
         /// example, format version 2 with byte 7 set to 1 enables the adjustable BLE range.
         /// </summary>
         public bool SupportsAdjustableBLERange =>
-            (ProtocolType == LockProtocolType.Tyra && propertiesRaw[0x00] >= 0x02 && propertiesRaw[0x07] >= 0x01);
+            (ProtocolType == LockProtocolType.Tyra && propertiesRaw[(int)TyraPropertiesPositions.Version] >= 0x02 && propertiesRaw[(int)TyraPropertiesPositions.BLERangeSupported] >= 0x01);
         /// <summary>
         /// Only this check and the next one test the array length before reading index 8. The other
         /// checks assume the format version in byte 0 guarantees that the block is long enough.
         /// </summary>
-        public bool SupportsMaxReleasePWM => (ProtocolType == LockProtocolType.Tyra && propertiesRaw[0x00] >= 0x03 && propertiesRaw.Length > 0x08 && propertiesRaw[0x08] >= 0x01);
-        public bool SupportsReversePulseLength => (ProtocolType == LockProtocolType.Tyra && propertiesRaw[0x00] >= 0x03 && propertiesRaw.Length > 0x08 && propertiesRaw[0x08] >= 0x01);
-        public bool SupportsAssa2500 => (ProtocolType == LockProtocolType.Tyra && propertiesRaw[0x00] >= 0x05 && propertiesRaw[0x0A] >= 0x01);
-        public bool SupportsReverseBeforeLockingSupported => (ProtocolType == LockProtocolType.Tyra && propertiesRaw[0x00] >= 0x04 && propertiesRaw[0x09] >= 0x01);
-        public bool SupportsPWMValue => (ProtocolType == LockProtocolType.Tyra && propertiesRaw[0x00] >= 0x06 && propertiesRaw[0x0B] >= 0x01);
-        public bool SupportsB3fota => (ProtocolType == LockProtocolType.Tyra && propertiesRaw[0x00] >= 0x08 && propertiesRaw[0x0C] >= 0x01);
+        public bool SupportsMaxReleasePWM => (ProtocolType == LockProtocolType.Tyra && propertiesRaw[(int)TyraPropertiesPositions.Version] >= 0x03 && propertiesRaw.Length > 0x08 && propertiesRaw[(int)TyraPropertiesPositions.MaxReleasePWMAndReversePulseLength] >= 0x01);
+        public bool SupportsReversePulseLength => (ProtocolType == LockProtocolType.Tyra && propertiesRaw[(int)TyraPropertiesPositions.Version] >= 0x03 && propertiesRaw.Length > 0x08 && propertiesRaw[(int)TyraPropertiesPositions.MaxReleasePWMAndReversePulseLength] >= 0x01);
+        public bool SupportsAssa2500 => (ProtocolType == LockProtocolType.Tyra && propertiesRaw[(int)TyraPropertiesPositions.Version] >= 0x05 && propertiesRaw[(int)TyraPropertiesPositions.Assa2500Supported] >= 0x01);
+        public bool SupportsReverseBeforeLockingSupported => (ProtocolType == LockProtocolType.Tyra && propertiesRaw[(int)TyraPropertiesPositions.Version] >= 0x04 && propertiesRaw[(int)TyraPropertiesPositions.ReverseBeforeLockingSupported] >= 0x01);
+        public bool SupportsPWMValue => (ProtocolType == LockProtocolType.Tyra && propertiesRaw[(int)TyraPropertiesPositions.Version] >= 0x06 && propertiesRaw[(int)TyraPropertiesPositions.PWMValueSupported] >= 0x01);
+        public bool SupportsB3fota => (ProtocolType == LockProtocolType.Tyra && propertiesRaw[(int)TyraPropertiesPositions.Version] >= 0x08 && propertiesRaw[(int)TyraPropertiesPositions.B3fotaSupported] >= 0x01);
         /// <summary>
         /// Null-conditional, so a missing lock yields false instead of throwing.
         /// </summary>
@@ -178,21 +178,21 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
         /// Null means the block is not Tyra format version 11 or later, not that the maximum is
         /// zero.
         /// </summary>
-        public int? SupportedEcoModeMax => (ProtocolType == LockProtocolType.Tyra && propertiesRaw[0x00] >= 0x0B) ? (int?)propertiesRaw[0x13] : null;
+        public int? SupportedEcoModeMax => (ProtocolType == LockProtocolType.Tyra && propertiesRaw[(int)TyraPropertiesPositions.Version] >= 0x0B) ? (int?)propertiesRaw[(int)TyraPropertiesPositions.EcoModeMax] : null;
         
         /// <summary>
         /// Format version 10 adds the battery passivation, engine gearing and control-byte flags at
         /// offsets 0x10 to 0x12.
         /// </summary>
-        public bool SupportsBatteryPassivation => (ProtocolType == LockProtocolType.Tyra && propertiesRaw[0x00] >= 0x0A && propertiesRaw[0x10] >= 0x01);
-        public bool SupportsEngineGearing => (ProtocolType == LockProtocolType.Tyra && propertiesRaw[0x00] >= 0x0A && propertiesRaw[0x11] >= 0x01);
-        public bool SupportsParamControlBytes => (ProtocolType == LockProtocolType.Tyra && propertiesRaw[0x00] >= 0x0A && propertiesRaw[0x12] >= 0x01);
+        public bool SupportsBatteryPassivation => (ProtocolType == LockProtocolType.Tyra && propertiesRaw[(int)TyraPropertiesPositions.Version] >= 0x0A && propertiesRaw[(int)TyraPropertiesPositions.BatteryPassivation] >= 0x01);
+        public bool SupportsEngineGearing => (ProtocolType == LockProtocolType.Tyra && propertiesRaw[(int)TyraPropertiesPositions.Version] >= 0x0A && propertiesRaw[(int)TyraPropertiesPositions.EngineGear] >= 0x01);
+        public bool SupportsParamControlBytes => (ProtocolType == LockProtocolType.Tyra && propertiesRaw[(int)TyraPropertiesPositions.Version] >= 0x0A && propertiesRaw[(int)TyraPropertiesPositions.ParamControlBytes] >= 0x01);
         /// <summary>
         /// Format version 11 adds the battery resistance and motor effect flags at offsets 0x14 and
         /// 0x15.
         /// </summary>
-        public bool SupportsBatteryResistance => ProtocolType == LockProtocolType.Tyra && propertiesRaw[0x00] >= 0x0B && propertiesRaw[0x14] >= 0x01;
-        public bool SupportsMotorEffect => ProtocolType == LockProtocolType.Tyra && propertiesRaw[0x00] >= 0x0B && propertiesRaw[0x15] >= 0x01;
+        public bool SupportsBatteryResistance => ProtocolType == LockProtocolType.Tyra && propertiesRaw[(int)TyraPropertiesPositions.Version] >= 0x0B && propertiesRaw[(int)TyraPropertiesPositions.BatteyResistance] >= 0x01;
+        public bool SupportsMotorEffect => ProtocolType == LockProtocolType.Tyra && propertiesRaw[(int)TyraPropertiesPositions.Version] >= 0x0B && propertiesRaw[(int)TyraPropertiesPositions.MotorEffect] >= 0x01;
 
         public bool SupportsEnableKnocking
         {
