@@ -26,12 +26,12 @@ namespace DalviDex.AssistedLiving.DigitalKey.Helpers
         /// </summary>
         internal static SoftwareVersion ExtractLockVersionFromPropertiesData(byte[] propertiesData)
         {
-            return SoftwareVersion.Build(propertiesData, 3, true);
+            return SoftwareVersion.Build(propertiesData, (int)TyraPropertiesPositions.SWMajor, true);
         }
 
         internal static SoftwareVersion ExtractBootloaderVersionFromPropertiesData(byte[] propertiesData)
         {
-            return SoftwareVersion.Build(propertiesData, 13, false);
+            return SoftwareVersion.Build(propertiesData, (int)TyraPropertiesPositions.BootloaderMajor, false);
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Helpers
                     {
                         // Positions 9 and 18 hold two bytes, so Position + 1 must also be within
                         // the array.
-                        if (parameter.Position == 9 || parameter.Position == 18)
+                        if (parameter.Position == TyraParameterPositions.BLEAdvertiseInterval || parameter.Position == TyraParameterPositions.ReversePulseLength)
                         {
                             //PasswordHash
                             byte[] value = ByteHelper.ShortToByteArray(parameter.Value);
