@@ -92,12 +92,10 @@ namespace DalviDex.AssistedLiving.DigitalKey.Helpers
                 int major = System.Convert.ToInt32(eeData[HaraldEEDataPositions.SWMajor]);
                 int minor = System.Convert.ToInt32(eeData[HaraldEEDataPositions.SWMinor]);
 
-                int write = 0;
-
                 // set values
                 softwareVersion.Major = major;
                 softwareVersion.Minor = minor;
-                softwareVersion.Revision = write;
+                softwareVersion.Revision = 0;
             }
             return softwareVersion;
         }
