@@ -170,12 +170,10 @@ namespace DalviDex.AssistedLiving.DigitalKey.Helpers
             }
 
             // SABER checksum -> new calculation field byte[63]: somehow this is also handled in the protocol
-            int localVal;
             int checksum = 0;
             for (int i = 0; i < HaraldParameterPositions.CRC; i++)
             {
-                localVal = ByteHelper.ByteToInt(inParameters[i]);
-                checksum += localVal;
+                checksum += ByteHelper.ByteToInt(inParameters[i]);
             }
             checksum %= 256;
             inParameters[HaraldParameterPositions.CRC] = (byte)(255 - checksum);
