@@ -24,13 +24,13 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
         /// <summary>
         /// The first byte is a format version only for Tyra locks; every other protocol reports 0.
         /// </summary>
-        public int Version => Lock.Protocol == LockProtocolType.Tyra ? lockInformationRaw[0] : 0;
+        public int Version => Lock.Protocol == LockProtocolType.Tyra ? lockInformationRaw[TyraLockInformationPosition.Version] : 0;
 
         /// <summary>
         /// Tyra format version 2 or later carries a temperature reading.
         /// </summary>
         public bool SupportsTemperatureValue =>
-            Lock.Protocol == LockProtocolType.Tyra && lockInformationRaw[0] >= 2;
+            Lock.Protocol == LockProtocolType.Tyra && lockInformationRaw[TyraLockInformationPosition.Version] >= 2;
 
         public int TemperatureValueKelvin
         {
