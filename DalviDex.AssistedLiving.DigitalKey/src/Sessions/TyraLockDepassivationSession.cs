@@ -94,7 +94,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
 
             // Temperature is read from byte 12 only when information byte 0 is at least 2 and the
             // lock uses the Tyra protocol.
-            bool supportsTemperature = information[0] >= 2 && selectedLock.Protocol == LockProtocolType.Tyra;
+            bool supportsTemperature = information[TyraLockInformationPosition.Version] >= 2 && selectedLock.Protocol == LockProtocolType.Tyra;
 
             // A depassivation level of 0 means it is not configured, so 190 is used. The loop
             // stops as good only above this plus 10, e.g. above 200.
