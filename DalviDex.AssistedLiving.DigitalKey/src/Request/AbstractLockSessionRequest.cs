@@ -201,11 +201,11 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
       // lock's battery state; TimeSpan.MaxValue means no deadline, so no warning is shown.
       if (Core.Settings.GetCoreSetting<bool>(DigitalKeySettingTypes.CriticalBatteryDenyLockCommunication))
       {
-        TimeSpan remainingColdChainTime = await LockHelpers.TimeLeftUntilBlockedLockOperation(lockObject, Core.Settings, Core.DigitalKeyManager.Model);
+        TimeSpan timeLeftUntilBlocked = await LockHelpers.TimeLeftUntilBlockedLockOperation(lockObject, Core.Settings, Core.DigitalKeyManager.Model);
 
-        if (remainingColdChainTime < TimeSpan.MaxValue)
+        if (timeLeftUntilBlocked < TimeSpan.MaxValue)
         {
-          response.TimeUntilLockOperationAreBlocked = remainingColdChainTime;
+          response.TimeUntilLockOperationAreBlocked = timeLeftUntilBlocked;
           response.ShowLockOperationBlockingWarning = true;
         }
       }
@@ -417,11 +417,11 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
       {
         Model.Lock lockObject = await Core.DigitalKeyManager.Model.GetLockByObjectId(LockId);
 
-        TimeSpan remainingColdChainTime = await LockHelpers.TimeLeftUntilBlockedLockOperation(lockObject, Core.Settings, Core.DigitalKeyManager.Model);
+        TimeSpan timeLeftUntilBlocked = await LockHelpers.TimeLeftUntilBlockedLockOperation(lockObject, Core.Settings, Core.DigitalKeyManager.Model);
 
         // Only an exact zero blocks the request; any time left, including MaxValue, lets it
         // proceed and is reported later as a warning in ProcessRequest.
-        if (remainingColdChainTime == TimeSpan.Zero)
+        if (timeLeftUntilBlocked == TimeSpan.Zero)
         {
           throw new DigitalKeyException(DigitalKeyErrorCode.LockBatteryCriticalForTooLong);
         }
