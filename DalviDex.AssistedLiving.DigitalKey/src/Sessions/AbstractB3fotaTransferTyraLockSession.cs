@@ -541,23 +541,23 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
 
                 if (OnB3fotaTransferProgress != null)
                 {
-                    var session = new B3fotaSessionTransferProgressEventArgs(this);
+                    var progressArgs = new B3fotaSessionTransferProgressEventArgs(this);
 
                     // Start time plus configured seconds minus now; 30 s configured and 12 s
                     // elapsed gives 18 s.
                     var currentDuration = 10000000 * ExtendedExecutionSeconds + StartTimeReference - now;
 
-                    session.SyncId = SyncId;
-                    session.Offset = e.Offset;
-                    session.ChunkSize = chunkSize;
-                    session.NbrOfSentBytes = NbrOfSentBytes;
-                    session.TotalNbrOfBytes = FirmwareData.Length;
-                    session.TotalNbrOfBytesSent = e.Offset + chunkSize;
-                    session.Progress = newTransferProgress;
-                    session.SessionETA = TimeSpan.FromTicks(currentDuration);
-                    session.TotalETA = RemainingTimeSpan;
+                    progressArgs.SyncId = SyncId;
+                    progressArgs.Offset = e.Offset;
+                    progressArgs.ChunkSize = chunkSize;
+                    progressArgs.NbrOfSentBytes = NbrOfSentBytes;
+                    progressArgs.TotalNbrOfBytes = FirmwareData.Length;
+                    progressArgs.TotalNbrOfBytesSent = e.Offset + chunkSize;
+                    progressArgs.Progress = newTransferProgress;
+                    progressArgs.SessionETA = TimeSpan.FromTicks(currentDuration);
+                    progressArgs.TotalETA = RemainingTimeSpan;
 
-                    OnB3fotaTransferProgress(this, session);
+                    OnB3fotaTransferProgress(this, progressArgs);
                 }
 
                 return chunk;
