@@ -382,10 +382,8 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols
             }
 
             // Puts the 4 digit 'base' to into an array of type byte
-            byte[] seedBase = BitConverter.GetBytes(tmp);
-
             // Return the 4 byte coder
-            return seedBase;
+            return BitConverter.GetBytes(tmp);
         }
 
         // Create seed base (what ever it is...)
