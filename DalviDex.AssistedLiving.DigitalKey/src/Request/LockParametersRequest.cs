@@ -108,7 +108,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
                             throw new DigitalKeyException(DigitalKeyErrorCode.ProtocolError, $"Unsupported Tyra lock control type; {Type.ToString()}");
                     } // switch ()
 
-                    var s2dSession = new TyraParameterSession(transport,
+                    var tyraSession = new TyraParameterSession(transport,
                                                                 ClientIds,
                                                                 lockObject.ObjectId,
                                                                 tyraOpeationType,
@@ -119,16 +119,16 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
                                                                 Core.NativeImplementations,
                                                                 ParametersToSet);
 
-                    s2dSession.OnExtractedLockParametersConfiguration += (sender, lockParametersConfiguration) =>
+                    tyraSession.OnExtractedLockParametersConfiguration += (sender, lockParametersConfiguration) =>
                     {
                         ExtractedLockParametersConfiguration(lockParametersConfiguration);
                     };
-                    s2dSession.OnExtractedLockProperties += (sender, lockProperties) =>
+                    tyraSession.OnExtractedLockProperties += (sender, lockProperties) =>
                     {
                         ExtractedLockProperties(lockProperties);
                     };
 
-                    session = s2dSession;
+                    session = tyraSession;
 
                     break;
 
