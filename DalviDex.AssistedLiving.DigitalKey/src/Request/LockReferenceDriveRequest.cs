@@ -70,8 +70,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
         protected override async Task<LockReferenceDriveResponse> CreateResponse()
         {
 			Logger.Info(DEBUG_TAG, "Creating lock-param response");
-			var parent = await base.CreateResponse();
-			return parent;
+			return await base.CreateResponse();
         }
     }
 }
