@@ -39,9 +39,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
             var url = baseUrl + "/Locations";
             var parameters = GetOrganizationParameters(organizationsIds, "");
 
-            var task = await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> GetLocks(List<string> organizationsIds)
@@ -49,9 +47,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
             var url = baseUrl + "/Locks";
             var parameters = GetOrganizationParameters(organizationsIds, "");
 
-            var task = await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters, GetHeaders(), true);
         }
 
         /// <summary>
@@ -63,9 +59,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
             var url = baseUrl + "/Locks/" + lockId;
             var parameters = GetOrganizationParameters(organizationsIds, "");
 
-            var task = await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters, GetHeaders(), true);
         }
 
 
@@ -81,9 +75,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
             // example 2 yields "&batteryStatus=2".
             parameters += "&batteryStatus=" + batteryStatus;
 
-            var task = await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> GetKeySafes(List<string> organizationsIds)
@@ -91,9 +83,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
             var url = baseUrl + "/KeySafes";
             var parameters = GetOrganizationParameters(organizationsIds, "");
 
-            var task = await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> GetBluetoothTags(List<string> organizationsIds)
@@ -101,9 +91,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
             var url = baseUrl + "/BluetoothTags";
             var parameters = GetOrganizationParameters(organizationsIds, "");
 
-            var task = await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters, GetHeaders(), true);
         }
 
         /// <summary>
@@ -114,9 +102,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
         {
             var url = baseUrl + "/Locks";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Get, string.Empty, "?disconnected=true", GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Get, string.Empty, "?disconnected=true", GetHeaders(), true);
         }
 
         /// <summary>
@@ -126,9 +112,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
         {
             var url = baseUrl + "/Locks/Parameters";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Get, string.Empty, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Get, string.Empty, string.Empty, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> GetMedicineCabinets(List<string> organizationsIds)
@@ -136,9 +120,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
             var url = baseUrl + "/MedicineCabinets";
             var parameters = GetOrganizationParameters(organizationsIds, "");
 
-            var task = await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> GetLockAccessSchedules(List<string> organizationsIds)
@@ -146,9 +128,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
             var url = baseUrl + "/Locks/AccessSchedules";
             var parameters = GetOrganizationParameters(organizationsIds, "");
 
-            var task = await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> GetLockKeys(List<string> organizationsIds)
@@ -156,9 +136,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
             var url = baseUrl + "/LockKeys";
             var parameters = GetOrganizationParameters(organizationsIds, "");
 
-            var task = await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters, GetHeaders(), true);
         }
         
         /// <summary>
@@ -169,9 +147,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
         {
             var url = baseUrl + "/LockKeys";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Get, string.Empty, "?disconnectedLocks=true", GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Get, string.Empty, "?disconnectedLocks=true", GetHeaders(), true);
         }
         
         /// <summary>
@@ -185,9 +161,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
 
             // The '&' separator again assumes the organization parameters opened the query with
             // '?'.
-            var task = await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters + "&upToDate=" + utcTime, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters + "&upToDate=" + utcTime, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> GetBlacklists(List<string> organizationsIds)
@@ -195,9 +169,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
             var url = baseUrl + "/Blacklists";
             var parameters = GetOrganizationParameters(organizationsIds, "");
 
-            var task = await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters, GetHeaders(), true);
         }
 
         /// <summary>
@@ -208,9 +180,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
         {
             var url = baseUrl + "/Locks/" + lockId + "/Blacklist/" + blacklistId + "/ReportUpdated";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         /// <summary>
@@ -221,9 +191,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
         {
             var url = baseUrl + "/Locks/" + lockId + "/Blacklist/" + blacklistId + "/ReportAlreadyUpdated";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         /// <summary>
@@ -234,18 +202,14 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
         {
             var url = baseUrl + "/Locks/" + lockId + "/Passthru";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Get, string.Empty, "?deviceId=" + deviceId + "&challengeCode=" + challengeCode, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Get, string.Empty, "?deviceId=" + deviceId + "&challengeCode=" + challengeCode, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> GetKeyFile(string lockId)
         {
             var url = baseUrl + "/Locks/" + lockId + "/KeyFile";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Get, string.Empty, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Get, string.Empty, string.Empty, GetHeaders(), true);
         }
 
         /// <summary>
@@ -271,9 +235,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
                 parameters = GetOrganizationParameters(organizationsIds, parameters);
             }
 
-            var task = await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Get, string.Empty, parameters, GetHeaders(), true);
         }
 
         #endregion GETs
@@ -288,9 +250,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
         {
             var url = baseUrl + "/Locks/" + lockId + "/UploadSeeds";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         /// <summary>
@@ -301,18 +261,14 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
         {
             var url = baseUrl + "/Locks/" + lockId + "/ReportPassthruUsed";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Post, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Post, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> ReportOfflinePassThruUsed(string lockId, string jsonReq)
         {
             var url = baseUrl + "/Locks/" + lockId + "/ReportOfflinePassthruUsed";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Post, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Post, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         /// <summary>
@@ -323,45 +279,35 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
         {
             var url = baseUrl + "/Locks/" + lockId + "/KeyFile/ReportUpdated";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> ReportKeyFileAlreadyUpdated(string lockId, string jsonReq)
         {
             var url = baseUrl + "/Locks/" + lockId + "/KeyFile/ReportAlreadyUpdated";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> ReportUploadLockData(string lockId, string jsonReq)
         {
             var url = baseUrl + "/Locks/" + lockId + "/UploadData";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> ReportUploadCounters(string lockId, string jsonReq)
         {
             var url = baseUrl + "/Locks/" + lockId + "/UploadCounters";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> ReportUploadParameters(string lockId, string jsonReq)
         {
             var url = baseUrl + "/Locks/" + lockId + "/UploadParameters";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         /// <summary>
@@ -371,9 +317,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
         {
             var url = baseUrl + "/Locks/" + lockId + "/UploadLogFile";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Post, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Post, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         /// <summary>
@@ -384,36 +328,28 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
         {
             var url = baseUrl + "/Locks/" + lockId + "/ReportUnlocked";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Post, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Post, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> ReportLocked(string lockId, string jsonReq)
         {
             var url = baseUrl + "/Locks/" + lockId + "/ReportLocked";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Post, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Post, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> ReportArrived(string lockId, string jsonReq)
         {
             var url = baseUrl + "/Locks/" + lockId + "/ReportArrived";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Post, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Post, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> ReportWent(string lockId, string jsonReq)
         {
             var url = baseUrl + "/Locks/" + lockId + "/ReportWent";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Post, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Post, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         /// <summary>
@@ -424,18 +360,14 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
         {
             var url = baseUrl + "/Locks/" + lockId + "/ReportBatteryStatus";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> ReportIsBatteryPowered(string lockId, string jsonReq)
         {
             var url = baseUrl + "/Locks/" + lockId + "/ReportBatteryPowered";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         /// <summary>
@@ -446,54 +378,42 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
         {
             var url = baseUrl + "/Locks/" + lockId + "/ReportRequiresLiftedDoorHandleBeforeLocking";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Post, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Post, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> ReportCommunicationFailed(string lockId, string jsonReq)
         {
             var url = baseUrl + "/Locks/" + lockId + "/ReportCommunicationFailed";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Post, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Post, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> ReportLogFile(string lockId, string jsonReq)
         {
             var url = baseUrl + "/Locks/" + lockId + "/LogFile";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Post, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Post, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> ReportBatteryChanged(string lockId, string jsonReq)
         {
             var url = baseUrl + "/Locks/" + lockId + "/ReportBatteryChanged";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> ReportSoftwareVersion(string lockId, string jsonReq)
         {
             var url = baseUrl + "/Locks/" + lockId + "/ReportSoftwareVersion";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> ReportTemperatureValue(string lockId, string jsonReq)
         {
             var url = baseUrl + "/Locks/" + lockId + "/ReportTemperatureValue";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty, GetHeaders(), true);
         }
 
         /// <summary>
@@ -504,27 +424,21 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
         {
             var url = baseUrl + "/Locks/" + lockId + "/ReportSoftwareUpdateStarted";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Post, jsonRequest, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Post, jsonRequest, string.Empty, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> ReportSoftwareUpdateEndedLockReport(string lockId, string jsonRequest)
         {
             var url = baseUrl + "/Locks/" + lockId + "/ReportSoftwareUpdateEnded ";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Post, jsonRequest, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Post, jsonRequest, string.Empty, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> ReportSoftwareUpdateAbortedLockReport(string lockId, string jsonRequest)
         {
             var url = baseUrl + "/Locks/" + lockId + "/ReportSoftwareUpdateAborted ";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Post, jsonRequest, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Post, jsonRequest, string.Empty, GetHeaders(), true);
         }
 
         /// <summary>
@@ -535,27 +449,21 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
         {
             var url = baseUrl + "/Locks/" + lockId + "/ReportBitByBitFirmwareDistributionSessionEnded ";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Put, jsonRequest, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Put, jsonRequest, string.Empty, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> ReportB3FotaFirmwareAppliedLockReport(string lockId, string jsonRequest)
         {
             var url = baseUrl + "/Locks/" + lockId + "/ReportBitByBitFirmwareDistributionFirmwareApplied ";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Put, jsonRequest, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Put, jsonRequest, string.Empty, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> ReportB3FotaSupportedLockReport(string lockId, string jsonRequest)
         {
             var url = baseUrl + "/Locks/" + lockId + "/ReportBitByBitFirmwareDistributionSupported ";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Put, jsonRequest, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Put, jsonRequest, string.Empty, GetHeaders(), true);
         }
 
         /// <summary>
@@ -565,27 +473,21 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
         {
             var url = baseUrl + "/Locks/" + lockId + "/ReportBootloaderVersion ";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Put, jsonRequest, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Put, jsonRequest, string.Empty, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> ReportBatteryResistorSupportedLockReport(string lockId, string jsonRequest)
         {
             var url = baseUrl + "/Locks/" + lockId + "/ReportBatteryResistorSupported ";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Put, jsonRequest, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Put, jsonRequest, string.Empty, GetHeaders(), true);
         }
 
         public async Task<HttpResponseMessage> ReportMeasuringEnergyCostSupportedLockReport(string lockId, string jsonRequest)
         {
             var url = baseUrl + "/Locks/" + lockId + "/ReportMeasuringEnergyCostSupported ";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Put, jsonRequest, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Put, jsonRequest, string.Empty, GetHeaders(), true);
         }
 
         /// <summary>
@@ -595,9 +497,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
         {
             var url = baseUrl + "/Locks/" + lockId + "/BatteryStatus";
 
-            var task = await restClient.DoRequest(url, HttpMethod.Get, string.Empty, string.Empty, GetHeaders(), true);
-
-            return task;
+            return await restClient.DoRequest(url, HttpMethod.Get, string.Empty, string.Empty, GetHeaders(), true);
         }
 
         #endregion POSTs
