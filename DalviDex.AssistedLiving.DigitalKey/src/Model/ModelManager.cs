@@ -81,8 +81,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
             var accessSchedules = await Storage.GetLockAccessesSchedulesByOrganizationId(organizationId);
             foreach (var accessSchedule in accessSchedules) 
             {
-                var typedQueryResult = await Storage.GetLockAccessScheduleItemsByScheduleId(accessSchedule.ObjectId);
-                accessSchedule.Items = typedQueryResult;
+                accessSchedule.Items = await Storage.GetLockAccessScheduleItemsByScheduleId(accessSchedule.ObjectId);
             }
             return accessSchedules;
         }
@@ -220,8 +219,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
         public async Task<bool> UpdateLockBatteryStatus(string lockId, BatteryStatus batteryStatus, DateTime? becameCriticalOrWorseAt, TimeSpan criticalBatteryDenyLockCommunicationDelay)
         {
             var existingLock = await Storage.GetLockByObjectId(lockId);
-            var lockPersisted = await UpdateLockBatteryStatus(existingLock, batteryStatus, becameCriticalOrWorseAt, criticalBatteryDenyLockCommunicationDelay);
-            return lockPersisted;
+            return await UpdateLockBatteryStatus(existingLock, batteryStatus, becameCriticalOrWorseAt, criticalBatteryDenyLockCommunicationDelay);
         }
 
         /// <summary>
@@ -370,8 +368,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
             var parFile = await Storage.GetParameterFileByObjectId(filename);
             if (parFile != null)
             {
-                var lockPars = await Storage.GetLockParameters(filename);
-                parFile.Parameters = lockPars;
+                parFile.Parameters = await Storage.GetLockParameters(filename);
             }
             return parFile;
         }
@@ -885,8 +882,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
                 Logger.Debug(DEBUG_TAG, $"Key has expired for lock id: {lockId}");
                 return new AccessItemCollection();
             }
-            var accessItems = await Storage.GetAccessItemsForLockKeyId(lockKey.ObjectId);
-            return accessItems;
+            return await Storage.GetAccessItemsForLockKeyId(lockKey.ObjectId);
         }
 
         /// <summary>
@@ -958,8 +954,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
                 Logger.Debug(DEBUG_TAG, $"No blacklist found for lock id: {lockId}");
                 return null;
             }
-            var blackList = lockBlackList[0];
-            return blackList;
+            return lockBlackList[0];
         }
 
         /// <summary>
