@@ -127,8 +127,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
 
         protected byte[] GetBytes(string str)
         {
-            byte[] bytes = Encoding.UTF8.GetBytes(str);
-            return bytes;
+            return Encoding.UTF8.GetBytes(str);
         }
     }
 }
