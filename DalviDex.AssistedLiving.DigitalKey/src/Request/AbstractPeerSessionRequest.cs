@@ -148,8 +148,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
 			}
 			Logger.Debug(DEBUG_TAG, $"Running session completed!");
 
-			var response = await CreateResponse();
-			return response;
+			return await CreateResponse();
 		}
 
 		/// <summary>
@@ -157,8 +156,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
 		/// </summary>
 		protected virtual Task<R> CreateResponse()
 		{
-			var response = new R();
-			return Task.FromResult(response);
+			return Task.FromResult(new R());
 		}
 
 		public override bool IsCancellable()
