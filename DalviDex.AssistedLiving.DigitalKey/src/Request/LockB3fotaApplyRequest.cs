@@ -46,9 +46,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
         protected override async Task<B3FotaResponse> CreateResponse()
         {
             Logger.Info(DEBUG_TAG, $"Creating response");
-            var result = await base.CreateResponse();
-
-            return result;
+            return await base.CreateResponse();
         }
 
         internal virtual void OnB3FotaApplyFirmwareComplete(B3fotaSessionFirmwareAppliedEventArgs e)
