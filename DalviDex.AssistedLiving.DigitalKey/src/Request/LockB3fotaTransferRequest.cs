@@ -193,9 +193,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
         {
             Logger.Info(DEBUG_TAG, "Creating response");
 
-            var response = await base.CreateResponse();
-
-            return response;
+            return await base.CreateResponse();
         }
     }
 }
