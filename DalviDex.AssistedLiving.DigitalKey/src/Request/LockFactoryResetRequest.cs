@@ -35,10 +35,9 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
                     throw new SharedCoreException(SharedCore.Exceptions.SharedCoreErrorCode.LegacyHardwareNotSupported);
 
                 case Model.LockProtocolType.Tyra:
-                    var tyraSession = new TyraLockFactoryResetSession(transport,
+                    session = new TyraLockFactoryResetSession(transport,
                                     ClientIds, lockObject.ObjectId, Core.AssistedLivingManager.Authorization,
                                     Core.Settings, Core.Analytics, Core.DigitalKeyManager.Model, Core.NativeImplementations);
-                    session = tyraSession;
                     break;
 
                 default:
@@ -80,8 +79,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
         protected override async Task<LockFactoryResetResponse> CreateResponse()
         {
             Logger.Info(DEBUG_TAG, "Creating lock-param response");
-            var response = await base.CreateResponse();
-            return response;
+            return await base.CreateResponse();
         }
     }
 }
