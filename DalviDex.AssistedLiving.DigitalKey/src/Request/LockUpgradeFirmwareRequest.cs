@@ -339,10 +339,9 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
 			request.IsConnecting += () => FirmwareUpgradeStateChanged?.Invoke(FirmwareUpgradeState.StartingRequest);
 			request.ConnectionComplete += (ConnectionResult connectionResult) =>
 			{
-				var result = connectionResult;
 				// Moves to TransferingFirmware only after a successful connection. A failed
 				// connection raises no state change here.
-				if (result == ConnectionResult.Successfull)
+				if (connectionResult == ConnectionResult.Successfull)
 				{
 					FirmwareUpgradeStateChanged?.Invoke(FirmwareUpgradeState.TransferingFirmware);
 				}
