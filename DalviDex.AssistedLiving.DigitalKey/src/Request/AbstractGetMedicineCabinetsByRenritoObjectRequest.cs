@@ -47,12 +47,10 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
 	            }
             }
 
-            var response = new GetMedicineCabinetsResponse
+            return new GetMedicineCabinetsResponse
             {
 	            MedicineCabinets = medicineCabinets
             };
-
-            return response;
         }
     }
 }
