@@ -103,9 +103,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
             if (VerifyHTTPStatusCode(response.StatusCode))
             {
                 string content = await response.Content.ReadAsStringAsync();
-                JSONMedicineCabinetsResponse jsonResponse =
-                    JsonConvert.DeserializeObject<JSONMedicineCabinetsResponse>(content);
-                return jsonResponse;
+                return JsonConvert.DeserializeObject<JSONMedicineCabinetsResponse>(content);
             }
 
             return null;
@@ -216,9 +214,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Server
             if (VerifyHTTPStatusCode(response.StatusCode))
             {
                 string content = await response.Content.ReadAsStringAsync();
-                JSONBluetoothTagsResponse jsonResponse =
-                    JsonHelper.DeserializeObject<JSONBluetoothTagsResponse>(content);
-                return jsonResponse;
+                return JsonHelper.DeserializeObject<JSONBluetoothTagsResponse>(content);
             }
 
             return null;
