@@ -232,8 +232,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
                     {
                         Logger.Info(DEBUG_TAG, $"Keyfile not large enough and ZeroList in Lock. Replacing with default KeyFile");
 
-                        KeyFile defaultKeyFile = await CreateDefaultKeyFile(lockId, lockFirmwareVersion).ConfigureAwait(false);
-                        return defaultKeyFile;
+                        return await CreateDefaultKeyFile(lockId, lockFirmwareVersion).ConfigureAwait(false);
                     }
 
                     Logger.Info(DEBUG_TAG, $"Keyfile not large enough, but already has a proper Keyfile. Let keep it. Returning no Keyfile");
@@ -248,8 +247,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
                 {
                     Logger.Info(DEBUG_TAG, $"No Keyfile available. But ZeroList in Lock. Replacing with default KeyFile");
 
-                    KeyFile defaultKeyFile = await CreateDefaultKeyFile(lockId, lockFirmwareVersion).ConfigureAwait(false);
-                    return defaultKeyFile;
+                    return await CreateDefaultKeyFile(lockId, lockFirmwareVersion).ConfigureAwait(false);
                 }
 
                 Logger.Info(DEBUG_TAG, $"No Keyfile available. And Lock contains Keyfile, lets keep it that way. Returning no KeyFile ");
@@ -338,15 +336,13 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
                 }
             }
 
-            var keyFile = new KeyFile()
+            return new KeyFile()
             {
                 ObjectId = "1",
                 LockId = lockId,
                 Version = 1,
                 Content = Convert.ToBase64String(byteList.ToArray())
             };
-
-            return keyFile;
         }
 
         /// <summary>
