@@ -92,8 +92,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
             {
                 UpdateSessionStatus(SharedResources.Resources.SharedResource.UpdatingBlocklist);
 
-                var blVersion = await Communicator.GetBlacklistVersion();
-                var lockBListVersion = blVersion;
+                var lockBListVersion = await Communicator.GetBlacklistVersion();
                 var didUpdateBlacklist = false;
 
                 Logger.Debug(DEBUG_TAG, "Lock's blacklist version: " + lockBListVersion);
@@ -107,8 +106,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
                     await Communicator.UpdateBlacklist(lockBlacklistObject.Content);
                     didUpdateBlacklist = true;
                     
-                    var verifyBLVersion = await Communicator.GetBlacklistVersion();
-                    lockBListVersion = verifyBLVersion;
+                    lockBListVersion = await Communicator.GetBlacklistVersion();
 
                     Logger.Debug(DEBUG_TAG, "After update, lock report blacklist version " + lockBListVersion);
 
