@@ -255,8 +255,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
             {
                 Logger.Warn(DEBUG_TAG, "Failed stopping B3FOTA on cleanup (" + ex.Message + ")", ex);
             }
-            var ret = await base.Cleanup(behaviour);
-            return ret;
+            return await base.Cleanup(behaviour);
         }
         #endregion
 
