@@ -229,8 +229,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
             Logger.Info(DEBUG_TAG, "Cleanup session: force transport disconnection!");
 
             /// Always close down communication gracefully...
-            var ok = await base.Cleanup(SessionCleanupBehaviour.Gracefully);
-            return ok;
+            return await base.Cleanup(SessionCleanupBehaviour.Gracefully);
         }
         #endregion
 
