@@ -60,8 +60,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
                     if (!Communicator.Connected)
                     {
                         // Each attempt gets the per-attempt timeout, not the whole session budget.
-                        var connected = await Communicator.Connect(SetupAttemptTimeout);
-                        return (connected);
+                        return await Communicator.Connect(SetupAttemptTimeout);
                     }
                 }
             }
