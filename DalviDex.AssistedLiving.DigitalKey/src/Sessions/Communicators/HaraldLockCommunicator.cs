@@ -222,8 +222,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Communicators
         public async Task<byte[]> ReadParameters(HaraldParameterType parametersToRead)
         {
             var param = new byte[] { (byte)parametersToRead };
-            byte[] response = await Protocol.Inquire(HaraldLockProtocolCommand.PDU_GET_PARAMETER, param);
-            return response;
+            return await Protocol.Inquire(HaraldLockProtocolCommand.PDU_GET_PARAMETER, param);
         }
 
         public async Task WriteParameters(byte[] data)
