@@ -257,8 +257,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Communicators
 
             // BitConverter uses the platform's byte order, which is little-endian on the usual
             // phone CPUs, matching the low-byte-first layout used in Login.
-            var blacklistVersion = BitConverter.ToUInt32(response, 0);
-            return blacklistVersion;
+            return BitConverter.ToUInt32(response, 0);
         }
 
         public Task UpdateBlacklist(string base64EncodedData)
@@ -449,8 +448,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Communicators
 
             B3fotaMaxBufferSize = response[0];
             // Byte 1 is the lock's sync state; NOT_STARTED is the fallback passed to ParseEnum.
-            var state = EnumUtils.ParseEnum(response[1], B3fotaSyncState.NOT_STARTED);
-            return state;
+            return EnumUtils.ParseEnum(response[1], B3fotaSyncState.NOT_STARTED);
         }
 
         public async Task<bool> B3fotaStopSync(int timeoutSeconds = 30)
