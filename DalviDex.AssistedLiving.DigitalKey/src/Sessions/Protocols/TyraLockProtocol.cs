@@ -69,9 +69,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols
 
 			Logger.Debug(DEBUG_TAG, "Wait done - proceed with sending our request");
 
-			var response = await WritePacket(TyraLockProtocolType.REQUEST, command, payload, timeoutSeconds);
-
-			return response;
+			return await WritePacket(TyraLockProtocolType.REQUEST, command, payload, timeoutSeconds);
 		}
 
 		public async Task Respond(TyraLockProtocolCommand command, TyraLockProtocolErrorCode errorCode)
