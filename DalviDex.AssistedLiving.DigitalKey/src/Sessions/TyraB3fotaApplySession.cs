@@ -96,8 +96,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
                 // WaitOne returns false when the 40000 ms (40 s) limit passes, so the result is
                 // negated to mean "timed out"; a timeout is only logged and the session ends
                 // normally.
-                bool didTimeout = !waitForApplyComplete.WaitOne(40000);
-                return didTimeout;
+                return !waitForApplyComplete.WaitOne(40000);
             });
 
             if (applyTimedOut == true)
