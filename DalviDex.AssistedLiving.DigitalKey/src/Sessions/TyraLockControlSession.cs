@@ -258,7 +258,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
 			if (LockControl == TyraLockControlType.Lock || LockControl == TyraLockControlType.Unlock)
 			{
 				// Report for battery status is only sent when command is lock or unlock
-				var batteryStatus = new BatteryStatusLockReport()
+				CreateLockReport(new BatteryStatusLockReport()
 				{
 					ValueBefore = lockInformation.BatteryValueBefore,
 					ValueAfter = lockInformation.BatteryValueAfter,
@@ -266,8 +266,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
 					ResistorValueAfter = LockProperties.SupportsBatteryResistance ? lockInformation.BatteryResistorValueAfter : (int?)null,
 					EnergyCost = LockProperties.SupportsMotorEffect ? lockInformation.MotorEffect : (int?)null
 
-				};
-				CreateLockReport(batteryStatus);
+				});
 			}
 
 			var lockFirmwareVersion = LockProperties.LockVersion;
