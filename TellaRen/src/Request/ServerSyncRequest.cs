@@ -1,5 +1,4 @@
 using System;
-using RenritoPhoneCoreApi = TellaRen.IModuleSupportedCore;
 
 using System.Threading.Tasks;
 using DalviDex.AssistedLiving.Request;
@@ -16,7 +15,7 @@ namespace TellaRen.Request
     /// Full sync of a logged-in session: cache, planned shifts, messages and firmware, each step
     /// only when its permission or setting is on, then a check that may log the user out.
     /// </summary>
-    public class ServerSyncRequest: AbstractLoggedInRequest<ServerSyncResponse, RenritoPhoneCoreApi>
+    public class ServerSyncRequest: AbstractLoggedInRequest<ServerSyncResponse, IModuleSupportedCore>
     {
 
         protected override async Task VerifyPreconditions()
