@@ -245,7 +245,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         {
             // The delete count is ignored, so true is returned even when no report with this id
             // existed.
-            await storage.FindAndRemoveObjects<SQLiteArrivedNFCReport, ArrivedNFCReport>(accessLock => accessLock.ObjectId == id);
+            await storage.FindAndRemoveObjects<SQLiteArrivedNFCReport, ArrivedNFCReport>(report => report.ObjectId == id);
             return true;
         }
 
@@ -341,7 +341,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         internal async Task<bool> RemoveArrivedBluetoothTagReportByObjectId(string id)
         {
             // The delete result is ignored, so true is returned even when no report matched.
-            await storage.FindAndRemoveObjects<SQLiteArrivedBluetoothTagReport, ArrivedBluetoothTagReport>(accessLock => accessLock.ObjectId == id);
+            await storage.FindAndRemoveObjects<SQLiteArrivedBluetoothTagReport, ArrivedBluetoothTagReport>(report => report.ObjectId == id);
             return true;
         }
 
