@@ -76,7 +76,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
 
             // Returns a single tag for the ObjectId; if several rows matched, which one comes back
             // is decided by FindAndExtractObject.
-            return this.storage.FindAndExtractObject<SQLiteNFCTag, NFCTag>(map => map.ObjectId == id);
+            return this.storage.FindAndExtractObject<SQLiteNFCTag, NFCTag>(tag => tag.ObjectId == id);
         }
 
         internal Task<NFCTag> GetNFCTagForClient(string clientId)
@@ -85,21 +85,21 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
 
             // Lookup by client rather than tag key; a client with more than one stored tag still
             // yields only one.
-            return this.storage.FindAndExtractObject<SQLiteNFCTag, NFCTag>(map => map.ClientId == clientId);
+            return this.storage.FindAndExtractObject<SQLiteNFCTag, NFCTag>(tag => tag.ClientId == clientId);
         }
 
         internal Task<NFCTag> GetNFCTagBySerialnumber(string serialnumber)
         {
             Logger.Debug(DEBUG_TAG, $"Getting NFCTag by serialnumber {serialnumber}");
 
-            return this.storage.FindAndExtractObject<SQLiteNFCTag, NFCTag>(map => map.SerialNumber == serialnumber);
+            return this.storage.FindAndExtractObject<SQLiteNFCTag, NFCTag>(tag => tag.SerialNumber == serialnumber);
         }
 
         internal Task<NFCTag> GetNFCTagByDeviceAddress(string deviceAddress)
         {
             Logger.Debug(DEBUG_TAG, $"Getting NFCTag by Identifier {deviceAddress}");
 
-            return this.storage.FindAndExtractObject<SQLiteNFCTag, NFCTag>(map => map.DeviceAddress == deviceAddress);
+            return this.storage.FindAndExtractObject<SQLiteNFCTag, NFCTag>(tag => tag.DeviceAddress == deviceAddress);
         }
 
         internal async Task<bool> StoreServices(List<Service> services)
