@@ -44,8 +44,8 @@ internal partial class SQLiteStorage : DigitalKey.Storage.SQLiteStorage
         // the returned count is the number of removed rows, so zero means nothing matched; with a
         // null argument the filter matches only rows whose id is also null.
         var plannedServices =
-            await storage.FindAndRemoveObjects<SQLitePlannedService, PlannedService>(plannedServices =>
-                plannedServices.PlannedClientActivityId == plannedClientActivityId);
+            await storage.FindAndRemoveObjects<SQLitePlannedService, PlannedService>(plannedService =>
+                plannedService.PlannedClientActivityId == plannedClientActivityId);
         return plannedServices.Count;
     }
 
