@@ -32,15 +32,15 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server.Request
 		/// </summary>
 		public bool MapFromModel(object modelObject)
 		{
-			if (modelObject is ArrivedBluetoothTagReport jreq)
+			if (modelObject is ArrivedBluetoothTagReport report)
 			{
-				OrganizationId = jreq.OrganizationId ;
-				ResourceId = jreq.ResourceId ;
-				MobilePhoneId = jreq.MobilePhoneId;
-				ClientId = jreq.ClientId;
+				OrganizationId = report.OrganizationId ;
+				ResourceId = report.ResourceId ;
+				MobilePhoneId = report.MobilePhoneId;
+				ClientId = report.ClientId;
 				// The report's Created time is sent as an ISO 8601 UTC string under "ArrivedAt";
 				// MapToModel turns it back into a UTC DateTime.
-				ArrivedAt = DateTimeHandler.GetISO8601UTCString(jreq.Created);
+				ArrivedAt = DateTimeHandler.GetISO8601UTCString(report.Created);
 				return true;
 			}
 			return false;
@@ -48,13 +48,13 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server.Request
 
 		public bool MapToModel(object modelObject)
 		{
-			if (modelObject is ArrivedBluetoothTagReport jreq)
+			if (modelObject is ArrivedBluetoothTagReport report)
 			{
-				jreq.OrganizationId = OrganizationId;
-				jreq.ResourceId = ResourceId;
-				jreq.MobilePhoneId = MobilePhoneId;
-				jreq.ClientId = ClientId;
-				jreq.Created = DateTimeHandler.GetUTCDateTimeFromISO8601UTCString(ArrivedAt);
+				report.OrganizationId = OrganizationId;
+				report.ResourceId = ResourceId;
+				report.MobilePhoneId = MobilePhoneId;
+				report.ClientId = ClientId;
+				report.Created = DateTimeHandler.GetUTCDateTimeFromISO8601UTCString(ArrivedAt);
 				return true;
 			}
 			return false;
