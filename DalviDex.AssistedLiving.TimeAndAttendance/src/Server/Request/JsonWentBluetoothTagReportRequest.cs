@@ -28,14 +28,14 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server.Request
 
 		public bool MapFromModel(object modelObject)
 		{
-			if (modelObject is WentBluetoothTagReport jreq)
+			if (modelObject is WentBluetoothTagReport report)
 			{
-				OrganizationId = jreq.OrganizationId ;
-				ResourceId = jreq.ResourceId ;
-				MobilePhoneId = jreq.MobilePhoneId;
-				ClientId = jreq.ClientId;
+				OrganizationId = report.OrganizationId ;
+				ResourceId = report.ResourceId ;
+				MobilePhoneId = report.MobilePhoneId;
+				ClientId = report.ClientId;
 				// The report's creation time is sent as the leaving time.
-				WentAt = DateTimeHandler.GetISO8601UTCString(jreq.Created);
+				WentAt = DateTimeHandler.GetISO8601UTCString(report.Created);
 				return true;
 			}
 			return false;
@@ -43,13 +43,13 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server.Request
 
 		public bool MapToModel(object modelObject)
 		{
-			if (modelObject is WentBluetoothTagReport jreq)
+			if (modelObject is WentBluetoothTagReport report)
 			{
-				jreq.OrganizationId = OrganizationId;
-				jreq.ResourceId = ResourceId;
-				jreq.MobilePhoneId = MobilePhoneId;
-				jreq.ClientId = ClientId;
-				jreq.Created = DateTimeHandler.GetUTCDateTimeFromISO8601UTCString(WentAt);
+				report.OrganizationId = OrganizationId;
+				report.ResourceId = ResourceId;
+				report.MobilePhoneId = MobilePhoneId;
+				report.ClientId = ClientId;
+				report.Created = DateTimeHandler.GetUTCDateTimeFromISO8601UTCString(WentAt);
 				return true;
 			}
 			return false;
