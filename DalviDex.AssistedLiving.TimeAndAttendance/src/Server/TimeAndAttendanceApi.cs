@@ -369,15 +369,15 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server
 		{
 			// The NFC arrival and departure reports are sent as POST with the JSON string as the
 			// body.
-			var subUrl = $"{baseUrl}/NFCTags/{nfcId}/ReportArrived";
-			return restClient.DoRequest(subUrl, HttpMethod.Post, jsonReq, string.Empty,
+			var url = $"{baseUrl}/NFCTags/{nfcId}/ReportArrived";
+			return restClient.DoRequest(url, HttpMethod.Post, jsonReq, string.Empty,
 				GetHeaders(), true, 60, false);
 		}
 
 		public Task<HttpResponseMessage> ReportNFCWent(string nfcId, string jsonReq)
 		{
-			var subUrl = $"{baseUrl}/NFCTags/{nfcId}/ReportWent";
-			return restClient.DoRequest(subUrl, HttpMethod.Post, jsonReq, string.Empty,
+			var url = $"{baseUrl}/NFCTags/{nfcId}/ReportWent";
+			return restClient.DoRequest(url, HttpMethod.Post, jsonReq, string.Empty,
 				GetHeaders(), true, 60, false);
 		}
 
@@ -385,15 +385,15 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server
 		{
 			// The Bluetooth tag reports use PUT, unlike the NFC reports, so the two cannot share
 			// one method without changing the verb.
-			var subUrl = $"{baseUrl}/BluetoothTags/{bluetoothTagId}/ReportArrived";
-			return restClient.DoRequest(subUrl, HttpMethod.Put, jsonReq, string.Empty,
+			var url = $"{baseUrl}/BluetoothTags/{bluetoothTagId}/ReportArrived";
+			return restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty,
 				GetHeaders(), true, 60, false);
 		}
 
 		public Task<HttpResponseMessage> ReportBluetoothTagWent(string bluetoothTagId, string jsonReq)
 		{
-			var subUrl = $"{baseUrl}/BluetoothTags/{bluetoothTagId}/ReportWent";
-			return restClient.DoRequest(subUrl, HttpMethod.Put, jsonReq, string.Empty,
+			var url = $"{baseUrl}/BluetoothTags/{bluetoothTagId}/ReportWent";
+			return restClient.DoRequest(url, HttpMethod.Put, jsonReq, string.Empty,
 				GetHeaders(), true, 60, false);
 		}
 	}
