@@ -108,11 +108,11 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server
             }
 
             // request server
-            var formatedEndTimeRequestParameter = Newtonsoft.Json.JsonConvert.SerializeObject(requestParameter);
+            var requestBody = Newtonsoft.Json.JsonConvert.SerializeObject(requestParameter);
             // The serialized body is sent as a pre-built JSON string, so the request type's own
             // property names and converters decide the wire format; the URL carries the workshift
             // id and the activity's own id.
-            System.Net.Http.HttpResponseMessage httpResponse = await this.ServerApi.PutEditClientActivity(clientActivity.WorkshiftId, clientActivity.ObjectId, formatedEndTimeRequestParameter).ConfigureAwait(false);
+            System.Net.Http.HttpResponseMessage httpResponse = await this.ServerApi.PutEditClientActivity(clientActivity.WorkshiftId, clientActivity.ObjectId, requestBody).ConfigureAwait(false);
             //validate result
             if (httpResponse.StatusCode == HttpStatusCode.BadRequest)
             {
@@ -202,11 +202,11 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server
             }
 
             // request server
-            var formatedEndTimeRequestParameter = Newtonsoft.Json.JsonConvert.SerializeObject(requestParameter);
+            var requestBody = Newtonsoft.Json.JsonConvert.SerializeObject(requestParameter);
             // The status handling below mirrors EditClientActivity. 400 means validation failure,
             // 409 and 404 mean conflict, a verified status means reported, and anything else
             // leaves the state unchanged.
-            System.Net.Http.HttpResponseMessage httpResponse = await this.ServerApi.PutEditResourceActivity(resourceActivity.WorkshiftId, resourceActivity.ObjectId, formatedEndTimeRequestParameter).ConfigureAwait(false);
+            System.Net.Http.HttpResponseMessage httpResponse = await this.ServerApi.PutEditResourceActivity(resourceActivity.WorkshiftId, resourceActivity.ObjectId, requestBody).ConfigureAwait(false);
             //validate result
             if (httpResponse.StatusCode == HttpStatusCode.BadRequest)
             {
