@@ -28,7 +28,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server {
 		/// The API implementation comes from the Xamarin.Forms DependencyService, so a platform
 		/// implementation must be registered before this is constructed.
 		/// </summary>
-		internal ServerConnection(ITimeAndAttendanceAuthorization assistedLivingAuthorization, ISettingsManager settings) : base(assistedLivingAuthorization, settings, DependencyService.Get<ITimeAndAttendanceApi>()) {
+		internal ServerConnection(ITimeAndAttendanceAuthorization timeAndAttendanceAuthorization, ISettingsManager settings) : base(timeAndAttendanceAuthorization, settings, DependencyService.Get<ITimeAndAttendanceApi>()) {
 		}
 
 		#region Requests
