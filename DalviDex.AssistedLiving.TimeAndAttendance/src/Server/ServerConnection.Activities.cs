@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 
 using DalviDex.AssistedLiving.TimeAndAttendance.Model;
-using DTO = DalviDex.AssistedLiving.TimeAndAttendance;
 
 namespace DalviDex.AssistedLiving.TimeAndAttendance.Server
 {
@@ -18,7 +17,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server
         /// the activity. The returned value is the activity's CurrentState after any update, so a
         /// status this method does not handle returns the state it had before the call.
         /// </summary>
-        internal async Task<ActivityState> EndClientActivity(DTO.Model.PerformedClientActivity clientActivity, ModelManager modelManager)
+        internal async Task<ActivityState> EndClientActivity(PerformedClientActivity clientActivity, ModelManager modelManager)
         {
             Server.Request.JSONEndClientActivityRequest request = new Server.Request.JSONEndClientActivityRequest()
             {
@@ -61,17 +60,17 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server
             // Notes, services and specified times are read through modelManager and mapped one by
             // one. An empty set from the store sends an empty list, never null, because the lists
             // are created up front.
-            foreach (DTO.Model.ActivityNote note in await clientActivity.GetNotes(modelManager))
+            foreach (ActivityNote note in await clientActivity.GetNotes(modelManager))
             {
                 request.Notes.Add(Mapper.MapFromModel<Server.Model.JSONNote>(note));
             }
 
-            foreach (DTO.Model.ProvidedService providedService in await clientActivity.GetProvidedServices(modelManager))
+            foreach (ProvidedService providedService in await clientActivity.GetProvidedServices(modelManager))
             {
                 request.ProvidedServices.Add(Mapper.MapFromModel<Server.Model.JSONProvidedService>(providedService));
             }
 
-            foreach (DTO.Model.PerformedSpecifiedTime specifiedTime in await clientActivity.GetSpecifiedTimes(modelManager))
+            foreach (PerformedSpecifiedTime specifiedTime in await clientActivity.GetSpecifiedTimes(modelManager))
             {
                 request.SpecifiedTimes.Add(Mapper.MapFromModel<Server.Model.JSONSpecifiedTime>(specifiedTime));
             }
@@ -116,7 +115,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server
         /// The start request carries the organisation and the planned activity id. StartTime and
         /// StartedAt are always equal.
         /// </summary>
-        internal async Task<ActivityState> StartResourceActivity(DTO.Model.PerformedResourceActivity resourceActivity, ModelManager modelManager)
+        internal async Task<ActivityState> StartResourceActivity(PerformedResourceActivity resourceActivity, ModelManager modelManager)
         {
             var request = new Server.Request.JsonStartResourceActivityRequest()
             {
@@ -145,7 +144,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server
                 SharedCore.Logging.Logger.Warn(DEBUG_TAG, "Resource activity start, server is reporting NotFound most likely the workshift hasnt been started correct, remarking workshift as NOT reported");
                 // The lookup can return null; in that case only a warning is logged and nothing is
                 // stored.
-                DTO.Model.PerformedWorkshift workshift = await modelManager.GetWorkshiftById(resourceActivity.WorkshiftId);
+                PerformedWorkshift workshift = await modelManager.GetWorkshiftById(resourceActivity.WorkshiftId);
                 if (workshift != null)
                 {
                     workshift.StartReported = false;
