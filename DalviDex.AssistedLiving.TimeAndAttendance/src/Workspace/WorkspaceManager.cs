@@ -62,8 +62,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Workspace
 
                 // This returns the first client activity that is Ongoing or OngoingReported, or
                 // null when there is no active workshift.
-                var activeClientActivity = ClientActivities.Find(activity => (activity.CurrentState == ActivityState.Ongoing || activity.CurrentState == ActivityState.OngoingReported));
-                return activeClientActivity;
+                return ClientActivities.Find(activity => (activity.CurrentState == ActivityState.Ongoing || activity.CurrentState == ActivityState.OngoingReported));
             }
 
         }
@@ -76,8 +75,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Workspace
 
                 // This returns the first resource activity that is Ongoing or OngoingReported, or
                 // null when there is no active workshift.
-                var activeResourceActivity = ResourceActivities.Find(activity => (activity.CurrentState == ActivityState.Ongoing || activity.CurrentState == ActivityState.OngoingReported));
-                return activeResourceActivity;
+                return ResourceActivities.Find(activity => (activity.CurrentState == ActivityState.Ongoing || activity.CurrentState == ActivityState.OngoingReported));
             }
         }
         public ConcurrentObservableList<PlannedClientActivity> PlannedClientActivities { get; set; }
