@@ -171,8 +171,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server
             if (VerifyHTTPStatusCode(response.StatusCode))
             {
                 var content = await response.Content.ReadAsStringAsync();
-                var result = JsonConvert.DeserializeObject<JSONNFCTagsResponse>(content);
-                return result;
+                return JsonConvert.DeserializeObject<JSONNFCTagsResponse>(content);
             }
 
             // Null signals a failed status. Callers must check before use.
