@@ -40,11 +40,11 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Server
                 if (response.StatusCode == HttpStatusCode.BadRequest)
                 {
                     string data = await response.Content.ReadAsStringAsync();
-                    var response2 = JsonHelper.DeserializeObject<JSONValidationFailuresResponse>(data);
+                    var validationFailures = JsonHelper.DeserializeObject<JSONValidationFailuresResponse>(data);
                     var message = string.Empty;
                     // A null ValidationFailures list throws here and is caught below, leaving the
                     // shift state unchanged.
-                    foreach (var failure in response2.ValidationFailures)
+                    foreach (var failure in validationFailures.ValidationFailures)
                     {
                         // Substring check: a message already contained in the text is not appended
                         // again, so repeated failures show once. Each kept message ends with a
