@@ -39,12 +39,9 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         /// <returns>A collection of planned services</returns>
         internal async Task<PlannedServiceCollection> GetPlannedServicesByPlannedClientActivityId(string plannedClientActivityId)
         {
-            var servicesOnDevice = await storage.FindAndExtractObjects
+            return await storage.FindAndExtractObjects
                 <SQLitePlannedService, PlannedService, PlannedServiceCollection>
                 (service => service.PlannedClientActivityId == plannedClientActivityId);
-
-
-            return servicesOnDevice;
         }
 
         /// <summary>
@@ -130,8 +127,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         internal async Task<bool> StoreWorkshift(PerformedWorkshift workshift)
         {
             Logger.Debug(DEBUG_TAG, "Storing workshift with id " + workshift.ObjectId, "StoreWorkshift");
-            bool success = await storage.InsertOrUpdateObject<SQLitePerformedWorkshift, PerformedWorkshift>(workshift) != null;
-            return success;
+            return await storage.InsertOrUpdateObject<SQLitePerformedWorkshift, PerformedWorkshift>(workshift) != null;
         }
 
         /// <summary>
@@ -199,8 +195,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         internal async Task<bool> StoreProvidedService(ProvidedService providedService)
         {
             Logger.Debug(DEBUG_TAG, "Storing provided service with id " + providedService.ObjectId, "StoreProvidedService");
-            bool success = await storage.InsertOrUpdateObject<SQLiteProvidedService, ProvidedService>(providedService) != null;
-            return success;
+            return await storage.InsertOrUpdateObject<SQLiteProvidedService, ProvidedService>(providedService) != null;
         }
 
         /// <summary>
@@ -271,8 +266,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
 
             Debug.WriteLine("Storing WentNFCReport data: Id="+reportObject.ObjectId+"   Key="+reportObject.NFCId);
 
-            bool success = await storage.InsertOrUpdateObject<SQLiteWentNFCReport, WentNFCReport>(reportObject) != null;
-            return success;
+            return await storage.InsertOrUpdateObject<SQLiteWentNFCReport, WentNFCReport>(reportObject) != null;
         }
 
         /// <summary>
@@ -368,8 +362,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Storage
         {
             Logger.Debug(DEBUG_TAG, "Storing Went Bluetooth Tag report with id " + reportObject.ObjectId, "StoreWentBluetoothTagReport");
 
-            bool success = await storage.InsertOrUpdateObject<SQLiteWentBluetoothTagReport, WentBluetoothTagReport>(reportObject) != null;
-            return success;
+            return await storage.InsertOrUpdateObject<SQLiteWentBluetoothTagReport, WentBluetoothTagReport>(reportObject) != null;
         }
 
     }
