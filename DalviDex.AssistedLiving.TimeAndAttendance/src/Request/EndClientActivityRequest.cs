@@ -80,9 +80,7 @@ namespace DalviDex.AssistedLiving.TimeAndAttendance.Request
                 // A failed or cancelled lock operation throws before anything is stored. The
                 // activity then stays unended in storage even though its in-memory state was
                 // already set to Ended.
-                LockControlResponse? lockControlResponse = await ControlLock(clientActivity.ClientId);
-
-                response.LockControlResponse = lockControlResponse;
+                response.LockControlResponse = await ControlLock(clientActivity.ClientId);
             }
             //Creating report about whoom as clocked out on metiot
             else if (RecieptType == RenritoObjectType.NFCTag)
