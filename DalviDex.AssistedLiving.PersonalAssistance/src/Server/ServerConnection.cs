@@ -187,8 +187,7 @@ namespace DalviDex.AssistedLiving.PersonalAssistance.Server
                 var parsedResponse = content.DeserializeObject<JSONTimesheetsItemsResponse>();
                 foreach (var JSONTime in parsedResponse.AssistanceTimesheetItems)
                 {
-                    var time = Mapper.MapToModel<JSONAssistanceTime, AssistanceTime>(JSONTime);
-                    times.Add(time);
+                    times.Add(Mapper.MapToModel<JSONAssistanceTime, AssistanceTime>(JSONTime));
                 }
             }
             return times;
