@@ -192,7 +192,7 @@ namespace DalviDex.Integration.DalsaTra
                 
                 if (hasDeprecatedVersion)
                 {
-                    loginResult = 13;
+                    loginResult = DalsaTraIntegrationIntentContract.INTENT_EXTRAS_CODE_LOGIN_OK_WARNING_DEPRECATEDVERSION;
                 }
 
                 dalsaTraIntegrationTransport.SendGenericRegistrationResponse("se.renrito.broadcast.partner.RSP_LOGIN", loginResult, passOnPartnerBundle, string.Empty, PartnerPackageName);
@@ -250,7 +250,7 @@ namespace DalviDex.Integration.DalsaTra
             else
                 Logger.Info(DEBUG_TAG, "Service already started");
 
-            dalsaTraIntegrationTransport.SendGenericRegistrationResponse("se.renrito.broadcast.partner.RSP_START_SERVICE", 0, passOnPartnerBundle, string.Empty, PartnerPackageName);
+            dalsaTraIntegrationTransport.SendGenericRegistrationResponse("se.renrito.broadcast.partner.RSP_START_SERVICE", DalsaTraIntegrationIntentContract.INTENT_EXTRAS_CODE_OK, passOnPartnerBundle, string.Empty, PartnerPackageName);
         }
 
         public async Task StopIntegrationService(object passOnPartnerBundle)
@@ -267,7 +267,7 @@ namespace DalviDex.Integration.DalsaTra
             else
                 Logger.Info(DEBUG_TAG, "Already stopped");
 
-            dalsaTraIntegrationTransport.SendGenericRegistrationResponse("se.renrito.broadcast.partner.RSP_STOP_SERVICE", 0, passOnPartnerBundle, string.Empty, PartnerPackageName);
+            dalsaTraIntegrationTransport.SendGenericRegistrationResponse("se.renrito.broadcast.partner.RSP_STOP_SERVICE", DalsaTraIntegrationIntentContract.INTENT_EXTRAS_CODE_OK, passOnPartnerBundle, string.Empty, PartnerPackageName);
         }
         
         /// <summary>
@@ -554,7 +554,7 @@ namespace DalviDex.Integration.DalsaTra
             async Task OperationCancelled()
             {
                 await MoveBack();
-                dalsaTraIntegrationTransport.SendGenericRegistrationResponse("se.renrito.broadcast.partner.RSP_BT_OP", 10, passOnPartnerBundle,
+                dalsaTraIntegrationTransport.SendGenericRegistrationResponse("se.renrito.broadcast.partner.RSP_BT_OP", DalsaTraIntegrationIntentContract.INTENT_EXTRAS_CODE_CANCELLED, passOnPartnerBundle,
                     string.Empty, PartnerPackageName);
                 waitForOperation.Set();
             }
@@ -572,7 +572,7 @@ namespace DalviDex.Integration.DalsaTra
                 }
                 else
                 {
-                    dalsaTraIntegrationTransport.SendGenericRegistrationResponse("se.renrito.broadcast.partner.RSP_BT_OP", 0,
+                    dalsaTraIntegrationTransport.SendGenericRegistrationResponse("se.renrito.broadcast.partner.RSP_BT_OP", DalsaTraIntegrationIntentContract.INTENT_EXTRAS_CODE_OK,
                         passOnPartnerBundle,
                         string.Empty, PartnerPackageName);
                 }
@@ -816,7 +816,7 @@ namespace DalviDex.Integration.DalsaTra
                 }
 
                 // Updates are always refused with code 10 once the service is running.
-                dalsaTraIntegrationTransport.SendGenericRegistrationResponse("se.renrito.broadcast.partner.RSP_UPDATE", 10, passOnPartnerBundle, "Update cancelled by system", PartnerPackageName);
+                dalsaTraIntegrationTransport.SendGenericRegistrationResponse("se.renrito.broadcast.partner.RSP_UPDATE", DalsaTraIntegrationIntentContract.INTENT_EXTRAS_CODE_CANCELLED, passOnPartnerBundle, "Update cancelled by system", PartnerPackageName);
             }
             catch (Exception ex)
             {
@@ -924,7 +924,7 @@ namespace DalviDex.Integration.DalsaTra
             DalviDexSharedUI.AbstractDalviDexSharedUI.Core.Analytics.TrackEvent("BroadcastDalsaTra_Focus");
             Logger.Info(DEBUG_TAG, "Switching focus to PI.");
             dalsaTraIntegrationTransport.Focus();
-            dalsaTraIntegrationTransport.SendGenericRegistrationResponse("se.renrito.broadcast.partner.RSP_FOCUS", 0, passOnPartnerBundle, string.Empty, PartnerPackageName);
+            dalsaTraIntegrationTransport.SendGenericRegistrationResponse("se.renrito.broadcast.partner.RSP_FOCUS", DalsaTraIntegrationIntentContract.INTENT_EXTRAS_CODE_OK, passOnPartnerBundle, string.Empty, PartnerPackageName);
         }
         #endregion
 
@@ -1047,7 +1047,7 @@ namespace DalviDex.Integration.DalsaTra
                 switch (sharedCoreException.GetEnumErrorCode())
                 {
                     case SharedCoreErrorCode.NoProfile:
-                        dalsaTraIntegrationTransport.SendGenericRegistrationResponse(responseIntent, 11, partnerBundle, "No user logged in", PartnerPackageName);
+                        dalsaTraIntegrationTransport.SendGenericRegistrationResponse(responseIntent, DalsaTraIntegrationIntentContract.INTENT_EXTRAS_CODE_USER_NOT_LOGGED_IN, partnerBundle, "No user logged in", PartnerPackageName);
                         break;
                     case SharedCoreErrorCode.ChallengeGeneratedFailed:
                     case SharedCoreErrorCode.ChallengeTimedOut:
