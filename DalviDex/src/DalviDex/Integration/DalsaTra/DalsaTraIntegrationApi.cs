@@ -335,13 +335,13 @@ namespace DalviDex.Integration.DalsaTra
 
                     if (getLocksResponse != null && getLocksResponse.Locks.Count > 0)
                     {
-                        AssistedLiving.DigitalKey.Model.Lock key = getLocksResponse.Locks.ToArray()[0];
+                        AssistedLiving.DigitalKey.Model.Lock lockObject = getLocksResponse.Locks.ToArray()[0];
                         
                         // Change battery on lock
                         await DalviDexSharedUI.AbstractDalviDexSharedUI.Core.ProcessRequest<BatteryChangeRequest, BatteryChangeResponse>(new BatteryChangeRequest
                         {
                             Token = token,
-                            LockId = key.ObjectId,
+                            LockId = lockObject.ObjectId,
                             ClientId = client.ObjectId
                         });
                         Logger.Info(DEBUG_TAG, "Changed battery!");
