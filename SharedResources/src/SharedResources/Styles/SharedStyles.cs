@@ -236,19 +236,19 @@ namespace SharedResources.Styles
         {
             // Each flag turns its side on (4) or off (0). Argument order is left, top, right,
             // bottom. Example: GetThickness04(top: false) gives (4, 0, 4, 4).
-            return new Thickness(left?4:0 , top?4:0, right?4:0, bottom?4:0);
+            return new Thickness(left?Thickness04:0 , top?Thickness04:0, right?Thickness04:0, bottom?Thickness04:0);
         }
 
         public static Thickness GetThickness08(bool left = true, bool top = true, bool right = true, bool bottom = true)
         {
-            return new Thickness(left ? 8 : 0, top ? 8 : 0, right ? 8 : 0, bottom ? 8 : 0);
+            return new Thickness(left ? Thickness08 : 0, top ? Thickness08 : 0, right ? Thickness08 : 0, bottom ? Thickness08 : 0);
         }
 
         public static Thickness GetThickness16(bool left = true, bool top = true, bool right = true, bool bottom = true)
         {
             // Example: GetThickness16(left: false, right: false) gives vertical-only padding (0,
             // 16, 0, 16).
-            return new Thickness(left ? 16 : 0, top ? 16 : 0, right ? 16 : 0, bottom ? 16 : 0);
+            return new Thickness(left ? Thickness16 : 0, top ? Thickness16 : 0, right ? Thickness16 : 0, bottom ? Thickness16 : 0);
         }
 
         public static Thickness GetThickness32(bool left = true, bool top = true, bool right = true, bool bottom = true)
@@ -258,12 +258,12 @@ namespace SharedResources.Styles
 
         public static Thickness GetThickness48(bool left = true, bool top = true, bool right = true, bool bottom = true)
         {
-            return new Thickness(left ? 48 : 0, top ? 48 : 0, right ? 48 : 0, bottom ? 48 : 0);
+            return new Thickness(left ? Thickness48 : 0, top ? Thickness48 : 0, right ? Thickness48 : 0, bottom ? Thickness48 : 0);
         }
 
         public static Thickness GetThickness64(bool left = true, bool top = true, bool right = true, bool bottom = true)
         {
-            return new Thickness(left ? 64 : 0, top ? 64 : 0, right ? 64 : 0, bottom ? 64 : 0);
+            return new Thickness(left ? Thickness64 : 0, top ? Thickness64 : 0, right ? Thickness64 : 0, bottom ? Thickness64 : 0);
         }
 
         public static Thickness GetThicknessNone()
