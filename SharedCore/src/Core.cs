@@ -324,11 +324,9 @@ namespace SharedCore{
 
             request.IsProcessingInBackground = true;
 
-            Task task = Task.Run(async () => {
+            return Task.Run(async () => {
                 await this.ProcessRequest<T, R>(request);
             });
-
-            return task;
         }
 
         /// <summary>
