@@ -34,9 +34,7 @@ namespace SharedCore.Time {
                 return TimeSpan.FromMilliseconds(Math.Pow(2, attemptNumber));
             }
 
-            System.Threading.Tasks.Task<T> result = 
-                Policy.Handle<E>().WaitAndRetryAsync(numRetries, pollyRetryAttempt).ExecuteAsync(action);
-            return result;
+            return Policy.Handle<E>().WaitAndRetryAsync(numRetries, pollyRetryAttempt).ExecuteAsync(action);
         }
 
         // Falls back to DateTime.MinValue if the NTP request fails
@@ -50,8 +48,7 @@ namespace SharedCore.Time {
                 // retries.
                 Yort.Ntp.NtpClient client = new NtpClient("pool.ntp.org");
                 RequestTimeResult response = await AttemptAndRetry<NtpNetworkException, RequestTimeResult>(async () => {
-                    RequestTimeResult result = await client.RequestTimeAsync();
-                    return result;
+                    return await client.RequestTimeAsync();
                 }).ConfigureAwait(false);
                 stopwatch.Stop();
                 
