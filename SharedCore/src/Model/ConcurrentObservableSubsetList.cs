@@ -90,9 +90,7 @@ namespace SharedCore.Model
             if (Any())
                 Clear();
 
-            var dataSubset = fullList.Where(x => subsetFilter(x));
-
-            AddRange(dataSubset);
+            AddRange(fullList.Where(x => subsetFilter(x)));
         }
     }
 }
