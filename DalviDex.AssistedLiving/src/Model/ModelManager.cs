@@ -10,7 +10,6 @@ using SharedCore.Logging;
 using SharedCore.Model;
 using SharedCore.Storage.BaseSQLite;
 using SharedCore.Settings;
-using SharedCore.Settings.Model;
 using SharedCore.Time;
 using System.Linq;
 
@@ -58,7 +57,7 @@ namespace DalviDex.AssistedLiving.Model
             {
                 // DateTime.MinValue marks the data as never synced, so the next sync starts from
                 // scratch rather than from a stale time.
-                await settingsManager.UpdateCoreSetting((CoreSettingType)AssistedLivingSettingTypes.DataSyncedTime, DateTime.MinValue.ToUniversalTime());
+                await settingsManager.UpdateCoreSetting(AssistedLivingSettingTypes.DataSyncedTime, DateTime.MinValue.ToUniversalTime());
                 return true;
             }
             return false;
@@ -75,7 +74,7 @@ namespace DalviDex.AssistedLiving.Model
             {
                 // Same reset as ClearAllData: after dropping cached rows the last sync time no
                 // longer matches local data.
-                await settingsManager.UpdateCoreSetting((CoreSettingType)AssistedLivingSettingTypes.DataSyncedTime, DateTime.MinValue.ToUniversalTime());
+                await settingsManager.UpdateCoreSetting(AssistedLivingSettingTypes.DataSyncedTime, DateTime.MinValue.ToUniversalTime());
                 return true;
             }
             return false;
