@@ -5,7 +5,6 @@ using DalviDex.AssistedLiving.Model;
 using SharedCore.ResourcePermissions;
 using DalviDex.AssistedLiving.ResourcePermissions;
 using SharedCore.Logging;
-using SharedCore.ResourcePermissions.Model;
 
 namespace DalviDex.AssistedLiving.Authorization
 {
@@ -197,8 +196,8 @@ namespace DalviDex.AssistedLiving.Authorization
         /// </summary>
         internal async Task Initialize(IPermissionManager permissionManager, string resourceId, string organisationId)
         {
-            EnablePulsenDocumentation = await permissionManager.HasPermission((ResourcePermission)AssistedLivingPermissionType.EnablePulsenDocumentaionAppLink, resourceId, organisationId);
-            EnableClientMessages = await permissionManager.HasPermission((ResourcePermission)AssistedLivingPermissionType.EnableClientMessages, resourceId, organisationId);
+            EnablePulsenDocumentation = await permissionManager.HasPermission(AssistedLivingPermissionType.EnablePulsenDocumentaionAppLink, resourceId, organisationId);
+            EnableClientMessages = await permissionManager.HasPermission(AssistedLivingPermissionType.EnableClientMessages, resourceId, organisationId);
             IsInitialized = true;
         }
         #region Public members
