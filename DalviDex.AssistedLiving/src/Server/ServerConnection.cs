@@ -12,7 +12,6 @@ using DalviDex.AssistedLiving.Model.Reports;
 using DalviDex.AssistedLiving.Server.Request;
 using DalviDex.AssistedLiving.Server.Response;
 using SharedCore.Settings;
-using SharedCore.Settings.Model;
 using SharedCore.Exceptions;
 using DalviDex.AssistedLiving.Model;
 using SharedCore.Helpers;
@@ -320,7 +319,7 @@ namespace DalviDex.AssistedLiving.Server
 
             request.PushChannel = deviceToken;
             // The registration identifier is the stored ApplicationId setting, read at call time.
-            request.RegistrationIdentifier = settingsManager.GetCoreSetting<string>((CoreSettingType)SharedSettingTypes.ApplicationId);
+            request.RegistrationIdentifier = settingsManager.GetCoreSetting<string>(SharedSettingTypes.ApplicationId);
 
             string jsonText = JsonConvert.SerializeObject(request);
 
