@@ -359,9 +359,7 @@ namespace DalviDex.AssistedLiving.Server
             if (VerifyHTTPStatusCode(response.StatusCode)) 
             {
                 string jsonText = await response.Content.ReadAsStringAsync();
-                JSONSettingsResponse jsonResult = JsonHelper.DeserializeObject<JSONSettingsResponse>(jsonText);
-
-                return jsonResult;
+                return JsonHelper.DeserializeObject<JSONSettingsResponse>(jsonText);
             }
 
             return null;
