@@ -217,7 +217,7 @@ namespace SharedUI
         /// </summary>
         public static BoxView GetLineHorizontal(Color? color = null, int height = 1)
         {
-            var spacer = new BoxView
+            var line = new BoxView
             {
                 Color = SharedStyles.BackgroundGrayColor,
                 HeightRequest = height,
@@ -225,9 +225,9 @@ namespace SharedUI
             };
             if (color.HasValue)
             {
-                spacer.Color = color.Value;
+                line.Color = color.Value;
             }
-            return spacer;
+            return line;
         }
 
         /// <summary>
@@ -235,7 +235,7 @@ namespace SharedUI
         /// </summary>
         public static BoxView GetLineVertical(Color? color = null, int width = 1)
         {
-            var spacer = new BoxView
+            var line = new BoxView
             {
                 Color = SharedStyles.SilverTsunami,
                 WidthRequest = width,
@@ -243,9 +243,9 @@ namespace SharedUI
             };
             if (color.HasValue)
             {
-                spacer.Color = color.Value;
+                line.Color = color.Value;
             }
-            return spacer;
+            return line;
         }
 
 
