@@ -416,24 +416,22 @@ namespace SharedUI
         public static Image LoadIconAsImage(string icon, Color? color = null, double size = 24)
         {
             color ??= SharedStyles.PidgeonGray;
-            Image image = new Image
+            return new Image
             {
                 HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.Center,
                 Source = LoadIconAsSource(icon, color, size),
             };
-            return image;
         }
 
         public static Image LoadIconAsImage(ImageSource source)
         {
-            Image image = new Image
+            return new Image
             {
                 Source = source,
                 HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.Center,
             };
-            return image;
         }
 
         public static Label LoadIconAsLabel(string icon, Color? color = null, double size = 24)
