@@ -30,19 +30,19 @@ namespace SharedUI.Popup
             CloseWhenBackgroundIsClicked = false;
             Animation = new UserAnimation();
 
-            Grid mainFrame = SharedControls.GetMainGrid();
-            mainFrame.HorizontalOptions = LayoutOptions.FillAndExpand;
-            mainFrame.VerticalOptions = LayoutOptions.Center;
+            Grid mainGrid = SharedControls.GetMainGrid();
+            mainGrid.HorizontalOptions = LayoutOptions.FillAndExpand;
+            mainGrid.VerticalOptions = LayoutOptions.Center;
 
-            mainFrame.BackgroundColor = Color.Transparent;
-            mainFrame.RowDefinitions = new RowDefinitionCollection
+            mainGrid.BackgroundColor = Color.Transparent;
+            mainGrid.RowDefinitions = new RowDefinitionCollection
             {
                 new RowDefinition{ Height = new GridLength(0, GridUnitType.Auto) },
                 new RowDefinition{ Height = new GridLength(0, GridUnitType.Auto) },
                 new RowDefinition{ Height = new GridLength(0, GridUnitType.Auto) }
             };
 
-            mainFrame.ColumnDefinitions = new ColumnDefinitionCollection
+            mainGrid.ColumnDefinitions = new ColumnDefinitionCollection
             {
                 new ColumnDefinition{ Width = new GridLength(100, GridUnitType.Star) }
             };
@@ -87,9 +87,9 @@ namespace SharedUI.Popup
                 Children = { cancelButton, okayButton }
             };
 
-            mainFrame.Children.Add(informationSegment, 0, 0);
-            mainFrame.Children.Add(entry, 0, 1);
-            mainFrame.Children.Add(layoutForButtons, 0, 2);
+            mainGrid.Children.Add(informationSegment, 0, 0);
+            mainGrid.Children.Add(entry, 0, 1);
+            mainGrid.Children.Add(layoutForButtons, 0, 2);
 
             Content = new RoundFrame()
             {
@@ -98,7 +98,7 @@ namespace SharedUI.Popup
                 Margin = new Thickness(48, 64, 48, 0),
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.Start,
-                Content = mainFrame
+                Content = mainGrid
             };
         }
 
