@@ -238,38 +238,38 @@ namespace SharedUI.Controls.SegmentControls
 
         static async Task InternalSelectedIndexChanging(BindableObject bindable, object oldValue, object newValue)
         {
-            if (!(bindable is SegmentControl layout))
+            if (!(bindable is SegmentControl segmentControl))
             {
                 return;
             }
 
-            if (layout.layout == null || oldValue == newValue)
+            if (segmentControl.layout == null || oldValue == newValue)
             {
                 return;
             }
 
             Logger.Debug(DEBUG_TAG, $"SelectedIndex Changing From: {oldValue} To: {newValue}");
-            layout.isChangingIndex = true;
-            layout.clickedCommand.ChangeCanExecute();
+            segmentControl.isChangingIndex = true;
+            segmentControl.clickedCommand.ChangeCanExecute();
             // Indexes outside the current segments are skipped. An index can therefore be set
             // before its segment exists, and AddSegment marks it later.
-            if (oldValue is int intOld && intOld >= 0 && intOld < layout.layout.Children.Count)
+            if (oldValue is int intOld && intOld >= 0 && intOld < segmentControl.layout.Children.Count)
             {
-                layout.SetSelectedState(intOld, false);
+                segmentControl.SetSelectedState(intOld, false);
             }
-            if (newValue is int intNew && intNew >= 0 && intNew < layout.layout.Children.Count)
+            if (newValue is int intNew && intNew >= 0 && intNew < segmentControl.layout.Children.Count)
             {
-                layout.SetSelectedState(intNew, true);
-                if (layout.SelectedSegmentIndexChanged != null)
+                segmentControl.SetSelectedState(intNew, true);
+                if (segmentControl.SelectedSegmentIndexChanged != null)
                 {
                     // The event is raised only for an in-range new index. Clicks stay blocked
                     // until the awaited Task completes.
-                    await layout.SelectedSegmentIndexChanged.Invoke(layout, intNew);
+                    await segmentControl.SelectedSegmentIndexChanged.Invoke(segmentControl, intNew);
                 }
             }
 
-            layout.isChangingIndex = false;
-            layout.clickedCommand.ChangeCanExecute();
+            segmentControl.isChangingIndex = false;
+            segmentControl.clickedCommand.ChangeCanExecute();
         }
 
         /// <summary>
@@ -278,16 +278,16 @@ namespace SharedUI.Controls.SegmentControls
         static void SomeColorPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             Logger.Debug(DEBUG_TAG, $"SomeColor Changed From: {oldValue} To: {newValue}");
-            if (bindable is SegmentControl layout)
+            if (bindable is SegmentControl segmentControl)
             {
-                if (layout.layout == null || oldValue == newValue)
+                if (segmentControl.layout == null || oldValue == newValue)
                 {
                     return;
                 }
 
-                for (int i = 0; i < layout.layout.Children.Count; i++)
+                for (int i = 0; i < segmentControl.layout.Children.Count; i++)
                 {
-                    layout.SetSelectedState(i, i == layout.SelectedSegmentIndex, true);
+                    segmentControl.SetSelectedState(i, i == segmentControl.SelectedSegmentIndex, true);
                 }
             }
         }
