@@ -132,11 +132,11 @@ namespace DalviDex.AssistedLiving.Communication.Model
         {
             AdministrationMessageReceiverMappingCollection adminMessageReceiverMappings = await storage.GetAdministrationMessageReceiverMappings(resourceId);
 
-            var ids = adminMessageReceiverMappings.Where(mapping => mapping.MessageId == messageId);
+            var receiverMappings = adminMessageReceiverMappings.Where(mapping => mapping.MessageId == messageId);
 
             // A message that is not addressed to resourceId returns null, even if it is stored
             // locally.
-            if (ids.Count() == 0)
+            if (receiverMappings.Count() == 0)
             {
                 return null;
             }
@@ -198,8 +198,8 @@ namespace DalviDex.AssistedLiving.Communication.Model
         {
             switch (report)
             {
-                case AdministrationMessageReadByReport message:
-                    await storage.RemoveAdministrationMessageReadByReport(message.ObjectId);
+                case AdministrationMessageReadByReport readByReport:
+                    await storage.RemoveAdministrationMessageReadByReport(readByReport.ObjectId);
                     break;
 
                 default:
@@ -269,8 +269,8 @@ namespace DalviDex.AssistedLiving.Communication.Model
         {
             switch (report)
             {
-                case AdministrationMessageReadByReport message:
-                    await storage.StoreAdministrationMessageReadByReport(message);
+                case AdministrationMessageReadByReport readByReport:
+                    await storage.StoreAdministrationMessageReadByReport(readByReport);
                     break;
 
                 default:
