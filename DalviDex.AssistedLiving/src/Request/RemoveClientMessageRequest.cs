@@ -27,9 +27,9 @@ namespace DalviDex.AssistedLiving.Request
             Boolean completedAsSuccess;
 
             // Ensure that we are connected
-            ServerConnectionState serverConnection = await Core.ConnectionStatus.GetConnectionStatus<ServerConnection>(true);
+            ServerConnectionState serverConnectionState = await Core.ConnectionStatus.GetConnectionStatus<ServerConnection>(true);
 
-            if (serverConnection != ServerConnectionState.Authenticated)
+            if (serverConnectionState != ServerConnectionState.Authenticated)
                 throw new SharedCoreException(SharedCoreErrorCode.RequiresConnection);
 
             // Verify that the client message actually exists
