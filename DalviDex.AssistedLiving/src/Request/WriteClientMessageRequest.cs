@@ -44,9 +44,9 @@ namespace DalviDex.AssistedLiving.Request
             clientMessage.WrittenAt = TimeManager.GetTimeUTC();
 
             // Ensure that we are connected
-            ServerConnectionState serverConnection = await Core.ConnectionStatus.GetConnectionStatus<ServerConnection>(true);
+            ServerConnectionState serverConnectionState = await Core.ConnectionStatus.GetConnectionStatus<ServerConnection>(true);
 
-            if (serverConnection != ServerConnectionState.Authenticated)
+            if (serverConnectionState != ServerConnectionState.Authenticated)
                 throw new SharedCoreException(SharedCoreErrorCode.RequiresConnection);
 
             // Send to server (try to always have this first in order to always receive response locally from server so that messages are correct)
