@@ -167,9 +167,9 @@ namespace DalviDex.AssistedLiving.Storage
             // A read receipt is keyed by the pair of message and resource rather than by ObjectId.
             // Storing the same resource's receipt for a message twice updates the one row instead
             // of adding a second.
-            var clientMessageReadByCollection = await storage.InsertOrUpdateObject<SQLiteClientMessageReadBy, ClientMessageReadBy>(clientMessageReadBy, x => x.ClientMessageId == clientMessageReadBy.ClientMessageId && x.ResourceId == clientMessageReadBy.ResourceId);
+            var storedReadBy = await storage.InsertOrUpdateObject<SQLiteClientMessageReadBy, ClientMessageReadBy>(clientMessageReadBy, x => x.ClientMessageId == clientMessageReadBy.ClientMessageId && x.ResourceId == clientMessageReadBy.ResourceId);
             // Success depends on InsertOrUpdateObject returning a non-null result.
-            if (clientMessageReadByCollection != null) return true;
+            if (storedReadBy != null) return true;
             return false;
         }
 
