@@ -736,14 +736,12 @@ namespace SharedUI.Navigation
 
         public Task ShowErrorAlert(Page page, Exception exception, string customTitle = null)
         {
-            var message = GetProperExceptionMessage(exception);
-            return ShowErrorAlert(page, message, customTitle);
+            return ShowErrorAlert(page, GetProperExceptionMessage(exception), customTitle);
         }
 
         public Task ShowErrorAlert(Exception exception, string customTitle = null)
         {
-            var message = GetProperExceptionMessage(exception);
-            return ShowErrorAlert(CurrentPage, message, customTitle);
+            return ShowErrorAlert(CurrentPage, GetProperExceptionMessage(exception), customTitle);
         }
 
         public async Task<string> GetUserInput(string title, string message, string placeholder, string yes, string no, bool isCancelable = true,
