@@ -168,8 +168,7 @@ namespace DalviDex.AssistedLiving.Model.Cache
 
 				if (status != ServerConnectionState.Online)
 				{
-					var ex = new SharedCoreException(SharedCoreErrorCode.ServerInvalidConnectionState);
-					throw ex;
+					throw new SharedCoreException(SharedCoreErrorCode.ServerInvalidConnectionState);
 				}
 
 				return await SynchronizeCache();
@@ -369,8 +368,7 @@ namespace DalviDex.AssistedLiving.Model.Cache
 
 				if (status != ServerConnectionState.Online)
 				{
-					var ex = new SharedCoreException(SharedCoreErrorCode.ServerInvalidConnectionState);
-					throw ex;
+					throw new SharedCoreException(SharedCoreErrorCode.ServerInvalidConnectionState);
 				}
 
 				Logger.Debug(DEBUG_TAG, "Starting update Client Messages");
