@@ -140,15 +140,13 @@ namespace DalviDex.AssistedLiving.Server
         /// </summary>
         protected List<KeyValuePair<string, string>> GetHeaders()
         {
-            List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>
+            return new List<KeyValuePair<string, string>>
             {
                 new KeyValuePair<string, string>(HEADER_SESSION_TOKEN, this.sessionToken),
                 new KeyValuePair<string, string>(HEADER_API_KEY, this.apiKey),
                 new KeyValuePair<string, string>(HEADER_APP_TOKEN, this.appToken),
                 new KeyValuePair<string, string>(HEADER_USER_AGENT, this.UserAgent),
             };
-
-            return headers;
         }
 
         /// <summary>
