@@ -141,7 +141,7 @@ namespace DalviDexPIAndroid.Integration.DalsaTra
 
         public Task SendCheckLocksResponse(object partnerBundle, string partnerPackageName, List<string> externalClientIds, List<int> foundClientObjectTypes) =>
             SendBroadcast(new DalsaTraIntegrationResponseIntent("se.renrito.broadcast.partner.RSP_CHK_LOCK")
-                .SetCode(0)
+                .SetCode(DalsaTraIntegrationIntentContract.INTENT_EXTRAS_CODE_OK)
                 .SetReturnData("intNumberOfItems", foundClientObjectTypes.Count)
                 .SetPassOnPartnerBundle(partnerBundle as Bundle)
                 .SetResultData(foundClientObjectTypes, false)
@@ -149,14 +149,14 @@ namespace DalviDexPIAndroid.Integration.DalsaTra
 
         public Task SendGetCustomersResponse(object partnerBundle, string partnerPackageName, List<string> externalClientIds) =>
             SendBroadcast(new DalsaTraIntegrationResponseIntent("se.renrito.broadcast.partner.RSP_GET_CUSTOMERS")
-                .SetCode(0)
+                .SetCode(DalsaTraIntegrationIntentContract.INTENT_EXTRAS_CODE_OK)
                 .SetReturnData("intNumberOfItems", externalClientIds.Count)
                 .SetPassOnPartnerBundle(partnerBundle as Bundle)
                 .SetResultData(externalClientIds.ToArray(), false), partnerPackageName);
 
         public Task SendBtOpSuccessResponse(object partnerBundle, string partnerPackageName, string deviceControlled) =>
             SendBroadcast(new DalsaTraIntegrationResponseIntent("se.renrito.broadcast.partner.RSP_BT_OP")
-                .SetCode(0)
+                .SetCode(DalsaTraIntegrationIntentContract.INTENT_EXTRAS_CODE_OK)
                 .SetPassOnPartnerBundle(partnerBundle as Bundle)
                 .SetOperatedDeviceAddress(deviceControlled), partnerPackageName);
 
@@ -178,14 +178,14 @@ namespace DalviDexPIAndroid.Integration.DalsaTra
 			bundle.PutString("RenritoCareApplicationVersion", $"{coreInformation.RenritoCareApplicationVersion}");
 
 			return SendBroadcast(new DalsaTraIntegrationResponseIntent("se.renrito.broadcast.partner.RSP_GET_CORE_INFORMATION")
-				.SetCode(0)
+				.SetCode(DalsaTraIntegrationIntentContract.INTENT_EXTRAS_CODE_OK)
 				.SetPassOnPartnerBundle(partnerBundle as Bundle)
 				.SetResultData(bundle, false), partnerPackageName);
 		}
 
         public Task SendSearchDeviceResponse(object partnerBundle, string partnerPackageName, List<string> externalClientIds) =>
             SendBroadcast(new DalsaTraIntegrationResponseIntent("se.renrito.broadcast.partner.RSP_BT_SEARCH")
-                .SetCode(0)
+                .SetCode(DalsaTraIntegrationIntentContract.INTENT_EXTRAS_CODE_OK)
                 .SetReturnData("intNumberOfItems", externalClientIds.Count)
                 .SetPassOnPartnerBundle(partnerBundle as Bundle)
                 .SetResultData(externalClientIds.ToArray(), false), partnerPackageName);
