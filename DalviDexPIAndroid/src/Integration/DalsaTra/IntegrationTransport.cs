@@ -91,8 +91,7 @@ namespace DalviDexPIAndroid.Integration.DalsaTra
 				Debug(DEBUG_TAG, "Waiting for service to start, using Timeout: 500ms");
 				// WaitOne blocks a thread, so it runs inside Task.Run to keep the calling thread
 				// free while the service connects.
-				var timedOut = !ServiceStartFinished.WaitOne(TimeSpan.FromMilliseconds(500d));
-				return timedOut;
+				return !ServiceStartFinished.WaitOne(TimeSpan.FromMilliseconds(500d));
 			});
 
 			if (timedOut)
