@@ -711,14 +711,14 @@ namespace DalviDexPIUI.Pages
 			{
 				foreach (Lock clientLock in clientLocks)
 				{
-					string deviceAddress = string.Empty;
+					string serialNumber = string.Empty;
 					// The serial number is shown only when it is needed to tell locks apart. With
 					// one lock the extra text stays empty.
 					if (clientLocks.Count > 1)
 					{
-						deviceAddress = clientLock.SerialNumber;
+						serialNumber = clientLock.SerialNumber;
 					}
-					DeviceControlItem deviceControlItem = DeviceControlItem.CreateDeviceControlItem(clientLock, client.ObjectId, true, deviceAddress, "");
+					DeviceControlItem deviceControlItem = DeviceControlItem.CreateDeviceControlItem(clientLock, client.ObjectId, true, serialNumber, "");
 					// Override required button on repeater if restriction is OnlyForStartVisit
 					if (deviceControlRestrictions == DeviceControlRestrictions.OnlyForStartVisit)
 					{
@@ -776,12 +776,12 @@ namespace DalviDexPIUI.Pages
 					LockCollection keysafeLocks = await keysafe.GetLocks(AbstractDalviDexSharedUI.Core.DigitalKeyManager.Model);
 					foreach (Lock keysafeLock in keysafeLocks)
 					{
-						string deviceAddress = string.Empty;
+						string serialNumber = string.Empty;
 						if (keysafeLocks.Count > 1)
 						{
-							deviceAddress = keysafeLock.SerialNumber;
+							serialNumber = keysafeLock.SerialNumber;
 						}
-						DeviceControlItem deviceControlItem = DeviceControlItem.CreateDeviceControlItem(keysafeLock, keysafe.ObjectId, true, keysafe.Description, deviceAddress);
+						DeviceControlItem deviceControlItem = DeviceControlItem.CreateDeviceControlItem(keysafeLock, keysafe.ObjectId, true, keysafe.Description, serialNumber);
 						if (deviceControlRestrictions == DeviceControlRestrictions.OnlyForStartVisit)
 						{
 							deviceControlItem.OverrideLockButtonVisibility = false;
@@ -818,12 +818,12 @@ namespace DalviDexPIUI.Pages
 					LockCollection medicineCabinetLocks = await clientMedicineCabinet.GetLocks(AbstractDalviDexSharedUI.Core.DigitalKeyManager.Model);
 					foreach (Lock medicineCabinetLock in medicineCabinetLocks)
 					{
-						string deviceAddress = string.Empty;
+						string serialNumber = string.Empty;
 						if (medicineCabinetLocks.Count > 1)
 						{
-							deviceAddress = medicineCabinetLock.SerialNumber;
+							serialNumber = medicineCabinetLock.SerialNumber;
 						}
-						DeviceControlItem deviceControlItem = DeviceControlItem.CreateDeviceControlItem(medicineCabinetLock, clientMedicineCabinet.ObjectId, true, clientMedicineCabinet.Description, deviceAddress);
+						DeviceControlItem deviceControlItem = DeviceControlItem.CreateDeviceControlItem(medicineCabinetLock, clientMedicineCabinet.ObjectId, true, clientMedicineCabinet.Description, serialNumber);
 
 						medicineCabinetsControlItems.Add(deviceControlItem);
 					}
