@@ -72,10 +72,10 @@ namespace DalviDexPIUI.Pages
         {
             get
             {
-                var addClients = (CurrentClientOffset + numberOfClientsToLoad);
-                var nonClients = availableClients.Count;
+                var pageEnd = (CurrentClientOffset + numberOfClientsToLoad);
+                var clientCount = availableClients.Count;
 
-                if (addClients > nonClients) //50 + 50 = 100 > 75
+                if (pageEnd > clientCount) //50 + 50 = 100 > 75
                 {
 
                     // Guards against a negative count; GetRange throws on one.
