@@ -52,7 +52,7 @@ namespace DalviDexPIUI.Pages
 
             // A Grid with no rows or columns stacks both views in the same cell, and visibility
             // decides which one shows.
-            var stackLayout = new Grid
+            var grid = new Grid
             {
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 Children = {
@@ -60,7 +60,7 @@ namespace DalviDexPIUI.Pages
                    noInternetView,
                 }
             };
-            base.TopLayout.Children.Add(stackLayout);
+            base.TopLayout.Children.Add(grid);
 
             // Set after the bindings are created; the bindings resolve against this view model.
             this.BindingContext = viewModel;
