@@ -24,12 +24,12 @@ namespace DalviDexPIAndroid
 		{
 			try
 			{
-				var messageBody = message.GetNotification();
+				var notification = message.GetNotification();
 				var data = message.Data;
 
-				if (messageBody != null)
+				if (notification != null)
 				{
-					Logger.Debug(DEBUG_TAG, $"Received Notification From: {message.From} Title: {messageBody.Title} Body: {messageBody.Body}");
+					Logger.Debug(DEBUG_TAG, $"Received Notification From: {message.From} Title: {notification.Title} Body: {notification.Body}");
 				}
 
 				if (data != null)
