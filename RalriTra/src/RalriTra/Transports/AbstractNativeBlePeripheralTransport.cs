@@ -174,9 +174,7 @@ namespace RalriTra.Transports
             // twice the timeout.
             await Task.Run(() =>
             {
-                bool didTimeout = !ConnectionFinished.WaitOne(timeout);
-
-                return didTimeout;
+                return !ConnectionFinished.WaitOne(timeout);
             });
 
             Logger.Debug(DEBUG_TAG, $"Awaiting notif/indicate enabled on protocol charateristic");
@@ -184,9 +182,7 @@ namespace RalriTra.Transports
             // lands before its wait begins is still seen.
             bool notificationWaitTimedOut = await Task.Run(() =>
             {
-                bool didTimeout = !EnableNotificationsFinished.WaitOne(timeout);
-
-                return didTimeout;
+                return !EnableNotificationsFinished.WaitOne(timeout);
             });
 
             Logger.Debug(DEBUG_TAG, $"Setup of transport complete!");
@@ -273,9 +269,7 @@ namespace RalriTra.Transports
                 {
                     // Reset happens before NotifyCharacteristicChanged is called, so a
                     // NotificationSent posted before this wait begins is still seen.
-                    bool timeout = !NotifyCharacteristicFinished.WaitOne(TimeSpan.FromSeconds(3));
-
-                    return timeout;
+                    return !NotifyCharacteristicFinished.WaitOne(TimeSpan.FromSeconds(3));
                 });
 
                 if (didTimeout)
