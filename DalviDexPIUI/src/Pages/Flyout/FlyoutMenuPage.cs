@@ -160,9 +160,7 @@ namespace DalviDexPIUI.Pages.Flyout
             //---------------------------------------------------
             stackLayout.Children.Add(GetSpecialFeaturesLayout());
 
-            var scrollView = new ScrollView { Content = stackLayout };
-
-            return scrollView;
+            return new ScrollView { Content = stackLayout };
         }
 
         #endregion
