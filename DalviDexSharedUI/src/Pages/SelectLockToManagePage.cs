@@ -51,9 +51,7 @@ namespace DalviDexSharedUI.Pages
             Title = SharedResource.TextManageLocksPageTitle;
             IconImageSource = SharedControls.LoadIconAsSource("\uE955", SharedStyles.RenritoBlue, 24);
 
-            var mainView = CreateMainView();
-
-            Content = mainView;
+            Content = CreateMainView();
         }
 
         public SelectLockToManagePage(Location selectedLocation) : base(true, true)
@@ -63,9 +61,7 @@ namespace DalviDexSharedUI.Pages
             Title = SharedResource.TextManageLocksPageTitle;
             IconImageSource = SharedControls.LoadIconAsSource("\uE955", SharedStyles.RenritoBlue, 24);
 
-            var mainView = CreateMainView();
-
-            Content = mainView;
+            Content = CreateMainView();
         }
 
         private ScrollView CreateMainView()
@@ -115,12 +111,10 @@ namespace DalviDexSharedUI.Pages
 
             // If we add a scroll view, it looks better
 
-            var parent = new ScrollView
+            return new ScrollView
             {
                 Content = mainLayout
             };
-
-            return parent;
         }
 
         /// <summary>
