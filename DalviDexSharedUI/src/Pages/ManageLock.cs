@@ -42,8 +42,7 @@ namespace DalviDexSharedUI.Pages
             Title = clientLockItem.SerialNumber;
             IconImageSource = SharedControls.LoadIconAsSource("\uE955", SharedStyles.RenritoBlue);
 
-            var scrollView = CreateMainView();
-            Content = scrollView;
+            Content = CreateMainView();
         }
 
         private ScrollView CreateMainView()
