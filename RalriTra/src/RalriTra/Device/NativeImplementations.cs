@@ -361,8 +361,7 @@ namespace RalriTra.Device
                 global::Android.Content.Intent.ActionCall,
                 global::Android.Net.Uri.Parse("tel:0000000000"));
 
-            var activity = intent.ResolveActivity(packageManager);
-            return activity != null;
+            return intent.ResolveActivity(packageManager) != null;
         }
 
         /// <summary>
