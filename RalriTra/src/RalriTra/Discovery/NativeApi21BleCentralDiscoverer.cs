@@ -92,9 +92,7 @@ namespace RalriTra.Discovery
             // was not cleaned up, and that scan keeps its earlier ServiceUUID filter.
             StartScanning();
 
-            var timedOut = false;
-
-            timedOut = await System.Threading.Tasks.Task.Run(() =>
+            var timedOut = await System.Threading.Tasks.Task.Run(() =>
             {
                 Discovering.Reset();
                 // Nothing sets Discovering except CancelDiscovery, so a normal run waits the full
