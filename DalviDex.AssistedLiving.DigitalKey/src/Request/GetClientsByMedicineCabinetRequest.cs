@@ -58,6 +58,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Request
 
                 clients.AddRange(foundClients);
 
+                await RemoveUnauthorizedClients(clients);
                 ApplyClientFilter(clients);
 
                 // Culture-aware ordering, so the sequence follows the device language.
