@@ -111,6 +111,11 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model
             await Storage.RemoveAllLockAccessSchedules();
         }
 
+        internal Task RemoveLockAccessSchedules(List<string> organizationIds)
+        {
+            return Storage.RemoveLockAccessSchedulesByOrganizationIds(organizationIds);
+        }
+
         internal async Task StoreBluetoothTags(BluetoothTagCollection bluetoothTags)
         {
             var success = await Storage.StoreBluetoothTags(bluetoothTags);

@@ -250,6 +250,16 @@ namespace DalviDex.AssistedLiving.DigitalKey.Storage
         {
             await storage.ClearTable<Model.SQLite.SQLiteLockAccessScheduleItem, DigitalKey.Model.LockAccessScheduleItem>();
         }
+
+        /// <summary>
+        /// Removes the schedules of the given organizations and the items of those schedules.
+        /// </summary>
+        internal async Task RemoveLockAccessSchedulesByOrganizationIds(List<String> organizationIds)
+        {
+            var removedSchedules = await storage.FindAndRemoveObjects<Model.SQLite.SQLiteLockAccessSchedule, DigitalKey.Model.LockAccessSchedule>(x => organizationIds.Contains(x.OrganizationId));
+            var scheduleIds = removedSchedules.ConvertAll(x => x.ObjectId);
+            await storage.FindAndRemoveObjects<Model.SQLite.SQLiteLockAccessScheduleItem, DigitalKey.Model.LockAccessScheduleItem>(x => scheduleIds.Contains(x.ScheduleId));
+        }
         #endregion
 
         #region BluetoothTags

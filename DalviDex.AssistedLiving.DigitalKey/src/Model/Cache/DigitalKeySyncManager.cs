@@ -867,11 +867,11 @@ namespace DalviDex.AssistedLiving.DigitalKey.Model.Cache
                 lockAccessSchedules.Add(schedule);
             }
 
-            // Every stored schedule is removed before the new ones are stored. For
-            // SyncLockAccessSchedules, which downloads only the current organisation, that also
-            // drops the schedules of other organisations. Inside a transaction, a failure in the
-            // store step restores the old schedules on rollback.
-            await modelManager.RemoveAllLockAccessSchedules();
+            // Only the downloaded organisations' schedules are replaced, so SyncLockAccessSchedules,
+            // which downloads only the current organisation, keeps the schedules of the others.
+            // Inside a transaction, a failure in the store step restores the old schedules on
+            // rollback.
+            await modelManager.RemoveLockAccessSchedules(organisations);
 
             Logger.Info(DEBUG_TAG, $"Storing {lockAccessSchedules.Count} LockAccessSchedules to DB...");
             //Store LockAccessSchedules in DB
