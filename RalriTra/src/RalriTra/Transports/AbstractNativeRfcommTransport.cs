@@ -74,6 +74,7 @@ namespace RalriTra.Transports
                         RemoteDeviceAddress = RemoteSocket.RemoteDevice.Address.GetValue();
                         RemoteDeviceName = RemoteSocket.RemoteDevice.Name.GetValue();
 
+                        ReceiverThreadStarted.Reset();
                         ReceiverThread = new Task(async () =>
                        {
                            await WaitForData();
@@ -82,7 +83,6 @@ namespace RalriTra.Transports
 
                         return !await Task.Run(() =>
                         {
-                            ReceiverThreadStarted.Reset();
                             return !ReceiverThreadStarted.WaitOne(TimeSpan.FromSeconds(5));
                         });
                     }
