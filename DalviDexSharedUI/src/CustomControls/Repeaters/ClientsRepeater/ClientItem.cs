@@ -147,9 +147,9 @@ namespace DalviDexSharedUI.CustomControls.Repeaters.ClientsRepeater
             List<RenritoObjectHolder> allResources = new List<RenritoObjectHolder>();
             allResources.Add(Item);
             allResources.AddRange(await Item.ClientMedicineCabinets(DigitalKeyManager.Model,
-                DigitalKeyManager.Authorization));
-            allResources.AddRange(await Item.ClientLocations(DigitalKeyManager.Model));
-            allResources.AddRange(await Item.ClientKeySafes(DigitalKeyManager.Model));
+                DigitalKeyManager.Authorization, forceReload));
+            allResources.AddRange(await Item.ClientLocations(DigitalKeyManager.Model, forceReload));
+            allResources.AddRange(await Item.ClientKeySafes(DigitalKeyManager.Model, forceReload));
 
             var worstBatteryStatus = DigitalKeyModel.BatteryStatus.Unknown;
 
