@@ -32,10 +32,12 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
         internal event EventHandler<B3fotaSessionFirmwareAppliedEventArgs> B3fotaApplyCompleted;
 
         /// <summary>
-        /// Starts unset and is set only after a successful apply path; if apply throws, the wait in
-        /// ExecuteAuthenticatedSession runs the full 40 seconds.
+        /// Starts unset and is set when the apply completes or throws; a throw is kept in
+        /// applyException, which ExecuteAuthenticatedSession rethrows.
         /// </summary>
         readonly AutoResetEvent waitForApplyComplete = new AutoResetEvent(false);
+
+        Exception applyException;
 
 
         /// <summary>
@@ -99,6 +101,11 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
                 return !waitForApplyComplete.WaitOne(40000);
             });
 
+            if (applyException != null)
+            {
+                throw applyException;
+            }
+
             if (applyTimedOut == true)
             {
                 Logger.Warn(DEBUG_TAG, $"Waiting for firmware to apply timed out!");
@@ -114,7 +121,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
 
         /// <summary>
         /// Runs on the event raiser's thread, so the apply runs as fire-and-forget and any
-        /// exception is caught and logged inside B3fotaTransferCompleteAction.
+        /// exception is caught inside B3fotaTransferCompleteAction and handed to the waiting session.
         /// </summary>
         private void TyraB3fotaApplySession_OnB3fotaTransferComplete(object sender, B3fotaSessionTransferCompleteEventArgs e)
         {
@@ -176,6 +183,8 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions
             catch (Exception ex)
             {
                 Logger.Error(DEBUG_TAG, $"Failed B3FOTA FW-apply! Ex: {ex}", ex);
+                applyException = ex;
+                waitForApplyComplete.Set();
             }
 
         }
