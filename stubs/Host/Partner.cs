@@ -34,7 +34,7 @@ namespace Stubs.Host
 
         /// <summary>
         /// Sends a partner broadcast: the action by its short name (LOGIN) or in full, with extras
-        /// that are strings, numbers (int) or string lists (string[]).
+        /// that are strings, numbers (int), string lists (string[]) or bundles (the pass-on bundle).
         /// </summary>
         public static void Send(string action, params (string Key, object Value)[] extras)
         {
@@ -49,6 +49,9 @@ namespace Stubs.Host
                         break;
                     case string[] list:
                         intent.PutExtra(extra.Key, list);
+                        break;
+                    case global::Android.OS.Bundle bundle:
+                        intent.PutExtra(extra.Key, bundle);
                         break;
                     default:
                         intent.PutExtra(extra.Key, (string)extra.Value);

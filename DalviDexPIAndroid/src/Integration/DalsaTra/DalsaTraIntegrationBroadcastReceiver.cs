@@ -91,7 +91,7 @@ namespace DalviDexPIAndroid.Integration.DalsaTra
                             var strTokenId = intent.GetStringExtra(DalsaTraIntegrationIntentContract.TokenId) ?? string.Empty;
                             var strUserName = intent.GetStringExtra(DalsaTraIntegrationIntentContract.UserName) ?? string.Empty;
                             var strPassWord = intent.GetStringExtra(DalsaTraIntegrationIntentContract.Password) ?? string.Empty;
-                            await MainActivity.DalsaTraIntegrationApi.Login(strTokenId, strUserName, strPassWord, intent);
+                            await MainActivity.DalsaTraIntegrationApi.Login(strTokenId, strUserName, strPassWord, bndlPartnerPassOn);
                             break;
                         }
 

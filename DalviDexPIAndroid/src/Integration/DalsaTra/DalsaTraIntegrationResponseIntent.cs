@@ -39,7 +39,7 @@ namespace DalviDexPIAndroid.Integration.DalsaTra
         {
             if (bundle != null)
             {
-                PutExtra(DalsaTraIntegrationIntentContract.Result, bundle);
+                PutExtra(DalsaTraIntegrationIntentContract.BundlePartnerPassOn, bundle);
             }
 
             return this;
