@@ -93,7 +93,7 @@ namespace DalviDex.AssistedLiving.DigitalKey.Sessions.Protocols
 
 			try
 			{
-				await WritePacket(TyraLockProtocolType.RESPONSE, command, packet.ToArray(), 0);
+				await WritePacket(TyraLockProtocolType.RESPONSE, command, packet.ToArray(), DEFAULT_TIMEOUT_SECONDS);
 			}
 			finally
 			{
