@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using DalviDex.AssistedLiving.DigitalKey.Model;
 using DalviDex.AssistedLiving.DigitalKey.Model.Reports;
@@ -29,6 +30,35 @@ namespace DalviDexPI.Tests.DigitalKey
             Assert.Equal(new[] { "401" }, (await model.GetLocationsForClient("204")).Select(l => l.ObjectId));
             Assert.Equal(new[] { "501" }, (await model.GetKeySafesForClient("201")).Select(k => k.ObjectId));
             Assert.Equal("801", (await model.GetLockBlacklistForLock("1002")).ObjectId);
+        }
+
+        [Fact]
+        public async Task AMedicineCabinetListsOnlyTheResidentsTheUserMayView()
+        {
+            using DigitalKeyTestCore core = await DigitalKeyTestCore.StartLoggedIn(data =>
+            {
+                data.Groups.Single(g => g.Id == "301").MedicineCabinetIds.Add("601");
+                data.Seed["Locks"].AsArray().Single(l => l["Id"].ToString() == "1004")["ClientIds"] = new JsonArray("201", "204");
+            });
+
+            GetClientsResponse response = await core.Run<GetClientsByMedicineCabinetRequest, GetClientsResponse>(new GetClientsByMedicineCabinetRequest { MedicineCabinetId = "601" });
+
+            Assert.Equal(new[] { "201" }, response.Clients.Select(c => c.ObjectId));
+        }
+
+        [Fact]
+        public async Task SyncingTheCurrentOrganisationsSchedulesKeepsTheOtherOrganisations()
+        {
+            using DigitalKeyTestCore core = await DigitalKeyTestCore.StartLoggedIn(data =>
+                data.Seed["LockAccessSchedules"] = JsonNode.Parse(
+                    "[{\"Id\":\"1101\",\"OrganizationId\":\"1\",\"ScheduleType\":0,\"Items\":[{\"StartTime\":\"07:00:00\",\"EndTime\":\"22:00:00\"}]}," +
+                    "{\"Id\":\"1102\",\"OrganizationId\":\"2\",\"ScheduleType\":0,\"Items\":[{\"StartTime\":\"08:00:00\",\"EndTime\":\"20:00:00\"}]}]"));
+
+            await core.DigitalKeyManager.Cache.SyncLockAccessSchedules();
+            await core.Login("sara", "2468");
+            await core.DigitalKeyManager.CurrentWorkspace.LoadLockAccessSchedule();
+
+            Assert.Equal("1102", core.DigitalKeyManager.CurrentWorkspace.ActiveLockAccessSchedules?.ObjectId);
         }
 
         [Fact]

@@ -127,8 +127,11 @@ namespace DalviDexPI.Tests.Head
             Intent refused = await app.Ask("LOGIN", ("strTokenId", "another-token"), ("strUserName", "anna"), ("strPassWord", "1234"));
             Assert.Equal(4, refused.GetIntExtra("intResult", -1));
 
-            Intent reply = await app.Ask("LOGIN", ("strTokenId", token), ("strUserName", "anna"), ("strPassWord", "1234"));
+            var passOn = new Bundle();
+            passOn.PutString("visit", "42");
+            Intent reply = await app.Ask("LOGIN", ("strTokenId", token), ("strUserName", "anna"), ("strPassWord", "1234"), ("bndlPartnerPassOn", passOn));
             Assert.Equal(0, reply.GetIntExtra("intResult", -1));
+            Assert.Equal("42", reply.GetBundleExtra("bndlPartnerPassOn").GetString("visit"));
             Assert.True(MainActivity.RenritoCore.LoginCompleted);
             Assert.Equal("101", MainActivity.RenritoCore.AssistedLivingManager.Authorization.CurrentUserId);
         }
