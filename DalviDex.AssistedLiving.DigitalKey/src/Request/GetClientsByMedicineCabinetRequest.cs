@@ -15,8 +15,8 @@ using DalviDex.AssistedLiving.Response;
 namespace DalviDex.AssistedLiving.DigitalKey.Request
 {
     /// <summary>
-    /// Lists the residents mapped to one medicine cabinet, but only when one of the current user's
-    /// groups is mapped to that cabinet.
+    /// Lists the residents mapped to one medicine cabinet that the current user may view, but only
+    /// when one of the current user's groups is mapped to that cabinet.
     /// </summary>
     public class GetClientsByMedicineCabinetRequest : AbstractGetClientsRequest<GetClientsResponse, IDigitalKeySupportedCore>
     {
